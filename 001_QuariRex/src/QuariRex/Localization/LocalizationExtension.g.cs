@@ -1,0 +1,19 @@
+using System;
+using System.Windows;
+using System.Windows.Markup;
+
+namespace QuariRex.Localization
+{
+    class LocalizationExtension : evdaro.Localization.WpfLocalizationExtension
+    {
+        public LocalizationExtension(string key)
+            : base(key)
+        {
+        }
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return evdaro.Localization.WpfLocalization.Get(Strings.ResourceManagerInstance, this.Key);
+        }
+    }
+}

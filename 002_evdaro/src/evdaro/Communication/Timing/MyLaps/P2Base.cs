@@ -1,0 +1,6 @@
+namespace evdaro.Communication.Timing.MyLaps
+{
+	internal class P2Base
+	{
+	}
+}

@@ -1,0 +1,101 @@
+using System;
+
+namespace evdaro.Communication.Timing.RaceResult
+{
+    public class RaceResultSystem
+    {
+        /// <summary>
+        /// These counters are static and shared by every Timing instance, so two decoders overwrite
+        /// each other's progress.
+        /// </summary>
+        public static int PassingsCountInDecoder = 0;
+        public static int RecentPassingNumberReceivedFromDecoder = 0;
+        public static DateTime lastTimeReceived = DateTime.MinValue;
+
+        internal static bool ParseLine(Timing t, string line)
+        {
+            string[] parts = line.Split(new string[] { "" }, StringSplitOptions.None);
+            if (parts.Length == 1)
+            {
+                return false;
+            }
+
+            // This is updated for any line that splits into fields, including lines rejected
+            // further down.
+            lastTimeReceived = DateTime.Now;
+
+            if (parts[0] == "")
+            {
+                PassingsCountInDecoder = int.Parse(parts[1]);
+                // A negative gap means the decoder's count fell below the last number received,
+                // and the request restarts from 1. Decoder at 120 with last 100 requests 101 to
+                // 120. Decoder at 50 with last 100 requests 1 to 50.
+                int missingPassings = PassingsCountInDecoder - RecentPassingNumberReceivedFromDecoder;
+                if (missingPassings < 0)
+                {
+                    RecentPassingNumberReceivedFromDecoder = 0;
+                    missingPassings = PassingsCountInDecoder;
+                }
+                if (missingPassings > 0)
+                {
+                    t.SendEncapsulated((RecentPassingNumberReceivedFromDecoder + 1).ToString() + "" + PassingsCountInDecoder.ToString());
+                }
+                return true;
+            }
+
+            // A passing line needs at least six fields.
+            if (parts.Length < 6)
+            {
+                return false;
+            }
+
+            // When the first field matches the marker, every field is read one position later.
+            int index = parts[0] == "" ? 1 : 0;
+            int passingNumber = 0;
+            if (!int.TryParse(parts[index++], out passingNumber))
+            {
+                return false;
+            }
+            // This is recorded before the remaining fields are read.
+            RecentPassingNumberReceivedFromDecoder = passingNumber;
+
+            string transponder = parts[index++];
+            string date = parts[index++];
+            evdaro.Competition.Time time = new evdaro.Competition.Time(parts[index++], true);
+            string eventId = parts[index++];
+            string hits = parts[index++];
+            // Up to five optional fields are skipped. The field after them, if present, decides
+            // isStoredDetection.
+            if (parts.Length > index) index++;
+            if (parts.Length > index) index++;
+            if (parts.Length > index) index++;
+            if (parts.Length > index) index++;
+            if (parts.Length > index) index++;
+            bool isStoredDetection = (parts.Length > index ? parts[index++] : "") == "";
+
+            if (hits == "" || hits == "")
+            {
+                t.TimingEvents.OnChannel(new ChannelEventArgs(line) { Bib = "", Channel = "", Time = time });
+            }
+            else
+            {
+                t.TimingEvents.OnInterval(new PassingEventArgs(transponder) { Channel = "", Time = time, IsStoredDetection = isStoredDetection });
+            }
+            return true;
+        }
+
+        public static TimingSettings DefaultTimingSettings
+        {
+            get
+            {
+                TimingSettings ts = new TimingSettings();
+                ts.Device = Devices.RaceResult_System;
+                ts.Layer = CommunicationSettings.enumLayer.TcpClient;
+                ts.TcpClientSettings.RemotePort = 3601;
+                // Lines end on CR followed by LF.
+                ts.LineEndDelimiter = new int[] { 13, 10 };
+                return ts;
+            }
+        }
+    }
+}

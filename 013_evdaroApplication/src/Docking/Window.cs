@@ -1,0 +1,31 @@
+using System.Windows;
+using AvalonDock;
+
+namespace evdaro.Application.Docking
+{
+    public class Window : DockableContent
+    {
+        [System.Obsolete]
+        public Window()
+        {
+            Name = GetType().Name;
+            IsCloseable = false;
+            HideOnClose = false;
+            Background = DockingManager.EmbeddedBackground;
+        }
+
+        public void ShowAsSeperateWindow()
+        {
+            var wnd = new System.Windows.Window()
+            {
+                SizeToContent = SizeToContent.WidthAndHeight,
+                Content = this
+            };
+            wnd.Show();
+        }
+        public void OnPropertyChanged(string propertyName = "")
+        {
+            RaisePropertyChanged(propertyName);
+        }
+    }
+}

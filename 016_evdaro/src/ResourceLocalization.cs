@@ -1,0 +1,3 @@
+using System.Resources;
+using System.Windows.Markup;
+using evdaro.Wpf;

@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using evdaro.Settings;
+
+namespace IDCam.Library
+{
+    public partial class TimingSettingsWindow : Window
+    {
+        CameraManager cameraManager;
+        bool restartRequired = false;
+
+        public TimingSettingsWindow()
+        {
+            InitializeComponent();
+        }
+
+        public TimingSettingsWindow(CameraManager cameraManager)
+        {
+            // Sets a process-wide list that decides which devices the settings controls offer; it
+            // must be set before InitializeComponent builds them.
+            evdaro.Communication.Timing.SupportedTimingDeviceFacade.GlobalSupportedDevices = new List<evdaro.Communication.Timing.Devices>()
+            {
+                evdaro.Communication.Timing.Devices.AlgeTdc,
+                evdaro.Communication.Timing.Devices.TimeAt,
+                evdaro.Communication.Timing.Devices.AlgeComet,
+                evdaro.Communication.Timing.Devices.AlgeS4,
+                evdaro.Communication.Timing.Devices.MyLaps,
+                evdaro.Communication.Timing.Devices.Alge,
+
+                evdaro.Communication.Timing.Devices.MyLaps_Daemon,
+
+                evdaro.Communication.Timing.Devices.TimyWithPhoto,
+                evdaro.Communication.Timing.Devices.TimyWithSpeed,
+                evdaro.Communication.Timing.Devices.TimyWithMtpMiniPrint,
+                evdaro.Communication.Timing.Devices.Timy,
+                evdaro.Communication.Timing.Devices.TimyWithTouchPads,
+
+                evdaro.Communication.Timing.Devices.PmuCosto,
+                evdaro.Communication.Timing.Devices.TimingRsCosto,
+                evdaro.Communication.Timing.Devices.TimingInfoSport,
+                evdaro.Communication.Timing.Devices.Chronelec,
+                evdaro.Communication.Timing.Devices.TimingCosto,
+                evdaro.Communication.Timing.Devices.HeadForwardStartCosto,
+                evdaro.Communication.Timing.Devices.RaceResult,
+                evdaro.Communication.Timing.Devices.Simulator
+            };
+
+            this.cameraManager = cameraManager;
+            // Set before InitializeComponent, so bindings resolve against the timing settings as
+            // soon as the controls are created.
+            this.DataContext = cameraManager.Timing.Settings;
+            InitializeComponent();
+            // Only the dongle Professional edition shows the full settings control; the others get
+            // the simple one in the same grid cell.
+            if (cameraManager.ApplicationVersion.CurrentApplicationVersion == ApplicationVersionManager.ApplicationVersions.Professional_Dongle)
+            {
+                multipleSimpleTimingControls.Visibility = Visibility.Collapsed;
+                multipleTimingControls.Visibility = Visibility.Visible;
+            }
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+        }
+
+        private void button1_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+        }
+
+        /// <summary>
+        /// Runs on every close, OK or not, so timing is always reinitialized with whatever the
+        /// controls changed.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            cameraManager.InitializeTiming();
+            // Editions without all devices only get a warning; non-ALGE devices stay configured.
+            if (!cameraManager.ApplicationVersion.AllTimingDevicesAvailable)
+            {
+                if (!cameraManager.Timing.TimingPort.AllAreAlgeTimingDevice)
+                {
+                    MessageBox.Show(Localization.Localization.GetText("OnlyAlgeDevicesAllowed"),
+                            Localization.Localization.GetText("Attention"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                }
+            }
+
+            if (restartRequired)
+                MessageBox.Show(Localization.Localization.GetText("RestartRequired"), Localization.Localization.GetText("Information"), MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+
+        private void MoreSettingsLinkLabel_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            evdaro.Settings.BaseSettings.ShowDialog(cameraManager.Settings.Timing);
+        }
+
+    }
+}

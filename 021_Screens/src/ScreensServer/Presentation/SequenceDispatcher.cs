@@ -1,0 +1,138 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows;
+using evdaro.Assorted;
+using evdaro.Logging;
+using Screens.Exchange;
+using Screens.Exchange.Packets;
+
+namespace ScreensServer.Presentation
+{
+  public class SequenceDispatcher
+  {
+    #region Fields
+
+    private readonly RenderManager mRenderManager;
+    private List<SequenceLayout> mCurrentLayouts = new List<SequenceLayout>();
+
+    private SequenceLayout mCurrentSequenceLayout;
+    private string mSequenceName;
+
+    #endregion
+
+    #region Construction
+
+    public SequenceDispatcher(RenderManager renderManager)
+    {
+      mRenderManager = renderManager;
+
+      var thread = new Thread(SequenceDispatchThreadBody);
+      thread.IsBackground = true;
+      thread.Start();
+    }
+
+    #endregion
+
+    #region Public properties
+
+    public List<SequenceLayout> CurrentLayouts
+    {
+      get { return mCurrentLayouts; }
+      set { mCurrentLayouts = value; }
+    }
+
+    public SequenceLayout CurrentSequenceLayout
+    {
+      get { return mCurrentSequenceLayout; }
+      set { mCurrentSequenceLayout = value; }
+    }
+
+    #endregion
+
+    #region Public functions
+
+    public void RunSequence(string sequenceName, List<SequenceLayout> layouts)
+    {
+      mSequenceName = sequenceName;
+
+      CurrentLayouts = layouts;
+      CurrentSequenceLayout = null;
+      mRenderManager.Logger.Log(LogTypes.Information, string.Format("Sequence '{0}' started.", sequenceName), null);
+    }
+
+    #endregion
+
+    #region Non-public functions
+
+    private void SequenceDispatchThreadBody()
+    {
+      while (true)
+      {
+        var nrCurrentLayouts = CurrentLayouts.Count;
+        if (nrCurrentLayouts > 0)
+        {
+          if (CurrentSequenceLayout == null)
+          {
+            ActualShowSequenceLayout(CurrentLayouts[0]);
+          }
+          else
+          {
+            var isFinished = false;
+
+            var duration = CurrentSequenceLayout.Duration;
+            if (duration.HasValue)
+            {
+              var elapsed = (DateTime.Now - mRenderManager.mFullScreenLayout.shownAt).TotalSeconds;
+              isFinished = elapsed > duration.Value;
+            }
+
+            if (!isFinished)
+            {
+              var animationCount = CurrentSequenceLayout.AnimationCount;
+              if (animationCount.HasValue)
+              {
+                isFinished = mRenderManager.mFullScreenLayout.visibilityAttempts >= animationCount.Value;
+              }
+            }
+
+            if (isFinished)
+            {
+              ActualShowSequenceLayout(CurrentLayouts.Next(CurrentSequenceLayout, true, true));
+            }
+          }
+        }
+
+        Thread.Sleep(100);
+      }
+    }
+
+    private void ActualShowSequenceLayout(SequenceLayout sequenceLayout)
+    {
+      CurrentSequenceLayout = sequenceLayout;
+      mRenderManager.dispatcher.BeginInvoke(new Action(() =>
+        {
+          var fullScreenLayout = mRenderManager.LoadFullScreenLayout(sequenceLayout.UniqueName, sequenceLayout.FileName, false);
+          foreach (var modifier in sequenceLayout.SetPropertyPackets)
+          {
+            fullScreenLayout.Modify(modifier);
+          }
+          fullScreenLayout.BeginAnimation();
+          mRenderManager.RenderScreenCanvas(fullScreenLayout);
+        }), null);
+    }
+
+    internal void StopSequence()
+    {
+      CurrentLayouts.Clear();
+      if (CurrentSequenceLayout != null)
+      {
+        CurrentSequenceLayout = null;
+        mRenderManager.Logger.Log(LogTypes.Information, string.Format("Sequence '{0}' stopped.", mSequenceName), null);
+      }
+    }
+
+    #endregion
+  }
+}
