@@ -251,7 +251,9 @@ namespace evdaro.Dongle
         {
             // At least one dongle must be present before anything is read. Otherwise
             // NoDongleAttached is thrown.
+            Init_MatrixAPI();
             Int16 numDongles = Dongle_Count(port);
+            Release_MatrixAPI();
 
             if (numDongles == 0)
                 throw new NoDongleAttached();
@@ -260,7 +262,7 @@ namespace evdaro.Dongle
 
             licenseHolders = GetLicenseHolders();
 
-            validity = GetValidity(0);
+            validity = GetValidity(1);
         }
 
         /// <summary>
@@ -387,13 +389,15 @@ namespace evdaro.Dongle
 
         private System.DateTime GetValidity(Int16 nr)
         {
+            Init_MatrixAPI();
             Int32[] data = GetDeryptedData(nr);
+            Release_MatrixAPI();
 
-            // Words 1 and 2 together form a tick count for DateTime. A negative result is clamped
-            // to 0, because the DateTime constructor rejects negative ticks.
+            // Words 1 (high) and 2 (low) together form a 64-bit tick count for DateTime. A negative
+            // result is clamped to 0, because the DateTime constructor rejects negative ticks.
             long priceLong = data[1];
-            priceLong = data[1] << 4;
-            priceLong = priceLong + data[2];
+            priceLong = (long)data[1] << 32;
+            priceLong = priceLong + (uint)data[2];
 
             if (priceLong < 0L)
                 priceLong = 0L;

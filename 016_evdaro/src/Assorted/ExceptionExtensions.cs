@@ -18,13 +18,13 @@ namespace evdaro.Assorted
                     string padding = paddingLeft + "     ";
                     // Each inner level is indented five more spaces and never shows its own stack
                     // trace; one ")" is appended per nesting level.
-                    result += Environment.NewLine + paddingLeft + ToCombinedString(ex.InnerException,padding,includeStackTrace: false) + ")";
+                    result += System.Environment.NewLine + paddingLeft + ToCombinedString(ex.InnerException,padding,includeStackTrace: false) + ")";
                 }
                 if (includeStackTrace)
                 {
                     // The stack trace is cut to at most stackTraceCountCharacters characters;
                     // int.MaxValue means keep it whole.
-                    result += Environment.NewLine + Environment.NewLine + (stackTraceCountCharacters == int.MaxValue ? ex.StackTrace : ex.StackTrace.Substring(0, Math.Min(ex.StackTrace.Length, stackTraceCountCharacters)));
+                    result += System.Environment.NewLine + System.Environment.NewLine + (stackTraceCountCharacters == int.MaxValue ? ex.StackTrace : ex.StackTrace.Substring(0, Math.Min(ex.StackTrace.Length, stackTraceCountCharacters)));
                 }
                 return result;
             }
@@ -35,7 +35,7 @@ namespace evdaro.Assorted
         {
             if (ex != null)
             {
-                string result = ex.Message + " (" + ex.GetType().Name + ")" + Environment.NewLine;
+                string result = ex.Message + " (" + ex.GetType().Name + ")" + System.Environment.NewLine;
                 result += ex.StackTrace;
                 // A separator block follows every exception, including the last one in the chain.
                 result += "\n\n\n================================================\n\n\n";

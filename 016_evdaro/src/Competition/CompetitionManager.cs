@@ -1,5 +1,4 @@
 using evdaro.Assorted;
-using evdaro.Misc;
 using evdaro.Serialization;
 using System;
 using System.ComponentModel;

@@ -353,7 +353,7 @@ namespace evdaro.Database
         /// </summary>
         public DbCommand CreateCommand()
         {
-            return db.GetCommand("", null);
+            return db.GetCommand("", (DbConnection)null);
         }
         /// <summary>
         /// The parameter is only created, not added to the command; the caller adds it.

@@ -184,7 +184,7 @@ namespace evdaro.Database
         {
             // Uses the first server. The list must not be empty, and that server must have
             // started, because db is only set in Start.
-            return databases[0].db.GetCommand("", null);
+            return databases[0].db.GetCommand("", (DbConnection)null);
         }
         /// <summary>
         /// Unlike the single-server version, this also adds the parameter to the command.

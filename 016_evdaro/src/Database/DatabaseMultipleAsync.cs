@@ -271,3 +271,9 @@ namespace evdaro.Database
 
     }
 }
+
+namespace evdaro.Database
+{
+    public delegate void DBCommandExceptionEventHandler(string host, string command, Exception ex);
+    public delegate void DBCommandSuccessEventHandler(string host, string command, TimeSpan duration);
+}

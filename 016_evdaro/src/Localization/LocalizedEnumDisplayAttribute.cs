@@ -12,7 +12,7 @@ namespace evdaro.Localization
     public class LocalizedEnumDisplayNameAttribute : DisplayNameAttribute
     {
         public LocalizedEnumDisplayNameAttribute(string displayNameKey)
-            : base(Wpf.Localization.GetText(Strings.ResourceManager, displayNameKey))
+            : base(WpfLocalization.GetText(Strings.ResourceManager, displayNameKey))
         {
         }
     }
@@ -27,7 +27,7 @@ namespace evdaro.Localization
         /// </summary>
         /// <param name="displayNameKey">Key to a resource in the (ResourceManager) ResourceManager</param>
         public LocalizedDisplayNameAttribute(string displayNameKey)
-            : base(Wpf.Localization.GetText(Strings.ResourceManager, displayNameKey))
+            : base(WpfLocalization.GetText(Strings.ResourceManager, displayNameKey))
         {
         }
     }
@@ -45,7 +45,7 @@ namespace evdaro.Localization
         {
             string key = descriptionKey + "Description";
 
-            DescriptionValue = Wpf.Localization.GetText(Strings.ResourceManager, key);
+            DescriptionValue = WpfLocalization.GetText(Strings.ResourceManager, key);
         }
     }
 

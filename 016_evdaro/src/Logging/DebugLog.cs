@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using evdaro.Competition;
-using evdaro.Files;
 using evdaro.Assorted;
 
 namespace evdaro.Logging

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using evdaro.Files.Ascii;
 using evdaro.Competition;
-using System.Windows.Media;
 using System.Text.RegularExpressions;
 using evdaro.Assorted;
 
@@ -12,21 +10,6 @@ namespace evdaro.Logging
     public class LogEventArgs : EventArgs
     {
         #region Static
-        /// <summary>
-        /// Shared by all instances. TypeBrush throws for a LogTypes value not added here.
-        /// </summary>
-        private static Dictionary<LogTypes, Brush> typeBrushes;
-        
-        static LogEventArgs()
-        {
-            typeBrushes = new Dictionary<LogTypes, Brush>();
-            typeBrushes[LogTypes.Information] = new SolidColorBrush(Colors.White);
-            typeBrushes[LogTypes.Success] = new SolidColorBrush(Colors.LightGreen);
-            typeBrushes[LogTypes.Error] = new SolidColorBrush(Colors.Salmon);
-            typeBrushes[LogTypes.Exception] = new SolidColorBrush(Colors.Salmon);
-            typeBrushes[LogTypes.Warning] = new SolidColorBrush(Colors.Orange);
-        }
-
         /// <summary>
         /// A time of day with four fractional digits, e.g. "9:05:12.3456". The unescaped '.'
         /// matches any character.
@@ -87,14 +70,6 @@ namespace evdaro.Logging
         public object ToLongString()
         {
             return TimestampString + "\t" + TextString;
-        }
-
-        public Brush TypeBrush
-        {
-            get
-            {
-                return typeBrushes[Type];
-            }
         }
 
         public object Tag { get; set; }

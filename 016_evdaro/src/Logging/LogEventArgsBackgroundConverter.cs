@@ -12,11 +12,23 @@ namespace evdaro.Logging
     {
         #region Static
         private static Dictionary<LogTypes, SolidColorBrush> brushesDictionary;
+        /// <summary>
+        /// Brushes of TypeBrush (moved from LogEventArgs), kept here with the other WPF brushes so that the
+        /// log classes load where WPF is absent. TypeBrush throws for a LogTypes value not added here.
+        /// </summary>
+        private static Dictionary<LogTypes, Brush> typeBrushes;
+        
         static LogEventArgsBackgroundConverter()
         {
+            typeBrushes = new Dictionary<LogTypes, Brush>();
+            typeBrushes[LogTypes.Information] = new SolidColorBrush(Colors.White);
+            typeBrushes[LogTypes.Success] = new SolidColorBrush(Colors.LightGreen);
+            typeBrushes[LogTypes.Error] = new SolidColorBrush(Colors.Salmon);
+            typeBrushes[LogTypes.Exception] = new SolidColorBrush(Colors.Salmon);
+            typeBrushes[LogTypes.Warning] = new SolidColorBrush(Colors.Orange);
             brushesDictionary = new Dictionary<LogTypes, SolidColorBrush>();
             // Casts 0 to count-1 to LogTypes, so the enum values must run from 0 without gaps. A
-            // value without a case throws here and makes the type unusable.
+            // value without a case gets no background.
             for (int iType = 0; iType < Enum.GetNames(typeof(LogTypes)).Length; iType++)
             {
                 LogTypes type = (LogTypes)iType;
@@ -35,14 +47,22 @@ namespace evdaro.Logging
                         break;
                     case LogTypes.Error:
                     case LogTypes.Exception:
+                    case LogTypes.Fatal:
+                    case LogTypes.Fatal_Error:
                         brushesDictionary[type] = new SolidColorBrush(Colors.Salmon);
                         break;
                     default:
-                        throw new NotSupportedException();
+                        brushesDictionary[type] = null;
+                        break;
                 }
             }
         }
         #endregion
+
+        public static Brush TypeBrush(LogEventArgs e)
+        {
+            return typeBrushes[e.Type];
+        }
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
-using evdaro.WindowLayout;
+using WeifenLuo.WinFormsUI.Docking;
 
 namespace evdaro.Logging
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.ComponentModel;
 using evdaro.Competition;
-using evdaro.Files;
 using evdaro.Assorted;
 using System.Reflection;
 using System.Threading;
@@ -114,8 +113,8 @@ namespace evdaro.Logging
                 writer.WriteLine();
                 // stampPC is passed twice: once for the date and once for the time of day.
                 LogLine(string.Format("Started @ {0:yyyy-MM-dd} {1:HH:mm:ss.ff}/{2:HH:mm:ss.ff}", stampPC, stampPC, stampCC));
-                LogLine("Assembly: " + Assembly.GetEntryAssembly().FullName);
-                LogLine(".NET Runtime: " + Assembly.GetEntryAssembly().ImageRuntimeVersion);
+                LogLine("Assembly: " + Assembly.GetEntryAssembly()?.FullName);
+                LogLine(".NET Runtime: " + Assembly.GetEntryAssembly()?.ImageRuntimeVersion);
                 LogLine("X64: " + Assorted.Environment.IsX64.ToString());
                 LogLine("Culture: " + Thread.CurrentThread.CurrentCulture.Name);
                 LogLine("UI Culture: " + Thread.CurrentThread.CurrentUICulture.Name);
@@ -280,7 +279,7 @@ namespace evdaro.Logging
 
         public void Log(string txt, bool showOnUi = false)
         {
-            Log(LogTypes.Information, txt, showOnUi);
+            Log(LogTypes.Information, "", txt, showOnUi);
         }
     }
 }

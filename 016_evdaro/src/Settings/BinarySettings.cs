@@ -52,7 +52,8 @@ namespace evdaro.Settings
 
         public static T DeserializeFromString<T>(string str) where T : BinarySettings
         {
-            return null;
+            using (var stream = new MemoryStream(Convert.FromBase64String(str)))
+                return (T)new BinaryFormatter().Deserialize(stream);
         }
 
         public static T DeserializeFromString<T>(object obj) where T : BinarySettings
@@ -69,7 +70,11 @@ namespace evdaro.Settings
 
         public string SerializeToString()
         {
-            return "";
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, this);
+                return Convert.ToBase64String(stream.ToArray());
+            }
         }
 
 

@@ -20,7 +20,7 @@ namespace evdaro.Settings
         /// <summary>
         /// Per-user folder "evdaro" inside My Documents, created on first load.
         /// </summary>
-        protected static string pathUserDocs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "evdaro");
+        protected static string pathUserDocs = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "evdaro");
         /// <summary>
         /// Set on a failed load and reset to null at the start of every load, so callers can check
         /// after LoadFromFile whether defaults were used.
@@ -123,14 +123,14 @@ namespace evdaro.Settings
             }
         }
 
-        public static T LoadFromFile<T>(string filename, StartupEventArgs e = null, XmlAttributeOverrides or = null)
+        public static T LoadFromFile<T>(string filename, string[] args = null, XmlAttributeOverrides or = null)
             where T : XMLSettings
         {
             // When the first command-line argument names an existing file, that file replaces the
             // given filename; quotes are removed first.
-            if (e?.Args.Length >= 1)
+            if (args?.Length >= 1)
             {
-                var potential = e.Args[0].Replace("\"", "");
+                var potential = args[0].Replace("\"", "");
                 if (File.Exists(potential)) //if the file exists, load it instead
                     filename = potential;
             }
@@ -221,7 +221,7 @@ namespace evdaro.Settings
                         else if (propToLoad.PropertyType == typeof(bool))
                             val = bool.Parse(e.Element.InnerText);
                         else if (propToLoad.PropertyType == typeof(string[]))
-                            val = e.Element.InnerText.Split(new string[] {Environment.NewLine}, StringSplitOptions.None);
+                            val = e.Element.InnerText.Split(new string[] {System.Environment.NewLine}, StringSplitOptions.None);
                         else
                         {
                             XmlSerializer s = new XmlSerializer(propToLoad.PropertyType);

@@ -18,7 +18,7 @@ namespace evdaro.Wpf
 
         public override object ProvideValue(System.IServiceProvider serviceProvider)
         {
-            return Localization.GetText(Strings.ResourceManager, LocalizationKey);
+            return evdaro.Localization.WpfLocalization.GetText(Strings.ResourceManager, LocalizationKey);
         }
     }
 

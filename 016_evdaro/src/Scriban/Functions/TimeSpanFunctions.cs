@@ -59,7 +59,6 @@ namespace evdaro.Scriban.Functions
 
         public static string FormatRuntime(TimeSpan timespan, Precision precision)
         {
-            timespan.ToString(precision);
             return timespan.ToRuntimeString(precision);
         }
 
