@@ -36,7 +36,7 @@ namespace evdaro.UserInterface
         {
             InitializeComponent();
 
-            Parent = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            Owner = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
 
             header.Title = appName;
             this.licenses = licenses;
