@@ -120,16 +120,15 @@ namespace evdaro.Application.Docking
             //Check the LogType
             switch ((o as LogEventArgs).Type)
             {
-                case LogTypes.Trace:
-                case LogTypes.Infomation:
-                    return _showInfo;
                 case LogTypes.Warning:
                     return _showWarnings;
                 case LogTypes.Fatal:
+                case LogTypes.Fatal_Error:
                 case LogTypes.Error:
+                case LogTypes.Exception:
                     return _showErrors;
                 default:
-                    throw new ArgumentOutOfRangeException();
+                    return _showInfo;
             }
         }
     }

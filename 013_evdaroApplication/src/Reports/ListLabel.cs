@@ -296,7 +296,7 @@ namespace evdaro.Application.Reports
 		{
 			RefreshEventArgs e = new RefreshEventArgs(this, this.Element);
 			this.refresh.OnEvent(this, e);
-			return e.Value;
+			return e.Cancel;
 		}
 		/// <summary>
 		/// Override this to add translations via <see cref="AddTranslations(ResourceManager)"/>.
@@ -434,7 +434,7 @@ namespace evdaro.Application.Reports
 				}
 				// When the function is called before AddTranslations has set rm, the designer
 				// shows a fixed notice instead of a text.
-				e.ResultValue = rm.GetString(formula, varvalues);
+				e.ResultValue = evdaro.Localization.WpfLocalization.GetText(rm, formula, varvalues);
 				return;
 			}
 			else
@@ -497,7 +497,7 @@ namespace evdaro.Application.Reports
 							useOptional = false;
 					}
 				}
-				e.ResultValue = useOptional ? rm.GetString(resource, varvalues) : "";
+				e.ResultValue = useOptional ? evdaro.Localization.WpfLocalization.GetText(rm, resource, varvalues) : "";
 				return;
 			}
 			else
@@ -577,7 +577,7 @@ namespace evdaro.Application.Reports
 			e.ResultType = LlParamType.String;
 			// A zero time prints only when force_day is true. Here force_day decides only whether
 			// the value is shown and is not passed to ToString.
-			e.ResultValue = t.Raw != 0 || forceDay ? t.ToString(precision) : "";
+			e.ResultValue = t.Value != 0 || forceDay ? t.ToString(precision) : "";
 		}
 		
 		private void AddColorFromRGB(combit.ListLabel23.ListLabel ll)
@@ -644,7 +644,7 @@ namespace evdaro.Application.Reports
 				LL.AutoDialogTitle = this.Title;
 			}
 			LL.AutoShowSelectFile = this.AutoShowSelectFile;
-			LL.Debug = this.ReportSettings != null ? this.ReportSettings.DebugMode : LlDebug.None;
+			LL.Debug = this.ReportSettings != null ? this.ReportSettings.Debug : LlDebug.None;
 			string exports = "pdf";
 			LL.Core.LlSetOptionString(LlOptionString.ExportsAllowed, exports);
 			LL.Core.LlSetOptionString(LlOptionString.ExportsAllowedInPreview, exports);
@@ -657,7 +657,7 @@ namespace evdaro.Application.Reports
 			LL.ExportOptions.Add(LlExportOption.ExportPath, this.ExportDirectory);
 			LL.ExportOptions.Add(LlExportOption.ExportFile, this.ExportFilename);
 			LL.ExportOptions.Add(LlExportOption.ExportShowResult, "1");
-			LL.Language = System.Globalization.CultureInfo.CurrentUICulture.Parent.TwoLetterISOLanguageName == "de" ? LlLanguage.English : LlLanguage.German;
+			LL.Language = System.Globalization.CultureInfo.CurrentUICulture.Parent.TwoLetterISOLanguageName == "de" ? LlLanguage.German : LlLanguage.English;
 		}
 
 		private void LL_SaveFilename(object sender, SaveFilenameEventArgs e)

@@ -3,7 +3,6 @@ using combit.ListLabel23;
 using System.Drawing.Design;
 using evdaro;
 using evdaro.UserInterface;
-using evdaro.Configuration;
 using combit.ListLabel23.WPF;
 using System.Windows;
 
