@@ -67,7 +67,7 @@ namespace TimingSimulator
             }
 
             // The update check runs off the UI thread; if it fails _updateService stays null, and
-            // the update menu item then uses that field.
+            // the update menu item then asks a new service.
             Task.Run(() =>
             {
                 try
@@ -476,10 +476,13 @@ namespace TimingSimulator
         private void mnuSettings_Click(object sender, EventArgs e)
         {
             new evdaro.UserInterface.EditSettings(Program.Settings).ShowDialog();
+            Program.Settings.Save();
         }
 
         private void mnuClearMemoryTimes_Click(object sender, EventArgs e)
         {
+            starttimes.Clear();
+            runtimesMemory.Clear();
         }
 
         private void mnuSimulationStart_Click(object sender, EventArgs e)
@@ -666,9 +669,9 @@ namespace TimingSimulator
                     // Reads one character after the leading "C" of tags "C0".."C9", so bit index i
                     // is 0..9; a two-digit channel tag would be cut to its first digit.
                     int i = int.Parse(chk.Tag.ToString().Substring(1, 1)); // StartIndex should be towards 1.
-                    // Each checked channel sets bit 2^i; channels 0..5 fill the first mask, 6..9
-                    // the second, so the second mask holds only values 64 to 512 as built here.
-                    int v = (int)Math.Pow(2, i);
+                    // Each checked channel sets a bit; channels 0..5 fill bits 0..5 of the first
+                    // mask, 6..9 bits 0..3 of the second.
+                    int v = (int)Math.Pow(2, i <= 5 ? i : i - 6);
                     if (chk.Checked)
                     {
                         if (i <= 5)
@@ -697,12 +700,13 @@ namespace TimingSimulator
 
         private void checkForUpdatesToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            _updateService.CheckForUpdatesAndShowDialog();
+            // The service made at load is missing when that check failed; a new one is asked then.
+            (_updateService ?? new SoftwareUpdate.SoftwareUpdateService(SoftwareUpdate.SoftwareUpdateServiceSettings.ForEvdaroAppService("evdaro.Tools"))).CheckForUpdatesAndShowDialog();
         }
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            new evdaro.UserInterface.AboutScreen("evdaro.TimingSimulator", "info@vendor.example", "", false).Show();
+            new evdaro.UserInterface.AboutScreen("evdaro.TimingSimulator", typeof(Form1).Assembly, "info@vendor.example", "", false).Show();
         }
     }
 }

@@ -571,10 +571,10 @@ namespace evdaro.Communication.Serial
         /// </summary>
         private void Reconnect()
         {
-            this.Disconnect(false);
+            this.Disconnect(!this.settings.SerialSettings.AutoReconnect);
             // The wait runs on a pool task, so neither the receive thread nor the caller of
             // Connect is blocked for 5 seconds.
-            Task.Run((Launch));
+            if (this.settings.SerialSettings.AutoReconnect) Task.Run((Launch));
         }
         #endregion
 

@@ -67,6 +67,8 @@ namespace evdaro.Communication.Serial
         [LocalizedDisplayName("UseHardwareHandshakeWhenNone")] 
         [LocalizedDescription("UseHardwareHandshakeWhenNone")]
         public bool UseHardwareHandshakeWhenNone { get; set; } = true;
+        [Browsable(false)]
+        public bool AutoReconnect { get; set; } = true;
         /// <summary>
         /// Hidden from the grid; it exposes the enum as an int, for example for index-based binding
         /// or storage.

@@ -184,7 +184,7 @@ namespace evdaro.Communication.Wpf
                 };
                 menu.Icon = new Image
                 {
-                    Source = new BitmapImage(new Uri("pack://application:,,,/evdaro.AdditionalTimingLibrary;component/Communication/Resources/Connect.png")),
+                    Source = new BitmapImage(new Uri("pack://application:,,,/evdaroCommunication;component/Communication/Resources/Connect.png")),
                 };
                 menu.Click += Connect_Click;
                 contextMenu.Items.Add(menu);
@@ -195,7 +195,7 @@ namespace evdaro.Communication.Wpf
                 };
                 menu.Icon = new Image
                 {
-                    Source = new BitmapImage(new Uri("pack://application:,,,/evdaro.AdditionalTimingLibrary;component/Communication/Resources/Disconnect.png")),
+                    Source = new BitmapImage(new Uri("pack://application:,,,/evdaroCommunication;component/Communication/Resources/Disconnect.png")),
                 };
                 menu.Click += Disconnect_Click;
                 contextMenu.Items.Add(menu);
@@ -212,7 +212,7 @@ namespace evdaro.Communication.Wpf
                     };
                     menu.Icon = new Image
                     {
-                        Source = new BitmapImage(new Uri("pack://application:,,,/evdaro.AdditionalTimingLibrary;component/Communication/Resources/Settings.png")),
+                        Source = new BitmapImage(new Uri("pack://application:,,,/evdaroCommunication;component/Communication/Resources/Settings.png")),
                     };
                     menu.Click += Settings_Click;
                     contextMenu.Items.Add(menu);
@@ -223,7 +223,7 @@ namespace evdaro.Communication.Wpf
                     };
                     menu.Icon = new Image
                     {
-                        Source = new BitmapImage(new Uri("pack://application:,,,/evdaro.AdditionalTimingLibrary;component/Communication/Resources/Communication.png")),
+                        Source = new BitmapImage(new Uri("pack://application:,,,/evdaroCommunication;component/Communication/Resources/Communication.png")),
                     };
 
                     menu.Click += CommunicationWindow_Click;
