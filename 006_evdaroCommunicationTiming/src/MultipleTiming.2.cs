@@ -97,7 +97,7 @@ namespace evdaro.Communication.Timing
 		void TimingEvents_Speed(object sender, SpeedEventArgs e)
 		{
 			TimingEvents.sender = sender;
-			TimingEvents.OnBibSpeed(e);
+			TimingEvents.OnSpeed(e);
 		}
 
 		void TimingEvents_Passing(object sender, PassingEventArgs e)
@@ -115,7 +115,7 @@ namespace evdaro.Communication.Timing
 		void TimingEvents_BibStaged(object sender, int bib, StageTypes selection)
 		{
 			TimingEvents.sender = sender;
-			TimingEvents.OnBibSelected(bib, selection);
+			TimingEvents.OnBibStaged(bib, selection);
 		}
 
 		void TimingEvents_Channel(object sender, ChannelEventArgs e)

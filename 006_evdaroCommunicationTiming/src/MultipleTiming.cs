@@ -6,8 +6,6 @@ namespace evdaro.Communication.Timing
     using global::System.Linq;
 
     using Competition;
-    using IO;
-    using Utils;
 
     /// <summary>
     /// Combines several timing ports into one source: each port's events are raised again through a

@@ -118,7 +118,7 @@ namespace evdaro.Communication.Timing
             this.SelectedUsbDevice = AllDevices.FirstOrDefault(c => c.Device == selectedUsbDevice);
             if (this.SelectedUsbDevice == null)
             {
-                // Becomes null when no supported device name contains "usb".
+                // Becomes null when no Timy program is supported.
                 this.SelectedUsbDevice = this.SupportedUsbDevices.FirstOrDefault();
             }
         }
@@ -132,9 +132,8 @@ namespace evdaro.Communication.Timing
             this.SupportedDevices = new List<TimingDevice>();
             this.SupportedDevices = AllDevices.Where(c => supportedDevices.Contains(c.Device)).ToList();
 
-            // USB devices are found by case-insensitive "usb" in the enum name, so renaming an
-            // enum value changes this membership.
-            this.SupportedUsbDevices = this.SupportedDevices.Where(c => c.Device.ToString().ToLower().Contains("usb")).ToList();
+            // USB devices are the Timy programs, the values TimyDevices shares with Devices.
+            this.SupportedUsbDevices = this.SupportedDevices.Where(c => Enum.IsDefined(typeof(TimyDevices), (int)c.Device)).ToList();
 
             // Only SupportedDevices is announced; SupportedUsbDevices changes without
             // notification.
@@ -157,7 +156,7 @@ namespace evdaro.Communication.Timing
             set
             {
                 _selectedUsbDevice = value;
-                this.OnPropertyChanged("SelectedUsbDevices");
+                this.OnPropertyChanged("SelectedUsbDevice");
             }
         }
     }

@@ -28,7 +28,7 @@ internal class TimingMessageHandler
         {
             return ParseTagHeuerTimeReport(timing, line);
         }
-        if (line.StartsWith("<I"))
+        if (line.StartsWith("<"))
         {
             return ParseTagHeuerTimingPassing(timing, line);
         }

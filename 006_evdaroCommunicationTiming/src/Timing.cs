@@ -80,7 +80,11 @@ namespace evdaro.Communication.Timing
             {
                 // All4One gets the connection change before the base class raises its own
                 // handling.
-                evdaro.Communication.Timing.Macsha.All4One.OnConnectionStateChanged(this, e);
+                evdaro.Communication.Timing.Macsha.All4One.portConnection(this, e);
+            }
+            if (this.TimingSettings.Device == Devices.Matrix_Powertag)
+            {
+                evdaro.Communication.Timing.Matrix.Powertag.OnPortConnected(this, e);
             }
             base.OnPortConnectionStateChanged(sender, e);
         }
@@ -270,9 +274,8 @@ namespace evdaro.Communication.Timing
             List<string> list2 = new List<string>(list);
             foreach (string text in list)
             {
-                // Only Devices names that begin exactly with "Usb" are kept. If no such name
-                // exists, the result is empty.
-                if (!text.StartsWith("Usb"))
+                // Only the Timy programs, which a Timy also runs over USB, are kept.
+                if (!text.StartsWith("Alge_Timy"))
                 {
                     list2.Remove(text);
                 }
@@ -452,9 +455,7 @@ namespace evdaro.Communication.Timing
                     }
                 case Devices.Microgate_Rei2:
                     {
-                        // The format string has a {4} placeholder but is given only four
-                        // arguments, so string.Format throws FormatException at run time here.
-                        this.SendEncapsulated(string.Format("{0}M{1}{2}{3}{4}\r",
+                        this.SendEncapsulated(string.Format("{0}M{1}{2}{3}\r",
                             new object[]
                             {
                         '\u0011',
@@ -527,9 +528,7 @@ namespace evdaro.Communication.Timing
                         // A request number is taken for every Rei2 request. Each call to
                         // GetSendRequestNr therefore gives one message its own number.
                         int sendRequestNr = Rei2Protocol.GetSendRequestNr();
-                        // The format string has five placeholders but only four arguments. The
-                        // same mismatch applies to this call.
-                        this.SendEncapsulated(string.Format("{0}M{1}{2}{3}{4}\r",
+                        this.SendEncapsulated(string.Format("{0}M{1}{2}{3}\r",
                             new object[]
                             {
                          '\u0011',
@@ -577,8 +576,6 @@ namespace evdaro.Communication.Timing
                 }
 
                 int sendRequestNr = Rei2Protocol.GetSendRequestNr();
-                // Here the five placeholders match five arguments, unlike the two ranking requests
-                // above.
                 this.SendEncapsulated(string.Format("{0}M{1}{2}{3}{4}\r"
                     , new object[]
                     {
@@ -750,15 +747,15 @@ namespace evdaro.Communication.Timing
                         text = string.Concat(new string[]
                         {
                     "DMK",
-                    bib.Trim(4, evdaro.Assorted.StringExtensions.enumAlignment.RIGHT, " ", false),
+                    bib.Trim(4, evdaro.Assorted.StringExtensions.enumAlignment.Right, " ", false),
                     " TEU",
-                    channel.Trim(1, evdaro.Assorted.StringExtensions.enumAlignment.LEFT, "0", false),
+                    channel.Trim(1, evdaro.Assorted.StringExtensions.enumAlignment.Left, "0", false),
                     "0#",
                     time.ToAlgeTime(Precision._1000S)
                         });
                         // The full Cp540 command is then fitted to 36 characters, using "\0" as
                         // the pad.
-                        text = text.Trim(36, evdaro.Assorted.StringExtensions.enumAlignment.LEFT, "\0", false);
+                        text = text.Trim(36, evdaro.Assorted.StringExtensions.enumAlignment.Left, "\0", false);
                         break;
                     }
                 case Devices.Alge_Tdc_8000:
@@ -776,9 +773,9 @@ namespace evdaro.Communication.Timing
                     text = string.Concat(new string[]
                     {
                     "#f",
-                    bib.Trim(4, evdaro.Assorted.StringExtensions.enumAlignment.RIGHT, " ", false),
+                    bib.Trim(4, evdaro.Assorted.StringExtensions.enumAlignment.Right, " ", false),
                     "#",
-                    channel.Trim(3, evdaro.Assorted.StringExtensions.enumAlignment.LEFT, "#", false),
+                    channel.Trim(3, evdaro.Assorted.StringExtensions.enumAlignment.Left, "#", false),
                     "#",
                     time.ToAlgeTime(Precision._1000S), "#;@"
                     });

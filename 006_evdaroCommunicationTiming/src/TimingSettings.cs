@@ -161,6 +161,7 @@ namespace evdaro.Communication.Timing
             sourceSettings.SerialSettings.Stopbits = newSettings.SerialSettings.Stopbits;
             sourceSettings.SerialSettings.Baudrate = newSettings.SerialSettings.Baudrate;
             sourceSettings.TcpClientSettings.RemotePort = newSettings.TcpClientSettings.RemotePort;
+            sourceSettings.TcpServerSettings.LocalPort = newSettings.TcpServerSettings.LocalPort;
             sourceSettings.UdpReceiveSettings.ListeningPort = newSettings.UdpReceiveSettings.ListeningPort;
         }
 

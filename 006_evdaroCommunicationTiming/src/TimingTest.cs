@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Text;
 using System.Timers;
 using evdaro.Assorted;
-using evdaro.Assorted.Logging;    
 using evdaro.Competition;
 using evdaro.Communication;
 using evdaro.Communication.Timing;
@@ -141,7 +140,7 @@ namespace evdaro.Communication.Timing
             }
             // Only a TCP server can have several peers, so the client count is appended just for
             // that layer.
-            if (_timing.Settings.Layer==CommunicationSettings.enumLayer.TCPServer)
+            if (_timing.Settings.Layer==CommunicationSettings.enumLayer.TcpServer)
                 lblPortInfo.Text = _timing.ToString()  + " " + _timing.ConnectedClientsCount.ToString() + " clients";
             else
                 lblPortInfo.Text = _timing.ToString();

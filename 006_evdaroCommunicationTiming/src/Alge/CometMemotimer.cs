@@ -42,7 +42,7 @@ namespace evdaro.Communication.Timing.Alge
                     return false;
             }
             // Time in columns 9 to 20, trimmed.
-            timing.OnChannel(new ChannelEventArgs(line, nr) { Channel = channel, Time = new Time(line.Substring(9, 12).Trim()), ChannelType = ChannelTypes.Regular });
+            timing.OnChannel(new ChannelEventArgs(line, nr) { Channel = channel, Time = new Time(line.Substring(9, 12).Trim(), false), ChannelType = ChannelTypes.Regular });
             return true;
         }
     }

@@ -43,7 +43,7 @@ namespace evdaro.Communication.Timing.Alge
                     return false;
             }
             // Time in columns 8 to 19, trimmed.
-            timing.OnChannel(new ChannelEventArgs(line, nr) { Channel = channel, Time = new Time(line.Substring(8, 12).Trim()), ChannelType = ChannelTypes.Regular });
+            timing.OnChannel(new ChannelEventArgs(line, nr) { Channel = channel, Time = new Time(line.Substring(8, 12).Trim(), false), ChannelType = ChannelTypes.Regular });
             return true;
         }
     }

@@ -15,7 +15,7 @@ namespace evdaro.Communication.Timing.Alge
                  TimingSettings d = new TimingSettings
                 {
                     Device = Devices.Alge_Tdc_8000,
-                    Layer = CommunicationSettings.enumLayer.COM,
+                    Layer = CommunicationSettings.enumLayer.Serial,
                 };
                 // 9600 baud with 8N1 and no handshake. The device must be set to match, because
                 // nothing is negotiated.
@@ -38,7 +38,7 @@ namespace evdaro.Communication.Timing.Alge
                 TimingSettings d = new TimingSettings
                 {
                     Device = Devices.Alge_Tdc_8000,
-                    Layer = CommunicationSettings.enumLayer.COM,
+                    Layer = CommunicationSettings.enumLayer.Serial,
                 };
                 d.SerialSettings.Baudrate = 9600;
                 d.SerialSettings.Databits = 7;

@@ -14,7 +14,7 @@ namespace evdaro.Communication.Timing.Alge
         public static bool ParseLine(TimingEvents timing, string line, string lastLineReceived)
         {
             line = line.Replace("\r", "");
-            lastLineReceived = lastLineReceived.Replace("\r", "");
+            lastLineReceived = lastLineReceived?.Replace("\r", "");
             if (lastLineReceived==line)
                 return false;
             // 24 characters cover the widest substring used, which ends at index 19.

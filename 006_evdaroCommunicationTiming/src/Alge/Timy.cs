@@ -35,7 +35,7 @@ namespace evdaro.Communication.Timing.Alge
 		/// <param name="str">string to parse</param>
 		/// <param name="timeOfDay">time of day time</param>
 		/// <returns>parsed time</returns>
-		public static Time ParseTimeOfDay(string str, bool timeOfDay)
+		public static Time ParseTimeOfDay(string str, bool timeOfDay = false)
 		{
 			// A dot means a clock-style time string; otherwise the text is read as plain seconds.
 			if (str.Contains("."))

@@ -28,7 +28,7 @@ namespace evdaro.Communication.Timing.Alge
 			if (port != null)
 			{
 				// Silently drops the element when the port is null or not connected.
-				if (port.ConnectionState == enumConnectionState.CONNECTED)
+				if (port.ConnectionState == enumConnectionState.Connected)
 				{
 					// Sent as a single line, without indentation.
 					string xml = element.ToString(SaveOptions.DisableFormatting);

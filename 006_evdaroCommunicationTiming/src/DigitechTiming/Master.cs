@@ -41,7 +41,7 @@ namespace evdaro.Communication.Timing.DigitechTiming
             if (arr[2].Length == 9)
             {
                 string zeitStrMsMs = arr[2];
-                time = new Time(zeitStrMsMs.Substring(0, 2) + ":" + zeitStrMsMs.Substring(2, 2) + ":" + zeitStrMsMs.Substring(4, 2) + "." + zeitStrMsMs.Substring(6, 3));
+                time = new Time(zeitStrMsMs.Substring(0, 2) + ":" + zeitStrMsMs.Substring(2, 2) + ":" + zeitStrMsMs.Substring(4, 2) + "." + zeitStrMsMs.Substring(6, 3), false);
             }
             else
             {

@@ -18,13 +18,13 @@ namespace evdaro.Communication.Timing.Evdaro
                 string s = "";
                 switch (e.Pin)
                 {
-                    case SerialPins.DCD:
+                    case SerialPins.CarrierDetected:
                         s = "SER_DCD";
                         break;
-                    case SerialPins.DSR:
+                    case SerialPins.DatasetReady:
                         s = "SER_DSR";
                         break;
-                    case SerialPins.CTS:
+                    case SerialPins.ClearToSend:
                         s = "SER_CTS";
                         break;
                     default:

@@ -32,7 +32,7 @@ namespace evdaro.Communication.Timing.Evdaro
                 return new TimingSettings()
                 {
                     Device = Devices.evdaro_TransponderManager,
-                    Layer = CommunicationSettings.enumLayer.Tcp,
+                    Layer = CommunicationSettings.enumLayer.TcpClient,
                     TcpClientSettings =
                     {
                         RemotePort = 4445

@@ -40,7 +40,7 @@ namespace evdaro.Communication.Timing.Matrix
         internal static void OnPortConnected(Timing timing, PortConnectionStateChangedEventArgs e)
         {
             // Sends the start command only when the port reaches the connected state.
-            if (e.ConnectionState == enumConnectionState.connected)
+            if (e.ConnectionState == enumConnectionState.Connected)
                 timing.SendEncapsulated("\x02,0,7\x03");
         }
 
@@ -51,7 +51,7 @@ namespace evdaro.Communication.Timing.Matrix
             {
                 TimingSettings s = new TimingSettings();
                 s.Device = Devices.Matrix_Powertag;
-                s.Layer = CommunicationSettings.enumLayer.None;
+                s.Layer = CommunicationSettings.enumLayer.Serial;
                 s.SerialSettings.Baudrate = 9600;
                 // 7 data bits with even parity.
                 s.SerialSettings.Databits = 7;

@@ -311,7 +311,7 @@ namespace evdaro.Communication.Timing.Microgate
             {
                 TimingSettings s = new TimingSettings();
                 s.Device = Devices.Microgate_Rei2;
-                s.Layer= CommunicationSettings.enumLayer.None;
+                s.Layer= CommunicationSettings.enumLayer.Serial;
                 s.SerialSettings.Baudrate = 9600;
                 s.SerialSettings.Databits = 8;
                 s.SerialSettings.Handshake = Handshake.None;

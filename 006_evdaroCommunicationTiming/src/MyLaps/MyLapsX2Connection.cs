@@ -2,6 +2,7 @@ using evdaro.Competition;
 using evdaro.Wpf;
 using MylapsSDK.MylapsSDKLibrary;
 using MylapsSDK.Objects;
+using Competitor = MylapsSDK.Objects.Competitor;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -64,7 +65,7 @@ namespace evdaro.Communication.Timing.MyLaps
             if (_MylapsTask != null)
                 Disconnect();
 
-            SetState(enumConnectionState.connecting);
+            SetState(enumConnectionState.Connecting);
 
 
             _cts = new CancellationTokenSource();
@@ -94,7 +95,7 @@ namespace evdaro.Communication.Timing.MyLaps
             catch (Exception) { }
             _MylapsTask = null;
 
-            SetState(enumConnectionState.disconnected);
+            SetState(enumConnectionState.Disconnected);
         }
 
         void mylaps()
@@ -132,7 +133,7 @@ namespace evdaro.Communication.Timing.MyLaps
                 {
                     if (_cts.IsCancellationRequested)
                     {
-                        SetState(enumConnectionState.disconnected);
+                        SetState(enumConnectionState.Disconnected);
                         try
                         {
                             mta.Disconnect();
@@ -187,11 +188,11 @@ namespace evdaro.Communication.Timing.MyLaps
         {
             if (success)
             {
-                SetState(enumConnectionState.connected);
+                SetState(enumConnectionState.Connected);
             }
             else
             {
-                SetState(enumConnectionState.disconnected);
+                SetState(enumConnectionState.Disconnected);
             }
         }
         void OnPassing(MDP_NOTIFY_TYPE notifytype, List<Passing> passings, EventData eventData)

@@ -27,11 +27,11 @@ namespace evdaro.Communication.Timing.MyLaps
             for (; byteIndex < bytes.Length-1; )
             {
                 byte rfType = bytes[byteIndex]; byteIndex++;
-                int lengthSize = P3Protocol.recordFieldLengthIsByte ? 1 : 4;
+                int lengthSize = P3Protocol.singleByteLength ? 1 : 4;
                 if (byteIndex > bytes.Length - lengthSize) { byteIndex = bytes.Length; break; }
                 // The field size is one byte (0 to 255) or a 4-byte int in machine byte order,
                 // chosen by the shared P3Protocol flag.
-                int size = (P3Protocol.recordFieldLengthIsByte) ? bytes[byteIndex] : BitConverter.ToInt32(bytes, byteIndex);
+                int size = (P3Protocol.singleByteLength) ? bytes[byteIndex] : BitConverter.ToInt32(bytes, byteIndex);
                 byteIndex += lengthSize;
                 // A negative size or one past the end of the buffer moves the index to the end, so
                 // the caller never reads beyond the buffer.
@@ -50,9 +50,9 @@ namespace evdaro.Communication.Timing.MyLaps
             for (; byteIndex < bytes.Length; )
             {
                 TypesOfRecordField rfType = (TypesOfRecordField)bytes[byteIndex]; byteIndex++;
-                int lengthSize = P3Protocol.recordFieldLengthIsByte ? 1 : 4;
+                int lengthSize = P3Protocol.singleByteLength ? 1 : 4;
                 if (byteIndex > bytes.Length - lengthSize) { byteIndex = bytes.Length; break; }
-                int size = (P3Protocol.recordFieldLengthIsByte) ? bytes[byteIndex] : BitConverter.ToInt32(bytes, byteIndex);
+                int size = (P3Protocol.singleByteLength) ? bytes[byteIndex] : BitConverter.ToInt32(bytes, byteIndex);
                 byteIndex += lengthSize;
                 if (size < 0 || size > bytes.Length - byteIndex) { byteIndex = bytes.Length; break; }
                 switch (rfType)

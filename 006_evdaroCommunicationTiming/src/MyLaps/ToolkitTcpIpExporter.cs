@@ -55,8 +55,8 @@ namespace evdaro.Communication.Timing.MyLaps
                 TimingSettings s = new TimingSettings();
                 s.LineEndDelimiter = new int[] { 13, 10 };
                 s.Device = Devices.MyLaps_ToolkitTcpIpExporter;
-                s.Layer = CommunicationSettings.enumLayer.Encapsulated;
-                // Encapsulated layer: the device connects to this local port.
+                s.Layer = CommunicationSettings.enumLayer.TcpServer;
+                // TCP server: the device connects to this local port.
                 s.TcpServerSettings.LocalPort = 3097;
                 return s;
             }

@@ -73,7 +73,7 @@ namespace evdaro.Communication.Timing.RaceResult
             {
                 TimingSettings settings = new TimingSettings();
                 settings.Device = Devices.RaceResult_RaceResultSystem;
-                settings.Layer = CommunicationSettings.enumLayer.TCP;
+                settings.Layer = CommunicationSettings.enumLayer.TcpClient;
                 settings.TcpClientSettings.RemotePort = 3601;
                 settings.LineEndDelimiter = new int[]{13,10};
                 return settings;

@@ -128,7 +128,7 @@ namespace evdaro.Communication.Timing.TagHeuer
                 TimingSettings d = new TimingSettings
                 {
                     Device = Devices.TagHeuer_ChronelecDecoder,
-                    Layer = CommunicationSettings.enumLayer.COM,
+                    Layer = CommunicationSettings.enumLayer.Serial,
                 };
                 d.SerialSettings.Baudrate = 19200;
                 d.UdpReceiveSettings.ListeningPort = 2008;

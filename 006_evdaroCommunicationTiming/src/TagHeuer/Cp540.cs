@@ -75,7 +75,7 @@ namespace evdaro.Communication.Timing.TagHeuer
             {
                 TimingSettings settings = new TimingSettings();
                 settings.Device = Devices.TagHeuer_Cp540;
-                settings.Layer = CommunicationSettings.enumLayer.TCP;
+                settings.Layer = CommunicationSettings.enumLayer.TcpClient;
                 settings.TcpClientSettings.RemotePort = 7000;
                 settings.LineEndDelimiter = new int[] { 13 };
                 return settings;

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace evdaro.Communication.Timing
 {
-  public class TimingEvents
+  public partial class TimingEvents
 	{
     /// <summary>
     /// This member is used in conjunction with the OptiTimingProvider. If set to true, then the next channelpulse

@@ -1,13 +1,12 @@
 using evdaro.Competition;
 using System;
 using System.Linq;
-using evdaro.Competition.UnmanagedViewModel;
-using evdaro.Communication.Timing.AlgeTimyUsb;
 using evdaro.Communication.Timing;
 
 
 namespace evdaro.Communication.Timing.Alge
 {
+#if COPIES_OF_006 // evdaro.Timing builds 006's one-file copies of these four classes; only Mt1 below is built from here
     public class CometStopwatch
     {
         public static bool ParseLine(TimingEvents timing, string line)
@@ -262,6 +261,7 @@ namespace evdaro.Communication.Timing.Alge
             return false;
         }
     }
+#endif
     /// <summary>
     /// Handles the incoming messages from a MyLaps MT1 Timer.
     /// 

@@ -49,7 +49,7 @@ namespace evdaro.Communication.Timing.Macsha
 
 			ctTransponderTime = new evdaro.Competition.Time(part[4].Replace("R522220|", ""), true);
 
-			t.TimingEvents.Passing(new PassingEventArgs(sPasser)
+			t.TimingEvents.OnPassing(new PassingEventArgs(sPasser)
 			{
 				Channel = sChannel,
 				Time = ctTransponderTime,
@@ -71,7 +71,7 @@ namespace evdaro.Communication.Timing.Macsha
 			get
 			{
 				TimingSettings ts = new TimingSettings();
-				ts.Device = Devices.All4ONE;
+				ts.Device = Devices.Macsha_All4One;
 				ts.Layer = CommunicationSettings.enumLayer.TcpClient;
 				ts.TcpClientSettings.RemotePort = 10002;
 				ts.LineEndDelimiter = new int[2] { 13, 10 }; //CRLF

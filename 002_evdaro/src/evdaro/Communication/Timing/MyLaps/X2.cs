@@ -226,7 +226,7 @@ namespace evdaro.Communication.Timing.MyLaps
 					Channel = loop?.Name ?? string.Format("Loop {0}", passing.LoopID),
 					Bib = competitor?.Number ?? "",
 				};
-				this.TimingEvents.Passing(e);
+				this.TimingEvents.OnPassing(e);
 			}
 		}
 		DriverInfo GetLatestDriverInfo(Transponder transponder, EventData eventData)

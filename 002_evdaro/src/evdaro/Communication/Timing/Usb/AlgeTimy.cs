@@ -43,7 +43,7 @@ namespace evdaro.Communication.Timing.Usb
 
                         // A failed load is logged and shown, and returning null makes the
                         // requesting load fail.
-                        evdaro.Logging.Logging.DefaultLogging?.Log(msg, ex, logMessageBox: true);
+                        evdaro.Logging.Logging.DefaultLogging?.Log(msg, ex, showOnUi: true);
                         MessageBox.Show(msg, "Timing Assembly ResoleError", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return null;
                     }
@@ -51,7 +51,7 @@ namespace evdaro.Communication.Timing.Usb
                 else
                 {
                     var msg = "Error loading assembly " + Path.GetFileName(assemblyPath) + ", not found";
-                    evdaro.Logging.Logging.DefaultLogging?.Log(evdaro.Logging.LogTypes.Error, msg, logMessageBox: true);
+                    evdaro.Logging.Logging.DefaultLogging?.Log(evdaro.Logging.LogTypes.Error, msg, showOnUi: true);
                     MessageBox.Show(msg, "Timing Assembly ResoleError", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return null;
                 }

@@ -138,6 +138,15 @@ namespace evdaro.Communication.Timing.Usb.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Timy {0}.
+        /// </summary>
+        internal static string Timy {
+            get {
+                return ResourceManager.GetString("Timy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Timy(s) connected.
         /// </summary>
         internal static string TimysConnected {
