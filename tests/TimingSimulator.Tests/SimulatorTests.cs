@@ -316,6 +316,37 @@ namespace TimingSimulator.Tests
         }
 
         [Fact]
+        public void TimingReadsTheSimulatedLineBack()
+        {
+            var timingSettings = new evdaro.Communication.Timing.TimingSettings { Device = evdaro.Communication.Timing.Devices.Alge_Timy_PCTimer };
+            timingSettings.AppyDefaultSettings();
+            timingSettings.Layer = CommunicationSettings.enumLayer.TcpServer;
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            timingSettings.TcpServerSettings.LocalPort = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var timing = new evdaro.Communication.Timing.Timing(timingSettings);
+            evdaro.Communication.Timing.ChannelEventArgs impulse = null;
+            timing.TimingEvents.Channel += (s, e) => impulse = e;
+            timing.Connect();
+            try
+            {
+                Output.Disconnect();
+                SetProgram("Output", new Communication(form, CommunicationSettings.CreateTcpClient("127.0.0.1", timingSettings.TcpServerSettings.LocalPort, false)));
+                Output.Connect();
+                Pump(() => timing.ConnectedClientsCount == 1);
+                Enter("42", "10:11:12.1234");
+                ChannelButton("C3").PerformClick();
+                Pump(() => impulse != null);
+                Assert.Equal((42, "C3", "10:11:12.1234"), (impulse.BibInteger, impulse.Channel, impulse.Time.ToString(evdaro.Competition.Precision.p1_10000, true)));
+            }
+            finally
+            {
+                timing.Disconnect();
+            }
+        }
+
+        [Fact]
         public void DisconnectAndConnect()
         {
             var label = Field<ToolStripStatusLabel>("lblOutputPort");

@@ -84,6 +84,12 @@ namespace TimingTests
         {
             Assert.Equal(new[] { "TrainingRef 3 2 Finish Runtime 12.340", "TrainingRef 4 1 Start Runtime 1.500" },
                 Parse(TimyTrainingRef.ParseLine, "J0003 end        12.340 02", "R0004 run         1.500 01").Lines);
+            // The intermediate's number stands after its three-letter tag.
+            TimingEvents events = new TimingEvents(null, null);
+            TrainingRefEventArgs intermediate = null;
+            events.TrainingRefReceived += (s, a) => intermediate = a;
+            TimyTrainingRef.ParseLine(events, "R0005 msr1        0.750 02");
+            Assert.Equal((TrainingRefMeasurementPoints.Intermediate, 1), (intermediate.MeasurementPoint, intermediate.IntermediateNumber));
         }
 
         [Fact]
@@ -147,9 +153,12 @@ namespace TimingTests
         public void SelftimerTakesTheFirstLineAndSkipsARepeatedOne()
         {
             TimingEvents events = new TimingEvents(null, null);
+            EventLog log = new EventLog(events);
             // The first line has no line before it.
-            Assert.False(SelftimerSF3.ParseLine(events, "Tim:A    12:34.56          ", null));
-            Assert.False(SelftimerSF3.ParseLine(events, "Tim:A    12:34.56          ", "Tim:A    12:34.56          \r"));
+            SelftimerSF3.ParseLine(events, "TimgA:   00:12:34.56    ", null);
+            SelftimerSF3.ParseLine(events, "TimgA:   00:12:34.56    ", "TimgA:   00:12:34.56    \r");
+            Assert.Single(log.Lines);
+            Assert.StartsWith("Channel", log.Lines[0]);
         }
 
         [Theory]

@@ -21,7 +21,7 @@ namespace evdaro.Communication.Timing.Alge
             if (line.Length < 24)
                 return false;
 
-            if (line.Substring(3, 1) == ":")
+            if (line.Substring(5, 1) == ":")
             {
                 if (line.StartsWith("TimgA"))
                 {

@@ -101,15 +101,16 @@ namespace evdaro.Communication.Timing.Alge
 				// measured movement
 				args.MeasurementPoint = TrainingRefMeasurementPoints.Intermediate;
 				args.Type = TrainingRefmeasurementTypes.Runtime;
-				// Column 8 holds a single-digit intermediate number; anything else throws.
-				args.IntermediateNumber = int.Parse(line.Substring(8, 1));
+				// Column 9, after the three-letter tag, holds a single-digit intermediate number;
+				// anything else throws.
+				args.IntermediateNumber = int.Parse(line.Substring(9, 1));
 			}
 			else if (channel.StartsWith("spm"))
 			{
 				// measured speed
 				args.MeasurementPoint = TrainingRefMeasurementPoints.Intermediate;
 				args.Type = TrainingRefmeasurementTypes.Speed;
-				args.IntermediateNumber = int.Parse(line.Substring(8, 1));
+				args.IntermediateNumber = int.Parse(line.Substring(9, 1));
 			}
 		}
 	}

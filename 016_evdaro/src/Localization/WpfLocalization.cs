@@ -54,7 +54,7 @@ namespace evdaro.Localization
         {
             ExcelLocalizations = new Dictionary<string, string>();
 
-            string filename = Assembly.GetEntryAssembly().Location;
+            string filename = (Assembly.GetEntryAssembly() ?? typeof(WpfLocalization).Assembly).Location;
             string directory = Path.GetDirectoryName(filename);
             string executableFilename = Path.GetFileNameWithoutExtension(filename);
             CultureInfo ci = Thread.CurrentThread.CurrentUICulture;
