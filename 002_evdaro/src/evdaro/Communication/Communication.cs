@@ -497,7 +497,7 @@ namespace evdaro.Communication
                     this.SetState(enumConnectionState.Disconnected, null);
                     return;
                 }
-                if (this.IsCurrent(current)) this.SetState(enumConnectionState.Connecting, current);
+                this.SetState(enumConnectionState.Connecting, current);
                 Thread.Sleep(RetryDelay);
             }
         }
