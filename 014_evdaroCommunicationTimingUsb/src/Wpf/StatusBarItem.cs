@@ -138,7 +138,7 @@ namespace evdaro.Communication.Timing.Usb.Wpf
                 {
                     if (this._timy is not null)
                     {
-                        SetColor(this._timy.UsbEnabled ? this._greenBrush : this._redBrush);
+                        SetColor(this._timy.CountConnectedDevices > 0 ? this._greenBrush : this._redBrush);
                         // Example: base "USB" with 2 devices shows "USB (2)"; with none it shows
                         // just "USB".
                         SetContent(_initialContent + (this._timy.CountConnectedDevices > 0 ? " (" + this._timy.CountConnectedDevices.ToString() + ")" : ""));
