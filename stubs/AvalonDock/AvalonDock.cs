@@ -57,9 +57,6 @@ namespace AvalonDock
 
         public DockingManager() { Content = tabs; }
 
-        /// <summary>Background for panes embedded in the manager.</summary>
-        public static Brush EmbeddedBackground { get; set; } = Brushes.White;
-
         public DeserializationCallbackHandler DeserializationCallback { get; set; }
 
         public IEnumerable<DockableContent> DockableContents => tabs.Items.Cast<TabItem>().Select(t => t.Content).OfType<DockableContent>().ToList();

@@ -11,7 +11,7 @@ namespace evdaro.Application.Docking
             Name = GetType().Name;
             IsCloseable = false;
             HideOnClose = false;
-            Background = DockingManager.EmbeddedBackground;
+            Background = evdaro.Wpf.DockingManager.EmbeddedBackground;
         }
 
         public void ShowAsSeperateWindow()

@@ -14,7 +14,7 @@ public class DockingManager : AvalonDock.DockingManager
     /// <summary>
     /// Shared with WindowBase so the workspace and its panes paint the same white.
     /// </summary>
-    internal static Brush backgroundColor = new SolidColorBrush(Colors.White);
+    public static Brush EmbeddedBackground = new SolidColorBrush(Colors.White);
 
     protected string serializationFilename;
 
@@ -23,7 +23,7 @@ public class DockingManager : AvalonDock.DockingManager
 
     public DockingManager()
     {
-        Background = backgroundColor;
+        Background = EmbeddedBackground;
     }
 
     protected void Show(string serializationFilename,

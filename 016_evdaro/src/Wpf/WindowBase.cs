@@ -11,7 +11,7 @@ public class WindowBase : DockableContent
         Name = GetType().Name;
         IsCloseable = false;
         HideOnClose = false;
-        Background = DockingManager.backgroundColor;
+        Background = DockingManager.EmbeddedBackground;
     }
 
     public void ShowAsSeperateWindow()
