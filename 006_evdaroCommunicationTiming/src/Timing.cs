@@ -714,7 +714,8 @@ namespace evdaro.Communication.Timing
         public static void FillPrecision(ComboBox comboBox)
         {
             comboBox.Items.Clear();
-            foreach (object obj in Enum.GetValues(typeof(Precision)))
+            // One entry a precision: the other names of the enum are aliases of these five.
+            foreach (object obj in Enum.GetNames(typeof(Precision)).Where(name => name.StartsWith("p1_")))
             {
                 comboBox.Items.Add(Localization.Localization.GetText(obj.ToString(), new string[0]));
             }
