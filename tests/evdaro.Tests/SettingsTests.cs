@@ -11,6 +11,7 @@ namespace evdaro.Tests
     {
         public string Port { get; set; } = "COM1";
         public int Baud { get; set; } = 9600;
+        public evdaro.Competition.Precision Precision { get; set; } = evdaro.Competition.Precision.Hundredths;
     }
 
     [Serializable]
@@ -44,6 +45,8 @@ namespace evdaro.Tests
             var loaded = XMLSettings.LoadFromFile<SampleSettings>(file);
             Assert.Equal("/dev/pts/3", loaded.Port);
             Assert.Equal(9600, loaded.Baud);
+            // An alias of a precision is stored under its first name.
+            Assert.Contains("<Precision>p1_100</Precision>", File.ReadAllText(file));
         }
 
         [Fact]

@@ -1,12 +1,14 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Xml.Serialization;
 
 namespace evdaro.Competition
 {
     /// <summary>
     /// Resolution of a time, from whole seconds (0) to ten-thousandths (4). The order matters:
-    /// Time compares precisions with &gt; and &lt;. The other names are aliases callers use.
+    /// Time compares precisions with &gt; and &lt;. The other names are aliases callers use; the
+    /// settings files store the first five names only.
     /// </summary>
     public enum Precision
     {
@@ -16,23 +18,23 @@ namespace evdaro.Competition
         p1_1000 = 3,
         p1_10000 = 4,
 
-        Second = p1_1,
-        Seconds = p1_1,
-        p0_1 = p1_10,
-        p0_01 = p1_100,
-        Hundreds = p1_100,
-        Hundredths = p1_100,
-        Centisecond = p1_100,
-        TwoDecimals = p1_100,
-        Millisecond = p1_1000,
-        Milliseconds = p1_1000,
-        MilliSeconds = p1_1000,
-        _1000S = p1_1000,
-        TenThousands = p1_10000,
-        TenThousandths = p1_10000,
-        MicroSecond = p1_10000,
-        TimyPrecision = p1_10000,
-        EtFormat = p1_10000,
+        [XmlIgnore] Second = p1_1,
+        [XmlIgnore] Seconds = p1_1,
+        [XmlIgnore] p0_1 = p1_10,
+        [XmlIgnore] p0_01 = p1_100,
+        [XmlIgnore] Hundreds = p1_100,
+        [XmlIgnore] Hundredths = p1_100,
+        [XmlIgnore] Centisecond = p1_100,
+        [XmlIgnore] TwoDecimals = p1_100,
+        [XmlIgnore] Millisecond = p1_1000,
+        [XmlIgnore] Milliseconds = p1_1000,
+        [XmlIgnore] MilliSeconds = p1_1000,
+        [XmlIgnore] _1000S = p1_1000,
+        [XmlIgnore] TenThousands = p1_10000,
+        [XmlIgnore] TenThousandths = p1_10000,
+        [XmlIgnore] MicroSecond = p1_10000,
+        [XmlIgnore] TimyPrecision = p1_10000,
+        [XmlIgnore] EtFormat = p1_10000,
     }
 
     public enum RoundingMode
@@ -42,8 +44,8 @@ namespace evdaro.Competition
         RoundDown,
         RoundUp,
 
-        Truncated = Trim,
-        Floor = RoundDown,
+        [XmlIgnore] Truncated = Trim,
+        [XmlIgnore] Floor = RoundDown,
     }
 
     /// <summary>
