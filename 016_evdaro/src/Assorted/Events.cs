@@ -11,26 +11,25 @@ namespace evdaro.Assorted
     {
         public static void OnEvent<T>(this EventHandler<T> handler, object sender, T e, ISynchronizeInvoke synchronizationObject = null)
         {
-            if (handler != null && (synchronizationObject == null || !synchronizationObject.InvokeRequired))
-                handler(sender, e);
+            if (handler == null)
+                return;
+            if (synchronizationObject != null && synchronizationObject.InvokeRequired)
+                synchronizationObject.Invoke(handler, new object[] { sender, e });
             else
-                Raise(handler, sender, e, synchronizationObject);
+                handler(sender, e);
         }
 
         public static void OnEvent(this EventHandler handler, object sender, EventArgs e = null, ISynchronizeInvoke synchronizationObject = null)
         {
-            if (handler != null && (synchronizationObject == null || !synchronizationObject.InvokeRequired))
-                handler(sender, e ?? EventArgs.Empty);
+            if (handler == null)
+                return;
+            if (synchronizationObject != null && synchronizationObject.InvokeRequired)
+                synchronizationObject.Invoke(handler, new object[] { sender, e ?? EventArgs.Empty });
             else
-                Raise(handler, sender, e ?? EventArgs.Empty, synchronizationObject);
+                handler(sender, e ?? EventArgs.Empty);
         }
 
         public static void OnEvent(this Delegate handler, object sender, object e, ISynchronizeInvoke synchronizationObject = null)
-        {
-            Raise(handler, sender, e, synchronizationObject);
-        }
-
-        private static void Raise(Delegate handler, object sender, object e, ISynchronizeInvoke synchronizationObject)
         {
             if (handler == null)
                 return;
