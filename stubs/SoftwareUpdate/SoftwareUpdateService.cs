@@ -45,9 +45,13 @@ namespace SoftwareUpdate
             return false;
         }
 
-        public void CheckForUpdatesAndShowDialog()
+        /// <summary>
+        /// Shows that the running version is current; true only when updates were installed, so never.
+        /// </summary>
+        public bool? CheckForUpdatesAndShowDialog()
         {
             MessageBox.Show("Version " + CurrentVersion + " is the current version.", "Check for updates", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            return false;
         }
     }
 }
