@@ -95,6 +95,7 @@ namespace evdaro.Communication
         public event EventHandler<LineSentEventArgs> LineSent;
         public event EventHandler<BytesReceivedEventArgs> BytesReceived;
         public event EventHandler<ObjectReceivedEventArgs> ObjectReceived;
+        public event EventHandler<BroadcastAdvertisementReceivedEventArgs> BroadcastAdvertisementReceived;
         public event EventHandler<DebugOccuredEventArgs> DebugOccured;
         public event EventHandler<Serial.SerialPinChangedEventArgs> SerialPinChanged;
         #endregion
@@ -540,7 +541,10 @@ namespace evdaro.Communication
                     IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
                     int port;
                     if (int.TryParse(Encoding.ASCII.GetString(udp.Receive(ref from)), out port))
+                    {
+                        Events.OnEvent(this.BroadcastAdvertisementReceived, this, new BroadcastAdvertisementReceivedEventArgs { RemoteHost = from.Address.ToString(), RemotePort = port }, this.synchronizationObject);
                         return new TcpClient(from.Address.ToString(), port);
+                    }
                 }
             }
             finally

@@ -54,6 +54,15 @@ namespace evdaro.Communication
         }
     }
 
+    /// <summary>
+    /// A broadcast client heard a server advertise its TCP port.
+    /// </summary>
+    public class BroadcastAdvertisementReceivedEventArgs : EventArgs
+    {
+        public string RemoteHost { get; set; }
+        public int RemotePort { get; set; }
+    }
+
     public class DeserializationExceptionEventArgs : EventArgs
     {
         public Exception Exception { get; set; }
