@@ -6,6 +6,7 @@ using System.Windows;
 using System.Xml.Serialization;
 using System.IO;
 using TimeNet.InfomonitorWpf.Localization;
+using Language = evdaro.Localization.Language;
 
 namespace TimeNet.InfomonitorWpf
 {
@@ -58,7 +59,7 @@ namespace TimeNet.InfomonitorWpf
             Localization = (Localization.Localization)Resources["Localization"];
 
             Language language = Localization.GetLanguageByName(Settings.LanguageName);
-            Localization.SelectLanguage(language);
+            Localization.ChangeLanguage(language);
         }
 
         protected override void OnExit(ExitEventArgs e)

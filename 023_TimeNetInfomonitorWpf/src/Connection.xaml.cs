@@ -17,7 +17,7 @@ namespace TimeNet.InfomonitorWpf
      
 		void Window_Loaded(object sender, RoutedEventArgs e)
 			{
-			if (App.Settings.PortSettings.Layer == evdaro.Communication.CommunicationSettings.enumLayer.TCPClient)
+			if (App.Settings.PortSettings.Layer == evdaro.Communication.CommunicationSettings.enumLayer.TcpClient)
 				{
 				rbStaticConnection.IsChecked = true;
 				txtHostname.Text = App.Settings.PortSettings.TcpClientSettings.RemoteHost;
@@ -33,12 +33,12 @@ namespace TimeNet.InfomonitorWpf
 			App.Settings.ShowConnectionDialogAtStartup = (bool)chkShowDialogAtStartup.IsChecked;
 			if ((bool)rbStaticConnection.IsChecked)
 				{
-				ts.Layer = evdaro.Communication.CommunicationSettings.enumLayer.TCPClient;
+				ts.Layer = evdaro.Communication.CommunicationSettings.enumLayer.TcpClient;
 				ts.TcpClientSettings.RemoteHost = txtHostname.Text;
 				ts.TcpClientSettings.RemotePort = 11580;
 				}
 			else
-				ts.Layer = evdaro.Communication.CommunicationSettings.enumLayer.UDPBroadcast;
+				ts.Layer = evdaro.Communication.CommunicationSettings.enumLayer.BroadcastClient;
 			App.Communication.Reconnect();
 			this.Close();
 			}

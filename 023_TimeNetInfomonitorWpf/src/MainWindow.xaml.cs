@@ -12,6 +12,7 @@ using TimeNet.Packets.Multisport;
 using TimeNet.InfomonitorWpf.Localization;
 using System.Windows.Media;
 using SoftwareUpdate;
+using Language = evdaro.Localization.Language;
 
 namespace TimeNet.InfomonitorWpf
 	{
@@ -165,7 +166,7 @@ namespace TimeNet.InfomonitorWpf
 				// Open desired window
 				switch (compTchg.CompetitionType)
 					{
-					case CompetitionTypeChanged.CompetitionTypes.CC:
+					case CompetitionTypeChanged.CompetitionTypes.Runs:
 						if (MyApplication.RunsWindow == null)
 							{
 							// Open the window because it is not opened yet
@@ -173,10 +174,10 @@ namespace TimeNet.InfomonitorWpf
 							MyApplication.RunsWindow.Show();
 
 							// Bring window in foreground
-							MyApplication.RunsWindow.BringIntoView();
+							MyApplication.RunsWindow.Activate();
 							}
 						break;
-					case CompetitionTypeChanged.CompetitionTypes.MP:
+					case CompetitionTypeChanged.CompetitionTypes.Multisport:
 						if (MyApplication.MultisportWindow == null)
 							{
 							// Open the window because it is not opened yet
@@ -184,7 +185,7 @@ namespace TimeNet.InfomonitorWpf
 							MyApplication.MultisportWindow.Show();
 
 							// Bring window in foreground
-							MyApplication.MultisportWindow.BringIntoView();
+							MyApplication.MultisportWindow.Activate();
 							}
 						else
 							MyApplication.MultisportWindow.MeasurementPoints = compTchg.MeasurementPoints;

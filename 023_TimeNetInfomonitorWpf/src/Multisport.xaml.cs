@@ -89,6 +89,7 @@ namespace TimeNet.InfomonitorWpf
             settings.WidthNation = columnNation.ActualWidth;
             settings.WidthTime = columnTime.ActualWidth;
             settings.WidthGroup = columnGroup.ActualWidth;
+            settings.WidthMeasurementPoint = liveColumnMeasurementPoint.ActualWidth;
         }
 
         public void OnClock(Ping ping)
@@ -146,7 +147,7 @@ namespace TimeNet.InfomonitorWpf
                 cbGroup.Items.Add(item.Key);
             }
 
-            if (index <= 1)
+            if (index <= 0)
             {
                 // noch keine Gruppen ausgewählt, also:
 
