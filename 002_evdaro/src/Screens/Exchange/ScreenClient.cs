@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using Screens.Exchange.Packets;
+using Screens.Exchange.UserControls;
 using evdaro.Assorted;
 using evdaro.Communication;
 using evdaro.Settings;
@@ -19,14 +20,14 @@ namespace Screens.Exchange
 
 		public ScreenClient(ISynchronizeInvoke synchronizeInvoke, ScreensClientSettings settings) : base(synchronizeInvoke, settings.Ports)
 		{
-			settings.Ports.ForEach(a => { if (a.SerializationMode == StreamSerializationModes.None) a.SerializationMode = StreamSerializationModes.Binary; });
+			Array.ForEach(settings.Ports, a => { if (a.SerializationMode == StreamSerializationModes.None) a.SerializationMode = StreamSerializationModes.Binary; });
 			Settings = settings;
 			PortConnectionStateChanged += OnPortConnectionStateChanged;
 		}
 
 		void OnPortConnectionStateChanged(object sender, PortConnectionStateChangedEventArgs e)
 		{
-			if (e.ConnectionState == ConnectionState.Connected)
+			if (e.ConnectionState == enumConnectionState.Connected)
 				RequestSnapshot();
 		}
 
@@ -67,7 +68,8 @@ namespace Screens.Exchange
 
 		static string CreateUniqueName()
 		{
-			return "Screens.Exchange.ScreenClient-" + Guid.NewGuid().ToString().Replace("{", "");
+			// A layout's name becomes its element name on the server, which takes no dots or dashes.
+			return "L" + Guid.NewGuid().ToString().Replace("-", "");
 		}
 
 		public void ShowLayout(string uniqueName, bool shouldBeOnlyLayout = true)

@@ -44,7 +44,7 @@ namespace Screens.Exchange.UserControls
 
                     // Relative names resolve against the XAML file's folder, or the application
                     // folder when no XAML file is known.
-                    string folder = XamlFilename != null && XamlFilename.Trim().Length > 0 ? System.IO.Path.GetDirectoryName(XamlFilename) : RecordingServer.ApplicationFolder;
+                    string folder = XamlFilename != null && XamlFilename.Trim().Length > 0 ? System.IO.Path.GetDirectoryName(XamlFilename) : AppDomain.CurrentDomain.BaseDirectory;
                     if (Path != null && Path.Trim().Length > 0)
                         folder = System.IO.Path.Combine(folder, Path);
                     // An extension in Filename wins; otherwise Extension is appended, with or
@@ -72,7 +72,7 @@ namespace Screens.Exchange.UserControls
             RaiseEvent(new LogOccuredRoutedEventArgs(LogOccuredEvent, this, filename + " does not exist and therefore it can't be loaded."));
             // Raising Finished when the file is missing lets the window treat the element as done
             // rather than waiting for an animation.
-            RaiseEvent(new FinishedRoutedEventArgs(AnimatedGifElement.FinishedEvent, this, null));
+            RaiseEvent(new FinishedRoutedEventArgs(AnimatedGifElement.FinishedEvent, this, 0, Name));
         }
 
         public string Filename

@@ -2,6 +2,11 @@ using System.Windows;
 
 namespace Screens.Exchange.UserControls
 {
+    public delegate void PreloadedRoutedEventHandler(object sender, PreloadedRoutedEventArgs e);
+    public delegate void LogOccuredRoutedEventHandler(object sender, LogOccuredRoutedEventArgs e);
+    public delegate void FinishedRoutedEventHandler(object sender, FinishedRoutedEventArgs e);
+    public delegate void FinishCountdownRoutedEventHandler(object sender, FinishCountdownRoutedEventArgs e);
+
     /// <summary>
     /// Reports whether preloading worked; Info holds any detail text, empty by default.
     /// </summary>

@@ -43,7 +43,7 @@ namespace Screens.Exchange.UserControls
                 clockPort.Connect();
                 // When the port does not open, a background thread keeps retrying so loading the
                 // element is not blocked.
-                if (clockPort.ConnectionState != evdaro.Communication.enumConnectionState.Open)
+                if (clockPort.ConnectionState != evdaro.Communication.enumConnectionState.Connected)
                 {
                     RaiseEvent(new LogOccuredRoutedEventArgs(ClockElement.LogOccuredEvent, this, "Unable to open " + ComPort + " for clock - keep retrying..."));
                     threadPortOpen = new Thread(OnTryConnect);

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.ComponentModel;
 using Transitionals.Controls;
-using Transitionals.Transitions;
-using Transitionals.TransitionGroups;
 
 namespace Screens.Exchange.UserControls
 {
