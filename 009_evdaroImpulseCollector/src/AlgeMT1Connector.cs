@@ -8,7 +8,6 @@ using System.Management;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Interop;
 
 namespace evdaro.ImpulseCollector
 {
@@ -20,33 +19,30 @@ namespace evdaro.ImpulseCollector
 
         private static readonly Guid GuidDevinterfaceUSBDevice = new Guid("A5DCBF10-6530-11D2-901F-00C04FB951ED"); // USB devices
 
-        private App _app;
+        /// <summary>
+        /// The collector loaded now: a new configuration replaces it.
+        /// </summary>
+        private readonly Func<ImpulseCollector> _impulseCollector;
 
-        public AlgeMT1Connector(MainWindow mainWindow)
+        private readonly Logging.Logging _log;
+
+        /// <summary>
+        /// The USB plug notifications (HwndHandler) are hooked to the main window by the window.
+        /// </summary>
+        public AlgeMT1Connector(Func<ImpulseCollector> impulseCollector, Logging.Logging log)
         {
-            _app = System.Windows.Application.Current as App;
+            _impulseCollector = impulseCollector;
+            _log = log;
 
             // WMI queries and USB plug notifications are only set up when this setting is on.
             // Otherwise Devices stays empty and no timer is found automatically.
-            if (_app.ImpulseDispatcher.Settings.ConnectToAllMt1s)
+            if (_impulseCollector().Settings.ConnectToAllMt1s)
             {
                 _searcher = new ManagementObjectSearcher(
                     "root\\CIMV2",
                     "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\"");
 
                 UpdateDevices();
-
-                // The hook needs the window's HWND, so the main window must already have a handle
-                // when this runs. If the source is null, plug events are never received and only
-                // the first scan happens.
-                var windowSource = HwndSource.FromHwnd(new WindowInteropHelper(mainWindow).Handle);
-                if (windowSource != null)
-                {
-                    IntPtr windowHandle = windowSource.Handle;
-                    windowSource.AddHook(new HwndSourceHook(HwndHandler));
-
-                    RegisterUsbDeviceNotification(windowHandle);
-                }
             }
         }
 
@@ -95,7 +91,7 @@ namespace evdaro.ImpulseCollector
                         var newPorts = comPorts.Where(p => !Devices.Any(d => d.Settings.SerialSettings.Port == p)).ToList();
 
                         var text = $"Updating... , {newPorts.Count} added out of '{(comPorts.Any() ? string.Join(",", comPorts) : "no COM ports")}'";
-                        _app.Log.Log(text);
+                        _log.Log(text);
 
                         foreach (var removedPort in devicesToRemove)
                         {
@@ -103,20 +99,20 @@ namespace evdaro.ImpulseCollector
                             // so it may be missing here and is logged as empty.
                             var serialNr = DeviceSerialNumbers.TryGetValue(removedPort, out var s) ? s : null;
 
-                            _app.Log.Log($"Removing '{removedPort.Settings.SerialSettings.Port}' with #{serialNr} as was detached...");
+                            _log.Log($"Removing '{removedPort.Settings.SerialSettings.Port}' with #{serialNr} as was detached...");
 
                             RemovePort(removedPort);
                         }
 
                         foreach (var newPort in newPorts)
                         {
-                            // Each detected timer is opened at 9600 baud with encapsulated framing
+                            // Each detected timer is opened at 9600 baud as a serial port
                             // and without auto-reconnect. Reconnection is left to the plug and
                             // unplug handling in this class.
                             var deviceSettings = new TimingSettings()
                             {
-                                Device = evdaro.Communication.Timing.Devices.MT1,
-                                Layer = CommunicationSettings.enumLayer.Encapsulated,
+                                Device = evdaro.Communication.Timing.Devices.Alge_Mt1,
+                                Layer = CommunicationSettings.enumLayer.Serial,
                                 SerialSettings = new SerialSettings
                                 {
                                     Port = newPort,
@@ -131,15 +127,15 @@ namespace evdaro.ImpulseCollector
                     }
                     catch (Exception ex)
                     {
-                        _app.Log.Log("Exception querying for MT1s", exception: ex);
+                        _log.Log("Exception querying for MT1s", ex: ex);
                     }
                 }).Wait();
             }
         }
 
-        private void AddPort(Timing newPort)
+        internal void AddPort(Timing newPort)
         {
-            _app.Log.Log($"Adding {newPort.Settings.SerialSettings.Port} as was newly connected");
+            _log.Log($"Adding {newPort.Settings.SerialSettings.Port} as was newly connected");
 
             Devices.Add(newPort);
             // The handlers are attached before Connect so the Connected state change, which sends
@@ -155,7 +151,7 @@ namespace evdaro.ImpulseCollector
 
             if (e.ConnectionState == enumConnectionState.Connected)
             {
-                _app.Log.Log($"Sending serial query to {sd.Settings.SerialSettings.Port}...");
+                _log.Log($"Sending serial query to {sd.Settings.SerialSettings.Port}...");
 
                 // The answer arrives as a line starting with "DEVNR" and is handled in
                 // NewPort_LineReceived.
@@ -172,7 +168,7 @@ namespace evdaro.ImpulseCollector
                 // it must match the configured serial exactly.
                 var num = e.Line.Substring("DEVNR".Length);
 
-                _app.Log.Log($"Received serial #{num} on {sd.Settings.SerialSettings.Port}");
+                _log.Log($"Received serial #{num} on {sd.Settings.SerialSettings.Port}");
                 // Assignments are recomputed every time a serial arrives, so a timer is linked as
                 // soon as it identifies itself.
                 DeviceSerialNumbers[sd] = num;
@@ -187,7 +183,7 @@ namespace evdaro.ImpulseCollector
             {
                 if (DeviceSerialNumbers.TryGetValue(port, out var num))
                 {
-                    foreach (var grp in _app.ImpulseDispatcher.Groups)
+                    foreach (var grp in _impulseCollector().Groups)
                     {
                         // Only subgroups without a source yet are filled, so an existing
                         // assignment is never replaced. A timer can fill every subgroup set to its
@@ -196,7 +192,7 @@ namespace evdaro.ImpulseCollector
                             if (subgrp.SourcePort is null && subgrp.Settings.SourcePortAlgeDeviceSerialNumber == num)
                             {
                                 // assign
-                                _app.Log.Log($"Assigning {port.Settings.SerialSettings.Port} with #{num} to {grp.Settings.Name}/{subgrp.Settings.Name}");
+                                _log.Log($"Assigning {port.Settings.SerialSettings.Port} with #{num} to {grp.Settings.Name}/{subgrp.Settings.Name}");
                                 subgrp.SetSourcePort(port);
                             }
                     }
@@ -208,7 +204,7 @@ namespace evdaro.ImpulseCollector
         {
             var serialNr = DeviceSerialNumbers.TryGetValue(oldPort, out var num) ? num : null;
 
-            _app.Log.Log($"Removing {oldPort.Settings.SerialSettings.Port} with #{serialNr} as was disconnected");
+            _log.Log($"Removing {oldPort.Settings.SerialSettings.Port} with #{serialNr} as was disconnected");
 
             // The serial is dropped first so the timer cannot be reassigned while it is being torn
             // down.
@@ -221,7 +217,7 @@ namespace evdaro.ImpulseCollector
             // can be matched again when it is plugged back in.
             Devices.Remove(oldPort);
 
-            foreach (var grp in _app.ImpulseDispatcher.Groups)
+            foreach (var grp in _impulseCollector().Groups)
             {
                 foreach (var subgrp in grp.SubGroups)
                     if (subgrp.SourcePort is object && subgrp.SourcePort == oldPort)
@@ -239,7 +235,7 @@ namespace evdaro.ImpulseCollector
 
         const int DbtDevtypDeviceinterface = 5; // device type device interface - see dbt.h
 
-        private IntPtr HwndHandler(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam, ref bool handled)
+        internal IntPtr HwndHandler(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam, ref bool handled)
         {
             if (msg == WmDevicechange)
             {
@@ -248,11 +244,11 @@ namespace evdaro.ImpulseCollector
                 switch ((int)wparam)
                 {
                     case DbtDevicearrival:
-                        _app.Log.Log("PnP device attached, checking for updated devices...");
+                        _log.Log("PnP device attached, checking for updated devices...");
                         UpdateDevices();
                         break;
                     case DbtDeviceremovecomplete:
-                        _app.Log.Log("PnP device removed, checking for updated devices...");
+                        _log.Log("PnP device removed, checking for updated devices...");
                         UpdateDevices();
                         break;
                 }

@@ -43,15 +43,15 @@ namespace evdaro.ImpulseCollector
 
             Settings = evdaro.Settings.XMLSettings.LoadFromFile<Settings>(Path.SettingsFilename);
 
-            Log = new Logging.Logging(Path.LogsPath, "ImpulseCollector.log", append: true);
-            RawLog = new Logging.Logging(Path.LogsPath, "Raw.log", append: true);
-            ChannelLog = new Logging.Logging(Path.LogsPath, "Timestamps.log", append: true);
+            Log = new Logging.Logging(Path.LogsPath, "ImpulseCollector.log", true);
+            RawLog = new Logging.Logging(Path.LogsPath, "Raw.log", true);
+            ChannelLog = new Logging.Logging(Path.LogsPath, "Timestamps.log", true);
 
             // Without a configured dispatcher file, a default name is used and saved back with the
             // settings on exit.
             if (string.IsNullOrEmpty(Settings.DispatcherFilename))
             {
-                Settings.DispatcherFilename = Path.GetFilename("impulseDispatcherSettings.impulseDispatcherXml");
+                Settings.DispatcherFilename = Path.GetMyDocumentsFilename("impulseDispatcherSettings.impulseDispatcherXml");
             }
         }
 

@@ -18,25 +18,35 @@ namespace evdaro.ImpulseCollector
 
         public ImpulseCollectorGroup[] Groups { get; set; }
 
+        /// <summary>
+        /// The program's Raw.log and Timestamps.log, written by the subgroups.
+        /// </summary>
+        internal Logging.Logging RawLog { get; private set; }
+
+        internal Logging.Logging ChannelLog { get; private set; }
+
         private ImpulseCollector()
         {
         }
 
-        public static ImpulseCollector Load(string filename)
+        /// <param name="synchronizationObject">Where the port events are handled: the window's dispatcher in the program</param>
+        public static ImpulseCollector Load(string filename, ISynchronizeInvoke synchronizationObject, Logging.Logging rawLog, Logging.Logging channelLog)
         {
             var obj = new ImpulseCollector()
             {
-                Settings = XMLSettings.LoadFromFile<ImpulseCollectorSettings>(filename)
+                Settings = XMLSettings.LoadFromFile<ImpulseCollectorSettings>(filename),
+                RawLog = rawLog,
+                ChannelLog = channelLog
             };
-            obj.Initialize();
+            obj.Initialize(synchronizationObject);
             return obj;
         }
 
-        private void Initialize()
+        private void Initialize(ISynchronizeInvoke synchronizationObject)
         {
-            // Port events are routed through the WPF dispatcher, so this must run after
-            // Application.Current exists.
-            Ports = new MultipleTiming<Timing, TimingSettings>(new Wpf.SynchronizeInvokeWrapper(System.Windows.Application.Current.Dispatcher), Settings.Ports);
+            // Port events are raised through the synchronization object, which the subgroups
+            // also use for the ports they are given later.
+            Ports = new MultipleTiming<Timing, TimingSettings>(synchronizationObject, Settings.Ports);
 
             Groups = new ImpulseCollectorGroup[Settings.Groups.Length];
             for (int i = 0; i < Groups.Length; i++)
@@ -91,6 +101,18 @@ namespace evdaro.ImpulseCollector
         internal void Save()
         {
             Settings.Save();
+        }
+
+        /// <summary>
+        /// Sends every port the command its device builds, e.g. a sync time; an empty command
+        /// (a device without it) sends only the line end.
+        /// </summary>
+        internal void SendToAllPorts(Func<Timing, string> command)
+        {
+            foreach (var port in Ports.Ports)
+            {
+                port.SendEncapsulated(command(port));
+            }
         }
     }
 

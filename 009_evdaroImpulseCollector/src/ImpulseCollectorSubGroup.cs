@@ -93,23 +93,36 @@ namespace evdaro.ImpulseCollector
             sourcePort.LineReceived -= SourcePort_LineReceived;
         }
 
+        /// <summary>
+        /// Runs the action where the collector's port events are handled and waits for it; an MT1
+        /// found on USB raises its events on its own thread.
+        /// </summary>
+        private void Invoke(System.Action action)
+        {
+            var synchronizationObject = Group.impulseCollector.Ports.SynchronizationObject;
+            if (synchronizationObject != null && synchronizationObject.InvokeRequired)
+                synchronizationObject.Invoke(action, null);
+            else
+                action();
+        }
+
         private void SourcePort_LineReceived(object sender, LineReceivedEventArgs e)
         {
             // Port events can arrive off the UI thread, so logging and collection changes are
             // marshalled to the dispatcher; Invoke blocks the caller until done.
-            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+            Invoke(() =>
             {
                 Communication.Communication port = sender as Communication.Communication;
-                ((App)System.Windows.Application.Current).RawLog.Log((port.Settings.Description ?? "-") + "\t" 
+                Group.impulseCollector.RawLog.Log((port.Settings.Description ?? "-") + "\t" 
                                                                                           + e.Line);
             });
         }
 
         private void TimingEvents_BibStaged(object sender, int bib, StageTypes selection)
         {
-            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+            Invoke(() =>
             {
-                ((App)System.Windows.Application.Current).ChannelLog.Log((SourcePort?.Settings.Description ?? "-") + "\t" 
+                Group.impulseCollector.ChannelLog.Log((SourcePort?.Settings.Description ?? "-") + "\t" 
                                                                                      + Settings.Name + "\t" 
                                                                                      + $"Stage\t{bib}\t{selection}");
                 // Bibs of zero or below are recorded as "0", and the channel is "S" for start and
@@ -142,11 +155,12 @@ namespace evdaro.ImpulseCollector
 
         private void TimingEvents_Channel(object sender, ChannelEventArgs e)
         {
-            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+            Invoke(() =>
             {
-                // Only these four channel types are collected; all other types are ignored.
+                // Only these four channel types are collected; all other types are ignored. A
+                // general (live) impulse is ChannelTypes.Regular in the timing library.
                 if (e.ChannelType != ChannelTypes.Transponder
-                    && e.ChannelType != ChannelTypes.General
+                    && e.ChannelType != ChannelTypes.Regular
                     && e.ChannelType != ChannelTypes.Background
                     && e.ChannelType != ChannelTypes.Direct
                 )
@@ -168,7 +182,7 @@ namespace evdaro.ImpulseCollector
                 {
                     return;
                 }
-                ((App)System.Windows.Application.Current).ChannelLog.Log((SourcePort?.Settings.Description ?? "-") + "\t" 
+                Group.impulseCollector.ChannelLog.Log((SourcePort?.Settings.Description ?? "-") + "\t" 
                                                                                      + Settings.Name + "\t" 
                                                                                      + e.Channel + "\t"
                                                                                      + e.Time);
@@ -200,12 +214,13 @@ namespace evdaro.ImpulseCollector
 
         private void TimingEventsOnHeartbeat(object sender, HeartbeatEventArgs e)
         {
-            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+            Invoke(() =>
             {
                 // Refreshes the display only when the seconds field changes.
                 if (_previousHeartbeat.Seconds != e.Heartbeat.Seconds)
                 {
-                    TimeOfDay = e.Heartbeat.ToString(Precision.Seconds, digitGrouping: true, rounding: RoundingMode.Floor);
+                    _previousHeartbeat = e.Heartbeat;
+                    TimeOfDay = e.Heartbeat.ToString(Precision.Seconds, true, RoundingMode.Floor);
                 }
             });
         }
@@ -218,7 +233,7 @@ namespace evdaro.ImpulseCollector
 
                 if (SourcePort != null)
                 {
-                    result += !string.IsNullOrEmpty(SourcePort.Settings.Description) ? SourcePort.Settings.Description : SourcePort.Settings.ToCompactString();
+                    result += !string.IsNullOrEmpty(SourcePort.Settings.Description) ? SourcePort.Settings.Description : SourcePort.Settings.ToString();
                 }
                 else
                 {
@@ -238,7 +253,7 @@ namespace evdaro.ImpulseCollector
 
                 if (DestinationPort != null)
                 {
-                    result += !string.IsNullOrEmpty(DestinationPort.Settings.Description) ? DestinationPort.Settings.Description : DestinationPort.Settings.ToCompactString();
+                    result += !string.IsNullOrEmpty(DestinationPort.Settings.Description) ? DestinationPort.Settings.Description : DestinationPort.Settings.ToString();
                 }
                 else if (Settings.DestinationPortIndex != null)
                 {
@@ -263,7 +278,13 @@ namespace evdaro.ImpulseCollector
         {
             if (DestinationPort != null && (Settings.DestinationOutputEnabled || forceSend))
             {
-                if (string.IsNullOrEmpty(Settings.DestinationPortChannel))
+                if (timestamp.Line == null)
+                {
+                    // A manual impulse has no received line: the port builds a channel impulse on
+                    // the timestamp's channel.
+                    (DestinationPort as Timing).SendChannel(timestamp.Bib, timestamp.Channel, timestamp.Time);
+                }
+                else if (string.IsNullOrEmpty(Settings.DestinationPortChannel))
                 {
                     // Without a destination channel the original received line is passed on as is;
                     // with one, the port rebuilds it as a channel impulse.

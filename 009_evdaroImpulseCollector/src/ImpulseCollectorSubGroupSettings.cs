@@ -9,7 +9,7 @@ namespace evdaro.ImpulseCollector
     /// Serialized as a settings object; the indices point into the collector's port list and can go
     /// stale if that list changes.
     /// </summary>
-    [TypeConverter(typeof(Settings.ExpandableConverter<ImpulseCollectorSubGroupSettings>))]
+    [TypeConverter(typeof(evdaro.Settings.ExpandableConverter<ImpulseCollectorSubGroupSettings>))]
     [Serializable]
     public class ImpulseCollectorSubGroupSettings
     {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Threading;
 
 using evdaro.Settings;
@@ -30,7 +31,7 @@ namespace evdaro.ImpulseCollector {
 
         private void Window_Initialized(object sender, EventArgs e)
         {
-            app = Application.Current as App;
+            app = System.Windows.Application.Current as App;
             // Returning here leaves `app` null, and every other handler assumes it is set.
             if (app == null) return;
 
@@ -80,7 +81,7 @@ namespace evdaro.ImpulseCollector {
                 app.ImpulseDispatcher.Ports.LineReceived -= Ports_LineReceived;
                 app.ImpulseDispatcher.Ports.Disconnect();
             }
-            app.ImpulseDispatcher = ImpulseCollector.Load(dispatcherFilename);            
+            app.ImpulseDispatcher = ImpulseCollector.Load(dispatcherFilename, new SynchronizeInvokeWrapper(Dispatcher), app.RawLog, app.ChannelLog);            
             app.ImpulseDispatcher.Ports.LineReceived += Ports_LineReceived;
 
             new StatusBarItem(app.ImpulseDispatcher.Ports.Ports.Cast<Communication.Communication>().ToList(), PortsItem);
@@ -98,7 +99,20 @@ namespace evdaro.ImpulseCollector {
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            app.AlgeMT1Connector = new AlgeMT1Connector(this);
+            app.AlgeMT1Connector = new AlgeMT1Connector(() => app.ImpulseDispatcher, app.Log);
+
+            if (app.ImpulseDispatcher.Settings.ConnectToAllMt1s)
+            {
+                // The hook needs the window's HWND, so the main window must already have a handle
+                // when this runs. If the source is null, plug events are never received and only
+                // the first scan happens.
+                var windowSource = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
+                if (windowSource != null)
+                {
+                    windowSource.AddHook(new HwndSourceHook(app.AlgeMT1Connector.HwndHandler));
+                    AlgeMT1Connector.RegisterUsbDeviceNotification(windowSource.Handle);
+                }
+            }
         }
 
         private void Tmr_Tick(object sender, EventArgs e)
@@ -272,15 +286,16 @@ namespace evdaro.ImpulseCollector {
 
             Time t = new Time(time, true);
             // The same time string is sent to every port in sequence, after two confirmations.
-            foreach(var port in app.ImpulseDispatcher.Ports.Ports)
-            {
-                var s = port.GetWaitForSyncTimeString(t);
-                port.SendEncapsulated(s);
-            }
+            app.ImpulseDispatcher.SendToAllPorts(port => port.GetWaitForSyncTimeString(t));
         }
 
         private void SetSyncTimeToComputerClockMenuItem_Click(object sender, RoutedEventArgs e)
         {
+            if (!app.Settings.AllowSendToTimingDevices)
+            {
+                MessageBox.Show("Sending to devices is disabled in the settings.", "Stop", MessageBoxButton.OK, MessageBoxImage.Stop);
+                return;
+            }
             if (MessageBox.Show("Do you really want to sync ALL devices?", "Attention", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) != MessageBoxResult.OK) return;
             if (MessageBox.Show("Are you sure? You will lose the sync on all devices!", "Attention", MessageBoxButton.OKCancel) != MessageBoxResult.OK) return;
 
@@ -325,11 +340,7 @@ namespace evdaro.ImpulseCollector {
             if (string.IsNullOrEmpty(time)) return;
 
             Time t = new Time(time, true);
-            foreach (var port in app.ImpulseDispatcher.Ports.Ports)
-            {
-                var s = port.GetSyncNowTimeString(t);
-                port.SendEncapsulated(s);
-            }
+            app.ImpulseDispatcher.SendToAllPorts(port => port.GetSyncNowTimeString(t));
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
