@@ -44,6 +44,10 @@ namespace evdaro.Logging
 
         private StreamWriter writer;
         private ISynchronizeInvoke synchronizationObject = null;
+        /// <summary>
+        /// The program whose name the log's header shows; the entry assembly when not given.
+        /// </summary>
+        private Assembly assembly = null;
 
         private string filename = "";
         public string Filename
@@ -58,6 +62,13 @@ namespace evdaro.Logging
 
         public Logging(string path, string logFilename, bool addCurrentDate = true)
         {
+            Start(path, logFilename, addCurrentDate);
+        }
+
+        public Logging(Assembly assembly, string path, string logFilename, bool addCurrentDate = true)
+        {
+            this.assembly = assembly;
+
             Start(path, logFilename, addCurrentDate);
         }
 
@@ -113,8 +124,9 @@ namespace evdaro.Logging
                 writer.WriteLine();
                 // stampPC is passed twice: once for the date and once for the time of day.
                 LogLine(string.Format("Started @ {0:yyyy-MM-dd} {1:HH:mm:ss.ff}/{2:HH:mm:ss.ff}", stampPC, stampPC, stampCC));
-                LogLine("Assembly: " + Assembly.GetEntryAssembly()?.FullName);
-                LogLine(".NET Runtime: " + Assembly.GetEntryAssembly()?.ImageRuntimeVersion);
+                Assembly logged = assembly ?? Assembly.GetEntryAssembly();
+                LogLine("Assembly: " + logged?.FullName);
+                LogLine(".NET Runtime: " + logged?.ImageRuntimeVersion);
                 LogLine("X64: " + Assorted.Environment.IsX64.ToString());
                 LogLine("Culture: " + Thread.CurrentThread.CurrentCulture.Name);
                 LogLine("UI Culture: " + Thread.CurrentThread.CurrentUICulture.Name);
