@@ -125,7 +125,8 @@ namespace ImpulseCollectorTests
                     + " 0013 C1- 10:00:02.0000\r"  // a falling edge
                     + " 0014 C2  10:00:03.0000\r"
                     + " 0015 C1  10:00:05.2000\r");
-                Wait.Until(() => s.Start.Timestamps.Count == 3, "the second Start impulse");
+                // The sibling's placeholder comes last.
+                Wait.Until(() => s.Start.Timestamps.Count == 3 && s.Finish.Timestamps.Count == 3, "the second Start impulse");
 
                 // Newest first, a placeholder in the row of the Finish impulse.
                 var start = s.Start.Timestamps.ToArray();
@@ -156,7 +157,7 @@ namespace ImpulseCollectorTests
             using (var s = new Setup(c => c.Groups[0].SubGroups[1].DestinationStageOutputEnabled = false))
             {
                 s.Source.Send("n0042\r");
-                Wait.Until(() => s.Finish.Timestamps.Count == 2, "the stage in both subgroups");
+                Wait.Until(() => s.Start.Timestamps.Count == 2 && s.Finish.Timestamps.Count == 2, "the stage in both subgroups");
                 var stage = s.Start.Timestamps.OfType<Stage>().Single();
                 Assert.Equal("F", stage.Channel);
                 Assert.Equal("42", stage.Bib);
