@@ -43,7 +43,7 @@ namespace ScreensDesigner
 
             // Runs on every exit, so window positions and layout defaults persist without the menu
             // command.
-            Settings.SaveToFile();
+            Settings.Save();
         }
     }
 }

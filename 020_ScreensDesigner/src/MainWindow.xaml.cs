@@ -2,7 +2,6 @@ using evdaro.Logging;
 using evdaro.Settings;
 using evdaro.Wpf;
 using Microsoft.Win32;
-using Screens.Designer.Exchange;
 using Screens.Designer.Layout;
 using Screens.Exchange.UserControls;
 using System;
@@ -24,10 +23,10 @@ namespace ScreensDesigner
             app = Application.Current as App;
             if (app.IsDaldemexVersion)
                 TitleItem.Content = Title = "Algebaron Screens Designer";
-            app.Settings.DesignerWindowPosition.Apply(this);
+            new WindowPosition(app.Settings.DesignerWindowPosition, this);
             StopwatchElement.IsInDesignMode = true;   
 
-            app.Log.OnEntry += Log_OnEntry;
+            app.Log.LogOccured += Log_OnEntry;
 
             XamlWriterEditorHelper.Register<System.Windows.Data.BindingExpression,XamlWriterBindingConvertor>();
 
@@ -40,12 +39,12 @@ namespace ScreensDesigner
         private void Log_OnEntry(object sender, LogEventArgs e)
         {
             // Newest entry goes on top.
-            LogListBox.Items.Insert(0,e.Entry);            
+            LogListBox.Items.Insert(0,e.Text);            
         }
 
         private void SaveMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            app.Settings.SaveToFile();
+            app.Settings.Save();
         }
 
         private void SaveAsMenuItem_Click(object sender, RoutedEventArgs e)
@@ -75,10 +74,10 @@ namespace ScreensDesigner
 
             // Checked before FromFile runs, since loading or designing may create the file and
             // hide that it was new.
-            bool isNewLayout = !XMLSettings.SettingsExist(filename);
-            var designlayout = DesignLayout.FromFile(filename,app.Settings.DefaultLayoutWidth, app.Settings.DefaultLayouHeight);
+            bool isNewLayout = !System.IO.File.Exists(filename);
+            var designlayout = new DesignLayout(filename,app.Settings.DefaultLayoutWidth, app.Settings.DefaultLayouHeight);
             // Modal, so the defaults below update only after the designer closes.
-            new DesignerWindow(designlayout, app.Settings.WindowPosition).ShowDialog();
+            new DesignWindow(designlayout, app.Settings.WindowPosition).ShowDialog();
 
             // Only new layouts update the defaults, so opening an existing file leaves the
             // remembered size unchanged.

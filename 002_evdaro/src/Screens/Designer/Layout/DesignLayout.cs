@@ -202,6 +202,17 @@ public class DesignLayout : INotifyPropertyChanged
     }
 
     /// <summary>
+    /// Reads the layout again from its file, dropping unsaved edits; a new layout whose file does
+    /// not exist yet becomes a blank canvas of its current size.
+    /// </summary>
+    public void Reload()
+    {
+        Elements.Clear();
+        LoadXaml(Filename, Width, Height);
+        OnPropertyChanged(nameof(XamlContent));
+    }
+
+    /// <summary>
     /// The order matters. Sources and template content are cleared first so the serializer writes
     /// plain markup. Then names are made unique, and only then is the file overwritten. The name
     /// list is cleared each time, so names from an earlier save never count as duplicates.
@@ -389,10 +400,10 @@ public class ElementWrapper
                 return ScreensInternals.Localization.Strings.StandardText;
             if (Element is TextElement || Element is TextElement2)
                 return ScreensInternals.Localization.Strings.AdvancedText;
-            if (Element is Image)
-                return ScreensInternals.Localization.Strings.Image;
             if (Element is ImageElement)
                 return ScreensInternals.Localization.Strings.AdvancedImage;
+            if (Element is Image)
+                return ScreensInternals.Localization.Strings.Image;
             if (Element is VideoElement)
                 return ScreensInternals.Localization.Strings.Video;
             if (Element is VideoElement2)

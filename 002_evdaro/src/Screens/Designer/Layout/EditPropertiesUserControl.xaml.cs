@@ -174,7 +174,7 @@ namespace Screens.Designer.Layout
 
                 using (var xaml = new MemoryStream())
                 {
-                    DesignLayout.SaveLayout(xaml, content, false);
+                    DesignLayout.Save(xaml, content, false);
                     byte[] ar = xaml.ToArray();
                     // Skips the first three bytes of the saved stream, which assumes SaveLayout
                     // writes a three-byte UTF-8 byte order mark before the markup; dropping the

@@ -30,7 +30,7 @@ namespace Screens.Designer.Layout {
 
 			this.Title = System.IO.Path.GetFileName( layout.Filename ) + " - Layout Designer";
 			this.FilenameTextBlock.Text = layout.Filename;
-			if( windowPosition != null ) WindowPositionSettings.Restore( windowPosition, this );
+			if( windowPosition != null ) new WindowPosition( windowPosition, this );
 
 			this.Layout = layout;
 
@@ -38,7 +38,7 @@ namespace Screens.Designer.Layout {
 
 			// A Layout.Panel that is not itself a Panel is searched for its first Panel
 			// descendant.
-			this.ContentPanel = this.Layout.Panel as Panel ?? evdaro.Wpf.Assorted.FindVisualChild<Panel>( this.Layout.Panel );
+			this.ContentPanel = this.Layout.XamlContent as Panel ?? FindVisualChild<Panel>( this.Layout.XamlContent );
 
 			this.PrepareContentPanel();
 			this.DecorateElements();
@@ -63,7 +63,7 @@ namespace Screens.Designer.Layout {
 			this.Layout = new DesignLayout( (Canvas)panel );
 			// The given panel replaces whatever the DesignLayout constructor set, so the designer
 			// edits this exact instance.
-			this.Layout.Panel = this.ContentPanel;
+			this.Layout.XamlContent = this.ContentPanel;
 			this.DataContext = this.Layout;
 
 			this.PrepareContentPanel();
@@ -86,9 +86,9 @@ namespace Screens.Designer.Layout {
 			if( this.ContentPanel.Background == null ) {
 
 				// 作業スペースの背景色を暗くする
-				( from stop in this.GradientBrush.GradientStops where ( stop.Color == Colors.White ) select stop ).ForEach( stop => stop.Color = Color.FromArgb( 200, 0, 0, 0 ) );
+				( from stop in this.GradientBrush.GradientStops where ( stop.Color == Colors.White ) select stop ).ToList().ForEach( stop => stop.Color = Color.FromArgb( 200, 0, 0, 0 ) );
 
-				( from stop in this.GradientBrush.GradientStops where ( stop.Color == Colors.Transparent ) select stop ).ForEach( stop => stop.Color = Colors.Black );
+				( from stop in this.GradientBrush.GradientStops where ( stop.Color == Colors.Transparent ) select stop ).ToList().ForEach( stop => stop.Color = Colors.Black );
 
 			}
 
@@ -96,8 +96,8 @@ namespace Screens.Designer.Layout {
 
 		private void DecorateElements() {
 
-			this.ContentPanel = this.Layout.Panel as Panel;
-			if( this.ContentPanel == null ) this.ContentPanel = evdaro.Wpf.Assorted.FindVisualChild<Panel>( this.Layout.Panel );
+			this.ContentPanel = this.Layout.XamlContent as Panel;
+			if( this.ContentPanel == null ) this.ContentPanel = FindVisualChild<Panel>( this.Layout.XamlContent );
 			// Elements are decorated only on a Canvas; on any other panel, drag and hover handlers
 			// are never attached.
 			if( this.ContentPanel is Canvas == false ) return;
@@ -113,7 +113,7 @@ namespace Screens.Designer.Layout {
 
 		private void WindowClosing( object sender, System.ComponentModel.CancelEventArgs e ) {
 
-			if( this.Layout.IsSavable && this.Layout.IsModified ) {
+			if( this.Layout.IsFileLayout && this.Layout.HasChanges ) {
 				var answer = MessageBox.Show( "編集を止めて、保存せずにウィンドウを閉じますか？", "LayoutDesigner", MessageBoxButton.YesNoCancel, MessageBoxImage.Question );
 				if( answer == MessageBoxResult.Cancel ) { e.Cancel = true; return; }
 				// Yes means discard the edits: the original visibility is restored first, and
@@ -147,11 +147,14 @@ namespace Screens.Designer.Layout {
 		}
 
 		/// <summary>
-		/// After saving, the layout is reloaded from the file just written.
+		/// After saving, the layout is reloaded from the file just written, and its new elements
+		/// are decorated for editing.
 		/// </summary>
 		private void Save( string filename ) {
-			this.Layout.Save( filename );
+			this.Layout.Filename = filename;
+			this.Layout.Save();
 			this.Layout.Reload();
+			this.DecorateElements();
 		}
 
 		private void MenuItemSaveAndExitClick( object sender, RoutedEventArgs e ) {
@@ -296,12 +299,24 @@ namespace Screens.Designer.Layout {
 
 		}
 
+		/// <summary>
+		/// The first descendant of the given type, searched depth first; null when there is none.
+		/// </summary>
+		static T FindVisualChild<T>( DependencyObject parent ) where T : DependencyObject {
+			for( int i = 0; parent != null && i < VisualTreeHelper.GetChildrenCount( parent ); i++ ) {
+				var child = VisualTreeHelper.GetChild( parent, i );
+				var found = child as T ?? FindVisualChild<T>( child );
+				if( found != null ) return found;
+			}
+			return null;
+		}
+
 		private void OnContentPanelMouseDirectlyOverChanged( object sender, DependencyPropertyChangedEventArgs e ) {
 		}
 
 		private void MarkAsModified() {
 
-			this.Layout.IsModified = true;
+			this.Layout.HasChanges = true;
 
 		}
 
@@ -502,14 +517,14 @@ namespace Screens.Designer.Layout {
 
 		private void UpdateGridLineVisibilityBy( String propertyName, Nullable<Color> mediaColor ) {
 
-			var element = this.Layout.Panel;
+			var element = this.Layout.XamlContent;
 			if( element != null ) {
 				// A null colour sets the property to null instead of to a brush.
 				var brush = mediaColor == null ? null : new SolidColorBrush( mediaColor.Value );
-				var pi = this.Layout.Panel.GetType().GetProperty( propertyName );
+				var pi = element.GetType().GetProperty( propertyName );
 				// The property is looked up by name through reflection; if the panel type has no
 				// such property, nothing is done, and any error from setting it is swallowed.
-				if( pi != null ) try { pi.SetValue( this.Layout.Panel, brush ); }catch( Exception ) { }
+				if( pi != null ) try { pi.SetValue( element, brush ); }catch( Exception ) { }
 			}
 
 		}
