@@ -4,26 +4,79 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
+/// <summary>
+/// The exchange port: remote commands, one comma-separated line each, for the start clock and the
+/// software countdown. Bib numbers are collected at a running position and sent as the start list.
+/// </summary>
 class DeviceCommunication: evdaro.Communication.Communication
 {
-	private QuariRex.App app;
+	private TimingDeviceCommands clock;
+	private CountdownController session;
+	private List<int> bibs = new List<int>();
+	private int bibPosIndex;
 
-	public DeviceCommunication()
-        : base(
-            (System.ComponentModel.ISynchronizeInvoke)(Application.Current as QuariRex.App),
-            (Application.Current as QuariRex.App).Settings.Port
-            )
+	public DeviceCommunication(System.ComponentModel.ISynchronizeInvoke synchronizationObject, CommunicationSettings settings, TimingDeviceCommands clock, CountdownController session)
+        : base(synchronizationObject, settings)
     {
-		this.app = Application.Current as QuariRex.App;
+		this.clock = clock;
+		this.session = session;
 		
-		LineReceivedEventHandler += OnLineReceived;
+		LineReceived += OnLineReceived;
     }
+
+	/// <summary>
+	/// The bib goes to the current position, which then moves on.
+	/// </summary>
+	internal void ReceivedBibNumber(int bib)
+	{
+		while (bibs.Count <= bibPosIndex)
+			bibs.Add(0);
+		bibs[bibPosIndex++] = bib;
+	}
+
+	internal void ResetBibPosIndex()
+	{
+		bibPosIndex = 0;
+	}
+
+	/// <summary>
+	/// Empty start positions, sent as bib 0.
+	/// </summary>
+	internal void ReceivedBlankCommand(int count)
+	{
+		for (int i = 0; i < count; i++)
+			ReceivedBibNumber(0);
+	}
+
+	/// <summary>
+	/// Sends the collected bibs to the clock as its start list.
+	/// </summary>
+	internal void ReceivedBibNbrsCommand()
+	{
+		clock.BuildIntPacketCommands(bibs.ToList());
+	}
+
+	/// <summary>
+	/// The next start: the software countdown counts the seconds down for the bib.
+	/// </summary>
+	internal void ReceivedDistance(int seconds, int bib)
+	{
+		session.UpdateCountdownTarget(seconds, bib);
+	}
+
+	/// <summary>
+	/// The minimum times, in seconds from the first start, go to the clock as start times.
+	/// </summary>
+	internal void ReceivedMinimumTimesCommand(List<int> seconds)
+	{
+		clock.BuildStarttimeCommands(seconds.Select(s => new QuariRex.Starttime { Time = evdaro.Competition.Time.FromSeconds(s) }).ToList());
+	}
 
     private void OnLineReceived(object e, LineReceivedEventArgs a)
     {
 		// Fields are split on every comma with empty entries kept, so field positions stay fixed
 		// even when a value is blank.
-		string[] donnees = a.Contenu.Split(new string[] { "," }, StringSplitOptions.None);
+		string[] donnees = a.Line.Split(new string[] { "," }, StringSplitOptions.None);
 		string cde = donnees[0];
 
 		if (cde == ResourceStrings.GetCachedString(16773))
@@ -31,7 +84,7 @@ class DeviceCommunication: evdaro.Communication.Communication
 			// A command with no argument is dropped without notice.
 			if (donnees.Length < 2)
 				return;
-			this.app.Port.SendCommand(donnees[1]);
+			this.clock.AddPacket(donnees[1]);
 		}
 		else if (cde == ResourceStrings.GetCachedString(16396))
 		{
@@ -42,16 +95,16 @@ class DeviceCommunication: evdaro.Communication.Communication
 			// A bib that is not an integer is ignored and nothing reaches the clock.
 			if (Int32.TryParse(s_tirexternref, out value))
 			{
-				this.app.Port.ReceivedBibNumber(value);
+				this.ReceivedBibNumber(value);
 			}
 		}
 		else if (cde == ResourceStrings.GetCachedString(16848))
 		{
-			this.app.Exchange.ResetBibPosIndex();
+			this.ResetBibPosIndex();
 		}
 		else if (cde == ResourceStrings.GetCachedString(16838))
 		{
-			this.app.Exchange.ReceivedBibNbrsCommand();
+			this.ReceivedBibNbrsCommand();
 		}
 		else if (cde == ResourceStrings.GetCachedString(16889))
 		{
@@ -67,7 +120,7 @@ class DeviceCommunication: evdaro.Communication.Communication
 			if (!Int32.TryParse(s2_tirexternref, out value2))
 				return;
 
-			this.app.Exchange.ReceivedDistance(value1, value2);
+			this.ReceivedDistance(value1, value2);
 		}
 		else if (cde == ResourceStrings.GetCachedString(16828))
 		{
@@ -78,7 +131,7 @@ class DeviceCommunication: evdaro.Communication.Communication
 			if (!Int32.TryParse(s1_tirexternref, out value1))
 				return;
 
-			this.app.Exchange.ReceivedBlankCommand(value1);
+			this.ReceivedBlankCommand(value1);
 		}
 		else if (cde == ResourceStrings.GetCachedString(16789))
 		{
@@ -89,7 +142,7 @@ class DeviceCommunication: evdaro.Communication.Communication
 				// A single bad value throws, and the catch drops the whole list, so the port
 				// receives nothing rather than a partial list.
 				List<Int32> values = donnees[1].Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries).Select(s => Int32.Parse(s)).ToList<Int32>();
-				this.app.Port.ReceivedMinimumTimesCommand(values);
+				this.ReceivedMinimumTimesCommand(values);
 			}
 			catch(Exception)
 			{

@@ -13,6 +13,6 @@ class AppLocalization : evdaro.Localization.WpfLocalization
     {
         ResourceManager resourceManager = Strings.ResourceManagerInstance;
         object[] values = args;
-        return Get(resourceManager, key, values);
+        return GetText(resourceManager, key, values);
     }
 }

@@ -29,14 +29,15 @@ internal class TimingDeviceCommands : PacketSender
     /// <summary>
     /// On first use the program list is seeded with nine entries, numbered 0 to 8.
     /// </summary>
-    public TimingDeviceCommands()
+    public TimingDeviceCommands(System.ComponentModel.ISynchronizeInvoke SynchronizationObject, StateMachineCommunicationSettings Settings, List<Program> Programs)
+        : base(SynchronizationObject, Settings)
     {
-        if ((App.Current as App).Settings.Programs.Count == 0)
+        if (Programs.Count == 0)
         {
             for (int Bib = 0; Bib < 9; Bib++)
             {
                 Program EProgram = new Program(Bib);
-                (App.Current as App).Settings.Programs.Add(EProgram);
+                Programs.Add(EProgram);
             }
         }
     }
@@ -52,12 +53,12 @@ internal class TimingDeviceCommands : PacketSender
         {
             throw new KeyNotFoundException();
         }
-        return GetPacket(string.Format(ResourceStrings.GetCachedString(16737), Seconds), ResourceStrings.GetCachedString(16740));
+        return AddPacket(string.Format(ResourceStrings.GetCachedString(16737), Seconds), ResourceStrings.GetCachedString(16740));
     }
 
     internal Packet CreateOutputCommand(bool On)
     {
-        return GetPacket(
+        return AddPacket(
             ResourceStrings.GetCachedString(16743) + (On ? ResourceStrings.GetCachedString(16751) : ResourceStrings.GetCachedString(16745)),
             (On ? ResourceStrings.GetCachedString(16728) : ResourceStrings.GetCachedString(16726)) + ResourceStrings.GetCachedString(16743));
     }
@@ -65,73 +66,73 @@ internal class TimingDeviceCommands : PacketSender
     internal Packet CreateTimeCommand(Time Value)
     {
         DateTime TDateTime = Value.ToDateTime();
-        return GetPacket(ResourceStrings.GetCachedString(16730) + TDateTime.ToString(ResourceStrings.GetCachedString(16733)), ResourceStrings.GetCachedString(16708));
+        return AddPacket(ResourceStrings.GetCachedString(16730) + TDateTime.ToString(ResourceStrings.GetCachedString(16733)), ResourceStrings.GetCachedString(16708));
     }
 
     internal Packet CreateTimerResetCommand()
     {
         PlainPacket TPacket = new PlainPacket();
-        TPacket.Text = ResourceStrings.GetCachedString(16711);
+        TPacket.LineToSend = ResourceStrings.GetCachedString(16711);
         // Zero timeout: this packet is sent without waiting for a reply.
-        TPacket.Timeout = TimeSpan.Zero;
-        return GetPacket(TPacket);
+        TPacket.ResponseTimeout = TimeSpan.Zero;
+        return EnqueuePacket(TPacket);
     }
 
     internal Packet CreateStopCommand()
     {
-        return GetPacket(ResourceStrings.GetCachedString(16688), null);
+        return AddPacket(ResourceStrings.GetCachedString(16688), null);
     }
 
     internal Packet ReadStatus()
     {
-        return GetPacket(ResourceStrings.GetCachedString(16694), null);
+        return AddPacket(ResourceStrings.GetCachedString(16694), null);
     }
 
     internal Packet ReadVersion()
     {
-        return GetPacket(ResourceStrings.GetCachedString(16691), null);
+        return AddPacket(ResourceStrings.GetCachedString(16691), null);
     }
 
     internal Packet CreateSetLaneCommand(int i)
     {
-        return GetPacket(string.Format(ResourceStrings.GetCachedString(16697), i), ResourceStrings.GetCachedString(19117));
+        return AddPacket(string.Format(ResourceStrings.GetCachedString(16697), i), ResourceStrings.GetCachedString(19117));
     }
 
     internal Packet CreateSetDelayCommand(int Delay)
     {
-        return GetPacket(string.Format(ResourceStrings.GetCachedString(16700), Delay), ResourceStrings.GetCachedString(16703));
+        return AddPacket(string.Format(ResourceStrings.GetCachedString(16700), Delay), ResourceStrings.GetCachedString(16703));
     }
 
     internal Packet SetAddress(int address)
     {
-        return GetPacket(string.Format(ResourceStrings.GetCachedString(16641), address), ResourceStrings.GetCachedString(16644));
+        return AddPacket(string.Format(ResourceStrings.GetCachedString(16641), address), ResourceStrings.GetCachedString(16644));
     }
 
     internal Packet CreateGoCommand()
     {
-        return GetPacket(ResourceStrings.GetCachedString(16714), ResourceStrings.GetCachedString(16717));
+        return AddPacket(ResourceStrings.GetCachedString(16714), ResourceStrings.GetCachedString(16717));
     }
 
     internal Packet ReadRelais()
     {
-        return GetPacket(ResourceStrings.GetCachedString(16650), null);
+        return AddPacket(ResourceStrings.GetCachedString(16650), null);
     }
 
     internal Packet CreateReadSettingsCommand()
     {
-        return GetPacket(ResourceStrings.GetCachedString(16647), null);
+        return AddPacket(ResourceStrings.GetCachedString(16647), null);
     }
 
     public void SendReset()
     {
-        GetPacket(ResourceStrings.GetCachedString(16670), null);
+        AddPacket(ResourceStrings.GetCachedString(16670), null);
     }
 
     public Packet CreateSetCountdownCommand(Time Countdown)
     {
         string TFormat = ResourceStrings.GetCachedString(20472);
         // Hours, minutes and seconds are appended with the same format, one field each.
-        return GetPacket(ResourceStrings.GetCachedString(16664) + Countdown.Hours.ToString(TFormat) + Countdown.Minutes.ToString(TFormat) + Countdown.Seconds.ToString(TFormat), ResourceStrings.GetCachedString(16667));
+        return AddPacket(ResourceStrings.GetCachedString(16664) + Countdown.Hours.ToString(TFormat) + Countdown.Minutes.ToString(TFormat) + Countdown.Seconds.ToString(TFormat), ResourceStrings.GetCachedString(16667));
     }
 
     internal Packet CreateSetBrightnessCommand(decimal o)
@@ -140,7 +141,7 @@ internal class TimingDeviceCommands : PacketSender
             .ToString(ResourceStrings.GetCachedString(19972), evdaro.Assorted.Environment.ciUs)
             .Replace(ResourceStrings.GetCachedString(19005), "")
             .Replace(ResourceStrings.GetCachedString(16778), "");
-        return GetPacket(ResourceStrings.GetCachedString(16653) + TStart, ResourceStrings.GetCachedString(17136));
+        return AddPacket(ResourceStrings.GetCachedString(16653) + TStart, ResourceStrings.GetCachedString(17136));
     }
 
     /// <summary>
@@ -179,7 +180,7 @@ internal class TimingDeviceCommands : PacketSender
             {
                 TString += ResourceStrings.GetCachedString(16677);
             }
-            Packet TPacket = GetPacket(TString, ResourceStrings.GetCachedString(16681));
+            Packet TPacket = AddPacket(TString, ResourceStrings.GetCachedString(16681));
             TAckeptPackets.Add(TPacket);
         }
         return TAckeptPackets;
@@ -215,13 +216,13 @@ internal class TimingDeviceCommands : PacketSender
             string TString = ResourceStrings.GetCachedString(16684) + (i++).ToString(ResourceStrings.GetCachedString(20472));
             foreach (Starttime _Starttime in Transaction)
             {
-                TString += ((int)(decimal)_Starttime.Seconds).ToString(ResourceStrings.GetCachedString(16687));
+                TString += ((int)(decimal)_Starttime.Time.TotalSeconds).ToString(ResourceStrings.GetCachedString(16687));
             }
             for (int Slot = Transaction.Count(); Slot < MaxSlots; Slot++)
             {
                 TString += ResourceStrings.GetCachedString(16687);
             }
-            Packet TPacket = GetPacket(TString, ResourceStrings.GetCachedString(16661));
+            Packet TPacket = AddPacket(TString, ResourceStrings.GetCachedString(16661));
             TPackets.Add(TPacket);
         }
         return TPackets;
@@ -241,7 +242,7 @@ internal class TimingDeviceCommands : PacketSender
     /// </summary>
     internal void RunCommandsWithIndicator(List<Packet> Packets, ProcessingIconControl Icon, params System.Windows.Controls.Control[] Wait)
     {
-        Icon.SetProcessing();
+        Icon.ShowBusyIcon();
         SetEnabled(Wait, false);
         new Task(new Action(delegate()
         {
@@ -253,7 +254,7 @@ internal class TimingDeviceCommands : PacketSender
                 {
                     InvokeOnUi(delegate
                     {
-                        Icon.SetSuccess();
+                        Icon.ShowOkIcon();
                         SetEnabled(Wait, true);
                     });
                     break;
@@ -261,13 +262,13 @@ internal class TimingDeviceCommands : PacketSender
                 bool TAny = Packets.Any(P => P.State == PacketStates.Sent_WaitingForResponse);
                 if (TAny)
                 {
-                    InvokeOnUi(delegate { Icon.SetWaiting(); });
+                    InvokeOnUi(delegate { Icon.ShowWarningIcon(); });
                 }
                 else if (Packets.Any(P => P.State == PacketStates.TimeoutEncounered))
                 {
                     InvokeOnUi(delegate
                     {
-                        Icon.SetFailed();
+                        Icon.ShowErrorIcon();
                         SetEnabled(Wait, true);
                     });
                     break;
@@ -275,7 +276,7 @@ internal class TimingDeviceCommands : PacketSender
                 Thread.Sleep(100);
             }
             Thread.Sleep(TimeoutDialog);
-            InvokeOnUi(delegate { Icon.SetIdle(); });
+            InvokeOnUi(delegate { Icon.HideIcon(); });
         })).Start();
     }
 
@@ -293,14 +294,14 @@ internal class TimingDeviceCommands : PacketSender
 
     private void InvokeOnUi(Action Action)
     {
-        App.Current.Dispatcher.Invoke(Action);
+        synchronizationObject.Invoke(Action, new object[0]);
     }
 
     internal string BuildTimeText(Time Now, Time CountdownTime, PStartState StartState, THorn Horn, int Bib, bool Impuls)
     {
         // Time of day is truncated to whole seconds; hours below 10 get a leading pad so the field
         // width stays fixed.
-        string TCountdown = Now.RoundString(Precision.Seconds, true, RoundingMode.Truncated);
+        string TCountdown = Now.ToString(Precision.Seconds, true, RoundingMode.Truncated);
         if (Now.Hours < 10)
         {
             TCountdown = ResourceStrings.GetCachedString(18582) + TCountdown;
@@ -344,7 +345,7 @@ internal class TimingDeviceCommands : PacketSender
     /// </summary>
     internal string BuildTimeTextWithCode(Time Now, Time CountdownTime, PStartState StartState, THorn Horn, int Bib, bool Impuls)
     {
-        string TCountdown = Now.RoundString(Precision.Seconds, true, RoundingMode.Truncated);
+        string TCountdown = Now.ToString(Precision.Seconds, true, RoundingMode.Truncated);
         if (Now.Hours < 10)
         {
             TCountdown = ResourceStrings.GetCachedString(18582) + TCountdown;

@@ -54,17 +54,19 @@ namespace QuariRex
             CultureHelper.TrySetCulture();
             var fs = new AppPaths();
             this.Paths = fs;
-            // Settings come from BaseFolder, which is created under the user's Documents folder
-            // when missing.
-            var settings = XMLSettings.LoadFromFile<Settings>(Paths.BaseFolder, e);
+            // Settings come from Settings.xml in DataFolder, which is created under the user's
+            // Documents folder when missing; a settings file named on the command line wins.
+            var settings = XMLSettings.LoadFromFile<Settings>(Paths.CombineWithBase("Settings.xml"), e.Args);
             this.Settings = settings;
             var language = Settings.Language;
             CultureHelper.SetLanguage(language);
             // The shared services are created before base.OnStartup opens the main window, so
             // controls find them on Application.Current.
-            this.Logging = new TimingDeviceCommands();
-            this.Updates = new DeviceCommunication();
-            this.Session = new CountdownController();
+            // Their events are raised on the UI thread.
+            var ui = this.Dispatcher.AsSynchronizeInvoke();
+            this.Logging = new TimingDeviceCommands(ui, Settings.StartClockPort, Settings.Programs);
+            this.Session = new CountdownController(Settings.SoftwareCountdown, Logging);
+            this.Updates = new DeviceCommunication(ui, Settings.ExchangePort, Logging, Session);
             base.OnStartup(e);
         }
 
@@ -72,7 +74,7 @@ namespace QuariRex
         {
             // The connection is closed before the settings save, so a failing save cannot keep it
             // open.
-            Updates.Close();
+            Updates.Disconnect();
             try
             {
                 // A save failure is ignored so shutdown still finishes.

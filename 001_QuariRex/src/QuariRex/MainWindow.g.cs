@@ -16,14 +16,15 @@ namespace QuariRex {
                 return;
             }
             this.DebugMenuItem.Visibility = ((System.Diagnostics.Debugger.IsAttached ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed));
-            evdaro.Settings.WindowPosition t = ((QuariRex.App)(this.app)).Settings.GetPosition(this);
-            ((QuariRex.App)(this.app)).Port.Open();
-            ((QuariRex.App)(this.app)).ExchangePort.Initialize(this.ExchangePortItem);
-            ((QuariRex.App)(this.app)).ExchangePort.Open();
-            this.LogListBox.ItemsSource = ((QuariRex.App)(this.app)).Port.Log;
-            ((QuariRex.App)(this.app)).Port.ConnectionStateChanged += this.OnConnectionStateChanged;
+            evdaro.Settings.WindowPosition t = new evdaro.Settings.WindowPosition(((QuariRex.App)(this.app)).Settings.WindowPosition, this);
+            // Subscribed before opening: a serial port reports Connected while it opens.
+            ((QuariRex.App)(this.app)).Logging.PortConnectionStateChanged += this.OnConnectionStateChanged;
+            ((QuariRex.App)(this.app)).Logging.Connect();
+            new evdaro.Communication.Wpf.StatusBarItem(((QuariRex.App)(this.app)).Updates, this.ExchangePortItem);
+            ((QuariRex.App)(this.app)).Updates.Connect();
+            this.LogListBox.ItemsSource = ((QuariRex.App)(this.app)).Logging.PacketLog;
             try {
-                new SoftwareUpdate.SoftwareUpdater(new System.Uri(ResourceStrings.GetCachedString(19357))).CheckForUpdates(true);
+                new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdate.SoftwareUpdateServiceSettings(ResourceStrings.GetCachedString(19357))).AutomaticallyCheckForUpdates(true);
             } catch (System.Exception) {
             }
         }
@@ -31,28 +32,31 @@ namespace QuariRex {
             System.Windows.MessageBox.Show(e.Substring(2), AppLocalization.Localize(ResourceStrings.GetCachedString(19285)), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
         }
         private void OnConnectionStateChanged(object e, evdaro.Communication.PortConnectionStateChangedEventArgs a) {
-            if((a.état == evdaro.Communication.enumConnectionState.Opened)) {
-                ((QuariRex.App)(this.app)).Port.StartWriteReadThread();
+            if((a.ConnectionState == evdaro.Communication.enumConnectionState.Connected)) {
+                ((QuariRex.App)(this.app)).Logging.StartWriteReadThread();
             }
         }
         private void OnOpenEditorClick(object e, System.Windows.RoutedEventArgs a) {
-            ((QuariRex.App)(this.app)).Settings.OpenEditor("");
+            // The clock port takes edited settings when it opens again.
+            if (evdaro.Settings.BaseSettings.ShowDialog(((QuariRex.App)(this.app)).Settings.StartClockPort, "")) {
+                ((QuariRex.App)(this.app)).Logging.Reconnect();
+            }
         }
         private void OnSettingsClick(object e, System.Windows.RoutedEventArgs a) {
             new QuariRex.SettingsWindow().ShowDialog();
         }
         private void OnDwnldClick(object e, System.Windows.RoutedEventArgs a) {
-            Packet packet = ((QuariRex.App)(this.app)).Port.CmdGetVersion();
+            Packet packet = ((QuariRex.App)(this.app)).Logging.ReadVersion();
             System.Threading.Thread t = new System.Threading.Thread(new System.Threading.ThreadStart(() => {
                 for(;(true == true);) {
-                    switch(packet.État) {
+                    switch(packet.State) {
                         case QuariRex.Communication.PacketStates.TimeoutEncounered:
                         case QuariRex.Communication.PacketStates.ResponseReceived_NotAcknowledged:
                         return;
                         case QuariRex.Communication.PacketStates.ResponseReceived_Acknowledged:
-                        this.OnClockError(packet.Response);
+                        this.OnClockError(packet.LineReceived);
                         return;
-                        case QuariRex.Communication.PacketStates.Queued:
+                        case QuariRex.Communication.PacketStates.Queued_Unknown_If_Acknowledged:
                         case QuariRex.Communication.PacketStates.Sent_WaitingForResponse:
                         break;
                         default:
@@ -66,17 +70,17 @@ namespace QuariRex {
         }
         private void OnResetClick(object e, System.Windows.RoutedEventArgs a) {
             if((System.Windows.MessageBox.Show(AppLocalization.Localize(ResourceStrings.GetCachedString(19271)), AppLocalization.Localize(ResourceStrings.GetCachedString(19252)), System.Windows.MessageBoxButton.OKCancel, System.Windows.MessageBoxImage.Exclamation) == System.Windows.MessageBoxResult.OK)) {
-                ((QuariRex.App)(this.app)).Port.ResetClock();
+                ((QuariRex.App)(this.app)).Logging.SendReset();
             }
         }
         private void OnAboutClick(object e, System.Windows.RoutedEventArgs a) {
-            new QuariRex.AboutWindow(ResourceStrings.GetCachedString(19260), ResourceStrings.GetCachedString(19245)).ShowDialog();
+            new evdaro.Wpf.AboutDialog(ResourceStrings.GetCachedString(19260), ResourceStrings.GetCachedString(19245)).ShowDialog();
         }
         private void OnDebugClick(object e, System.Windows.RoutedEventArgs a) {
-            ((QuariRex.App)(this.app)).Port.SendCommand(ResourceStrings.GetCachedString(19204));
+            ((QuariRex.App)(this.app)).Logging.AddPacket(ResourceStrings.GetCachedString(19204));
         }
         private void OnCheckForUpdatesClick(object e, System.Windows.RoutedEventArgs a) {
-            new SoftwareUpdate.SoftwareUpdater(new System.Uri(ResourceStrings.GetCachedString(19357))).CheckForUpdates();
+            new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdate.SoftwareUpdateServiceSettings(ResourceStrings.GetCachedString(19357))).CheckForUpdatesAndShowDialog();
         }
     }
 }

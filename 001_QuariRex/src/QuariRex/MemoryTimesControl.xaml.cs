@@ -33,7 +33,7 @@ namespace QuariRex
 			if (mApp == null)
 				return;
 				
-			mApp.StartClockPort.CommandReceived += new EventHandler<LineReceivedEventArgs>(OnCommandReceived);	
+			mApp.Logging.LineReceived += new EventHandler<LineReceivedEventArgs>(OnCommandReceived);	
 		
 			MemoryTimesDataGrid.ItemsSource = mMemoryTimes;
 		}
@@ -75,7 +75,9 @@ namespace QuariRex
 			// read counts as finished.
 			mLastMemoryTimeReceived = DateTime.Now;
 			
-			mApp.StartClockPort.ReadMemoryTimes();
+			// The code names no command of its own for the memory; the clock is asked for its
+			// settings.
+			mApp.Logging.CreateReadSettingsCommand();
 			
 			// The read has no end marker, so this background task polls every 500 ms and treats 2
 			// s of silence as the end of the data.
@@ -129,7 +131,7 @@ namespace QuariRex
 				int row = 0;
 				
 				// One sheet row per memory time: bib, start time text, difference text, one
-				// skipped column, then a time-typed cell.
+				// skipped column, then the start time and the difference as time-typed cells.
 				foreach (MemoryTime memoryTime in mMemoryTimes)
 				{
 					int column = 0;
@@ -140,8 +142,8 @@ namespace QuariRex
 					
 					column++; // no value -> just skip
 
-					newBook.SetTimeValue(newSheet[row, column], memoryTime.Starttime);
-					newBook.SetTimeValue(newSheet[row, column], memoryTime.Difference);
+					newSheet[row, column++].Value = memoryTime.Starttime.ToDateTime();
+					newSheet[row, column].Value = memoryTime.Difference.ToDateTime();
 					
 					row++;
 				}
@@ -152,7 +154,7 @@ namespace QuariRex
 		
 		void SoftwareCountdownButtonClick(object sender, RoutedEventArgs e)
 		{
-			mApp.StartClockPort.StartSoftwareCountdown();
+			mApp.Session.ResetCountdown();
 		}
 	}
 	
@@ -170,8 +172,8 @@ namespace QuariRex
 			// shorter lines make Substring throw.
 			Bib = line.Substring (2, 4).Trim();
 			
-			Starttime = Time.Parse (line.Substring (10, 12), true);
-			Difference = Time.Parse(line.Substring (25, 7), false);
+			Starttime = new Time (line.Substring (10, 12), true);
+			Difference = new Time(line.Substring (25, 7), false);
 		}
 		
 		public string Bib { get { return mBib; } set { mBib = value; } }

@@ -111,7 +111,7 @@ namespace QuariRex
 		{
 			StartClockPort = new QuariRex.Communication.StateMachineCommunicationSettings();
 			
-			StartClockPort.Layer = evdaro.Communication.CommunicationSettings.enumLayer.Application;
+			StartClockPort.Layer = evdaro.Communication.CommunicationSettings.enumLayer.Serial;
 			
 			StartClockPort.SerialSettings.Baudrate = 2400;
 			// Baudrate and timeout are defaults only; values loaded from the settings file replace

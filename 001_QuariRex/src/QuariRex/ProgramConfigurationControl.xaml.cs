@@ -24,7 +24,7 @@ namespace QuariRex
 			if (mApp == null)
 				return;
 				
-			mApp.StartClockPort.CommandReceived += new EventHandler<LineReceivedEventArgs>(OnProgramReceived);	
+			mApp.Logging.LineReceived += new EventHandler<LineReceivedEventArgs>(OnProgramReceived);	
 		
 			ProgramComboBox.ItemsSource = mApp.Settings.Programs;			
 		}
@@ -41,27 +41,27 @@ namespace QuariRex
 			{
 				// Program digit at index 2 and countdown digit at 3; both lookups must match an
 				// existing entry, otherwise this throws.
-				Countdown countdown = mApp.Settings.Programs.FirstOrDefault(p => p.Number == line.Substring(2,1).ConvertToInt()).Countdowns.FirstOrDefault(c => c.Number == line.Substring(3,1).ConvertToInt());
+				Countdown countdown = mApp.Settings.Programs.FirstOrDefault(p => p.Number == int.Parse(line.Substring(2,1))).Countdowns.FirstOrDefault(c => c.Number == int.Parse(line.Substring(3,1)));
 				
-				// Four dashes mean no interval, stored as minus infinity; SaveProgram then sends
-				// an empty interval for it.
+				// Four dashes mean no interval, stored as zero; SaveProgram then sends an empty
+				// interval for it.
 				if (line.Substring (4, 4) == "----")
 				{
-					countdown.Interval = Time.MinusInfinite;
+					countdown.Interval = Time.Zero;
 				}
 				else
 				{
 					// Digit 4 is whole seconds and digits 6–7 hundredths, e.g. "3.25" becomes
 					// 0:00:03.25.
-					int seconds = line.Substring (4, 1).ConvertToInt();
-					int milliseconds = line.Substring (6, 2).ConvertToInt();
+					int seconds = int.Parse(line.Substring (4, 1));
+					int milliseconds = int.Parse(line.Substring (6, 2));
 					
-					countdown.Interval = Time.Parse ("0:00:" + seconds.ToString("00") + "." + milliseconds.ToString("00"), true);
+					countdown.Interval = new Time ("0:00:" + seconds.ToString("00") + "." + milliseconds.ToString("00"), true);
 				}
 			}
 			else if (line.StartsWith (ResourceStrings.GetCachedString(19125)))
 			{
-				Program program = mApp.Settings.Programs.FirstOrDefault(p => p.Number == line.Substring(2,1).ConvertToInt());
+				Program program = mApp.Settings.Programs.FirstOrDefault(p => p.Number == int.Parse(line.Substring(2,1)));
 	
 				// Codes 00 and 10 carry no step and are skipped, so Details holds only the steps
 				// that were returned.
@@ -71,10 +71,10 @@ namespace QuariRex
 					
 					// The two-digit code is 10 minus the second, e.g. code 13 gives -3 and code 07
 					// gives 3; SaveProgram reverses this with 10 - Seconds.
-					details.Seconds = -1 * (line.Substring (3, 2).ConvertToInt() - 10);
+					details.Seconds = -1 * (int.Parse(line.Substring (3, 2)) - 10);
 					
-					details.Light = (Lights) line.Substring (5, 1).ConvertToInt();
-					details.Horn = (Horns) line.Substring (6, 1).ConvertToInt();
+					details.Light = (Lights) int.Parse(line.Substring (5, 1));
+					details.Horn = (Horns) int.Parse(line.Substring (6, 1));
 					
 					// Values outside the enum range fall back to Off so that a stray digit never
 					// produces an undefined signal.
@@ -87,7 +87,8 @@ namespace QuariRex
 				}
 			}
 		
-			ProgressBar.Value = ProgressBar.Value - mApp.StartClockPort.ProgramReceivingTimeout.TotalSeconds;
+			// One step per reply to the queries sent.
+			ProgressBar.Value = ProgressBar.Value + 1;
 			
 			if (ProgressBar.Value == ProgressBar.Maximum)
 			{
@@ -107,25 +108,28 @@ namespace QuariRex
 			
 			Clear(); // clear saved status
 			
+			int queries = 0;
 			foreach (Program program in mApp.Settings.Programs.Where (p => p.Number > 0))
 			{
 				// Codes 00 to 30 are queried for each program; this is the same range of 31 that
 				// SaveProgram writes.
 				for (int i=0; i<31; i++)
 				{
-					mApp.StartClockPort.SendCommand (ResourceStrings.GetCachedString(19134) + program.Number + i.ToString ("00"), ResourceStrings.GetCachedString(19125) + program.Number + i.ToString ("00"));
+					mApp.Logging.AddPacket (ResourceStrings.GetCachedString(19134) + program.Number + i.ToString ("00"), ResourceStrings.GetCachedString(19125) + program.Number + i.ToString ("00"));
+					queries++;
 				}
 
 				foreach (Countdown countdown in program.Countdowns)
 				{
-				    mApp.StartClockPort.SendCommand(ResourceStrings.GetCachedString(19105) + program.Number + countdown.Number, ResourceStrings.GetCachedString(19149) + program.Number + countdown.Number);
+				    mApp.Logging.AddPacket(ResourceStrings.GetCachedString(19105) + program.Number + countdown.Number, ResourceStrings.GetCachedString(19149) + program.Number + countdown.Number);
+				    queries++;
 				}
 			}
 			
 			// Set after the queueing, so replies that reach OnProgramReceived before this line are
 			// measured against the old maximum.
 			ProgressBar.Value = 0;
-			ProgressBar.Maximum = mApp.StartClockPort.ProgramReceivingTimeout.TotalSeconds;
+			ProgressBar.Maximum = queries;
 		}
 		
 		void Clear()
@@ -162,7 +166,7 @@ namespace QuariRex
 				{
 					packets.Add
 					(
-						mApp.StartClockPort.SendCommand
+						mApp.Logging.AddPacket
 						(
 							ResourceStrings.GetCachedString(19108) + program.Number + (10-details.Seconds).ToString("00") + (int)details.Light + (int)details.Horn,
 							ResourceStrings.GetCachedString(19111)
@@ -173,14 +177,13 @@ namespace QuariRex
 			
 			foreach (Countdown countdown in program.Countdowns)
 			{
-				// Zero or negative intervals, including minus infinity, are sent as an empty
-				// value; otherwise seconds followed by two hundredths digits, e.g. 3 s 5
-				// hundredths becomes "305".
-				string interval = countdown.Interval.TotalSeconds <= 0 ? "" : countdown.Interval.Seconds + countdown.Interval.Hundredths.ToString("00");
+				// A zero interval, as read for four dashes, is sent as an empty value; otherwise
+				// seconds followed by two hundredths digits, e.g. 3 s 5 hundredths becomes "305".
+				string interval = countdown.Interval.TotalSeconds <= 0 ? "" : countdown.Interval.Seconds + (countdown.Interval.Milliseconds / 10).ToString("00");
 				
 				packets.Add
 				(
-					mApp.StartClockPort.SendCommand
+					mApp.Logging.AddPacket
 					(
 						ResourceStrings.GetCachedString(19114) + program.Number + countdown.Number + interval,
 						ResourceStrings.GetCachedString(19117)
@@ -190,7 +193,7 @@ namespace QuariRex
 			
 			// Sending them as one batch lets SendCommands show progress in SaveStatusControl and
 			// handle the listed button while it runs.
-			mApp.StartClockPort.SendCommands
+			mApp.Logging.RunCommandsWithIndicator
 			(
 				packets,
 				SaveStatusControl,

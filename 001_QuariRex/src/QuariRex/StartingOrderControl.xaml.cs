@@ -70,7 +70,7 @@ namespace QuariRex
         private void SaveStartingOrderButton_Click(object e, RoutedEventArgs a)
         {
             var bibs = _items.Select(i => i.Bib).ToList<int>();
-            _app.Logging.Send(_app.Logging.CreateStartList(bibs), SaveStatusControl, e as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(bibs), SaveStatusControl, e as Control);
         }
     }
 }

@@ -88,18 +88,18 @@ namespace QuariRex
                         }
                         // Seconds are parsed only when the text has two colons, so "10:30" is read
                         // without seconds and "10:30:15" with them.
-                        time = strTime.TimeFromString(strTime.Count(e => e == ':') == 2).ToDateTime();
+                        time = new Time(strTime, strTime.Count(e => e == ':') == 2).ToDateTime();
                     }
                 }
 
-                var dtt = time.ToTime();
+                var dtt = Time.FromDateTime(time);
                 // The first kept row fixes the zero point; every later time is stored as an offset
                 // from it, e.g. 10:00:00 then 10:00:30 gives 0 and 30 seconds.
                 if (s == null)
                 {
                     s = dtt;
                     // A first start of exactly zero leaves the race start box untouched.
-                    if (s.ToSeconds() > 0)
+                    if (s.Value > 0)
                     {
                          FirstStarttimeTextBox.Text = s.ToString(Precision.Second, true);
 
@@ -108,7 +108,7 @@ namespace QuariRex
                 dtt = dtt.Subtract(s);
                 // Rows earlier than the first start are dropped, so StartPos stays a running count
                 // of kept rows only.
-                if (dtt.ToSeconds() < 0)
+                if (dtt.Value < 0)
                 {
                     continue;
                 }
@@ -127,7 +127,7 @@ namespace QuariRex
         {
             var filter = GetFilter();
             var starttimes = _items.Where(i => filter(i)).ToList<Starttime>();
-            _app.Logging.Send(_app.Logging.CreateStartList(starttimes.Select(i => i.Bib).ToList()), SaveStatusControl, e as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(starttimes.Select(i => i.Bib).ToList()), SaveStatusControl, e as Control);
         }
         /// <summary>
         /// Items already relative start at zero, so the shift runs only when the first time is
@@ -140,7 +140,7 @@ namespace QuariRex
             if (first != null)
             {
                 startof = first.Time;
-                if (first.Time.ToSeconds() > 0)
+                if (first.Time.Value > 0)
                 {
                     FirstStarttimeTextBox.Text = first.Time.ToString(Precision.Second, true);
                     // Each time is shifted by the same first time, so the gaps between starts are
@@ -155,15 +155,15 @@ namespace QuariRex
             var starttimes = _items.Where(i => filter(i)).ToList<Starttime>();
             // Both messages report to the same status icon; the start list follows the start times
             // with the same filtered bibs.
-            _app.Logging.Send(_app.Logging.CreateStarttimes(starttimes), SaveStarttimesStatusControl, e as Control);
-            _app.Logging.Send(_app.Logging.CreateStartList(starttimes.Select(i => i.Bib).ToList()), SaveStarttimesStatusControl, e as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildStarttimeCommands(starttimes), SaveStarttimesStatusControl, e as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(starttimes.Select(i => i.Bib).ToList()), SaveStarttimesStatusControl, e as Control);
         }
 
         private void SaveRaceStartButton_OnClick(object e, RoutedEventArgs a)
         {
             // Sends whatever the box holds, so an edited race start is sent as typed.
-            var t = FirstStarttimeTextBox.Text.TimeFromString(true);
-            _app.Logging.Send(_app.Logging.CreateRaceStart(t), SaveStarttimeStatusControl, e as Control);
+            var t = new Time(FirstStarttimeTextBox.Text, true);
+            _app.Logging.RunWithIndicator(_app.Logging.CreateTimeCommand(t), SaveStarttimeStatusControl, e as Control);
         }
 
         private void CountStartingRowsTextBox_TextChanged(object e, TextChangedEventArgs a)

@@ -29,8 +29,8 @@ class PacketSender : evdaro.Communication.Communication
 
     private Packet lastRequest;
 
-    public PacketSender()
-        : base(App.Current.Dispatcher, (App.Current as App).Settings.CommunicationSettings as CommunicationSettings)
+    public PacketSender(System.ComponentModel.ISynchronizeInvoke synchronizationObject, StateMachineCommunicationSettings settings)
+        : base(synchronizationObject, settings)
     {
         // The queue and log must exist before the worker thread starts, since the thread reads the
         // queue at once.
@@ -39,7 +39,19 @@ class PacketSender : evdaro.Communication.Communication
         thread = new System.Threading.Thread(this.ThreadProcessCommands);
         // A background thread does not keep the process alive after the UI closes.
         thread.IsBackground = true;
-        thread.Start();
+    }
+
+    /// <summary>
+    /// Starts sending once the port is open; later calls, on each reconnection, change nothing. A
+    /// wake-up left by packets queued before is dropped: the thread reads the queue first.
+    /// </summary>
+    public void StartWriteReadThread()
+    {
+        if ((thread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
+        {
+            eventResponseReceived.Reset();
+            thread.Start();
+        }
     }
 
     public StateMachineCommunicationSettings CommSettings
@@ -113,7 +125,7 @@ class PacketSender : evdaro.Communication.Communication
                 }
                 // A packet's own ResponseTimeout wins; when it is null, or when nothing was sent
                 // this pass, the settings' DefaultTimeout is used (five seconds unless changed).
-                TimeSpan timeout = (this.lastRequest != null ? this.lastRequest.ResponseTimeout : null) ?? this.CommSettings.DefaultTimeout.TimeSpan;
+                TimeSpan timeout = (this.lastRequest != null ? this.lastRequest.ResponseTimeout : null) ?? this.CommSettings.DefaultTimeout.ToTimeSpan();
                 // Besides replies, this event is also set by EnqueuePacket when the queue goes
                 // from empty to one packet while idle, so an idle wait ends early and the new
                 // packet is sent at once.

@@ -13,7 +13,7 @@ namespace QuariRex.Localization
 
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            return evdaro.Localization.WpfLocalization.Get(Strings.ResourceManagerInstance, this.Key);
+            return evdaro.Localization.WpfLocalization.GetText(Strings.ResourceManagerInstance, this.LocalizationKey);
         }
     }
 }
