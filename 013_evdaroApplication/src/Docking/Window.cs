@@ -3,7 +3,7 @@ using AvalonDock;
 
 namespace evdaro.Application.Docking
 {
-    public class Window : DockableContent
+    public class Window : evdaro.Wpf.WindowBase
     {
         [System.Obsolete]
         public Window()
