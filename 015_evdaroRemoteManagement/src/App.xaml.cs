@@ -15,27 +15,35 @@ namespace evdaro.RemoteManagement
 	{
 
 		public DocumentsPath Path { get; set; }
-		public Settings Settings { get; set; }
+		public Settings Settings { get { return Program.Settings; } set { Program.Settings = value; } }
 
-		HostsDispatcher hostsDispatcher;
 		public HostsDispatcher HostsDispatcher
 		{
-			get { return hostsDispatcher; }
+			get { return Program.HostsDispatcher; }
 			set
 			{
-				this.hostsDispatcher = value;
+				Program.HostsDispatcher = value;
 				OnPropertyChanged("HostsDispatcher");
 			}
 		}
-		public ClientManager ClientManager { get; set; }
 
-		ServicesDispatcher servicesDispatcher;
-		public ServicesDispatcher ServicesDispatcher
-		{ 
-			get { return servicesDispatcher; }
+		ClientManager clientManager;
+		public ClientManager ClientManager
+		{
+			get { return clientManager; }
 			set
 			{
-				servicesDispatcher = value;
+				clientManager = value;
+				OnPropertyChanged("ClientManager");
+			}
+		}
+
+		public ServicesDispatcher ServicesDispatcher
+		{ 
+			get { return Program.ServicesDispatcher; }
+			set
+			{
+				Program.ServicesDispatcher = value;
 				OnPropertyChanged("ServicesDispatcher");
 			}
 		}

@@ -191,7 +191,7 @@ namespace evdaro.RemoteManagement
 		private void DockingManager_Loaded(object sender, RoutedEventArgs e)
 		{
 			DockingManager.Show(
-				app.Path.GetFilename("WindowLayout.xml"),
+				app.Path.GetMyDocumentsFilename("WindowLayout.xml"),
 				typeof(ClientsView),
 				typeof(HostsView),
 				typeof(ServicesView)

@@ -19,11 +19,15 @@ namespace evdaro.RemoteManagement.Hosts
     {
         #region Variables
         private Thread statusThread = null;
+        private bool isShutdown = false;
         /// <summary>
-        /// 640 by 368 is the fixed tooltip size set in Initialize.
+        /// The tooltip's Image, once the host's view has made it (CreateTooltipElement).
         /// </summary>
-        private Image tooltipElement = new Image();
-        private bool isTooltipVisible = false;
+        private object tooltipElement = null;
+        /// <summary>
+        /// Set while the tooltip is shown; a test sets it where there is no tooltip.
+        /// </summary>
+        internal bool isTooltipVisible = false;
         #endregion
 
         #region Properties
@@ -36,6 +40,11 @@ namespace evdaro.RemoteManagement.Hosts
         }
 
         public Communication.Communication Port { get; set; }
+
+        /// <summary>
+        /// The last snapshot as the camera sent it (JPEG).
+        /// </summary>
+        public byte[] Snapshot { get; private set; }
         #endregion
 
         public AirCam(HostsGroup parent, AirCamSettings settings)
@@ -50,17 +59,26 @@ namespace evdaro.RemoteManagement.Hosts
         {
             base.Initialize();
 
-            this.tooltipElement.Width = 640;
-            this.tooltipElement.Height = 368;
-            this.tooltipElement.Loaded += new RoutedEventHandler(tooltipElement_Loaded);
-            this.tooltipElement.Unloaded += new RoutedEventHandler(tooltipElement_Unloaded);
-
-            this.TooltipElement = this.tooltipElement;
-
             this.statusThread = new Thread(OnPingThread);
             this.statusThread.IsBackground = true;
             this.statusThread.Priority = ThreadPriority.Lowest;
             this.statusThread.Start();
+        }
+
+        /// <summary>
+        /// Called by the host's view: the tooltip's Image is WPF, so it is not made in Initialize,
+        /// which also runs where WPF is absent. 640 by 368 is the fixed tooltip size.
+        /// </summary>
+        internal void CreateTooltipElement()
+        {
+            Image tooltipElement = new Image();
+            tooltipElement.Width = 640;
+            tooltipElement.Height = 368;
+            tooltipElement.Loaded += new RoutedEventHandler(tooltipElement_Loaded);
+            tooltipElement.Unloaded += new RoutedEventHandler(tooltipElement_Unloaded);
+
+            this.tooltipElement = tooltipElement;
+            this.TooltipElement = tooltipElement;
         }
 
         void tooltipElement_Unloaded(object sender, RoutedEventArgs e)
@@ -71,7 +89,7 @@ namespace evdaro.RemoteManagement.Hosts
         void tooltipElement_Loaded(object sender, RoutedEventArgs e)
         {
             // Clears the previous image so an old snapshot is not shown when the tooltip reopens.
-            this.tooltipElement.Source = null;
+            ((Image)this.tooltipElement).Source = null;
             this.isTooltipVisible = true;
         }
 
@@ -80,6 +98,8 @@ namespace evdaro.RemoteManagement.Hosts
             base.Shutdown();
 
             this.statusThread.Abort();
+            // The loop goes on after its first await on other threads, which Abort does not reach.
+            this.isShutdown = true;
         }
 
         /// <summary>
@@ -97,7 +117,7 @@ namespace evdaro.RemoteManagement.Hosts
             handler.AllowAutoRedirect = false;
             HttpClient client = new HttpClient(handler);
 
-            while (true)
+            while (!this.isShutdown)
             {
                 // Snapshots are requested only while the tooltip is loaded, so a hidden tooltip
                 // costs no traffic.
@@ -124,22 +144,10 @@ namespace evdaro.RemoteManagement.Hosts
 
                         var result = await client.GetAsync("http://" + this.Settings.RemoteHost + "/snapshot.cgi");
 
-                        BitmapImage bitmap = new BitmapImage();
-                        bitmap.BeginInit();
-                        bitmap.StreamSource = await result.Content.ReadAsStreamAsync();
-                        // OnLoad reads the whole stream during EndInit, so the stream is no longer
-                        // needed afterwards.
-                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
-                        bitmap.EndInit();
-                        // Freezing lets the bitmap built here be handed to the UI thread.
-                        bitmap.Freeze();
+                        this.Snapshot = await result.Content.ReadAsByteArrayAsync();
 
-                        // The Image control belongs to the UI thread and may only be updated
-                        // there.
-                        App.Current.Dispatcher.Invoke(delegate
-                        {
-                            this.tooltipElement.Source = bitmap;
-                        });
+                        if (this.tooltipElement != null)
+                            ShowSnapshot();
                     }
                     catch (Exception e)
                     {
@@ -152,6 +160,26 @@ namespace evdaro.RemoteManagement.Hosts
 
                 continue;
             }
+        }
+
+        private void ShowSnapshot()
+        {
+            BitmapImage bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.StreamSource = new System.IO.MemoryStream(this.Snapshot);
+            // OnLoad reads the whole stream during EndInit, so the stream is no longer
+            // needed afterwards.
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.EndInit();
+            // Freezing lets the bitmap built here be handed to the UI thread.
+            bitmap.Freeze();
+
+            // The Image control belongs to the UI thread and may only be updated
+            // there.
+            App.Current.Dispatcher.Invoke(delegate
+            {
+                ((Image)this.tooltipElement).Source = bitmap;
+            });
         }
 
         /// <summary>
@@ -196,16 +224,16 @@ namespace evdaro.RemoteManagement.Hosts
             return voltage;
         }
 
-        internal override void ChangeContextMenu(System.Windows.Controls.ContextMenu contextMenu)
+        internal override void ChangeContextMenu(System.Collections.IList contextMenuItems)
         {
-            base.ChangeContextMenu(contextMenu);
+            base.ChangeContextMenu(contextMenuItems);
 
-            contextMenu.Items.Add(new Separator());
+            contextMenuItems.Add(new Separator());
 
             MenuItem item = new MenuItem() { Header = "Test" };
             item.Click += new RoutedEventHandler(item_Click);
 
-            contextMenu.Items.Add(item);
+            contextMenuItems.Add(item);
         }
 
         private void item_Click(object sender, RoutedEventArgs e)

@@ -7,7 +7,6 @@ using evdaro.Assorted;
 using evdaro.Application;
 using evdaro.RemoteManagement.Windows;
 using System.Diagnostics;
-using evdaro.RemoteManagement.Model;
 using System.Windows;
 
 namespace evdaro.RemoteManagement.Hosts
@@ -36,7 +35,7 @@ namespace evdaro.RemoteManagement.Hosts
         #region Properties
         public HostsGroup Parent { get; set; }
         public HostSettings Settings { get; set; }
-        public PingReply LastReply { get; set; }
+        public System.Net.NetworkInformation.PingReply LastReply { get; set; }
 
         public bool IsPinging
         {
@@ -103,13 +102,13 @@ namespace evdaro.RemoteManagement.Hosts
             }
         }
 
-        private FrameworkElement tooltipElement = null;
+        private object tooltipElement = null;
 
         public FrameworkElement TooltipElement
         {
             get
             {
-                return this.tooltipElement;
+                return (FrameworkElement)this.tooltipElement;
             }
             set
             {
@@ -143,7 +142,7 @@ namespace evdaro.RemoteManagement.Hosts
 
             Dispose();
 
-            (App.Current as App).HostsDispatcher.OnChanged();
+            Program.HostsDispatcher.OnChanged();
         }
 
         /// <summary>
@@ -161,13 +160,13 @@ namespace evdaro.RemoteManagement.Hosts
         {
             // A random 100 to 2000 ms start delay spreads the first pings of many hosts instead of
             // firing them together.
-            Thread.Sleep(new Random().Next(100, 2000));
+            Thread.Sleep(new System.Random().Next(100, 2000));
 
             while (true)
             {
                 OnPing();
 
-                Thread.Sleep((App.Current as App).Settings.SleepDuration);
+                Thread.Sleep(Program.Settings.SleepDuration);
             }
         }
 
@@ -206,7 +205,7 @@ namespace evdaro.RemoteManagement.Hosts
                     return;
                 }
 
-                this.LastReply = this.ping.Send(this.Settings.RemoteHost, (App.Current as App).Settings.PingTimeout);
+                this.LastReply = this.ping.Send(this.Settings.RemoteHost, Program.Settings.PingTimeout);
             }
             catch (Exception e)
             {
@@ -277,7 +276,7 @@ namespace evdaro.RemoteManagement.Hosts
             }
             catch (Exception e)
             {
-                MessageBox.Show("Unable to open webbrowser on " + this.Settings.RemoteHost + ": " + e.Message, "Attention", MessageBoxButton.OK, MessageBoxImage.Hand);
+                ShowError("Unable to open webbrowser on " + this.Settings.RemoteHost + ": " + e.Message);
             }
         }
 
@@ -285,13 +284,13 @@ namespace evdaro.RemoteManagement.Hosts
         {
             try
             {
-                string parameters = (App.Current as App).Settings.VncParameters.Format(new KeyValuePair<string, object>("host", this.Settings.RemoteHost));
+                string parameters = Program.Settings.VncParameters.Format(new KeyValuePair<string, object>("host", this.Settings.RemoteHost));
 
-                Process.Start((App.Current as App).Settings.VncPath.Replace("\"", ""), parameters);
+                Process.Start(Program.Settings.VncPath.Replace("\"", ""), parameters);
             }
             catch (Exception e)
             {
-                MessageBox.Show("Unable to open VNC on " + this.Settings.RemoteHost + ": " + e.Message, "Attention", MessageBoxButton.OK, MessageBoxImage.Hand);
+                ShowError("Unable to open VNC on " + this.Settings.RemoteHost + ": " + e.Message);
             }
         }
 
@@ -299,13 +298,13 @@ namespace evdaro.RemoteManagement.Hosts
         {
             try
             {
-                string parameters = (App.Current as App).Settings.TeamViewerParameters.Format(new KeyValuePair<string, object>("host", this.Settings.RemoteHost));
+                string parameters = Program.Settings.TeamViewerParameters.Format(new KeyValuePair<string, object>("host", this.Settings.RemoteHost));
 
-                Process.Start((App.Current as App).Settings.TeamViewerPath.Replace("\"", ""), parameters);
+                Process.Start(Program.Settings.TeamViewerPath.Replace("\"", ""), parameters);
             }
             catch (Exception e)
             {
-                MessageBox.Show("Unable to open TeamViewer on " + this.Settings.RemoteHost + ": " + e.Message, "Attention", MessageBoxButton.OK, MessageBoxImage.Hand);
+                ShowError("Unable to open TeamViewer on " + this.Settings.RemoteHost + ": " + e.Message);
             }
         }
 
@@ -329,6 +328,14 @@ namespace evdaro.RemoteManagement.Hosts
                     MessageBox.Show("Unable to open network share on " + this.Settings.RemoteHost + ": " + e.Message, "Attention", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// The message box is WPF, so it stays out of the launchers: they also run where WPF is absent.
+        /// </summary>
+        private static void ShowError(string message)
+        {
+            MessageBox.Show(message, "Attention", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
         #endregion
 
@@ -404,7 +411,11 @@ namespace evdaro.RemoteManagement.Hosts
             }
         }
 
-        internal virtual void ChangeContextMenu(System.Windows.Controls.ContextMenu contextMenu)
+        /// <summary>
+        /// Takes the items of the host's context menu: an override with a WPF menu in its signature
+        /// would keep the host types from loading where WPF is absent.
+        /// </summary>
+        internal virtual void ChangeContextMenu(System.Collections.IList contextMenuItems)
         {
         }
     }

@@ -12,7 +12,7 @@ namespace evdaro.RemoteManagement.Hosts
     public class HostsDispatcher
     {
         #region Variables
-        private App app;
+        private Dispatcher dispatcher;
         #endregion
 
         #region Properties
@@ -21,7 +21,8 @@ namespace evdaro.RemoteManagement.Hosts
 
         public HostsDispatcher(Config config)
         {
-            this.app = App.Current as App;
+            // Built on the UI thread, whose dispatcher the change notifications go to.
+            this.dispatcher = Dispatcher.CurrentDispatcher;
 
             // The root group is built with no parent, which makes it unremovable.
             this.Groups = new HostsGroup(null, config.HostsGroups);
@@ -38,7 +39,7 @@ namespace evdaro.RemoteManagement.Hosts
         {
             // Changes can come from any thread, so handlers are invoked on the application
             // dispatcher.
-            Changed.OnEvent(this, null, new SynchronizeInvokeWrapper(this.app.Dispatcher));
+            Changed.OnEvent(this, null, new SynchronizeInvokeWrapper(this.dispatcher));
         }
         #endregion
     }

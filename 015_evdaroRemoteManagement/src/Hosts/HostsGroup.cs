@@ -78,16 +78,17 @@ namespace evdaro.RemoteManagement.Hosts
 
         public void Add(Host host)
         {
-            // Detaching first keeps a host in only one group; Remove also disposes the host,
-            // stopping its ping thread.
-            host.Remove();
+            // Detaching first keeps a host in only one group; it is not disposed, so it keeps
+            // pinging in its new group.
+            host.Parent.Settings.Hosts.Remove(host.Settings);
+            host.Parent.Hosts.Remove(host);
 
             this.Settings.Hosts.Add(host.Settings);
             this.Hosts.Add(host);
 
             host.Parent = this;
 
-            (App.Current as App).HostsDispatcher.OnChanged();
+            Program.HostsDispatcher.OnChanged();
         }
 
         internal void Add(HostsGroup group)
@@ -101,7 +102,7 @@ namespace evdaro.RemoteManagement.Hosts
 
             group.Parent = this;
 
-            (App.Current as App).HostsDispatcher.OnChanged();
+            Program.HostsDispatcher.OnChanged();
         }
 
         internal void Remove()
@@ -113,7 +114,7 @@ namespace evdaro.RemoteManagement.Hosts
                 this.Parent.Groups.Remove(this);
             }
 
-            (App.Current as App).HostsDispatcher.OnChanged();
+            Program.HostsDispatcher.OnChanged();
         }
 
         public void Dispose()

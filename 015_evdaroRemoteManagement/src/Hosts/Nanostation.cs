@@ -1,4 +1,3 @@
-using evdaro.Utils;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -6,7 +5,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
-using evdaro.Utils.Extensions;
 using System.Xml;
 using evdaro.Settings;
 using evdaro.RemoteManagement.Services;
@@ -20,9 +18,6 @@ using System.Security.Policy;
 using System.Linq;
 using evdaro.Communication;
 using evdaro.Clients.Packets;
-using evdaro.RemoteManagement.Hosts.GatewayDefinitions;
-using SoftwareUpdate.DataObjects;
-using RemoteClient.Datastore;
 
 namespace evdaro.RemoteManagement.Hosts
 {
@@ -54,11 +49,13 @@ namespace evdaro.RemoteManagement.Hosts
             base.Shutdown();
 
             this.statusThread.Abort();
+            // The loop goes on after its first await on other threads, which Abort does not reach.
+            this.isShutdown = true;
         }
 
         protected async void OnPingThread()
         {
-            while (true)
+            while (!this.isShutdown)
             {
                 try
                 {
@@ -204,14 +201,14 @@ namespace evdaro.RemoteManagement.Hosts
             return result;
         }
 
-        internal override void ChangeContextMenu(ContextMenu contextMenu)
+        internal override void ChangeContextMenu(System.Collections.IList contextMenuItems)
         {
-            base.ChangeContextMenu(contextMenu);
+            base.ChangeContextMenu(contextMenuItems);
 
-            contextMenu.Items.Add(new Separator());
+            contextMenuItems.Add(new Separator());
             MenuItem trainingItem = new MenuItem() { Header = "Test" };
             trainingItem.Click += new RoutedEventHandler(item_Click);
-            contextMenu.Items.Add(trainingItem);
+            contextMenuItems.Add(trainingItem);
         }
 
         private void item_Click(object sender, RoutedEventArgs e)
@@ -220,6 +217,7 @@ namespace evdaro.RemoteManagement.Hosts
         }
 
         private Thread statusThread;
+        private bool isShutdown = false;
 
         public Communication.Communication Port
         {

@@ -16,7 +16,7 @@ namespace evdaro.RemoteManagement.Services
     public class Service : BindableBase, IDisposable
     {
         private bool isAlive;
-        private FrameworkElement tooltipElement;
+        private object tooltipElement;
 
         public ServicesGroup Parent { get; set; }
         public ServiceSettings Settings { get; set; }
@@ -40,7 +40,7 @@ namespace evdaro.RemoteManagement.Services
             Parent.Services.Remove(this);
             Dispose();
 
-            ((App)System.Windows.Application.Current).HostsDispatcher.OnChanged();
+            Program.ServicesDispatcher.OnChanged();
         }
 
         internal virtual void Initialize()
@@ -116,7 +116,7 @@ namespace evdaro.RemoteManagement.Services
         {
             get
             {
-                return tooltipElement;
+                return (FrameworkElement)tooltipElement;
             }
 
             set

@@ -7,7 +7,7 @@ namespace evdaro.RemoteManagement.Services
 {
     public class ServicesDispatcher 
     {
-        private App app;
+        private System.Windows.Threading.Dispatcher dispatcher;
 
         public ServicesGroup Groups { get; set; }
 
@@ -17,7 +17,8 @@ namespace evdaro.RemoteManagement.Services
         /// </summary>
         public ServicesDispatcher(Config config)
         {
-            app = System.Windows.Application.Current as App;
+            // Built on the UI thread, whose dispatcher the change notifications go to.
+            dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
             Groups = new ServicesGroup(null, config.ServicesGroups);
         }
 
@@ -37,7 +38,7 @@ namespace evdaro.RemoteManagement.Services
         /// </summary>
         public void OnChanged()
         {
-            Events.OnEvent(Changed, this, null, new SynchronizeInvokeWrapper(app.Dispatcher));
+            Events.OnEvent(Changed, this, null, new SynchronizeInvokeWrapper(dispatcher));
         }
         #endregion
     }

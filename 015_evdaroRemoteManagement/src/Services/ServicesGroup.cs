@@ -51,14 +51,15 @@ namespace evdaro.RemoteManagement.Services
         public void Add(Service service)
         {
             // Detaches the service from its current group first, so adding never leaves it listed
-            // in two groups.
-            service.Remove();
+            // in two groups; it is not disposed, so it keeps running in its new group.
+            service.Parent.Settings.Services.Remove(service.Settings);
+            service.Parent.Services.Remove(service);
 
             Settings.Services.Add(service.Settings);
             Services.Add(service);
             service.Parent = this;
 
-            ((App)System.Windows.Application.Current).ServicesDispatcher.OnChanged();
+            Program.ServicesDispatcher.OnChanged();
         }
 
         internal void Add(ServicesGroup group)
@@ -70,7 +71,7 @@ namespace evdaro.RemoteManagement.Services
             Groups.Add(group);
             group.Parent = this;
 
-            ((App)System.Windows.Application.Current).HostsDispatcher.OnChanged();
+            Program.ServicesDispatcher.OnChanged();
         }
 
         /// <summary>
@@ -84,7 +85,7 @@ namespace evdaro.RemoteManagement.Services
                 Parent.Groups.Remove(this);
             }
 
-            ((App)System.Windows.Application.Current).HostsDispatcher.OnChanged();
+            Program.ServicesDispatcher.OnChanged();
         }
 
         /// <summary>

@@ -1,7 +1,5 @@
 using evdaro.Clients.Packets;
 using evdaro.Communication;
-using evdaro.RemoteManagement.Common;
-using evdaro.Utils.Collections;
 
 namespace evdaro.RemoteManagement.Services
 {
@@ -13,5 +11,32 @@ namespace evdaro.RemoteManagement.Services
         OnLine,
         OnBattery_BatteryGood,
         OnBattery_BatteryLow
+    }
+}
+
+namespace evdaro.RemoteManagement.Services
+{
+    internal static class UpsPowerStatesExtensions
+    {
+        /// <summary>
+        /// Shows a UPS's answer on its service: alive, in good condition only on line.
+        /// </summary>
+        internal static void Show(this Service ups, UpsPowerStates state, int batteryCharge)
+        {
+            ups.IsAlive = true;
+            ups.IsGoodCondition = state == UpsPowerStates.OnLine;
+            ups.StatusText = state == UpsPowerStates.OnLine ? "On line" : state == UpsPowerStates.OnBattery_BatteryGood ? "On battery" : "On battery, battery low";
+            ups.InfoText = "Battery " + batteryCharge + "%";
+        }
+
+        /// <summary>
+        /// A UPS that does not answer.
+        /// </summary>
+        internal static void ShowError(this Service ups, string message)
+        {
+            ups.IsAlive = false;
+            ups.IsGoodCondition = false;
+            ups.StatusText = message;
+        }
     }
 }

@@ -46,7 +46,7 @@ namespace evdaro.RemoteManagement.Views
 		private void ShowSettings()
 		{
 			var client = Client;
-			var editSettings = new EditSettings(client.Settings.Description, client.Settings);
+			var editSettings = new EditSettings(client.Settings) { Text = client.Settings.Description };
 			editSettings.ShowDialog();
 			client.OnPropertyChanged("");
 		}
@@ -112,8 +112,8 @@ namespace evdaro.RemoteManagement.Views
 		}
 
 		/// <summary>
-		/// The click position is sent as a fraction of the screenshot size, so the client can map
-		/// it to its own screen resolution.
+		/// The click position is sent as a fraction of the shown screenshot's size, so the client
+		/// can map it to its own screen resolution.
 		/// </summary>
 		private void Screenshot_MouseDown(object sender, MouseButtonEventArgs e)
 		{
@@ -127,8 +127,8 @@ namespace evdaro.RemoteManagement.Views
 				RequestMouseOperation operation = new RequestMouseOperation();
 				operation.ClickType = e.LeftButton == MouseButtonState.Pressed ? Assorted.SimulateMouseKeyboard.ClickTypes.Left : Assorted.SimulateMouseKeyboard.ClickTypes.Right;
 				// For example, a click at 200 on a screenshot 800 wide gives 0.25.
-				operation.PercentageX = (float)p.X / (float)client.Screenshot.Width;
-				operation.PercentageY = (float)p.Y / (float)client.Screenshot.Height;
+				operation.PercentageX = (float)p.X / (float)(sender as Image).ActualWidth;
+				operation.PercentageY = (float)p.Y / (float)(sender as Image).ActualHeight;
 
 				// Negative fractions are not sent.
 				if ( operation.PercentageX >= 0 && operation.PercentageY >= 0 )

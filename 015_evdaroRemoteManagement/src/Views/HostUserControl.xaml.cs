@@ -27,7 +27,7 @@ namespace evdaro.RemoteManagement.Views
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var host = (sender as FrameworkElement).DataContext as Host;
-            host.ChangeContextMenu(ContextMenu);
+            host.ChangeContextMenu(ContextMenu.Items);
         }
 
         /// <summary>

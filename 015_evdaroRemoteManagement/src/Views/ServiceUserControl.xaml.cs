@@ -48,7 +48,7 @@ namespace evdaro.RemoteManagement.Views
         /// <summary>Allow to edit service settings</summary>
         private void EditHostSettingsMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            Settings.BaseSettings.ShowDialog(((sender as FrameworkElement).DataContext as Service).Settings, "", true);
+            evdaro.Settings.BaseSettings.ShowDialog(((sender as FrameworkElement).DataContext as Service).Settings, "", true);
         }
 
         /// <summary>Allow to reset statistics of the service</summary>
