@@ -146,20 +146,23 @@ namespace evdaro.RemoteManagement.Views
 
 		#region Events
 		/// <summary>
-		/// The handler is added on each data context change and never removed from the previous
-		/// client's port.
+		/// The handler moves from the previous client's port to the new one's.
 		/// </summary>
 		private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			Client.Port.ObjectReceived += Port_ObjectReceived;
+			if (e.OldValue is Hosts.Client oldClient)
+				oldClient.Port.ObjectReceived -= Port_ObjectReceived;
+			if (e.NewValue is Hosts.Client newClient)
+				newClient.Port.ObjectReceived += Port_ObjectReceived;
 		}
 
 		/// <summary>
-		/// Flashes the activity marker whenever the client's port receives an object.
+		/// Flashes the activity marker whenever the client's port receives an object; the port
+		/// raises it on its own thread.
 		/// </summary>
-		private void Port_ObjectReceived(object sender, object obj)
+		private void Port_ObjectReceived(object sender, ObjectReceivedEventArgs e)
 		{
-			(Resources["ActivityStoryboard"] as Storyboard).Begin();
+			Dispatcher.BeginInvoke(new System.Action(() => (Resources["ActivityStoryboard"] as Storyboard).Begin(this)));
 		}
 
 		#endregion

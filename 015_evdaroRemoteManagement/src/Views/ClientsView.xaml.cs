@@ -26,6 +26,8 @@ namespace evdaro.RemoteManagement.Views
             if (app == null) return;
 
             DataContext = app.ClientManager;
+            // Each loaded config brings its own ClientManager.
+            app.PropertyChanged += (s, a) => { if (a.PropertyName == "ClientManager") DataContext = app.ClientManager; };
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)

@@ -28,6 +28,9 @@ namespace evdaro.RemoteManagement.Views
         {
             var host = (sender as FrameworkElement).DataContext as Host;
             host.ChangeContextMenu(ContextMenu.Items);
+
+            if (host is AirCam camera && camera.TooltipElement == null)
+                camera.CreateTooltipElement();
         }
 
         /// <summary>
@@ -40,6 +43,8 @@ namespace evdaro.RemoteManagement.Views
             host.Parent.Settings.Hosts.Remove(host.Settings);
             host.Parent.Hosts.Remove(host);
             host.Dispose();
+            // The clients pane lists the clients anew.
+            (App.Current as App).HostsDispatcher.OnChanged();
         }
 
         private void EditHostSettingsMenuItem_Click(object sender, RoutedEventArgs e)

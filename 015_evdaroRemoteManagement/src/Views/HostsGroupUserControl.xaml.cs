@@ -98,6 +98,8 @@ namespace evdaro.RemoteManagement.Views
             Client client = new Client(parentGroup, c);
             parentGroup.Settings.Hosts.Add(c);
             parentGroup.Hosts.Add(client);
+            // The clients pane lists the clients anew.
+            (App.Current as App).HostsDispatcher.OnChanged();
         }
 
         /// <summary>Allow or deny drag and drop</summary>
