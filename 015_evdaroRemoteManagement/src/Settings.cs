@@ -8,7 +8,16 @@ namespace evdaro.RemoteManagement
 	{
 		#region Properties
 		public string LastLoadedConfig { get; set; }
-		public WindowPositionSettings WindowPosition { get; set; }
+		/// <summary>
+		/// Made when first read, not in the constructor: it holds a WPF type, and the settings
+		/// are also used where WPF is absent.
+		/// </summary>
+		public WindowPositionSettings WindowPosition
+		{
+			get { return windowPosition ?? (windowPosition = new WindowPositionSettings()); }
+			set { windowPosition = value; }
+		}
+		WindowPositionSettings windowPosition;
 		public int PingTimeout { get; set; }
 		public int SleepDuration { get; set; }
 		public string VncPath { get; set; }
@@ -27,7 +36,6 @@ namespace evdaro.RemoteManagement
 		public Settings()
 			:base (   )
 		{
-			this.WindowPosition = new WindowPositionSettings();
 			// Timeout in milliseconds passed to each ping sent by the ping window.
 			this.PingTimeout = 500;
 			this.SleepDuration = 2000;

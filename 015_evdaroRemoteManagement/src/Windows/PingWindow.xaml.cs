@@ -127,6 +127,7 @@ namespace evdaro.RemoteManagement.Windows
 				TotalSuccess = replies.Where(p => p.IsSuccess == true).Count();
 				// Truncated to a whole percent, e.g. 2 successes of 3 sent gives 66.
 				PercentageSuccess = TotalSent > 0 ? (int)((float)TotalSuccess / (float)TotalSent * 100.0f) : 0;
+				AverageRTT = TotalSuccess > 0 ? (long)replies.Where(p => p.IsSuccess).Average(p => p.Reply.RoundtripTime) : 0;
 			}
 		}
 
