@@ -1,0 +1,89 @@
+using System;
+using System.Text;
+using evdaro.RemoteManagement;
+using evdaro.RemoteManagement.Hosts;
+using evdaroCommunication.Tests;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NetworkOverview.Tests
+{
+    /// <summary>
+    /// The devices that a host polls besides its ping, each a stand-in on its own loopback address
+    /// at the device's port.
+    /// </summary>
+    public class DeviceTests
+    {
+        private const string Status = "{\"wireless\":{\"mode\":\"ap\",\"essid\":\"venue\",\"channel\":36,\"frequency\":\"5180 MHz\",\"count\":2,\"polling\":{\"enabled\":1,\"quality\":80},\"wds\":1,\"signal\":-60}}";
+
+        public DeviceTests()
+        {
+            Program.Settings = new Settings { SleepDuration = 100 };
+        }
+
+        private static Nanostation Nanostation(string password)
+        {
+            return new Nanostation(null, new NanostationSettings { Name = "link", RemoteHost = "127.15.0.2", Password = password });
+        }
+
+        [Fact]
+        public void NanostationLogsInAndShowsItsRadioStatus()
+        {
+            using (new LoopbackDevice("127.15.0.2", 443, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
+            {
+                Nanostation nanostation = Nanostation("secret");
+                Wait.Until(() => nanostation.InfoText != "");
+                nanostation.Dispose();
+
+                Assert.Equal("AP, 2 stations, 36/5180 MHz, WDS, AirMax @ 80%", nanostation.InfoText);
+                Assert.True(nanostation.IsGoodCondition);
+            }
+        }
+
+        [Fact]
+        public void NanostationWithWrongPasswordHasNoStatus()
+        {
+            using (new LoopbackDevice("127.15.0.2", 443, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
+            {
+                Nanostation nanostation = Nanostation("wrong");
+                Wait.Until(() => nanostation.InfoText != "");
+                nanostation.Dispose();
+
+                Assert.Equal("No status available (maybe wrong credentials)", nanostation.InfoText);
+            }
+        }
+
+        [Fact]
+        public void AirCamLogsInAndFetchesASnapshotWhileItsTooltipIsShown()
+        {
+            byte[] jpeg = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 };
+            using (new LoopbackDevice("127.15.0.3", 80, LoopbackDevice.LoginDevice("secret", "/snapshot.cgi", "image/jpeg", jpeg)))
+            {
+                AirCam camera = new AirCam(null, new AirCamSettings { Name = "cam", RemoteHost = "127.15.0.3", Password = "secret" });
+                camera.isTooltipVisible = true;
+                Wait.Until(() => camera.Snapshot != null);
+                camera.Dispose();
+
+                Assert.Equal(jpeg, camera.Snapshot);
+            }
+        }
+
+        [Fact]
+        public void VoltmeterRaisesTheAlarmBelowTheVoltageAlarm()
+        {
+            string voltage = "12.2";
+            using (new LoopbackDevice("127.15.0.4", 80, request => new LoopbackDevice.Response { ContentType = "text/xml", Body = Encoding.ASCII.GetBytes("<status><voltage>" + voltage + "</voltage></status>") }))
+            {
+                EthernetVoltmeter voltmeter = new EthernetVoltmeter(null, new EthernetVoltmeterSettings { Name = "battery", RemoteHost = "127.15.0.4" });
+                Wait.Until(() => voltmeter.InfoText == "12.2 V");
+                Assert.False(voltmeter.IsGoodCondition);
+
+                voltage = "13,4";
+                Wait.Until(() => voltmeter.InfoText == "13.4 V");
+                Assert.True(voltmeter.IsGoodCondition);
+                voltmeter.Dispose();
+            }
+        }
+    }
+}
