@@ -104,8 +104,9 @@ namespace evdaro.RemoteManagement.Views
 			if (e.LeftButton == MouseButtonState.Pressed)
 			{
 				var client = Client;
-				// If the input box is cancelled, the returned text becomes the new name.
+				// A cancelled input box gives an empty text, which keeps the name.
 				var text = Interaction.InputBox("Enter new name for " + client.Settings.Description, client.Settings.Description, client.Settings.Name);
+				if (string.IsNullOrEmpty(text)) return;
 				client.Settings.Name = text;
 				client.OnPropertyChanged("");
 			}
