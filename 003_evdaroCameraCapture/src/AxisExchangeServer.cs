@@ -20,7 +20,7 @@ namespace evdaro.CameraCapture
             // instance without affecting later reads.
             get
             {
-                CommunicationSettings settings = new CommunicationSettings(CommunicationSettings.enumLayer.TCPSERVER, false);
+                CommunicationSettings settings = CommunicationSettings.CreateTcpServer(8888, false);
                 settings.TcpServerSettings.LocalPort = 8888;
                 // Lines are split on '\n' only, so a trailing '\r' from the device stays in the
                 // line text.
@@ -47,20 +47,21 @@ namespace evdaro.CameraCapture
         /// <summary>
         /// A line from the device was received.
         /// </summary>
-        /// <param name="line">The reported line.</param>
-        public override void OnLineReceived(string line)
+        /// <param name="e">The reported line.</param>
+        protected override void OnLineReceived(object sender, LineReceivedEventArgs e)
         {
+            string line = e.Line;
             // The match ignores case and accepts "motion" anywhere in the line, so any line
             // containing that word raises the event.
             if (line.ToLower().Contains("motion"))
             {
                 // The event is raised through the synchronization object, so handlers run on its
                 // thread, not the receiving thread.
-                Events.OnEvent(MotionDetected, this, new EventArgs(), SynchronizationObject);
+                Events.OnEvent(MotionDetected, this, new EventArgs(), synchronizationObject);
             }
             // The base handler still receives every line, including those that raised
             // MotionDetected.
-            base.OnLineReceived(line);
+            base.OnLineReceived(sender, e);
         }
     }
 }

@@ -173,7 +173,7 @@ namespace evdaro.CameraCapture
 						// whole delimiter line.
 						if (!boundaryFound)
 						{
-							imageStart = ByteArrayUtils.Find(ImageBuffer, boundaryBytes, 0, used);
+							imageStart = ByteArrayHelper.Find(ImageBuffer, boundaryBytes, 0, used);
 							if (imageStart == -1)
 								continue; // Need to read some more
 
@@ -191,7 +191,7 @@ namespace evdaro.CameraCapture
 
 						if (restart == 1)
 						{
-							im = ByteArrayUtils.Find(ImageBuffer, JpegHeader, imageStart, used);
+							im = ByteArrayHelper.Find(ImageBuffer, JpegHeader, imageStart, used);
 							if (im != -1)
 							{
 								imageStart = im;
@@ -210,7 +210,7 @@ namespace evdaro.CameraCapture
 							if (used < boundaryBytes.Length)
 								continue; // Need to read some more
 
-							imageEnd = ByteArrayUtils.Find(ImageBuffer, boundaryBytes, imageStart, used);
+							imageEnd = ByteArrayHelper.Find(ImageBuffer, boundaryBytes, imageStart, used);
 							if (imageEnd != -1)
 							{
 								UpdateFramerate();
@@ -258,7 +258,7 @@ namespace evdaro.CameraCapture
 						OnConnectionStateChanged(new ConnectionStateChangedEventArgs()
 						{
 							ConnectionState = ConnectionStateChangedEventArgs.ConnectionStates.Disconnected,
-							Exception = new Exception(lang.f("Please set up the access credentials in the settings."))
+							Exception = new Exception(Localization.Localization.GetText("SetUpAccessCredentials"))
 						});
 					else
 						OnConnectionStateChanged(new ConnectionStateChangedEventArgs()
@@ -434,6 +434,25 @@ namespace evdaro.CameraCapture
 			get { return currentMaxExposureTime; }
 			set { currentMaxExposureTime = value; OnPropertyChanged("CurrentMaxExposureTime"); }
 		}
+		/// <summary>
+		/// Reads white balance and exposure limits from the camera (the settings window's Read).
+		/// </summary>
+		public void Read()
+		{
+			QueryCapabilities();
+		}
+
+		/// <summary>
+		/// Writes the chosen white balance and exposure limits to the camera (the settings window's
+		/// Set).
+		/// </summary>
+		public void Set()
+		{
+			ApplyWhiteBalance();
+			UpdateCameraSettings(ExposureTime.MaxExposureTime, CurrentMaxExposureTime.Value);
+			UpdateCameraSettings(ExposureTime.MinExposureTime, CurrentMinExposureTime.Value);
+		}
+
 		internal void ApplyWhiteBalance()
 		{
 			UpdateCameraSettings(WhiteBalance.Key, CurrentWhiteBalance.Value);

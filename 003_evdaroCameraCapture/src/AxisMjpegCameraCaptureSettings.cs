@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using evdaro.Communication.Tcp;
 
 namespace evdaro.CameraCapture
 {
@@ -37,7 +36,7 @@ namespace evdaro.CameraCapture
 			get { return host; }
 			// The host is normalised on assignment, so the value read back may differ from the one
 			// set.
-			set { host = TcpClientSettings.GetHostFromFuzzyHost(value); }
+			set { host = GetHostFromFuzzyHost(value); }
 		}
 
 		/// <summary>
@@ -69,6 +68,19 @@ namespace evdaro.CameraCapture
 		/// can log in on all computers using the application.
 		/// </summary>
 		public bool UseProxyFromBrowser { get; set; }
+
+		/// <summary>
+		/// The host (and port) of a text that may be a whole address, e.g. "http://10.0.0.5/" gives
+		/// "10.0.0.5"; text that is no address is kept.
+		/// </summary>
+		private static String GetHostFromFuzzyHost(String text)
+		{
+			Uri uri;
+			text = text?.Trim();
+			if (String.IsNullOrEmpty(text) || !Uri.TryCreate(text.Contains("://") ? text : "http://" + text, UriKind.Absolute, out uri))
+				return text;
+			return uri.IsDefaultPort ? uri.DnsSafeHost : uri.Authority;
+		}
 
 		public AxisMjpegCameraCaptureSettings()
 		{

@@ -131,7 +131,9 @@ namespace evdaro.CameraCapture
 
         DateTime lastBitmapSourceUpdate = DateTime.MinValue;
 
-        private BitmapSource bitmapSource = null;
+        // Held as object, with the WPF work in CreatePreview and AttachPreview, so the capture
+        // classes also load where WPF is missing (Mono) and run there without a preview.
+        private object bitmapSource = null;
 
         protected void OnBytesForFrameReceived(MemoryStream memoryStream, Time timeReceived = null)
         {
@@ -154,16 +156,7 @@ namespace evdaro.CameraCapture
                     //BitmapSource erzeugen
                     try
                     {
-                        BitmapImage src = new BitmapImage();
-                        src.BeginInit();
-                        src.StreamSource = memoryStream;
-                        // OnLoad decodes the whole stream during EndInit, so the image no longer
-                        // depends on the stream afterwards; Freeze lets it cross to the UI thread.
-                        src.CacheOption = BitmapCacheOption.OnLoad;
-                        src.EndInit();
-                        src.Freeze();
-
-                        this.bitmapSource = src;
+                        this.bitmapSource = CreatePreview(memoryStream);
                         // A frame that decodes is what marks the camera as connected.
                         this.OnConnectionStateChanged(new ConnectionStateChangedEventArgs() { ConnectionState = ConnectionStateChangedEventArgs.ConnectionStates.Connected });
                     }
@@ -195,7 +188,28 @@ namespace evdaro.CameraCapture
             }
 
             // On a decode failure the frame is still raised, with a null Bitmap.
-            this.OnFrameCaptured(new FrameCapturedEventArgs() { Bitmap = tmp, BitmapSource = this.bitmapSource, Bytes = tmpBytes, TimeReceived = timeReceived });
+            var frame = new FrameCapturedEventArgs() { Bitmap = tmp, Bytes = tmpBytes, TimeReceived = timeReceived };
+            if (this.bitmapSource != null)
+                this.AttachPreview(frame);
+            this.OnFrameCaptured(frame);
+        }
+
+        private static object CreatePreview(MemoryStream memoryStream)
+        {
+            BitmapImage src = new BitmapImage();
+            src.BeginInit();
+            src.StreamSource = memoryStream;
+            // OnLoad decodes the whole stream during EndInit, so the image no longer
+            // depends on the stream afterwards; Freeze lets it cross to the UI thread.
+            src.CacheOption = BitmapCacheOption.OnLoad;
+            src.EndInit();
+            src.Freeze();
+            return src;
+        }
+
+        private void AttachPreview(FrameCapturedEventArgs frame)
+        {
+            frame.BitmapSource = (BitmapSource)this.bitmapSource;
         }
 
         public int FramesReceived = 0;

@@ -1,4 +1,6 @@
+#if OPTIC3 // the ALGE OptiC3 camera class is nowhere in the repo (see README)
 using AlgeTiming.OptiC3;
+#endif
 using evdaro.Competition;
 using ManagedUPnP;
 using System;
@@ -55,7 +57,9 @@ namespace evdaro.CameraCapture
 		}
 		public void UpdatePhotofinishLine()
 		{
+#if OPTIC3
 			this.PhotofinishLine.Visibility = (source is AlgeTiming.OptiC3.AlgeOptiC3Camera && (source as AlgeTiming.OptiC3.AlgeOptiC3Camera).Settings.ShowPhotofinishLine) ? Visibility.Visible : Visibility.Collapsed;
+#endif
 		}
 
 		private void AxisSource_SerialNumberQueried(object sender, EventArgs e)
@@ -131,7 +135,7 @@ namespace evdaro.CameraCapture
 			this.FramerateTextblock.Text = e.Framerate + "/s";
 			// The timestamp and sequence number are shown only for a positive timestamp; a null or
 			// zero one clears the text.
-			this.TimestampTextblock.Text = e.Timestamp != null && e.Timestamp.Value > Time.Zero ? e.Timestamp.ToString(Precision.MilliSeconds) + "\n" + e.SequenceNr + "\n" : "";
+			this.TimestampTextblock.Text = e.Timestamp != null && e.Timestamp > Time.Zero ? e.Timestamp.ToString(Precision.MilliSeconds) + "\n" + e.SequenceNr + "\n" : "";
 			// Any received frame proves the stream is alive, so both overlays are hidden
 			// regardless of the last reported state.
 			this.ConnectingGrid.Visibility = Visibility.Collapsed;
@@ -178,6 +182,7 @@ namespace evdaro.CameraCapture
 			{
 				System.Diagnostics.Process.Start("http://" + (this.source as StaticJpegCameraCapture).Settings.Host);
 			}
+#if OPTIC3
 			else if (this.source is AlgeOptiC3Camera)
 			{
 				var opticWindow = new AlgeTiming.OptiC3.SettingsWindow((this.source as AlgeOptiC3Camera).opti, AlgeTiming.OptiC3.SoftwareTypes.OptiButton);
@@ -186,6 +191,7 @@ namespace evdaro.CameraCapture
 				// Raised after the modal dialog closes, whether or not anything was changed.
 				OnSettingsChanged();
 			}
+#endif
 			else throw new NotImplementedException();
 		}
 

@@ -349,10 +349,11 @@ namespace evdaro.CameraCapture
             set { mBitmap = value; }
         }
 
-        private System.Windows.Media.Imaging.BitmapSource mBitmapSource;
+        // The WPF images are held as object, so the class loads without WPF (Mono).
+        private object mBitmapSource;
         private System.Windows.Media.Imaging.BitmapSource bitmapSource
         {
-            get { return mBitmapSource; }
+            get { return (System.Windows.Media.Imaging.BitmapSource)mBitmapSource; }
             set { mBitmapSource = value; }
         }
 
@@ -436,7 +437,7 @@ namespace evdaro.CameraCapture
 
         // SHARED MEMORY
         IntPtr fileMappingIntPtr = IntPtr.Zero;
-        System.Windows.Interop.InteropBitmap newBitmap;
+        object newBitmap;
 
         void createSharedMemory()
         {
@@ -452,18 +453,18 @@ namespace evdaro.CameraCapture
 
         void drawSharedMemory()
         {
-            InteropBitmap bitmap = newBitmap;
+            InteropBitmap bitmap = (InteropBitmap)newBitmap;
             // Invalidate makes WPF reread the section after the frame was copied in.
             bitmap.Invalidate();
             if (!Settings.FlipY)
             {
                 // The flip uses a transform so the shared pixel memory stays in the order
                 // DirectShow delivers.
-                bitmapSource = new TransformedBitmap(newBitmap, new System.Windows.Media.ScaleTransform(1, -1));
+                bitmapSource = new TransformedBitmap(bitmap, new System.Windows.Media.ScaleTransform(1, -1));
             }
             else
             {
-                bitmapSource = newBitmap;
+                bitmapSource = bitmap;
             }
         }
     }

@@ -28,7 +28,7 @@ namespace evdaro.CameraCapture
     public class FrameCapturedEventArgs : EventArgs
     {
         private System.Drawing.Bitmap bitmap;
-        private BitmapSource bitmapsource;
+        private object bitmapsource; // object: the class loads without WPF (Mono)
         private int framerate;
         private float motionLevel;
         private byte[] bytes;
@@ -58,7 +58,7 @@ namespace evdaro.CameraCapture
         {
             get
             {
-                return this.bitmapsource;
+                return (BitmapSource)this.bitmapsource;
             }
             set
             {
@@ -179,7 +179,8 @@ namespace evdaro.CameraCapture
         {
             Connected,
             Connecting,
-            Disconnected
+            Disconnected,
+            Unknown
         }
     }
 

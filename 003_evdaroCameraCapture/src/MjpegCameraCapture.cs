@@ -156,7 +156,7 @@ namespace evdaro.CameraCapture
 
                         if (!boundaryComplete) // Looking to complete the boundary phase
                         {
-                            nextBoundaryIndex = ByteArrayHelper.FindPartialStringInByteArray(frameBuffer, boundaryAsASCII, 0, currentFrameLength);
+                            nextBoundaryIndex = ByteArrayHelper.Find(frameBuffer, boundaryAsASCII, 0, currentFrameLength);
                             if (nextBoundaryIndex == -1)
                                 continue;
 
@@ -177,7 +177,7 @@ namespace evdaro.CameraCapture
                         if (searchState == 1)
                         {
                             nextFrameStartIndex =
-                                ByteArrayHelper.FindPartialStringInByteArray(frameBuffer, JpegFileHeader, nextBoundaryIndex, currentFrameLength);
+                                ByteArrayHelper.Find(frameBuffer, JpegFileHeader, nextBoundaryIndex, currentFrameLength);
                             if (nextFrameStartIndex != -1)
                             {
                                 nextBoundaryIndex = nextFrameStartIndex;
@@ -196,7 +196,7 @@ namespace evdaro.CameraCapture
                         if (searchState != 2 || currentFrameLength < boundaryAsASCII.Length)
                             continue;
 
-                        frameEndIndex = ByteArrayHelper.FindPartialStringInByteArray(frameBuffer, boundaryAsASCII, nextBoundaryIndex, currentFrameLength);
+                        frameEndIndex = ByteArrayHelper.Find(frameBuffer, boundaryAsASCII, nextBoundaryIndex, currentFrameLength);
                         if (frameEndIndex == -1)
                         {
                             // Similarly keeps boundary length minus one bytes for a boundary split
@@ -248,7 +248,7 @@ namespace evdaro.CameraCapture
                         OnConnectionStateChanged(new ConnectionStateChangedEventArgs()
                         {
                             ConnectionState = ConnectionStateChangedEventArgs.ConnectionStates.Disconnected,
-                            Exception = new Exception(Translation.Translate("Unauthorized. Have you entered the correct Username/Password?"))
+                            Exception = new Exception(Localization.Localization.GetText("Unauthorized"))
                         });
                     }
                     else

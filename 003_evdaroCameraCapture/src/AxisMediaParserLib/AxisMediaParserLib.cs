@@ -117,7 +117,7 @@ namespace AxisMediaParserLib
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces(typeof(_IAxisMediaParserEvents))]
     [Guid("890F8B8F-7790-43BD-BFEA-13291639F33E")]
-    public class AxisMediaParserClass { }
+    public partial class AxisMediaParserClass { }
 
     //------------------------------------------------------------------------------
     //           Interface: IAxisMediaParser

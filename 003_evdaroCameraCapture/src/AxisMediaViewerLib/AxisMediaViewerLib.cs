@@ -105,5 +105,5 @@ namespace AxisMediaViewerLib
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces(typeof(_IAxisMediaViewerEvents))]
     [Guid("D8FA5298-A6CD-4D86-B4B7-6223A0659EBD")]
-    public class AxisMediaViewerClass { }
+    public partial class AxisMediaViewerClass { }
 }

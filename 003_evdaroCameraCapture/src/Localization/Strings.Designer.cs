@@ -304,5 +304,41 @@ namespace evdaro.CameraCapture.Localization {
                 return ResourceManager.GetString("ViewControls", resourceCulture);
             }
         }
+        
+        internal static string CameraFound {
+            get {
+                return ResourceManager.GetString("CameraFound", resourceCulture);
+            }
+        }
+        
+        internal static string CouldNotParseBytesError {
+            get {
+                return ResourceManager.GetString("CouldNotParseBytesError", resourceCulture);
+            }
+        }
+        
+        internal static string DiscoveredDevice {
+            get {
+                return ResourceManager.GetString("DiscoveredDevice", resourceCulture);
+            }
+        }
+        
+        internal static string SearchingForAxisDevices {
+            get {
+                return ResourceManager.GetString("SearchingForAxisDevices", resourceCulture);
+            }
+        }
+        
+        internal static string SearchingForAxisDevicesDone {
+            get {
+                return ResourceManager.GetString("SearchingForAxisDevicesDone", resourceCulture);
+            }
+        }
+        
+        internal static string StartedSearchingForCameras {
+            get {
+                return ResourceManager.GetString("StartedSearchingForCameras", resourceCulture);
+            }
+        }
     }
 }
