@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Xml.Serialization;
 using evdaro.UserInterface;
@@ -6,11 +7,20 @@ using evdaro.UserInterface;
 namespace evdaro.Settings
 {
     /// <summary>
-    /// Common base of the settings classes: an XML text form of the object, and the settings dialog.
+    /// Common base of the settings classes: an XML text form of the object, the settings dialog,
+    /// and change notification for bound settings.
     /// </summary>
     [Serializable]
-    public class BaseSettings
+    public class BaseSettings : INotifyPropertyChanged
     {
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         public string SerializeToString()
         {
             using (var writer = new StringWriter())

@@ -94,7 +94,9 @@ namespace evdaro.Settings
         public bool PositionPersistanceEnabled { get; set; }
 
         public Rect Rectangle { get; set; }
-        public WindowState State { get; set; }
+        // Held as int, so the settings also load where WPF's WindowState is missing (Mono).
+        private int state;
+        public WindowState State { get { return (WindowState)state; } set { state = (int)value; } }
 
         public WindowPositionSettings()
         {
