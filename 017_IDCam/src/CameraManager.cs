@@ -19,6 +19,7 @@ using IDCam.Library.Localization;
 using evdaro.Logging;
 using evdaro.Communication.Tcp;
 using IDCam.Library;
+using Localization = IDCam.Library.Localization.Localization;
 
 namespace IDCam
 {
@@ -65,6 +66,14 @@ namespace IDCam
         /// because LoadCompetition calls FrameBuffer.DequeueAll.
         /// </summary>
         public CameraManager(System.ComponentModel.ISynchronizeInvoke dispatcher, Settings settings, Window window, Logging logging)
+            : this(dispatcher, settings, new WindowInteropHelper(window).Handle, logging)
+        {
+        }
+
+        /// <summary>
+        /// The window handle is passed only to DirectShow cameras; this form needs no WPF window.
+        /// </summary>
+        public CameraManager(System.ComponentModel.ISynchronizeInvoke dispatcher, Settings settings, IntPtr windowHandle, Logging logging)
         {
             this.dispatcher = dispatcher;
             this.Settings = settings;
@@ -75,8 +84,7 @@ namespace IDCam
 
             AllowRecording = true;
 
-            // The window handle is passed only to DirectShow cameras.
-            Initialize(dispatcher, settings, new WindowInteropHelper(window).Handle);
+            Initialize(dispatcher, settings, windowHandle);
 
             InitializeDefaultCompetition();
 
@@ -140,8 +148,9 @@ namespace IDCam
         /// Prefix match is case-insensitive, so any line starting with one of these words is
         /// dispatched. Other lines are ignored.
         /// </summary>
-        void AxisExchangePort_LineReceived(object sender, string line)
+        void AxisExchangePort_LineReceived(object sender, LineReceivedEventArgs e)
         {
+            string line = e.Line;
             if (line.ToLower().StartsWith("evaluationmarker"))
             {
                 OnEvaluationMarkerRequestReceived(line);
@@ -411,7 +420,7 @@ namespace IDCam
             {
                 if (recordMarker != null)
                 {
-                    var preImpulseFrames = FrameBuffer.Dequeue();
+                    var preImpulseFrames = FrameBuffer.Dequeue(null, null);
                     if (preImpulseFrames.Count > 0)
                     {
                         recordMarker.Begin = preImpulseFrames.First().Timestamp;
@@ -617,15 +626,16 @@ namespace IDCam
         private void InitializeCommunicationPort()
         {
             CommunicationPort = new evdaro.Communication.Communication(dispatcher, Settings.CommunicationPort);
-            CommunicationPort.ClientObjectReceived += CommunicationPort_ClientObjectReceived;
+            CommunicationPort.ObjectReceived += CommunicationPort_ClientObjectReceived;
         }
 
         /// <summary>
         /// Dispatches by packet type and ignores any other object. The client argument is not used,
         /// and replies go out through CommunicationPort.Send.
         /// </summary>
-        void CommunicationPort_ClientObjectReceived(object sender, object obj, TcpServerClient client)
+        void CommunicationPort_ClientObjectReceived(object sender, ObjectReceivedEventArgs e)
         {
+            object obj = e.Object;
             if (obj is Sync)
             {
                 OnSyncReceived(obj as Sync);
@@ -664,11 +674,11 @@ namespace IDCam
         {
             // Settings matching either of these exact layer/port combinations are rewritten before
             // the port is built. Any other setting is used unchanged.
-            if ((Settings.TimingOutputPort.Layer == CommunicationSettings.enumLayer.Tcp && Settings.TimingOutputPort.TcpClientSettings.RemotePort == 1111)||
-                (Settings.TimingOutputPort.Layer == CommunicationSettings.enumLayer.LocalTcp && Settings.TimingOutputPort.TcpServerSettings.LocalPort == 4445))
+            if ((Settings.TimingOutputPort.Layer == CommunicationSettings.enumLayer.TcpClient && Settings.TimingOutputPort.TcpClientSettings.RemotePort == 1111)||
+                (Settings.TimingOutputPort.Layer == CommunicationSettings.enumLayer.TcpServer && Settings.TimingOutputPort.TcpServerSettings.LocalPort == 4445))
             {
                 Settings.TimingOutputPort.TcpServerSettings.LocalPort = 4448;
-                Settings.TimingOutputPort.Layer = CommunicationSettings.enumLayer.LocalTcp;
+                Settings.TimingOutputPort.Layer = CommunicationSettings.enumLayer.TcpServer;
                 Settings.ForwardTimingLinesToTimingOutputPort = true;
                 Settings.SendOutEvaluationToTimingOutputPort = true;
             }
@@ -677,9 +687,9 @@ namespace IDCam
             AlgeOutputPort.LineReceived += AlgeOutputPort_LineReceived;
         }
 
-        void AlgeOutputPort_LineReceived(object sender, string line)
+        void AlgeOutputPort_LineReceived(object sender, LineReceivedEventArgs e)
         {
-            ParseCommandsFromLineReceived(line);
+            ParseCommandsFromLineReceived(e.Line);
         }
 
         /// <summary>

@@ -46,7 +46,16 @@ namespace IDCam
 
 		public double ExportLogoHeight { get; set; }
 
-		public Color ExportLogoBackgroundBarColor { get; set; }
+		// The WPF values are held in plain fields, so the settings also load where WPF is missing
+		// (Mono); black and vertical are the defaults.
+		private uint exportLogoBackgroundBarColor = 0xFF000000;
+		private int livePreviewOrientation = 1;
+
+		public Color ExportLogoBackgroundBarColor
+		{
+			get { var c = exportLogoBackgroundBarColor; return Color.FromArgb((byte)(c >> 24), (byte)(c >> 16), (byte)(c >> 8), (byte)c); }
+			set { exportLogoBackgroundBarColor = (uint)(value.A << 24 | value.R << 16 | value.G << 8 | value.B); }
+		}
 
 		public bool AskBeforeExit { get; set; }
 
@@ -83,7 +92,11 @@ namespace IDCam
 
 		public bool ShowLivePreviewDuringRecording { get; set; }
 
-		public Orientation LivePreviewOrientation { get; set; }
+		public Orientation LivePreviewOrientation
+		{
+			get { return (Orientation)livePreviewOrientation; }
+			set { livePreviewOrientation = (int)value; }
+		}
 
 		public ArrivalDirections ArrivalDirection { get; set; }
 
@@ -148,7 +161,6 @@ namespace IDCam
 
 			ExportLogoFilename = "";
 			ExportLogoHeight = 20;
-			ExportLogoBackgroundBarColor = Colors.Black;
 
 			FrameTimeOffset = new Time(4000);
 
@@ -161,8 +173,6 @@ namespace IDCam
 			TransponderMapping.Columns.Add("Bib", typeof (string));
 
 			ShowMatchingRecordMarker = true;
-
-			LivePreviewOrientation = Orientation.Vertical;
 
 			SyncToNextImpulse = true;
 

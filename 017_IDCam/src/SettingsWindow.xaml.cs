@@ -5,6 +5,7 @@ using System.Windows.Input;
 using evdaro.CameraCapture;
 using evdaro.UserInterface;
 using IDCam.Library.Localization;
+using Localization = IDCam.Library.Localization.Localization;
 using Binding=System.Windows.Data.Binding;
 using MessageBox=System.Windows.MessageBox;
 

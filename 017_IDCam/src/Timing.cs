@@ -49,7 +49,7 @@ namespace IDCam
                 TimingPort.TimingEvents.Channel += new EventHandler<ChannelEventArgs>(TimingEvents_Channel);
                 TimingPort.TimingEvents.Passing += new EventHandler<PassingEventArgs>(TimingEvents_Passing);
                 TimingPort.TimingEvents.Speed += new EventHandler<SpeedEventArgs>(TimingEvents_Speed);
-                TimingPort.LineReceived += new LineReceivedEventHandler(Timing_LineReceived);
+                TimingPort.LineReceived += Timing_LineReceived;
 
                 TimyUsb = new AlgeTimy(dispatcher, Settings.TimyUsb, true);
                 TimyUsb.TimingEvents.Channel += new EventHandler<ChannelEventArgs>(TimingEvents_Channel);
@@ -77,9 +77,9 @@ namespace IDCam
             OnLineReceived(e.Data);
         }
 
-        void Timing_LineReceived(object sender, string line)
+        void Timing_LineReceived(object sender, LineReceivedEventArgs e)
         {
-            OnLineReceived(line);
+            OnLineReceived(e.Line);
         }
 
         /// <summary>
@@ -272,9 +272,10 @@ namespace IDCam
             var timingDevice = GetTimingDevice(sender);
             if (Settings.EvaluationMarkerChannel.Contains(e.Channel))
             {
-                // Touch-pad Timy markers are raised here with lane, touch and runtime, and false
+                // Touch-pad Timy markers (the track timer program, whose lines carry the touch and
+                // runtime) are raised here with lane, touch and runtime, and false
                 // stops the generic marker from being raised a second time.
-                if (timingDevice == Devices.TimyWithTouchPads)
+                if (timingDevice == Devices.Alge_Timy_TrackTimer)
                 {
                     var mea = new EvaluationMarkerEventArgs(e);
                     mea.EvaluationMarker.Heat = e.Bib;
@@ -297,7 +298,7 @@ namespace IDCam
             var timingDevice = GetTimingDevice(sender);
             // A C0 touch-pad impulse syncs the clock even when the channel is not a record
             // channel.
-            if (timingDevice == Devices.TimyWithTouchPads && e.Channel == "C0" && cameraManager.SyncToNextImpulse)
+            if (timingDevice == Devices.Alge_Timy_TrackTimer && e.Channel == "C0" && cameraManager.SyncToNextImpulse)
                 cameraManager.Sync(e.Time);
 
             if (e.ChannelType == ChannelTypes.Intern)
@@ -307,28 +308,15 @@ namespace IDCam
         }
 
         /// <summary>
-        /// For the Timy USB the device comes from its program setting, and any program not listed
-        /// throws; every other sender must be a Timing whose settings give the device.
+        /// For the Timy USB the device comes from its program setting; every other sender must be a
+        /// Timing whose settings give the device.
         /// </summary>
         Devices GetTimingDevice(object sender)
         {
             if (sender == TimyUsb)
             {
-                switch (Settings.TimyUsb.Program)
-                {
-                    case Devices.Timy:
-                        return Devices.Timy;
-                    case Devices.TimyWithPhoto:
-                        return Devices.TimyWithPhoto;
-                    case Devices.TimyWithTouchPads:
-                        return Devices.TimyWithTouchPads;
-                    case Devices.TimyWithSpeed:
-                        return Devices.TimyWithSpeed;
-                    case Devices.TimyWithMtpMiniPrint:
-                        return Devices.TimyWithMtpMiniPrint;
-                    default:
-                        throw new NotSupportedException();
-                }
+                // Each Timy program equals the timing device of the same name.
+                return (Devices)Settings.TimyUsb.Program;
             }
             return (sender as evdaro.Communication.Timing.Timing).TimingSettings.Device;
         }

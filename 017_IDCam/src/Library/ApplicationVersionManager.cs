@@ -6,12 +6,13 @@ using System.ComponentModel;
 using evdaro.Assorted;
 using evdaro.CameraCapture;
 using System.IO;
-using evdaro.Timing.Usb;
+using evdaro.Communication.Timing.Usb;
 using System.Windows.Threading;
-using evdaro.Timing;
+using evdaro.Communication.Timing;
 using IDCam.Library.Localization;
 using System.Net;
 using System.Windows;
+using Environment = System.Environment;
 
 namespace IDCam.Library
 {
@@ -134,7 +135,7 @@ namespace IDCam.Library
                     if (camerasWithCorrespondingIp.Key != null)
                     {
                         camerasWithCorrespondingIp.Key.SerialNumber = discoveredDevice.SerialNumber;
-                        camerasWithCorrespondingIp.Key.SerialNumberState = AxisMjpegCameraCapture.SerialNumberStates.ValueQueryReceived;
+                        camerasWithCorrespondingIp.Key.SerialNumberState = AxisMjpegCameraCapture.SerialNumberStates.QuerySuceeded;
                         camerasWithCorrespondingIp.Key.OnSerialNumberQueried();
                     }
                 }
@@ -144,7 +145,7 @@ namespace IDCam.Library
                     if (camerasWithCorrespondingIp.Key != null)
                     {
                         camerasWithCorrespondingIp.Key.SerialNumber = discoveredDevice.SerialNumber;
-                        camerasWithCorrespondingIp.Key.SerialNumberState = AxisMjpegCameraCapture.SerialNumberStates.ValueQueryReceived;
+                        camerasWithCorrespondingIp.Key.SerialNumberState = AxisMjpegCameraCapture.SerialNumberStates.QuerySuceeded;
                         camerasWithCorrespondingIp.Key.OnSerialNumberQueried();
                     }
                 }
@@ -206,7 +207,7 @@ namespace IDCam.Library
             axisDeviceManager.BeginSearch();
             if (camera != null)
             {
-                camera.SerialNumberState = AxisMjpegCameraCapture.SerialNumberStates.ValueQueryInProgress;
+                camera.SerialNumberState = AxisMjpegCameraCapture.SerialNumberStates.StartedQuery;
                 camera.OnSerialNumberQueried();
             }
         }
@@ -264,7 +265,7 @@ namespace IDCam.Library
         {
             get
             {
-                return cameraManager.Timing.TimingPort.AllAreDaldemexTimingDevice;
+                return cameraManager.Timing.TimingPort.AllAreAlgeTimingDevice;
             }
         }
 

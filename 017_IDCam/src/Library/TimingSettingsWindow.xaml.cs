@@ -24,29 +24,24 @@ namespace IDCam.Library
             // must be set before InitializeComponent builds them.
             evdaro.Communication.Timing.SupportedTimingDeviceFacade.GlobalSupportedDevices = new List<evdaro.Communication.Timing.Devices>()
             {
-                evdaro.Communication.Timing.Devices.AlgeTdc,
-                evdaro.Communication.Timing.Devices.TimeAt,
-                evdaro.Communication.Timing.Devices.AlgeComet,
-                evdaro.Communication.Timing.Devices.AlgeS4,
-                evdaro.Communication.Timing.Devices.MyLaps,
-                evdaro.Communication.Timing.Devices.Alge,
+                evdaro.Communication.Timing.Devices.Alge_Tdc_4000,
+                evdaro.Communication.Timing.Devices.Alge_Tdc_8000,
+                evdaro.Communication.Timing.Devices.Alge_Comet_Stopwatch,
+                evdaro.Communication.Timing.Devices.Alge_Comet_Memotimer,
+                evdaro.Communication.Timing.Devices.Alge_S3,
+                evdaro.Communication.Timing.Devices.Alge_S4_Channel,
+                evdaro.Communication.Timing.Devices.Alge_S4_Sequential,
+                evdaro.Communication.Timing.Devices.MyLaps_P3Protocol,
+                evdaro.Communication.Timing.Devices.MyLaps_ToolkitTcpIpExporter,
 
-                evdaro.Communication.Timing.Devices.MyLaps_Daemon,
+                evdaro.Communication.Timing.Devices.Alge_Timy_PCTimer,
+                evdaro.Communication.Timing.Devices.Alge_Timy_Speed,
+                evdaro.Communication.Timing.Devices.Alge_Timy_Backup,
+                evdaro.Communication.Timing.Devices.Alge_Timy_Stopwatch,
+                evdaro.Communication.Timing.Devices.Alge_Timy_TrackTimer,
 
-                evdaro.Communication.Timing.Devices.TimyWithPhoto,
-                evdaro.Communication.Timing.Devices.TimyWithSpeed,
-                evdaro.Communication.Timing.Devices.TimyWithMtpMiniPrint,
-                evdaro.Communication.Timing.Devices.Timy,
-                evdaro.Communication.Timing.Devices.TimyWithTouchPads,
-
-                evdaro.Communication.Timing.Devices.PmuCosto,
-                evdaro.Communication.Timing.Devices.TimingRsCosto,
-                evdaro.Communication.Timing.Devices.TimingInfoSport,
-                evdaro.Communication.Timing.Devices.Chronelec,
-                evdaro.Communication.Timing.Devices.TimingCosto,
-                evdaro.Communication.Timing.Devices.HeadForwardStartCosto,
-                evdaro.Communication.Timing.Devices.RaceResult,
-                evdaro.Communication.Timing.Devices.Simulator
+                evdaro.Communication.Timing.Devices.TagHeuer_ChronelecDecoder,
+                evdaro.Communication.Timing.Devices.RaceResult_RaceResultSystem,
             };
 
             this.cameraManager = cameraManager;
@@ -84,7 +79,7 @@ namespace IDCam.Library
             {
                 if (!cameraManager.Timing.TimingPort.AllAreAlgeTimingDevice)
                 {
-                    MessageBox.Show(Localization.Localization.GetText("OnlyAlgeDevicesAllowed"),
+                    MessageBox.Show(Localization.Localization.GetText("OnlyDaldemexDevicesAllowed"),
                             Localization.Localization.GetText("Attention"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
