@@ -26,7 +26,7 @@ namespace evdaro.PortRedirector
 
             this.Settings = XMLSettings.LoadFromFile<Settings>(Path.Combine(this.DocumentsPath, "settings.xml"));
 
-            this.Mappings = new evdaro.PortRedirector.Mapping.MappingManager(this.Settings.Ports, this.Settings.Mappings);
+            this.Mappings = new evdaro.PortRedirector.Mapping.MappingManager(this.Settings.Ports, this.Settings.Mappings, new evdaro.Wpf.SynchronizeInvokeWrapper(this.Dispatcher));
 
             base.OnStartup(e);
         }

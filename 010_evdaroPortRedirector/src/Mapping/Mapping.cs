@@ -53,17 +53,18 @@ namespace evdaro.PortRedirector.Mapping
                     this.log = new StreamWriter(this.Settings.LogFilename, true, Encoding.UTF8);
                     this.log.AutoFlush = true;
                 }
-                catch (Exception ex) { MessageBox.Show("Unable to start logging.\n" + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning); }
+                catch (Exception ex) { ShowWarning("Unable to start logging.\n" + ex.Message); }
                 try
                 {
                     this.binaryLog = new FileStream(this.Settings.LogFilename + "binary", FileMode.Append);
                 }
-                catch (Exception ex) { MessageBox.Show("Unable to start binary logging.\n" + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning); }
+                catch (Exception ex) { ShowWarning("Unable to start binary logging.\n" + ex.Message); }
                 try
                 {
                     this.extendedLog = new StreamWriter(this.Settings.LogFilename + "extended", true, Encoding.UTF8);
+                    this.extendedLog.AutoFlush = true;
                 }
-                catch (Exception ex) { MessageBox.Show("Unable to start extended logging.\n" + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning); }
+                catch (Exception ex) { ShowWarning("Unable to start extended logging.\n" + ex.Message); }
             }
             if (!String.IsNullOrEmpty(this.Settings.LogWithTimestampsFilename))
             {
@@ -72,9 +73,18 @@ namespace evdaro.PortRedirector.Mapping
                     this.logWithTimestamps = new StreamWriter(this.Settings.LogWithTimestampsFilename, true, Encoding.UTF8);
                     this.logWithTimestamps.AutoFlush = true;
                 }
-                catch (Exception ex) { MessageBox.Show("Unable to start logging with timestamp.\n" + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning); }
+                catch (Exception ex) { ShowWarning("Unable to start logging with timestamp.\n" + ex.Message); }
             }
 
+        }
+
+        /// <summary>
+        /// Kept apart so that the mapping runs where WPF is missing (tests under Mono) as long as
+        /// every log opens.
+        /// </summary>
+        private static void ShowWarning(string text)
+        {
+            MessageBox.Show(text, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
         private void client_BytesReceived(object sender, BytesReceivedEventArgs e)
@@ -143,7 +153,10 @@ namespace evdaro.PortRedirector.Mapping
             // Raw and extended logs record every receipt, including disabled mappings and Lines
             // mode.
             if (this.binaryLog != null)
+            {
                 this.binaryLog.Write(e.Bytes, 0, e.Bytes.Length);
+                this.binaryLog.Flush();
+            }
 
             if (this.extendedLog != null)
             {

@@ -1,4 +1,5 @@
 using evdaro.Communication;
+using System.ComponentModel;
 
 namespace evdaro.PortRedirector.Mapping
 {
@@ -10,11 +11,12 @@ namespace evdaro.PortRedirector.Mapping
         public Communication.Communication[] Ports { get; set; }
         public Mapping[] Mappings { get; set; }
 
-        public MappingManager(CommunicationSettings[] portSettings, MappingSettings[] mappingSettings)
+        /// <param name="synchronizationObject">Where the ports raise their events (the window's dispatcher)</param>
+        public MappingManager(CommunicationSettings[] portSettings, MappingSettings[] mappingSettings, ISynchronizeInvoke synchronizationObject)
         {
             this.Ports = new Communication.Communication[portSettings.Length];
             for (int index = 0; index < portSettings.Length; index++)
-                this.Ports[index] = new Communication.Communication(new Wpf.SynchronizeInvokeWrapper(System.Windows.Application.Current.Dispatcher), portSettings[index]);
+                this.Ports[index] = new Communication.Communication(synchronizationObject, portSettings[index]);
 
             this.Mappings = new Mapping[mappingSettings.Length];
             for (int index = 0; index < mappingSettings.Length; index++)
