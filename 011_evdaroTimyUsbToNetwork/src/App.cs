@@ -27,6 +27,7 @@ namespace evdaro.TimyUsbToNetwork
         // Output port:
         public evdaro.Communication.Communication OutputPort { get; set; }
         public evdaro.Logging.Logging RawLog { get; set; }
+        public Bridge Bridge { get; set; }
         #endregion
 
         #region Methods
@@ -53,6 +54,8 @@ namespace evdaro.TimyUsbToNetwork
                                                                         this.Settings.OutputPort);            
             // Raw device lines are written under the documents logs folder with the name RawLog.
             this.RawLog = new evdaro.Logging.Logging(this.Documents.LogsPath, "RawLog", true);
+            // Joined before the window connects the output port, so that no line from a client is missed.
+            this.Bridge = new Bridge(this.TimyUsb, this.OutputPort, this.RawLog);
         }
 
 

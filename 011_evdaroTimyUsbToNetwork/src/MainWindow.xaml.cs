@@ -43,9 +43,7 @@ namespace evdaro.TimyUsbToNetwork
                                                                      this.TimyUsbItem);
             new evdaro.Communication.Wpf.StatusBarItem(this.app.OutputPort, this.OutputPortItem);
 
-            // Callbacks:
-            this.app.OutputPort.LineReceived += this.OutputPort_LineReceived;
-            // The callback is attached before Connect so that no line from a client is missed.
+            // Lines between the Timy and the clients go through the app's Bridge, joined at start-up.
             this.app.OutputPort.Connect();
             
             // TimyUsb:
@@ -69,24 +67,11 @@ namespace evdaro.TimyUsbToNetwork
 
         #region Methods
         /// <summary>
-        /// Every line from a network client is passed unchanged to the device as a command.
-        /// </summary>
-        private void OutputPort_LineReceived(object sender, LineReceivedEventArgs e)
-        {
-            this.app.TimyUsb.SendCommand(e.Line);
-        }
-
-
-        /// <summary>
-        /// Each device line is first forwarded to clients, then shown at the top of the list, then
-        /// logged.
+        /// Each device line is shown at the top of the list (the Bridge forwards and logs it).
         /// </summary>
         private void TimyUsb_LineReceived(object sender, DataReceivedEventArgs e)
         {
-            this.app.OutputPort.SendEncapsulated(e.Data);
-
             this.LogListBox.Items.Insert(0, "Timy #" + e.Device.Id.ToString() + ": " + e.Data);
-            this.app.RawLog.LogLine(e.Data);
         }
 
         private void SettingsMenuItem_Click(object sender, RoutedEventArgs e)
