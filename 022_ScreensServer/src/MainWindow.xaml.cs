@@ -28,32 +28,35 @@ namespace ScreensServer
         {
             var app = (App.Current as App);
             this.evdaroApp = app;
+            // The output window and the client ports open here, once the main window exists.
+            app.RenderManager.Start(app.Path.ScreensServer(), this);
 
             // When the dongle is locked the window title is replaced before the status-bar title
             // is set, so both show the same text.
-            if (app.screensServer.DongleLocked)
+            if (!app.ElneLiaManager.HasDongle(2))
             {
                 this.Title = "title";
                 this.TitleItem.Content = this.Title;
             }
-            app.appPresentationManager.WindowManager.SetOwner(this);
+            app.RenderManager.RenderWindow.Owner = this;
 
-            app.screensServer.ClientsListener.SetStatusBarItem(this.ClientsPortItem);
-            app.screensServer.TextClientsListener.SetStatusBarItem(this.TextClientsPortItem);
+            new evdaro.Communication.Wpf.StatusBarItem(app.RenderManager.ClientsCommunication, this.ClientsPortItem);
+            new evdaro.Communication.Wpf.StatusBarItem(app.RenderManager.TextClientsCommunication, this.TextClientsPortItem);
 
-            app.Logging.Logged += Logging_Logged;
+            app.Log.LogOccured += Logging_Logged;
 
-            var title = app.evdaroApp.GetTitle(new string[] { "Screens Server", string.Format("{0} x {1}", app.appPresentationManager.Settings.Width, app.appPresentationManager.Settings.Height) });
-            app.screensServer.UpdateTitle(title, this);
+            var title = string.Join(" - ", new string[] { "Screens Server", string.Format("{0} x {1}", app.RenderManager.Settings.RenderScreenWidth, app.RenderManager.Settings.RenderScreenHeight) });
+            this.Title = title;
+            this.TitleItem.Content = title;
 
-            app.screensServer.ReloadDefaultLayoutPerformed += screensServer_ReloadDefaultLayoutPerformed;
+            app.RenderManager.BrightnessChanged += screensServer_ReloadDefaultLayoutPerformed;
 
             try
             {
                 // The slider's ValueChanged handler is attached in XAML, so this assignment also
                 // writes Brightness to the server. That happens only if the value differs from the
                 // slider's initial 0.
-                this.BrightnessSlider.Value = app.screensServer.PresentationSettings.DefaultLayoutBrightness;
+                this.BrightnessSlider.Value = app.RenderManager.Settings.Brightness;
             }
             catch (Exception) {
                 // Any failure reading the default brightness falls back to full brightness, which
@@ -65,13 +68,13 @@ namespace ScreensServer
 
             System.Threading.Tasks.Task.Run(new Action(CheckLicensePeriodically));
 
-            if (app.screensServer.DongleLocked)
+            if (!app.ElneLiaManager.HasDongle(2))
             {
                 try
                 {
                     // The update check runs only while the dongle is locked, and any failure is
                     // ignored. Otherwise the manual menu item is hidden.
-                    new SoftwareUpdate.Updater(SoftwareUpdate.UpdateSettings.Load("dongle_not_detected.txt")).CheckForUpdates(true);
+                    new SoftwareUpdate.SoftwareUpdateService(SoftwareUpdate.SoftwareUpdateServiceSettings.ForEvdaroAppService("ScreensServer")).AutomaticallyCheckForUpdates(true);
                 }
                 catch (Exception) { }
             }
@@ -99,7 +102,7 @@ namespace ScreensServer
             try
             {
                 // The display check is only a fallback when HasDongle(2) reports no dongle.
-                isDongleFound = this.evdaroApp.DongleManager.HasDongle(2);
+                isDongleFound = this.evdaroApp.ElneLiaManager.HasDongle(2);
                 if (!isDongleFound)
                 {
                     isDongleFound = this.IsLicensedDevice();
@@ -107,10 +110,10 @@ namespace ScreensServer
             }
             catch (Exception ex)
             {
-                (App.Current as App).Logging.LogError("version_checker_could_not_perform_version_check", ex, null);
+                (App.Current as App).Log.Log(Localization.Localization.GetText("version_checker_could_not_perform_version_check"), ex);
                 // If the check throws, the licence is revoked at once. isDongleFound stays false,
                 // so the dispatched block below also sets it to false.
-                this.evdaroApp.screensServer.RenderWindow.SetLicensed(false);
+                this.evdaroApp.RenderManager.RenderWindow.SetDemoMode(false);
             }
             // This method runs on the background loop. Logging and the render window are touched
             // only inside this dispatcher call, because Logging_Logged writes to LogListBox on the
@@ -125,17 +128,17 @@ namespace ScreensServer
                     // dongle log Warnings with different texts.
                     if (!this.dongleFound.HasValue || this.dongleFound.Value != isDongleFound)
                     {
-                        (App.Current as App).Logging.Log(isDongleFound ? evdaro.Logging.LogTypes.Info : evdaro.Logging.LogTypes.Warning, isDongleFound ? Localization.Localization.GetText("version_checker_running_newest_version") : this.dongleFound.HasValue ? Localization.Localization.GetText("version_checker_newer_version_available") : Localization.Localization.GetText("version_checker_newer_version_not_available"), null);
+                        (App.Current as App).Log.Log(isDongleFound ? evdaro.Logging.LogTypes.Info : evdaro.Logging.LogTypes.Warning, isDongleFound ? Localization.Localization.GetText("version_checker_running_newest_version") : this.dongleFound.HasValue ? Localization.Localization.GetText("version_checker_newer_version_available") : Localization.Localization.GetText("version_checker_newer_version_not_available"), null);
                     }
                     // This is stored after the comparison so that the next pass compares against
                     // this result.
                     this.dongleFound = isDongleFound;
-                    this.evdaroApp.screensServer.RenderWindow.SetLicensed(isDongleFound);
+                    this.evdaroApp.RenderManager.RenderWindow.SetDemoMode(isDongleFound);
                 }
                 catch (Exception ex)
                 {
-                    (App.Current as App).Logging.LogError("version_checker_could_not_perform_version_check", ex, null);
-                    this.evdaroApp.screensServer.RenderWindow.SetLicensed(false);
+                    (App.Current as App).Log.Log(Localization.Localization.GetText("version_checker_could_not_perform_version_check"), ex);
+                    this.evdaroApp.RenderManager.RenderWindow.SetDemoMode(false);
                 }
             }));
         }
@@ -156,7 +159,7 @@ namespace ScreensServer
 
         private void LoadDimensionsForCurrentScreen()
         {
-            this.SettingsTabItem.DataContext = evdaroApp.appPresentationManager;
+            this.SettingsTabItem.DataContext = evdaroApp.RenderManager;
             foreach (var textBox in this.DimensionsStackPanel.Children)
             {
                 if (textBox is TextBox)
@@ -187,16 +190,12 @@ namespace ScreensServer
 
         private void UpdatePreview()
         {
-            this.evdaroApp.screensServer.RenderWindow.Left = evdaroApp.appPresentationManager.Settings.Left;
-            this.evdaroApp.screensServer.RenderWindow.Top = evdaroApp.appPresentationManager.Settings.Top;
-
-            this.evdaroApp.screensServer.RenderWindow.Width = evdaroApp.appPresentationManager.Settings.Width;
-            this.evdaroApp.screensServer.RenderWindow.Height = evdaroApp.appPresentationManager.Settings.Height;
+            this.evdaroApp.RenderManager.RenderWindow.SetPositionAndSize();
 
             // Raw dimensions are applied first and then scaled only when proportions are kept.
-            if(evdaroApp.appPresentationManager.Settings.KeepProportions)
+            if(evdaroApp.RenderManager.Settings.ScaleLayouts)
             {
-                this.evdaroApp.screensServer.ScaleWindowDimensions(this.evdaroApp.ScreenDimensions);
+                this.evdaroApp.RenderManager.RepositionWindow(this);
             }
         }
 
@@ -210,7 +209,7 @@ namespace ScreensServer
             // ValueChanged is detached while the slider is synced from the server, so the value is
             // not written straight back as a new brightness.
             this.BrightnessSlider.ValueChanged -= BrightnessSlider_ValueChanged;
-            this.BrightnessSlider.Value = this.evdaroApp.screensServer.Brightness;
+            this.BrightnessSlider.Value = this.evdaroApp.RenderManager.Brightness;
             this.BrightnessSlider.ValueChanged += BrightnessSlider_ValueChanged;
         }
 
@@ -220,29 +219,29 @@ namespace ScreensServer
             // box. The filter applies when an entry arrives, so toggling a box neither hides old
             // entries nor restores skipped ones. Entries that are filtered out are also not sent
             // to clients.
-            if ((new evdaro.Logging.LogTypes[] { evdaro.Logging.LogTypes.Info, evdaro.Logging.LogTypes.Success }.Contains(e.LogType) && InfoCheckBox.IsChecked == true) || (e.LogType == evdaro.Logging.LogTypes.Warning && WarningsCheckBox.IsChecked == true) || (new evdaro.Logging.LogTypes[] { evdaro.Logging.LogTypes.Error, evdaro.Logging.LogTypes.Fatal_Error }.Contains(e.LogType) && ErrorsCheckBox.IsChecked == true))
+            if ((new evdaro.Logging.LogTypes[] { evdaro.Logging.LogTypes.Info, evdaro.Logging.LogTypes.Information, evdaro.Logging.LogTypes.Success }.Contains(e.Type) && InfoCheckBox.IsChecked == true) || (e.Type == evdaro.Logging.LogTypes.Warning && WarningsCheckBox.IsChecked == true) || (new evdaro.Logging.LogTypes[] { evdaro.Logging.LogTypes.Error, evdaro.Logging.LogTypes.Exception, evdaro.Logging.LogTypes.Fatal_Error }.Contains(e.Type) && ErrorsCheckBox.IsChecked == true))
             {
                 // The newest entry goes on top.
                 LogListBox.Items.Insert(0, e);
 
                 ServerLogPacket packet = new ServerLogPacket();
 
-                packet.UpdateTime(e.LogTime);
-                packet.UpdateLogType(e.LogType);
-                packet.UpdateMessage(e.LogMessage);
+                packet.Timestamp = e.Timestamp;
+                packet.LogType = e.Type;
+                packet.Message = e.Text;
 
-                this.evdaroApp.screensServer.ClientsListener.AddServerLogPacketUpdate(packet);
+                this.evdaroApp.RenderManager.ClientsCommunication.Send(packet);
             }
         }
 
         private void ReloadSettingsMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            this.evdaroApp.appPresentationManager.LoadSettings();
+            this.evdaroApp.ReloadSettings();
         }
 
         private void ShowCurrentRenderLayoutFilenameButton_Click(object sender, RoutedEventArgs e)
         {
-            var renderLayout = this.evdaroApp.screensServer.CurrentRenderLayout;
+            var renderLayout = this.evdaroApp.RenderManager.CurrentLayout;
 
             if (renderLayout != null)
             {
@@ -259,14 +258,14 @@ namespace ScreensServer
             // This handler is detached while Brightness is written. If that write raises
             // ReloadDefaultLayoutPerformed, the slider is not reset from inside its own
             // ValueChanged.
-            this.evdaroApp.screensServer.ReloadDefaultLayoutPerformed -= screensServer_ReloadDefaultLayoutPerformed;
-            this.evdaroApp.screensServer.Brightness = (int)e.NewValue;
-            this.evdaroApp.screensServer.ReloadDefaultLayoutPerformed += screensServer_ReloadDefaultLayoutPerformed;
+            this.evdaroApp.RenderManager.BrightnessChanged -= screensServer_ReloadDefaultLayoutPerformed;
+            this.evdaroApp.RenderManager.ChangeBrightness((int)e.NewValue);
+            this.evdaroApp.RenderManager.BrightnessChanged += screensServer_ReloadDefaultLayoutPerformed;
         }
 
         private void ShutDownMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            if (evdaroApp.screensServer.DongleLocked)
+            if (!evdaroApp.ElneLiaManager.HasDongle(2))
             {
                 // When the dongle is locked, the machine shuts down immediately with no delay.
                 // Otherwise shutdown is started without arguments.
@@ -284,7 +283,7 @@ namespace ScreensServer
 
         public void DownloadNewestDongleFromInternet()
         {
-            (App.Current as App).Logging.Log(evdaro.Logging.LogTypes.Info, Localization.Localization.GetText("trying_to_download_dongle_from_internet"));
+            (App.Current as App).Log.Log(evdaro.Logging.LogTypes.Info, Localization.Localization.GetText("trying_to_download_dongle_from_internet"));
             try
             {
                 // The task is not awaited. This catch covers only starting it; download errors are
@@ -293,7 +292,7 @@ namespace ScreensServer
             }
             catch (Exception ex)
             {
-                (App.Current as App).Logging.Log(evdaro.Logging.LogTypes.Fatal_Error, Localization.Localization.GetText("could_not_download_dongle_from_internet"), ex);
+                (App.Current as App).Log.Log(Localization.Localization.GetText("could_not_download_dongle_from_internet"), ex);
             }
         }
 
@@ -302,29 +301,29 @@ namespace ScreensServer
             try
             {
                 var uri = new Uri("https://downloads.example/dongle/dongle.dat");
-                string filename = System.IO.Path.Combine(this.evdaroApp.evdaroApp.DataDirectory, "dongle.dat");
+                string filename = System.IO.Path.Combine(this.evdaroApp.Path.ScreensServer(), "dongle.dat");
                 // DownloadFile blocks the task thread and replaces any existing dongle.dat in the
                 // data directory.
                 new System.Net.WebClient().DownloadFile(uri, filename);
 
-                this.evdaroApp.Logging.Log(evdaro.Logging.LogTypes.Success, Localization.Localization.GetText("dongle_downloaded_from_internet"), null);
+                this.evdaroApp.Log.Log(evdaro.Logging.LogTypes.Success, Localization.Localization.GetText("dongle_downloaded_from_internet"), null);
             }
             catch (Exception ex)
             {
-                this.evdaroApp.Logging.Log(evdaro.Logging.LogTypes.Fatal_Error, Localization.Localization.GetText("could_not_download_dongle_from_internet"), ex);
+                this.evdaroApp.Log.Log(Localization.Localization.GetText("could_not_download_dongle_from_internet"), ex);
             }
         }
 
         private void OpenWorkingDirectoryButton_Click(object sender, RoutedEventArgs e)
         {
             var openFolderDialog = new System.Windows.Forms.FolderBrowserDialog();
-            openFolderDialog.SelectedPath = this.evdaroApp.appPresentationManager.Settings.WorkingDirectory;
+            openFolderDialog.SelectedPath = this.evdaroApp.RenderManager.Settings.WorkingDirectory;
             if (openFolderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                this.evdaroApp.appPresentationManager.Settings.WorkingDirectory = openFolderDialog.SelectedPath;
+                this.evdaroApp.RenderManager.Settings.WorkingDirectory = openFolderDialog.SelectedPath;
                 // The working-directory box is bound one way, so it shows the new path only after
                 // a change notification.
-                this.evdaroApp.appPresentationManager.OnPropertyChanged("");
+                this.evdaroApp.RenderManager.Settings.OnPropertyChanged("");
             }
         }
 
@@ -334,7 +333,7 @@ namespace ScreensServer
             {
                 // Starting a folder path opens it in the shell. Failures such as a missing folder
                 // are ignored.
-                Process.Start(this.evdaroApp.appPresentationManager.Settings.WorkingDirectory);
+                Process.Start(this.evdaroApp.RenderManager.Settings.WorkingDirectory);
             }
             catch (Exception) { }
         }
@@ -343,8 +342,8 @@ namespace ScreensServer
         {
             var saveDialog = new Microsoft.Win32.SaveFileDialog();
 
-            saveDialog.Filter = "your default render layout";
-            saveDialog.InitialDirectory = this.evdaroApp.screensServer.PresentationSettings.WorkingDirectory;
+            saveDialog.Filter = "Layout (*.xaml)|*.xaml";
+            saveDialog.InitialDirectory = this.evdaroApp.RenderManager.Settings.WorkingDirectory;
 
             if (saveDialog.ShowDialog() == true)
             {
@@ -356,8 +355,8 @@ namespace ScreensServer
         {
             var openDialog = new Microsoft.Win32.OpenFileDialog();
 
-            openDialog.Filter = "your default render layout";
-            openDialog.InitialDirectory = this.evdaroApp.screensServer.PresentationSettings.WorkingDirectory;
+            openDialog.Filter = "Layout (*.xaml)|*.xaml";
+            openDialog.InitialDirectory = this.evdaroApp.RenderManager.Settings.WorkingDirectory;
 
             if (openDialog.ShowDialog() == true)
             {
@@ -370,7 +369,9 @@ namespace ScreensServer
             // Surrounding quotes from a pasted path are removed, for example "\"C:\\a.xaml\""
             // becomes C:\a.xaml. A null name passes through unchanged.
             if (filename != null) { filename = filename.Trim('\"'); }
-            PresentationManager.ShowLayout(new RenderLayout(filename, this.evdaroApp.screensServer.PresentationSettings.Width, this.evdaroApp.screensServer.PresentationSettings.Height).Load(null));
+            this.evdaroApp.RenderManager.UnloadLayout("Default");
+            this.evdaroApp.RenderManager.LoadLayout(filename, "Default", false);
+            this.evdaroApp.RenderManager.ShowLayout("Default");
         }
 
         private void DisplayComboBox_SelectionChanged(object sender, RoutedEventArgs e)
@@ -382,10 +383,10 @@ namespace ScreensServer
             if (screen == null) { return; }
 
             // Only the size is copied; Left and Top keep their values.
-            this.evdaroApp.appPresentationManager.Settings.Width = screen.Bounds.Width;
-            this.evdaroApp.appPresentationManager.Settings.Height = screen.Bounds.Height;
+            this.evdaroApp.RenderManager.Settings.RenderScreenWidth = screen.Bounds.Width;
+            this.evdaroApp.RenderManager.Settings.RenderScreenHeight = screen.Bounds.Height;
 
-            this.evdaroApp.appPresentationManager.OnPropertyChanged("");
+            this.evdaroApp.RenderManager.Settings.OnPropertyChanged("");
         }
 
         private void SelectScreenButton_Click(object sender, RoutedEventArgs e)
@@ -407,10 +408,10 @@ namespace ScreensServer
 
         private void CheckDongleMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var dongles = this.evdaroApp.DongleManager.GetUsbDongleNetworks();
+            var dongles = this.evdaroApp.ElneLiaManager.GetUsbDongleNetworks();
 
             // This is the same HasDongle(2) check that the licence loop uses.
-            var success = this.evdaroApp.DongleManager.HasDongle(2);
+            var success = this.evdaroApp.ElneLiaManager.HasDongle(2);
 
             var message = "";
 
@@ -439,7 +440,7 @@ namespace ScreensServer
         private void CheckForUpdatesMenuItem_Click(object sender, RoutedEventArgs e)
         {
             // The restart hint appears only when the updater dialog returns true.
-            if (new SoftwareUpdate.Updater(SoftwareUpdate.UpdateSettings.Load("dongle_not_detected.txt")).ShowDialog() == true)
+            if (new SoftwareUpdate.SoftwareUpdateService(SoftwareUpdate.SoftwareUpdateServiceSettings.ForEvdaroAppService("ScreensServer")).CheckForUpdatesAndShowDialog() == true)
             {
                 this.ShowRestartPanel();
             }

@@ -9,12 +9,12 @@ namespace ScreensServer.Localization
         {
             // The key is looked up in this assembly's Resources, and arr is used as format
             // arguments.
-            return evdaro.Localization.LocalizationUtility.GetText(Resources.ResourceManager, str, arr);
+            return evdaro.Localization.WpfLocalization.GetText(Strings.ResourceManager, str, arr);
         }
 
         public override System.Resources.ResourceManager GetResourceManager()
         {
-            return Resources.ResourceManager;
+            return Strings.ResourceManager;
         }
 
         internal static System.Collections.IEnumerable SplitLines(string text)

@@ -13,7 +13,7 @@ namespace ScreensServer.Localization
         {
             // The text is taken from this assembly's Resources at the moment the XAML value is
             // provided.
-            return evdaro.Localization.LocalizationUtility.GetText(Resources.ResourceManager, this.LocalizationKey);
+            return evdaro.Localization.WpfLocalization.GetText(Strings.ResourceManager, this.LocalizationKey);
         }
     }
 }

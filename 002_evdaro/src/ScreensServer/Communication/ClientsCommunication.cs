@@ -13,11 +13,11 @@ namespace ScreensServer.Communication
 {
     public class ClientsCommunication : evdaro.Communication.Communication
     {
-        private readonly RenderManager _renderManager;
+        private readonly IRenderManager _renderManager;
         private bool receivingBatch;
         private readonly List<object> batchObjects = new List<object>();
 
-        public ClientsCommunication(RenderManager renderManager, System.Windows.Threading.Dispatcher dispatcher, CommunicationSettings settings)
+        public ClientsCommunication(IRenderManager renderManager, System.Windows.Threading.Dispatcher dispatcher, CommunicationSettings settings)
             : base(null, settings)
         {
             if (settings.SerializationMode == StreamSerializationModes.None)
@@ -33,7 +33,7 @@ namespace ScreensServer.Communication
         protected override void OnClientConnectionStateChanged(object sender, ClientConnectionStateChangedEventArgs e)
         {
             base.OnClientConnectionStateChanged(sender, e);
-            if(e.ConnectionState == ConnectionStates.Connected)
+            if(e.ConnectionState == enumConnectionState.Connected)
                 _renderManager.Log.Log(evdaro.Logging.LogTypes.Information, $"{Strings.ClientConnected} {e.Client.RemoteEndpoint}");
             else
                 _renderManager.Log.Log(evdaro.Logging.LogTypes.Information, $"{Strings.ClientDisconnected} {e.Client.RemoteEndpoint}");
@@ -93,7 +93,7 @@ namespace ScreensServer.Communication
                     return;
                 }
 
-                System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                _renderManager.Dispatcher.Invoke(new Action(() =>
                 {
                     if (objectReceived is LoadAndShowLayoutPacket)
                     {
@@ -160,11 +160,11 @@ namespace ScreensServer.Communication
                         RequestRenderLayoutsOnDisk(client, objectReceived as RequestRenderLayoutsOnDiskPacket);
                         return;
                     }
-                });
+                }));
             }
             catch (Exception e)
             {
-                OnLog(new LogEventArgs { Exception = e, Type = LogTypes.Exception, Text = $"Exception:" });
+                _renderManager.Log.Log("Exception:", e);
             }
         }
 
@@ -190,8 +190,7 @@ namespace ScreensServer.Communication
 
         private void LoadLayout(LoadLayoutPacket packet, bool andShow)
         {
-            var sequence = _renderManager.SequenceDispatcher;
-            sequence.Stop();
+            _renderManager.StopSequence();
             _renderManager.LoadLayout(packet.Filename, packet.LayoutName);
             if (andShow)
             {
@@ -203,10 +202,7 @@ namespace ScreensServer.Communication
         {
             if (!string.IsNullOrEmpty(packet.LayoutName))
             {
-                var layout = _renderManager.GetLayout(packet.LayoutName);
-                if(layout != null)
-                layout.UnloadLayout();
-                else
+                if (!_renderManager.UnloadLayout(packet.LayoutName))
                     _renderManager.Log.Log(LogTypes.Warning, "возможно отсутсвует " + packet.LayoutName + " в layouts");
                 return;
             }
@@ -222,7 +218,7 @@ namespace ScreensServer.Communication
 
         private void SetDataProperty(SetDataContextPropertyPacket packet)
         {
-            _renderManager.SetDataContextProperty(packet);
+            _renderManager.OnSetDataContextProperty(packet);
         }
 
         private void RequestRenderLayoutsOnDisk(TcpServerClient client, RequestRenderLayoutsOnDiskPacket packet)
@@ -234,7 +230,7 @@ namespace ScreensServer.Communication
 
         private void Sequece(SequencePacket sequencePacket)
         {
-            _renderManager.SequenceDispatcher.RunSequence(sequencePacket.SequenceName, sequencePacket.Layouts.ToList());
+            _renderManager.RunSequence(sequencePacket.SequenceName, sequencePacket.Layouts.ToList());
         }
     }
 }

@@ -10,9 +10,9 @@ namespace ScreensServer.Communication
 {
 	public class TextClientsCommunication: evdaro.Communication.Communication
 	{
-		RenderManager renderManager;
+		IRenderManager renderManager;
 
-		public TextClientsCommunication(RenderManager renderManager, Dispatcher dispatcher, CommunicationSettings settings) : base(null, settings)
+		public TextClientsCommunication(IRenderManager renderManager, Dispatcher dispatcher, CommunicationSettings settings) : base(null, settings)
 		{
 			if (settings.SerializationMode != StreamSerializationModes.None)
 				settings.SerializationMode = StreamSerializationModes.None;
@@ -22,7 +22,7 @@ namespace ScreensServer.Communication
 		protected override void OnClientConnectionStateChanged(object sender, ClientConnectionStateChangedEventArgs e)
 		{
 			base.OnClientConnectionStateChanged(sender, e);
-			if (e.ConnectionState == ConnectionState.Connected)
+			if (e.ConnectionState == enumConnectionState.Connected)
 				renderManager.Log.Log(LogTypes.Information, $"New client connected: {e.Client.RemoteEndpoint}");
 			else
 				renderManager.Log.Log(LogTypes.Information, $"Client disconnected: {e.Client.RemoteEndpoint}");
@@ -75,7 +75,7 @@ namespace ScreensServer.Communication
 
 		void UnloadAll(string[] texts)
 		{
-			renderManager.UnloadAllLayouts(null);
+			renderManager.UnloadAllLayouts();
 		}
 
 		void Unload(string[] texts)
@@ -85,14 +85,11 @@ namespace ScreensServer.Communication
 				var layoutName = texts[1];
 				if (!string.IsNullOrEmpty(layoutName))
 				{
-					var layout = renderManager.FindLayout(layoutName);
-					if (layout != null)
-						layout.UnloadLayout();
-					else
+					if (!renderManager.UnloadLayout(layoutName))
 						renderManager.Log.Log(LogTypes.Warning, "Tried to unload unknown layout: " + layoutName + "&Â1");
 				}
 				else
-					renderManager.UnloadAllLayouts(null);
+					renderManager.UnloadAllLayouts();
 			}
 			else
 				renderManager.Log.Log(LogTypes.Warning, "Invalid Unload data received: " + texts[0]);
@@ -107,7 +104,7 @@ namespace ScreensServer.Communication
 				var propertyName = texts[3];
 				var values = new string[texts.Length - 4];
 				Array.Copy(texts, 4, values, 0, values.Length);
-				renderManager.SetProperty(layout, elementName, propertyName, values);
+				renderManager.OnSetProperty(layout, elementName, propertyName, string.Join("Î", values));
 			}
 			else
 				renderManager.Log.Log(LogTypes.Warning, "Invalid SetProperty data received: " + texts[0]);
@@ -121,7 +118,7 @@ namespace ScreensServer.Communication
 				var elementName = texts[2];
 				var methodName = texts[3];
 				var valuesJson = texts[4];
-				renderManager.CallMethod(layout, elementName, methodName, valuesJson);
+				renderManager.OnCallMethod(layout, elementName, methodName, Newtonsoft.Json.JsonConvert.DeserializeObject<string[]>(valuesJson) ?? new string[0]);
 			}
 			else
 				renderManager.Log.Log(LogTypes.Warning, "Invalid CallMethod data received: " + texts[0]);
@@ -144,8 +141,8 @@ namespace ScreensServer.Communication
 			{
 				var filename = texts[1];
 				var layoutName = texts[2];
-				renderManager.SequenceDispatcher.Clear();
-				renderManager.LoadLayout(filename, layoutName, false);
+				renderManager.StopSequence();
+				renderManager.LoadLayout(filename, layoutName);
 				if (isDesign)
 					renderManager.ShowLayout(layoutName, true);
 			}

@@ -25,6 +25,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Transitionals.Controls;
+using Strings = ScreensInternals.Localization.Strings;
 
 namespace ScreensServer.Presentation
 {
@@ -224,7 +225,7 @@ namespace ScreensServer.Presentation
                 }
 
                 if (line2 != null)
-                    xamlString += line2 + Environment.NewLine;
+                    xamlString += line2 + System.Environment.NewLine;
             }
 
             return (FrameworkElement)XamlReader.Parse(xamlString);
@@ -354,6 +355,7 @@ namespace ScreensServer.Presentation
 
             _manager.CurrentLayout = this;
             _scheduleTime = DateTime.Now;
+            CountFinished = 0;
 
             // Apply the storyboard.
             if (StoryboardIn != null)
@@ -556,7 +558,10 @@ namespace ScreensServer.Presentation
                 return;
             }
 
-            MethodInfo method = element.GetType().GetMethod(packet.MethodName);
+            // Several public methods may share the name (SetValue of every element): the one that
+            // takes as many values as the packet carries is called.
+            int valueCount = ((object[])packet.Values)?.Length ?? 0;
+            MethodInfo method = element.GetType().GetMethods().Where(m => m.Name == packet.MethodName).OrderBy(m => m.GetParameters().Length == valueCount ? 0 : 1).FirstOrDefault();
             if (method == null)
             {
                 this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodMethodDoesNotExist.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", (object[])packet.Values ?? new object[] { })));

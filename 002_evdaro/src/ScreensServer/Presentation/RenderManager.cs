@@ -23,7 +23,7 @@ using Screens.Exchange;
 
 namespace ScreensServer.Presentation
 {
-    public class RenderManager
+    public class RenderManager : IRenderManager
     {
         private RenderManagerSettings settings;
         private Logging log;
@@ -47,6 +47,7 @@ namespace ScreensServer.Presentation
         public TextClientsCommunication TextClientsCommunication { get => textClientsCommunication; set => textClientsCommunication = value; }
         public bool IsAlgeVersion { get => isAlgeVersion; set => isAlgeVersion = value; }
         public static bool IsDesignMode { get; set; } = true;
+        public Dispatcher Dispatcher => dispatcher;
 
         private List<string> loadedStyles = new List<string>();
 
@@ -98,7 +99,7 @@ namespace ScreensServer.Presentation
             {
                 affected = true;
                 Log.Log(Strings.LayoutAffected.Format(e.Name), false);
-                layout.ForceReload();
+                layout.QueueLayoutUpdate();
             }
 
             // Clients are told only once per event, however many layouts were reloaded.
@@ -264,6 +265,12 @@ namespace ScreensServer.Presentation
             Started = true;
         }
 
+        /// <summary>
+        /// Frame sizes that override the output grid's size; no code of this source sets them.
+        /// </summary>
+        internal PreviewPacket PreviewPacket { get; set; }
+        internal PreviewPacket CutPacket { get; set; }
+
         internal evdaro.Ndi.NdiOutput NdiOutput { get; set; }
         internal evdaro.BlackmagicDesign.DecklinkOutput DecklinkOutput { get; set; }
 
@@ -412,6 +419,33 @@ namespace ScreensServer.Presentation
             }
         }
 
+        void IRenderManager.LoadLayout(string xamlFilename, string uniqueName)
+        {
+            LoadLayout(xamlFilename, uniqueName, false);
+        }
+
+        public bool UnloadLayout(string uniqueName)
+        {
+            RenderLayout layout = GetLayout(uniqueName.ToAsciiString("_"));
+            layout?.UnloadLayout();
+            return layout != null;
+        }
+
+        void IRenderManager.UnloadAllLayouts()
+        {
+            UnloadAllLayouts();
+        }
+
+        public void RunSequence(string sequenceName, List<SequenceLayout> layouts)
+        {
+            SequenceDispatcher.RunSequence(sequenceName, layouts);
+        }
+
+        public void StopSequence()
+        {
+            SequenceDispatcher.Stop();
+        }
+
         #region layout
 
         /// <summary>
@@ -501,7 +535,9 @@ namespace ScreensServer.Presentation
             try
             {
                 System.Drawing.Bitmap bmp = Screenshot.GetScreenshot(new System.Drawing.Rectangle(settings.RenderScreensLeft, settings.RenderScreensTop, settings.RenderScreenWidth, settings.RenderScreenHeight));
-                result.Screenshot = bmp.ToBytes();
+                result.Screenshot = bmp;
+                result.FrameWidth = bmp.Width;
+                result.FrameHeight = bmp.Height;
             }
             catch (Exception)
             {
@@ -553,7 +589,7 @@ namespace ScreensServer.Presentation
             };
             try
             {
-                FrameworkElement root = RenderLayout.LoadRootFromXaml(filename);
+                FrameworkElement root = RenderLayout.parseXamlFile(filename);
                 LoadElementsRecursively(panel, root);
             }
             catch (Exception) { }
@@ -604,7 +640,7 @@ namespace ScreensServer.Presentation
         /// With no layout name the packet goes to every loaded layout, including background and
         /// transition layouts.
         /// </summary>
-        internal void OnSetDataContextProperty(SetDataContextPropertyPacket packet)
+        public void OnSetDataContextProperty(SetDataContextPropertyPacket packet)
         {
             if (!string.IsNullOrEmpty(packet.LayoutName))
             {
@@ -612,18 +648,18 @@ namespace ScreensServer.Presentation
                 RenderLayout panel = GetLayout(panelName);
 
                 if (panel != null)
-                    panel.OnSetDataContextProperty(packet);
+                    panel.OnSetDataContextPropertySocketPacketReceived(packet);
                 else
                     Log.Log(LogTypes.Warning, Strings.UnableToSetDataContextProperty.Format(packet.LayoutName, packet.Dictionary));
             }
             else
             {
                 foreach (RenderLayout panel in Layouts)
-                    (panel as RenderLayout)?.OnSetDataContextProperty(packet);
+                    (panel as RenderLayout)?.OnSetDataContextPropertySocketPacketReceived(packet);
             }
         }
 
-        internal void OnSetProperty(string layoutName, string elementName, string propertyName, object value)
+        public void OnSetProperty(string layoutName, string elementName, string propertyName, object value)
         {
             SetProperty(new SetPropertyPacket() { LayoutName = layoutName, ElementName = elementName, PropertyName = propertyName, Value = value });
         }
@@ -649,7 +685,7 @@ namespace ScreensServer.Presentation
             }
         }
 
-        internal void OnCallMethod(string layoutName, string elementName, string methodName, string[] values)
+        public void OnCallMethod(string layoutName, string elementName, string methodName, string[] values)
         {
             CallMethodPacket packet = new CallMethodPacket()
             {

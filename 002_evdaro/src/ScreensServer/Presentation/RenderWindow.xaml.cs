@@ -72,9 +72,9 @@ namespace ScreensServer.Presentation
         {
             Cursor = _renderManager.Settings.HideMouseCursor ? Cursors.None : Cursors.Arrow;
             _renderManager.Settings.RenderScreensLeft = (int) Left;
-            _renderManager.Settings.OnPropertyChanged(nameof(ScreensServerSettings.RenderScreensLeft));
+            _renderManager.Settings.OnPropertyChanged(nameof(RenderManagerSettings.RenderScreensLeft));
             _renderManager.Settings.RenderScreensTop = (int) Top;
-            _renderManager.Settings.OnPropertyChanged(nameof(ScreensServerSettings.RenderScreensTop));
+            _renderManager.Settings.OnPropertyChanged(nameof(RenderManagerSettings.RenderScreensTop));
         }
 
         public void SetPositionAndSize()

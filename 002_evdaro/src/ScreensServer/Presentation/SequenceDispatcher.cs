@@ -53,7 +53,7 @@ namespace ScreensServer.Presentation
                     {
                         LoadSequenceLayout(CurrentLayouts[0]);
                     }
-                    else if (CurrentSequenceLayout.SecondsElapsed != null && DateTime.Now.Subtract(_renderManager.CurrentLayout.CurrentLayoutChanged).TotalSeconds > CurrentSequenceLayout.SecondsElapsed)
+                    else if (CurrentSequenceLayout.SecondsElapsed != null && DateTime.Now.Subtract(_renderManager.CurrentLayout._scheduleTime).TotalSeconds > CurrentSequenceLayout.SecondsElapsed)
                     {
                         LoadSequenceLayout(CurrentLayouts.Next(CurrentSequenceLayout, true, true));
                     }
@@ -72,7 +72,7 @@ namespace ScreensServer.Presentation
             CurrentSequenceLayout = layoutPacket;
             _renderManager.Dispatcher.Invoke((() =>
             {
-                var layout = _renderManager.LoadLayout(layoutPacket.Filename, layoutPacket.LayoutName);
+                var layout = _renderManager.LoadLayout(layoutPacket.Filename, layoutPacket.LayoutName, false);
                 foreach (var property in layoutPacket.Properties)
                     layout.SetProperty(property);
                 layout.ShowLayout();

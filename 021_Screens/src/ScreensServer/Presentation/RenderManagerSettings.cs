@@ -11,7 +11,7 @@ namespace ScreensServer.Presentation
 {
   [Serializable]
   [TypeConverter(typeof (ExpandableConverter<RenderManagerSettings>))]
-  public class RenderManagerSettings
+  public class RenderManagerSettings : INotifyPropertyChanged
   {
     #region Construction
 
@@ -61,6 +61,45 @@ namespace ScreensServer.Presentation
 
     public bool DisableHighDpiScaling { get; set; } = true;
 
+    public bool HideMouseCursor { get; set; }
+
+    /// <summary>
+    /// Shown before the output window's title.
+    /// </summary>
+    public string Description { get; set; } = "";
+
+    public string FfmpegPath { get; set; }
+
+    public bool IsNdi { get; set; }
+
+    public string NdiName { get; set; } = "Screens";
+
+    public int NdiFramerate { get; set; } = 25;
+
+    /// <summary>
+    /// Empty: the output window's size.
+    /// </summary>
+    public int? NdiWidth { get; set; }
+
+    public int? NdiHeight { get; set; }
+
+    public bool IsDecklink { get; set; }
+
+    public int? DecklinkCardIndex { get; set; }
+
+    public string DecklinkFormat { get; set; } = "HD1080i50";
+
     #endregion
+
+    [field: NonSerialized]
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>
+    /// Tells the bindings that a value changed; an empty name means all.
+    /// </summary>
+    public void OnPropertyChanged(string propertyName)
+    {
+      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
   }
 }

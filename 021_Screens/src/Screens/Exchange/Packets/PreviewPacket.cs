@@ -13,5 +13,11 @@ namespace Screens.Exchange.Packets
         /// System.Drawing.Bitmap is serializable, so the screenshot travels inside the packet.
         /// </summary>
         public Bitmap Screenshot;
+
+        /// <summary>
+        /// The size of the output the screenshot shows.
+        /// </summary>
+        public int FrameWidth;
+        public int FrameHeight;
     }
 }
