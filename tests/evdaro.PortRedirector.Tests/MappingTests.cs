@@ -49,7 +49,7 @@ namespace evdaro.PortRedirector.Tests
             this.manager.Connect();
             this.clientPeer = this.listener.AcceptTcpClient();
             this.serverClient = new TcpClient("127.0.0.1", server.TcpServerSettings.LocalPort);
-            Wait.Until(() => this.manager.Ports[0].ConnectedClientsCount == 1);
+            Wait.Until(() => this.manager.Ports[0].ConnectedClientsCount == 1 && this.manager.Ports[1].ConnectionState == enumConnectionState.Connected);
         }
 
         private static void Write(TcpClient peer, string text)
