@@ -17,10 +17,10 @@ namespace evdaro.Settings
             if (settings.PositionPersistanceEnabled)
             {
                 if (settings.Rectangle != null && settings.Rectangle.Height > 0 && settings.Rectangle.Width > 0 &&
-                    settings.Rectangle.Left >= SystemParameters.VirtualScreenLeft &&
-                    settings.Rectangle.Top >= SystemParameters.VirtualScreenTop &&
-                    settings.Rectangle.Width <= SystemParameters.VirtualScreenWidth &&
-                    settings.Rectangle.Height <= SystemParameters.VirtualScreenHeight)
+                    settings.Rectangle.Left >= SystemInformation.VirtualScreen.Left &&
+                    settings.Rectangle.Top >= SystemInformation.VirtualScreen.Top &&
+                    settings.Rectangle.Width <= SystemInformation.VirtualScreen.Width &&
+                    settings.Rectangle.Height <= SystemInformation.VirtualScreen.Height)
                 {
                     form.Location = settings.Rectangle.Location;
                     form.Size = settings.Rectangle.Size;
