@@ -248,6 +248,14 @@ namespace evdaro.Communication
         }
         #endregion
 
+        /// <summary>
+        /// Handles a line as if the port had received it (replays recorded device output).
+        /// </summary>
+        public void OnDebugLineReceived(string line)
+        {
+            this.OnLineReceived(this, new LineReceivedEventArgs { Line = line });
+        }
+
         #region Sending
         /// <summary>
         /// Sends the line between the begin and end delimiters.
