@@ -367,15 +367,15 @@ namespace ExcelWriter
 
         private void InitializeComboBoxes()
         {
-            this.algeTimerModel = new SupportedTimingDeviceFacade(settings.TimingSettings.Device, settings.TimyUsbSettings.Program, /*supported devices*/new List<Devices>(){Devices.Semic,Devices.AlgeoptikS2,Devices.Horizon,Devices.AlgeFinishline,Devices.Freeze,Devices.AlgeTimer,Devices.IDCamTimer,Devices.SignalIR,Devices.AlgePhotocell,Devices.GSMTimer,Devices.Timelink2005,Devices.AlgeOpto,Devices.Timelink2009,Devices.GoogleTimer,Devices.TrackVersion,Devices.SemicCommunicationProtocol,Devices.PressPrint});
-            this.idCamModel = new SupportedTimingDeviceFacade(settings.IDCamSettings.Device, settings.TimyUsbSettings.Program, /*supported devices*/new List<Devices>(){Devices.Semic,Devices.AlgeoptikS2,Devices.Horizon,Devices.AlgeFinishline,Devices.Freeze,Devices.AlgeTimer,Devices.IDCamTimer,Devices.SignalIR,Devices.AlgePhotocell,Devices.GSMTimer,Devices.Timelink2005,Devices.AlgeOpto,Devices.Timelink2009,Devices.GoogleTimer,Devices.TrackVersion,Devices.SemicCommunicationProtocol});
+            this.algeTimerModel = new SupportedTimingDeviceFacade(settings.TimingSettings.Device, (Devices)settings.TimyUsbSettings.Program, /*supported devices*/new List<Devices>(){Devices.Alge_Comet_Memotimer,Devices.Alge_Comet_Stopwatch,Devices.Alge_S3,Devices.Alge_S4_Channel,Devices.Alge_Tdc_4000,Devices.Alge_Tdc_8000,Devices.Alge_Tdc_8000_Speed,Devices.Alge_Timy_Backup,Devices.Alge_Timy_PCTimer,Devices.Alge_Timy_Speed,Devices.Alge_Timy_Stopwatch,Devices.Alge_Timy_TrackTimer,Devices.Alge_SelftimerSF3,Devices.Alge_Timy_ParallelDiff,Devices.Alge_Tdc_8000_Parallel,Devices.Alge_Mt1,Devices.Microgate_Rei2});
+            this.idCamModel = new SupportedTimingDeviceFacade(settings.IDCamSettings.Device, (Devices)settings.TimyUsbSettings.Program, /*supported devices*/new List<Devices>(){Devices.Alge_Comet_Memotimer,Devices.Alge_Comet_Stopwatch,Devices.Alge_S3,Devices.Alge_S4_Channel,Devices.Alge_Tdc_4000,Devices.Alge_Tdc_8000,Devices.Alge_Tdc_8000_Speed,Devices.Alge_Timy_Backup,Devices.Alge_Timy_PCTimer,Devices.Alge_Timy_Speed,Devices.Alge_Timy_Stopwatch,Devices.Alge_Timy_TrackTimer,Devices.Alge_SelftimerSF3,Devices.Alge_Timy_ParallelDiff,Devices.Alge_Tdc_8000_Parallel,Devices.Alge_Mt1});
             this.comboBoxTimer.DataSource = this.algeTimerModel.SupportedDevices;
             this.comboBoxTimer.DisplayMember = App.String("34");
             this.comboBoxUsbTimer.DataSource = this.algeTimerModel.SupportedUsbDevices;
             this.comboBoxUsbTimer.DisplayMember = App.String("34");
             this.comboBoxIDCam.DataSource = this.idCamModel.SupportedDevices;
             this.comboBoxIDCam.DisplayMember = App.String("34");
-            foreach (string s in SerialPort.GetPortNames())
+            foreach (string s in System.IO.Ports.SerialPort.GetPortNames())
             {
                 this.comboBoxCom.Items.Add(s );
             }
@@ -397,7 +397,7 @@ namespace ExcelWriter
             currentSerialPortSettings.Baudrate = baudrate;
             Devices device = (this.comboBoxTimer.SelectedItem as TimingDevice).Device;
             settings.TimingSettings.Device = device;
-            settings.TimyUsbSettings.Program = (this.comboBoxUsbTimer.SelectedItem as TimingDevice).Device;
+            settings.TimyUsbSettings.Program = (TimyDevices)(this.comboBoxUsbTimer.SelectedItem as TimingDevice).Device;
             settings.TimyUsbSettings.Enabled = this.checkBoxUseCustomStartTime.Checked;
             settings.IDCamSettings.TcpClientSettings.RemoteHost = this.textBoxTimingserverUri.Text;
             settings.IDCamSettings.Device = (this.comboBoxIDCam.SelectedItem as TimingDevice).Device;
@@ -510,10 +510,10 @@ namespace ExcelWriter
                 case enumConnectionState.Connected:
                     this.labelIDCamState.BackColor = Color.LightGreen;
                     break;
-                case enumConnectionState.Closed:
+                case enumConnectionState.Disconnected:
                     this.labelIDCamState.BackColor = Color.Yellow;
                     break;
-                case enumConnectionState.Error:
+                case enumConnectionState.Connecting:
                     this.labelIDCamState.BackColor = Color.Salmon;
                     break;
             }
@@ -527,10 +527,10 @@ namespace ExcelWriter
                 case enumConnectionState.Connected:
                     this.labelTimerState.BackColor = Color.LightGreen;
                     break;
-                case enumConnectionState.Closed:
+                case enumConnectionState.Disconnected:
                     this.labelTimerState.BackColor = Color.Yellow;
                     break;
-                case enumConnectionState.Error:
+                case enumConnectionState.Connecting:
                     this.labelTimerState.BackColor = Color.Salmon;
                     break;
             }
@@ -1011,8 +1011,9 @@ namespace ExcelWriter
         /// </summary>
         private void radioButtonsReset(object sender, EventArgs e)
         {
-            settings.Interaction = Settings.enumInteraction.AdvanceRows;
+            // The bib mappings switch to FindRowByBib, so the mode is reset after them.
             this.OnResetCellMappinsgToDefault(null, null);
+            settings.Interaction = Settings.enumInteraction.AdvanceRows;
             settings.UseSystemTray = false;
             this.CreateDataTable();
 
@@ -1089,6 +1090,14 @@ namespace ExcelWriter
         private void FindCellByBib(string channel, int Bib, object value, ListViewItem item = null)
         {
             commandQueue.Enqueue(new ListEntry() { Index = Bib, Text = channel, Value = value, Item = item });
+        }
+
+        /// <summary>
+        /// The column step of a mapping's ColumnOffset cell; 0 (write into the mapped column) when empty.
+        /// </summary>
+        private static int GetXColumnIndexFromOffset(object columnOffset)
+        {
+            return columnOffset is int ? (int)columnOffset : 0;
         }
 
         private void ProcessCurrentCell(string channel, int Bib, object value)
@@ -1237,8 +1246,15 @@ namespace ExcelWriter
 
         private void excelQueueListener()
         {
-            Thread.CurrentThread.CurrentCulture = new CultureInfo(App.String("40"));
-            Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo(App.String("40"));
+                Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
+            }
+            catch (CultureNotFoundException)
+            {
+                // The number App.String gives back names no culture; the thread keeps the program's.
+            }
             while (true)
             {
                 if(commandQueue.Count > 0)
@@ -1494,7 +1510,7 @@ namespace ExcelWriter
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ((System.Windows.Window)new evdaro.Wpf.AboutDialogAlge("Contoso ExcelWriter", App.String("62"))).ShowDialog();
+            new AboutScreen("Contoso ExcelWriter", typeof(FormMain).Assembly, App.String("62"), "", true).ShowDialog();
         }
 
         private void MainForm_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

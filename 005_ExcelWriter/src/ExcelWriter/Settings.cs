@@ -126,17 +126,17 @@ namespace ExcelWriter
             // a culture when this is non-empty.
             this.Locale = "";
             TimingSettings = new TimingSettings();
-            TimingSettings.Device = Devices.TcamDatastation;
+            TimingSettings.Device = Devices.Alge_Timy_PCTimer;
             Timing2Settings = new TimingSettings();
             // The second timing connection starts disabled, so a fresh settings file opens only
             // the first one.
             Timing2Settings.Enabled = false;
-            Timing2Settings.Device = Devices.TcamDatastation;
+            Timing2Settings.Device = Devices.Alge_Timy_PCTimer;
             TimyUsbSettings = new AlgeTimyUsbSettings();
             IDCamSettings = new TimingSettings();
             // The ID camera is reached over TCP on the local machine by default; the port is only
             // a default and is replaced by whatever the settings file holds.
-            IDCamSettings.Layer = evdaro.Communication.CommunicationSettings.enumLayer.Tcp;
+            IDCamSettings.Layer = evdaro.Communication.CommunicationSettings.enumLayer.TcpClient;
             IDCamSettings.TcpClientSettings = new evdaro.Communication.Tcp.TcpClientSettings();
             IDCamSettings.TcpClientSettings.RemoteHost = "127.0.0.1";
             IDCamSettings.TcpClientSettings.RemotePort = 4448;
