@@ -44,7 +44,7 @@ namespace evdaro.DisplayTool
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // get application
-            app = Application.Current as App;
+            app = System.Windows.Application.Current as App;
             if (app == null)
                 return;
 
@@ -80,7 +80,7 @@ namespace evdaro.DisplayTool
                 app.Profile.Close();
 
             // load profile
-            app.Profile = Profile.Profile.Load(filename);
+            app.Profile = Profile.Profile.Load(filename, () => app.Settings.TemplateSleepDuration, new SynchronizeInvokeWrapper(Dispatcher));
             app.Settings.LastLoadedProfileFilename = filename;
             ProfileFilenameItem.Content = filename;
 

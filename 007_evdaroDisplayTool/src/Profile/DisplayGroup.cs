@@ -18,6 +18,7 @@ namespace evdaro.DisplayTool.Profile
     {
         internal DateTime lastTimeLineReceived;
         private Thread templateThread;
+        private Func<Competition.Time> templateSleepDuration;
 
         #region Properties
 
@@ -35,9 +36,10 @@ namespace evdaro.DisplayTool.Profile
         /// Port indices outside 0..ports.Length-1 are skipped without an error, so a profile that
         /// names a missing port still loads.
         /// </summary>
-        public DisplayGroup(DisplayGroupSettings settings, Communication.Communication[] ports)
+        public DisplayGroup(DisplayGroupSettings settings, Communication.Communication[] ports, Func<Competition.Time> templateSleepDuration)
         {
             this.Settings = settings;
+            this.templateSleepDuration = templateSleepDuration;
 
             // get source ports
             SourcePorts = new List<Communication.Communication>();
@@ -181,7 +183,7 @@ namespace evdaro.DisplayTool.Profile
                 }
 
                 // sleep before continuing
-                Thread.Sleep((int)((App.Current as App).Settings.TemplateSleepDuration.TotalMilliseconds));
+                Thread.Sleep((int)(templateSleepDuration().TotalMilliseconds));
             }
         }
         private void ProcessTemplate(TemplateGroupSettings templateGroup)

@@ -3,6 +3,7 @@ using evdaro.Display.Rtnm;
 using evdaro.Settings;
 using evdaro.Wpf;
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -19,11 +20,22 @@ namespace evdaro.DisplayTool.Profile
 		public evdaro.Communication.Communication[] Ports { get; set; }
 		public Rtnm[] Rtnms { get; set; }
 		MultipleRtnms multipleRtnms;
+		/// <summary>
+		/// The program settings' template sleep duration, read by the display groups' template
+		/// threads on each pass.
+		/// </summary>
+		Func<Competition.Time> templateSleepDuration;
+		/// <summary>
+		/// Where the ports raise their events (the window's dispatcher).
+		/// </summary>
+		ISynchronizeInvoke synchronizationObject;
 
-		internal static Profile Load( string filename )
+		internal static Profile Load( string filename, Func<Competition.Time> templateSleepDuration, ISynchronizeInvoke synchronizationObject )
 		{
 			Profile profile = new Profile();
 			profile.Settings = XMLSettings.LoadFromFile<ProfileSettings>( filename );
+			profile.templateSleepDuration = templateSleepDuration;
+			profile.synchronizationObject = synchronizationObject;
 			profile.Initialize();
 			return profile;
 		}
@@ -33,18 +45,18 @@ namespace evdaro.DisplayTool.Profile
 			Rtnms = new Rtnm[this.Settings.Rtnms.Length];
 			for( int i = 0; i < Rtnms.Length; i++ )
 			{
-				Rtnms[i] = new Rtnm( this.Settings.Rtnms[i] );
+				Rtnms[i] = new Rtnm( this.Settings.Rtnms[i], this );
 			}
 
 			Ports = new evdaro.Communication.Communication[this.Settings.Ports.Length];
 			for( int i = 0; i < this.Settings.Ports.Length; i++ )
 			{
-				Ports[i] = new evdaro.Communication.Communication( new SynchronizeInvokeWrapper( System.Windows.Application.Current.Dispatcher ), this.Settings.Ports[i] );
+				Ports[i] = new evdaro.Communication.Communication( synchronizationObject, this.Settings.Ports[i] );
 			}
 			DisplayGroups = new DisplayGroup[this.Settings.DisplayGroups.Length];
 			for( int i = 0; i < this.Settings.DisplayGroups.Length; i++ )
 			{
-				DisplayGroups[i] = new DisplayGroup( this.Settings.DisplayGroups[i], Ports );
+				DisplayGroups[i] = new DisplayGroup( this.Settings.DisplayGroups[i], Ports, templateSleepDuration );
 			}
 
 			// If there are no Rtnms, Max throws and multipleRtnms stays null, so ShowIdleTemplate
@@ -161,9 +173,10 @@ namespace evdaro.DisplayTool.Profile
 		public bool RtnmForward { get; set; }
 	}
 
-	public class Rtnm : evdaro.Communication.Communication
+	public class Rtnm : evdaro.Communication.Communication, INotifyPropertyChanged
 	{
 		public RtnmInOutDisplaySettings Settings { get; set; }
+		private readonly Profile profile;
 		private string[] rows;
 		private string displayString;
 		/// <summary>
@@ -171,9 +184,10 @@ namespace evdaro.DisplayTool.Profile
 		/// </summary>
 		internal DateTime lastTimeBytesReceived = DateTime.MinValue;
 
-		public Rtnm( RtnmInOutDisplaySettings settings ) : base( settings.PortIn )
+		public Rtnm( RtnmInOutDisplaySettings settings, Profile profile ) : base( settings.PortIn )
 		{
 			this.Settings = settings;
+			this.profile = profile;
 			this.PortOut = new Display.Rtnm.Rtnm( settings.PortOut );
 		}
 
@@ -212,14 +226,13 @@ namespace evdaro.DisplayTool.Profile
 				}
 			}
 
-			// RtnmForward is read from the running App's profile, so the first data received
-			// before App.Profile is set would fail here.
-			if( ( System.Windows.Application.Current as App ).Profile.Settings.RtnmForward )
+			// RtnmForward is read from the profile this RTNM belongs to.
+			if( profile.Settings.RtnmForward )
 				DisplayString = string.Join( Environment.NewLine, rows );
 
 			base.OnBytesReceived( sender, e );
 
-			if( PortOut.Port.Settings.Enabled && ( System.Windows.Application.Current as App ).Profile.Settings.RtnmForward )
+			if( PortOut.Port.Settings.Enabled && profile.Settings.RtnmForward )
 				PortOut.Port.SendBytes( e.Bytes );
 		}
 
@@ -237,6 +250,13 @@ namespace evdaro.DisplayTool.Profile
 		}
 
 		public Display.Rtnm.Rtnm PortOut { get; set; }
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		protected void OnPropertyChanged( string propertyName )
+		{
+			PropertyChanged?.Invoke( this, new PropertyChangedEventArgs( propertyName ) );
+		}
 	}
 
 	public class RtnmInOutDisplaySettings

@@ -81,7 +81,7 @@ namespace evdaro.DisplayTool.Profile
 				// Templates with Enabled null are ignored; with none set, All returns true.
 				if( displayGroup.Settings.Templates.Where( t => t.Enabled.HasValue ).All( t => !t.Enabled.Value ) )
 				{
-					if( DateTime.Now.Subtract( displayGroup.lastTimeLineReceived ).TotalSeconds >= InactivityTimeout.TotalSeconds )
+					if( DateTime.Now.Subtract( displayGroup.lastTimeLineReceived ).TotalSeconds >= (double)InactivityTimeout.TotalSeconds )
 					{
 						// Enabled is set to null (undetermined) while the timeout applies and to
 						// false otherwise, so it tracks the last check.
