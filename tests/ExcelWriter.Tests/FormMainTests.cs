@@ -193,6 +193,7 @@ namespace ExcelWriter.Tests
         {
             var settings = NewSettings();
             settings.TimyUsbSettings.Enabled = true;
+            settings.ShowNotificationOnEveryImpulse = true;
             var timy = Alge.TimyUsbDevice.Attach(2);
             try
             {
@@ -317,6 +318,7 @@ namespace ExcelWriter.Tests
                 location = form.Location;
                 Field<RadioButton>("radioButtonFindRowByBib").Checked = true;
                 Field<CheckBox>("checkBoxUseSystemTray").Checked = true;
+                Field<TextBox>("textBoxTimingserverUri").Text = "localhost";
                 foreach (string port in new[] { "timing", "timing2", "idcam" })
                     Field<Communication>(port).Disconnect();
                 // Exit from the tray icon's menu.
@@ -332,7 +334,7 @@ namespace ExcelWriter.Tests
             Assert.Equal(Settings.enumInteraction.FindRowByBib, saved.Interaction);
             Assert.True(saved.UseSystemTray);
             Assert.Equal(9, saved.Mappings.Rows.Count);
-            Assert.Equal(settings.IDCamSettings.TcpClientSettings.RemotePort, saved.IDCamSettings.TcpClientSettings.RemotePort);
+            Assert.Equal("localhost:" + settings.IDCamSettings.TcpClientSettings.RemotePort, saved.IDCamSettings.TcpClientSettings.RemoteHost + ":" + saved.IDCamSettings.TcpClientSettings.RemotePort);
             Assert.Equal(Devices.Alge_Timy_PCTimer, saved.TimingSettings.Device);
         }
 
