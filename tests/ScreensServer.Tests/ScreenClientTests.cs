@@ -7,7 +7,7 @@ using Screens.Exchange;
 using Screens.Exchange.Packets;
 using Xunit;
 
-namespace ScreensServer.Tests
+namespace ScreensTests
 {
     public class ScreenClientTests
     {

@@ -93,7 +93,7 @@ namespace ScreensServer.Communication
                     return;
                 }
 
-                _renderManager.Dispatcher.Invoke(new Action(() =>
+                _renderManager.Invoke(() =>
                 {
                     if (objectReceived is LoadAndShowLayoutPacket)
                     {
@@ -160,7 +160,7 @@ namespace ScreensServer.Communication
                         RequestRenderLayoutsOnDisk(client, objectReceived as RequestRenderLayoutsOnDiskPacket);
                         return;
                     }
-                }));
+                });
             }
             catch (Exception e)
             {

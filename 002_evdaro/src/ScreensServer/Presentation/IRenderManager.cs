@@ -1,5 +1,5 @@
+using System;
 using System.Collections.Generic;
-using System.Windows.Threading;
 using evdaro.Logging;
 using Screens.Exchange.Packets;
 
@@ -12,7 +12,8 @@ namespace ScreensServer.Presentation
     public interface IRenderManager
     {
         Logging Log { get; }
-        Dispatcher Dispatcher { get; }
+        /// <summary>Runs the action on the thread of the output window and waits for it.</summary>
+        void Invoke(Action action);
         void LoadLayout(string xamlFilename, string uniqueName);
         void ShowLayout(string uniqueName, bool shouldBeOnlyLayout);
         /// <summary>False when no layout has the name.</summary>

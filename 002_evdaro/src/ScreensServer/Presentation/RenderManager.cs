@@ -48,6 +48,7 @@ namespace ScreensServer.Presentation
         public bool IsAlgeVersion { get => isAlgeVersion; set => isAlgeVersion = value; }
         public static bool IsDesignMode { get; set; } = true;
         public Dispatcher Dispatcher => dispatcher;
+        public void Invoke(Action action) => dispatcher.Invoke(action);
 
         private List<string> loadedStyles = new List<string>();
 
