@@ -101,12 +101,7 @@ namespace ScreensServer
             bool isDongleFound = false;
             try
             {
-                // The display check is only a fallback when HasDongle(2) reports no dongle.
-                isDongleFound = this.evdaroApp.ElneLiaManager.HasDongle(2);
-                if (!isDongleFound)
-                {
-                    isDongleFound = this.IsLicensedDevice();
-                }
+                isDongleFound = ScreensServer.Classes.Native.IsLicensed(this.evdaroApp.ElneLiaManager);
             }
             catch (Exception ex)
             {
@@ -141,20 +136,6 @@ namespace ScreensServer
                     this.evdaroApp.RenderManager.RenderWindow.SetDemoMode(false);
                 }
             }));
-        }
-
-        private bool IsLicensedDevice()
-        {
-            int res = ScreensServer.Classes.Native.GetDisplayFlags();
-            bool desc = System.Windows.Forms.Screen.PrimaryScreen.DeviceName.Contains("\\\\.\\DISPLAY1");
-            // Either bit 1 of the native display flags or a primary device name containing the
-            // DISPLAY1 path is enough.
-            if ((res & 1) == 1 || desc)
-            {
-                return true;
-            }
-
-            return false;
         }
 
         private void LoadDimensionsForCurrentScreen()

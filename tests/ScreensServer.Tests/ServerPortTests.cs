@@ -179,3 +179,17 @@ namespace ScreensTests
         }
     }
 }
+
+namespace ScreensTests
+{
+    public class LicenceTests
+    {
+        [Fact]
+        public void WithNoDongleTheServerIsNotLicensed()
+        {
+            // The main window shows the demo overlay when this says no (SetDemoMode(false)).
+            var dongles = new evdaro.ElneLia.DongleManager<evdaro.ElneLia.UsbDongle>(System.IO.Path.GetTempPath(), "Data.cfg");
+            Assert.False(ScreensServer.Classes.Native.IsLicensed(dongles));
+        }
+    }
+}

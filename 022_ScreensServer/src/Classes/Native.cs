@@ -20,6 +20,30 @@ namespace ScreensServer.Classes
         {
             return 0;
         }
+
+        /// <summary>
+        /// The licence: a USB dongle with key 2, or else a licensed display device. Kept apart from
+        /// the main window, which cannot load without WPF.
+        /// </summary>
+        public static bool IsLicensed(evdaro.ElneLia.DongleManager<evdaro.ElneLia.UsbDongle> dongles)
+        {
+            // The display check is only a fallback when HasDongle(2) reports no dongle.
+            return dongles.HasDongle(2) || IsLicensedDevice();
+        }
+
+        private static bool IsLicensedDevice()
+        {
+            int res = GetDisplayFlags();
+            bool desc = System.Windows.Forms.Screen.PrimaryScreen.DeviceName.Contains("\\\\.\\DISPLAY1");
+            // Either bit 1 of the native display flags or a primary device name containing the
+            // DISPLAY1 path is enough.
+            if ((res & 1) == 1 || desc)
+            {
+                return true;
+            }
+
+            return false;
+        }
     }
 
     /// <summary>
