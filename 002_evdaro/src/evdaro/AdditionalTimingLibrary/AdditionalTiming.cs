@@ -10,8 +10,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.IO;
 
-using Newtonsoft.Json.Linq;
-
 using evdaro.Communication;
 using evdaro.Communication.Wpf;
 using evdaro.Communication.Timing;
@@ -64,6 +62,10 @@ namespace evdaro.AdditionalTimingLibrary {
         /// </summary>
         internal TimyWindspeed timyWindspeed;
         internal TimetronicWindspeed _TimetronicWindspeed;
+        /// <summary>
+        /// Die MyLaps-X2-Verbindung
+        /// </summary>
+        internal MyLapsX2Timing MyLapsPort;
         /// <summary>
         /// Das Synchronisationsobjekt
         /// </summary>
@@ -330,8 +332,8 @@ namespace evdaro.AdditionalTimingLibrary {
         /// </summary>
         internal void OnConnectionStateChanged(object sender, PortConnectionStateChangedEventArgs e) {
             // nach dem Öffnen der Verbindung wird bei RaceResult die Übertragung gestartet
-            if (e.ConnectionState == enumConnectionState.OPEN &&
-                TimingCore.TimingSettings.Device == Devices.Timy_pics_RaceResult) {
+            if (e.ConnectionState == enumConnectionState.Connected &&
+                TimingCore.TimingSettings.Device == Devices.RaceResult_RaceResultSystem) {
                 // The transfer request must follow the OPEN state. Sent earlier, it would go out
                 // on a closed port.
                 SendRaceResult20070121();
@@ -355,6 +357,15 @@ namespace evdaro.AdditionalTimingLibrary {
             OptiExchange.RaiseLogEvent(LogLevels.Error, "Benötigte Berichtversion:" + rrv, null);
             TimingCore.SendEncapsulated("");
             OptiExchange.RaiseLogEvent(LogLevels.Error, "", null);
+        }
+
+        /// <summary>
+        /// Feeds text, one timing line a line, through the timing port's parser, as if the port
+        /// had received it.
+        /// </summary>
+        internal void ProcessTimingData(object sender, string data) {
+            foreach (string line in data.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                TimingCore.OnDebugLineReceived(line);
         }
 
         #region functions to show windows
@@ -445,7 +456,7 @@ namespace evdaro.AdditionalTimingLibrary {
             // IdCam-Schnittstelle wird initialisiert
             IdCamCommunication = new Communication.Communication(synchronizeInvoke, settings.IDCamPort);
             IdCamCommunication.PortConnectionStateChanged += OnIdCamPortDeviceConnectionStateChanged;
-            IdCamCommunication.ObjectReceived += OnIdCamObjectReceived;
+            IdCamCommunication.ObjectReceived += (sender, e) => OnIdCamObjectReceived(sender, e.Object);
             // The hotfolder receives this instance while the constructor is still running, before
             // OptiExchange and the dongle manager are set.
             IdCamHotfolder = new IdCamHotfolder(this);
@@ -453,12 +464,14 @@ namespace evdaro.AdditionalTimingLibrary {
             // OptiExchange must exist before any connection is opened, because the passing,
             // impulse and RaceResult handlers all log through it.
             this._OptiExchange = new OptiExchange.OptiExchange(this);
+            // Connects itself when its settings enable it; its passings take the transponder path.
+            MyLapsPort = new MyLapsX2Timing(this);
 			// Throws if the version is neither OptiC2 nor OptiC3, or if the registry holds no
 			// install directory; the constructor then fails and no connection is opened.
 			DetermineOptiCVersion();
             // Wenn das Programm als verbunden gespeichert wurde, wird jetzt die Verbindung versucht automatisch
             // zu öffnen - die Verbindungsinstanzen müssen eingerichtet sein, sonst kommt eine Null-Pointer-Exception
-            if (Settings.LastTimingPortConnectionState == enumConnectionState.OPEN) {
+            if (Settings.LastTimingPortConnectionState == enumConnectionState.Connected) {
                     // Only the timing port reopens automatically; the IdCam and wind meters wait
                     // for Connect.
                     TimingCore.Connect();
@@ -472,11 +485,11 @@ namespace evdaro.AdditionalTimingLibrary {
 			string vorgegebenesKommunikationsverzeichnis;
 			switch (OptiVersion) {
 				case OptiCVersions.OptiC2:
-					key = "SOFTWARE\\WOW6432Node\\SELVAREL\\ATL";
+					key = "HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\SELVAREL\\ATL";
 					vorgegebenesKommunikationsverzeichnis = "OPTICOMMINTERCHANGE";
 					break;
 				case OptiCVersions.OptiC3:
-					key = "Software\\PRISARIO";
+					key = "HKEY_CURRENT_USER\\Software\\PRISARIO";
 					vorgegebenesKommunikationsverzeichnis = "OPTIC3";
 					break;
 				default:
@@ -488,7 +501,7 @@ namespace evdaro.AdditionalTimingLibrary {
 				throw new Exception("Einsatzmodus wurde nicht erkannt. Evtl. falsche ATL-Version auf diesem Rechner");
 			}
 			dongleDestinationFilePath =
-				Path.Combine(binDirectory, "\\ExchangeFiles\\opticomminterface.dat");
+				Path.Combine(binDirectory, "ExchangeFiles", "opticomminterface.dat");
 			List<UsbDongleOrCameraMac> objUsbDongleOrOptiCCameraMacs = null;
 			// Only true when called again after a download; on the first call from the constructor
 			// no manager exists yet.
@@ -503,6 +516,13 @@ namespace evdaro.AdditionalTimingLibrary {
 				// Verfolgen der an diesen Rechner angebundenen OptiC3-Kameras
 				Dongle.objUsbDongleOrOptiCCameraMacs = objUsbDongleOrOptiCCameraMacs;
 			}
+		}
+
+		/// <summary>
+		/// Logs the licences of the attached dongles and connected cameras.
+		/// </summary>
+		public void ReportAvailableKeys() {
+			OptiExchange.RaiseLogEvent(LogLevels.Information, string.Format(Properties.Resources.AvailableKeys, Dongle.GetAllLicensesForAttachedUsbDonglesOrConnectedCameras()), null);
 		}
 
 		/// <summary>

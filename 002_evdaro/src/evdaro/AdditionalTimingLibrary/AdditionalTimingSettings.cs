@@ -4,7 +4,6 @@ using evdaro.Competition;
 using evdaro.Settings;
 using evdaro.Communication.Timing.Usb;
 using System.ComponentModel;
-using Transitionals;
 using evdaro.Communication.Timing.Windspeed;
 using evdaro.Communication.Timing.MyLaps;
 using evdaro.AdditionalTimingLibrary.OptiExchange;
@@ -73,7 +72,7 @@ namespace evdaro.AdditionalTimingLibrary
             catch (System.Exception e)
             {
                 // Load errors are shown to the user and then thrown again to the caller.
-                System.Windows.MessageBox.Show(e.Message);
+                System.Windows.Forms.MessageBox.Show(e.Message);
                 throw e;
             }
         }

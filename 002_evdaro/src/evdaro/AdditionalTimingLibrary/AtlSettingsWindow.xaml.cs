@@ -30,9 +30,9 @@ namespace evdaro.AdditionalTimingLibrary
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            new Communication.Wpf.StatusBarItem(this.m_AdditionalTiming.Timingcom, TimingportElement);
-            new Communication.Wpf.StatusBarItem(this.m_AdditionalTiming.IDCamComPort, IDCamPortElement);
-            new Communication.Wpf.StatusBarItem(this.m_AdditionalTiming.WindspeedPort.Port, TimetronicsWindspeed);
+            new Communication.Wpf.StatusBarItem(this.m_AdditionalTiming.TimingCore, TimingportElement);
+            new Communication.Wpf.StatusBarItem(this.m_AdditionalTiming.IdCamCommunication, IDCamPortElement);
+            new Communication.Wpf.StatusBarItem(this.m_AdditionalTiming._TimetronicWindspeed.Port, TimetronicsWindspeed);
             new Communication.Wpf.StatusBarItem(this.m_AdditionalTiming.MyLapsPort, MyLaps);
             this.propertyGrid.HelpVisible = false;
             this.propertyGrid.ToolbarVisible = false;

@@ -1,7 +1,5 @@
-using ScreensExchange.Packets;
 using System.Collections.Generic;
 using System.Linq;
-using Transitionals;
 using System;
 using System.Runtime.Remoting.Messaging;
 using evdaro.ElneLia;

@@ -1,5 +1,4 @@
 using evdaro.Localization;
-using evdaro.AdditionalTimingLibrary.Localization.Languages;
 using System.Resources;
 
 namespace evdaro.AdditionalTimingLibrary.Localization

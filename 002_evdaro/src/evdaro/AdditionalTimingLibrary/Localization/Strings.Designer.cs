@@ -198,5 +198,220 @@ namespace evdaro.AdditionalTimingLibrary.Localization {
                 return ResourceManager.GetString("WindspeedWS2", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enabled.
+        /// </summary>
+        internal static string Enabled {
+            get {
+                return ResourceManager.GetString("Enabled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Disabled.
+        /// </summary>
+        internal static string Disabled {
+            get {
+                return ResourceManager.GetString("Disabled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to On.
+        /// </summary>
+        internal static string On {
+            get {
+                return ResourceManager.GetString("On", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Off.
+        /// </summary>
+        internal static string Off {
+            get {
+                return ResourceManager.GetString("Off", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Yes.
+        /// </summary>
+        internal static string Yes {
+            get {
+                return ResourceManager.GetString("Yes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No.
+        /// </summary>
+        internal static string No {
+            get {
+                return ResourceManager.GetString("No", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Yes.
+        /// </summary>
+        internal static string AlgeOutputSettings_EnabledToString_Yes {
+            get {
+                return ResourceManager.GetString("AlgeOutputSettings_EnabledToString_Yes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No.
+        /// </summary>
+        internal static string AlgeOutputSettings_EnabledToString_No {
+            get {
+                return ResourceManager.GetString("AlgeOutputSettings_EnabledToString_No", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enabled.
+        /// </summary>
+        internal static string StringEnabled {
+            get {
+                return ResourceManager.GetString("StringEnabled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Disabled.
+        /// </summary>
+        internal static string StringDisabled {
+            get {
+                return ResourceManager.GetString("StringDisabled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enabled.
+        /// </summary>
+        internal static string ToString_1 {
+            get {
+                return ResourceManager.GetString("ToString_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Disabled.
+        /// </summary>
+        internal static string ToString_2 {
+            get {
+                return ResourceManager.GetString("ToString_2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Send clock.
+        /// </summary>
+        internal static string SendClock {
+            get {
+                return ResourceManager.GetString("SendClock", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save the current heat as.
+        /// </summary>
+        internal static string SaveCurrentHeatAs {
+            get {
+                return ResourceManager.GetString("SaveCurrentHeatAs", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unable to export: .
+        /// </summary>
+        internal static string UnableToExport {
+            get {
+                return ResourceManager.GetString("UnableToExport", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OPTI XML results.
+        /// </summary>
+        internal static string FileTypeDescription {
+            get {
+                return ResourceManager.GetString("FileTypeDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {name}.
+        /// </summary>
+        internal static string FilenameTemplateSequenceName {
+            get {
+                return ResourceManager.GetString("FilenameTemplateSequenceName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {nr}.
+        /// </summary>
+        internal static string FilenameTemplateSequenceCount {
+            get {
+                return ResourceManager.GetString("FilenameTemplateSequenceCount", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {tag}.
+        /// </summary>
+        internal static string FilenameTemplateSequenceTag {
+            get {
+                return ResourceManager.GetString("FilenameTemplateSequenceTag", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Additional Timing Library.
+        /// </summary>
+        internal static string Alge_Versatile_Exchange_Source_Application {
+            get {
+                return ResourceManager.GetString("Alge_Versatile_Exchange_Source_Application", resourceCulture);
+            }
+        }
+        
+        // The library's hidden strings: their texts are not part of this source, so each gives back
+        // its key.
+        internal static string aayggj => nameof(aayggj);
+        internal static string cloksh => nameof(cloksh);
+        internal static string cucurt => nameof(cucurt);
+        internal static string dgzbuj => nameof(dgzbuj);
+        internal static string dksxyt => nameof(dksxyt);
+        internal static string dupivx => nameof(dupivx);
+        internal static string dyycil => nameof(dyycil);
+        internal static string eepnpk => nameof(eepnpk);
+        internal static string egghlk => nameof(egghlk);
+        internal static string epzdrh => nameof(epzdrh);
+        internal static string euafwl => nameof(euafwl);
+        internal static string eyx => nameof(eyx);
+        internal static string eyy => nameof(eyy);
+        internal static string glstsf => nameof(glstsf);
+        internal static string hkpkuy => nameof(hkpkuy);
+        internal static string iagxdy => nameof(iagxdy);
+        internal static string jvqzby => nameof(jvqzby);
+        internal static string kiywbj => nameof(kiywbj);
+        internal static string mluie => nameof(mluie);
+        internal static string mmfjgh => nameof(mmfjgh);
+        internal static string mwgmjg => nameof(mwgmjg);
+        internal static string ogibff => nameof(ogibff);
+        internal static string T0200 => nameof(T0200);
+        internal static string T0201 => nameof(T0201);
+        internal static string thpnqh => nameof(thpnqh);
+        internal static string tzjiur => nameof(tzjiur);
+        internal static string tzsclx => nameof(tzsclx);
+        internal static string uvybzg => nameof(uvybzg);
+        internal static string wk => nameof(wk);
+        internal static string ynvpyy => nameof(ynvpyy);
+        internal static string zabdsksdaslasadshdgadsfajfah => nameof(zabdsksdaslasadshdgadsfajfah);
+        internal static string zdizp => nameof(zdizp);
     }
 }

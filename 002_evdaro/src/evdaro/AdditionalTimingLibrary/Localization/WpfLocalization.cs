@@ -2,7 +2,7 @@ using System.Resources;
 
 namespace evdaro.AdditionalTimingLibrary.Localization
 {
-    class WpfLocalization : evdaro.Localization.WpfLocalization
+    public class WpfLocalization : evdaro.Localization.WpfLocalization
     {
 
         /// <summary>

@@ -9,6 +9,7 @@ using evdaro.Settings;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading;
 
 namespace evdaro.AdditionalTimingLibrary.OptiExchange
@@ -33,6 +34,11 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 			// The ports are created by the base class from the settings. Their send loops start
 			// here, after _optiExchange is set, because the loop reads it.
 			Ports.ForEach(a => a.Initialize(this));
+		}
+
+		public void Reconnect()
+		{
+			Ports.ForEach(a => a.Reconnect());
 		}
 
 		/// <summary>
@@ -93,6 +99,11 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 	{
 		private AlgeDisplayOutput _algeDisplayOutput;
 		internal AlgeDisplayOutputPortSettings _portSettings;
+
+		/// <summary>
+		/// The port's line end, which separates two board lines sent together.
+		/// </summary>
+		private string lineEndParsed => new string(Settings.LineEndDelimiter.Select(c => (char)c).ToArray());
 
 		private OptiCompetitorResults winnerIntermediate;
 		private DateTime? pinTime;
@@ -191,9 +202,9 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
 									if (pinTime == null)
 									{
-										if (_algeDisplayOutput._optiExchange.HeatStartTime != null)
+										if (_algeDisplayOutput._optiExchange.OptiHeatInFocus != null)
 										{
-											Time displayTime = Clock.CurrentTime.Subtract(_algeDisplayOutput._optiExchange.HeatStartTime.Starttime);
+											Time displayTime = Clock.CurrentTime.Subtract(_algeDisplayOutput._optiExchange.OptiHeatInFocus.Starttime);
 											// A start time later than the clock would give a
 											// negative time, so it is clamped to zero, for example
 											// a start at 10:00:05 with the clock at 10:00:03 shows
@@ -263,24 +274,24 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 						// The clock and number commands are appended only over the transport layer
 						// or at serial speeds above 2400 baud. At 2400 baud or below only the
 						// display string is sent.
-						if (this.Settings.Layer == Layers.Transport || this.Settings.SerialSettings.Baudrate > 2400)
+						if (this.Settings.Layer != CommunicationSettings.enumLayer.Serial || this.Settings.SerialSettings.Baudrate > 2400)
 						{
 							string cmdClock = "k" + GetGazOrDLineString(Clock.CurrentTime, Precision.p1_1);
-							serialGazString += this.Settings.lineEndParsed + cmdClock;
+							serialGazString += lineEndParsed + cmdClock;
 						}
 					}
 
 					if (_portSettings.SendHeatAndEventId)
 					{
-						if (this.Settings.Layer == Layers.Transport || this.Settings.SerialSettings.Baudrate > 2400)
+						if (this.Settings.Layer != CommunicationSettings.enumLayer.Serial || this.Settings.SerialSettings.Baudrate > 2400)
 						{
 							// Event and heat ids are each trimmed to 3 characters, giving one
 							// 6-character field. If there is no heat start time, three spaces are
 							// sent instead.
-							string eventHeatNumberString = _algeDisplayOutput._optiExchange.HeatStartTime != null ? _algeDisplayOutput._optiExchange.HeatStartTime.EventId.ToString().Trim(3) + _algeDisplayOutput._optiExchange.HeatStartTime.Id.ToString().Trim(3) : "   ";
+							string eventHeatNumberString = _algeDisplayOutput._optiExchange.OptiHeatInFocus != null ? _algeDisplayOutput._optiExchange.OptiHeatInFocus.EventId.ToString().Trim(3) + _algeDisplayOutput._optiExchange.OptiHeatInFocus.Id.ToString().Trim(3) : "   ";
 							string cmdNumber = "N" + GetGazStringForDLine(0, 0, eventHeatNumberString);
 
-							serialGazString += this.Settings.lineEndParsed + cmdNumber;
+							serialGazString += lineEndParsed + cmdNumber;
 						}
 					}
 
@@ -375,11 +386,11 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 		public override string ToString()
 		{
 			List<string> items = new List<string>();
-			items.Add(Enabled ? Strings.StringEnabled : Strings.StringDisabled);
+			items.Add(Enabled ? Localization.Strings.StringEnabled : Localization.Strings.StringDisabled);
 
 			if (Enabled)
 			{
-				if (SendClock) items.Add(Strings.SendClock);
+				if (SendClock) items.Add(Localization.Strings.SendClock);
 				items.Add(base.ToString());
 			}
 

@@ -5,9 +5,7 @@ using evdaro.Communication;
 using evdaro.AdditionalTimingLibrary.OptiExchange.Exchange;
 using evdaro.AdditionalTimingLibrary.Localization;
 using evdaro.Assorted;
-using evdaro.Cryptography;
 using evdaro.Competition;
-using evdaro.Sports;
 
 namespace evdaro.AdditionalTimingLibrary.OptiExchange
 {
@@ -76,9 +74,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             if (((this.Settings as AlgeOutputSettings).SendHeatStart == true))
             {
 
-                // This dereferences time before the null checks below, so a null time throws here
-                // and those checks never help.
-                if (time.Value < 0) time = new Time();
+                if (time != null && time.Value < 0) time = new Time();
 
                 string line = ((time != null && time.Value >= 0 ? "#SR1S/" : "#SR1S") +
                     "9".Trim(4, Assorted.StringExtensions.enumAlignment.Right, "9") +
@@ -98,7 +94,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             if (((this.Settings as AlgeOutputSettings).SendHeatIntermediate == true))
             {
-                if (time.Value < 0) time = new Time();
+                if (time != null && time.Value < 0) time = new Time();
 
                 string line = ((time != null && time.Value >= 0 ? "#SR1I" : "#SR1I") +
                     "9".Trim(4, Assorted.StringExtensions.enumAlignment.Right, "9") +
@@ -121,7 +117,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             if (((this.Settings as AlgeOutputSettings).SendHeatFinish == true))
             {
-                if (time.Value < 0) time = new Time();
+                if (time != null && time.Value < 0) time = new Time();
 
                 string line = ((time != null && time.Value >= 0 ? "#SR1F" : "#SR1F") +
                     "9".Trim(4, Assorted.StringExtensions.enumAlignment.Right, "9") +

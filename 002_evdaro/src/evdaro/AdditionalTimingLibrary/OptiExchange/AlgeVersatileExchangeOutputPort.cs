@@ -7,6 +7,7 @@ using evdaro.Communication;
 using evdaro.Competition;
 using evdaro.Communication.Timing.Alge;
 using evdaro.Settings;
+using evdaro.AdditionalTimingLibrary.Localization;
 
 namespace evdaro.AdditionalTimingLibrary.OptiExchange {
 
@@ -24,7 +25,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange {
             this.optiExchange = optiExchange;
             // The protocol identifies the sender by the configured version string and a fixed
             // source application name.
-            protocol = new VersatileExchangeProtocol(optiExchange.Settings.OptiVersion.ToString(), Strings.Alge_Versatile_Exchange_Source_Application);
+            protocol = new VersatileExchangeProtocol(optiExchange.AdditionalTiming.OptiVersion.ToString(), Strings.Alge_Versatile_Exchange_Source_Application);
         }
 
         /// <summary>
@@ -39,7 +40,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange {
                 // The session, event and heat IDs come from the current heat, not from the
                 // competitor, and each is only added when positive; with no current heat the
                 // fragment carries no IDs.
-                var heat = optiExchange.CurrentHeat;
+                var heat = optiExchange.OptiHeatInFocus;
                 if(heat != null) {
                     if(heat.SessionId > 0) xml.Add(new XAttribute("Session_ID", heat.SessionId));
                     if(heat.EventId > 0) xml.Add(new XAttribute("Event_ID", heat.EventId));

@@ -38,7 +38,15 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         {
             if (settings.Enabled == false)
                 return;
+            QueryFilenamesAndExportResults(heat);
+        }
 
+        /// <summary>
+        /// Asks for the files. A method of its own, so that a disabled export also returns where
+        /// WPF's dialogs are missing (Mono).
+        /// </summary>
+        private void QueryFilenamesAndExportResults(OptiHeat heat)
+        {
             // The heat Tag holds the path of the source athletica file. When it is empty, the user
             // is asked to pick that file.
             string tag = heat.Tag;
@@ -54,7 +62,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
                 // The dialog starts in the last directory used, passed through the shared
                 // directory check.
-                openFileDialog.InitialDirectory = FinishLynxExport.ensureInitialValidDirectory(settings.MostRecentDirectory);
+                openFileDialog.InitialDirectory = FinishLynxExport.GetSaveDirectory(settings.MostRecentDirectory);
 
                 bool? result = openFileDialog.ShowDialog();
 
@@ -98,7 +106,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         /// The tag file is updated first. When it exists, a sibling "&lt;name&gt;.Tags.txt" is
         /// written with the same rows, and then the chosen output file is written.
         /// </summary>
-        private void exportAsync(OptiHeat heat, string fileName, string tag)
+        internal void exportAsync(OptiHeat heat, string fileName, string tag)
         {
             Task.Run(() =>
             {
@@ -215,7 +223,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                /* 10 Run time (Official) */ comp.RuntimeInternal != null ? comp.RuntimeInternal.Value.ToString() : "",
                /* 11 R                   */ "",
                /* 12 SO                  */ comp.AthleticaStatus.ToString(),
-               /* 13 Distance            */ comp.Distance.ToString(OptiExchange.ci),
+               /* 13 Distance            */ comp.Distance.ToString(OptiExchange.Culture),
                /* 14 Kilometer time      */ comp.KilometerTime,
                /* 15 Speed               */ comp.AverageSpeed,
                /* 16 Diff. to winner     */ comp.DifferenceToWinner,

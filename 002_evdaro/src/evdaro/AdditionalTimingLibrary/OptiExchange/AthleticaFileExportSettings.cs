@@ -1,13 +1,8 @@
 using System;
 using System.ComponentModel;
-using evdaro.Checkpoint.RaceDesk;
 using evdaro.Communication.Wpf;
 using evdaro.Communication;
 using evdaro.AdditionalTimingLibrary.OptiExchange.Exchange;
-using evdaro.WpfLibrary;
-using evdaro.Checkpoint;
-using evdaro.Tokay;
-using evdaro.Tokay.Wpf.Components;
 using evdaro.Settings;
 
 namespace evdaro.AdditionalTimingLibrary.OptiExchange

@@ -7,7 +7,6 @@ using evdaro.Communication;
 using evdaro.Communication.Wpf;
 using System.Windows.Forms.Integration;
 using evdaro.AdditionalTimingLibrary.OptiExchange.Exchange;
-using evdaro.Torro.Tokay;
 using System.Xml.Serialization;
 using evdaro.Competition;
 
@@ -55,7 +54,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             addTab(optiExchange.Settings.AlgeOutputPort, "Alge");
 
-            new StatusBarItem(optiExchange.AlgeVersatileOutput.Ports.Cast<Communication.Communication>().ToList(), AlgeVersatileOutputPortElement);
+            new StatusBarItem(optiExchange.AlgeVersatileExchangeOutput.Ports.Cast<Communication.Communication>().ToList(), AlgeVersatileOutputPortElement);
 
             addTab(optiExchange.Settings.AlgeVersatileExchangeProtocolOutput, "Versatile Alge");
 
@@ -71,7 +70,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             addTab(optiExchange.Settings.NSWHarnessScoreboardOutput, "NSW Harness Scoreboard");
 
-            new StatusBarItem(optiExchange.NSWHarnessStartlistScoreboardOutput, NSWHarnessStartlistScoreboard);
+            new StatusBarItem(optiExchange.NSWHarnessStartlistScoreboard, NSWHarnessStartlistScoreboard);
 
             addTab(optiExchange.Settings.NSWHarnessStartlistScoreboardOutput, "NSW Harness Startlist Scoreboard");
 
@@ -83,7 +82,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             addTab(optiExchange.Settings.Infosystem, "Infosystem");
 
-            new StatusBarItem(optiExchange.OptiXmlSocket.Ports.Cast<Communication.Communication>().ToList(), OptiXmlSockets);
+            new StatusBarItem(optiExchange.OptiXmlSockets.Ports.Cast<Communication.Communication>().ToList(), OptiXmlSockets);
 
             addTab(optiExchange.Settings.OptiXmlSocket, "OptiXml Socket");
 
@@ -129,8 +128,8 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             // for heat id 0 when there is no current heat.
             optiExchange.ProcessHeatWind(new evdaro.AdditionalTimingLibrary.OptiExchange.Exchange.HeatWind()
             {
-                HeatId = optiExchange.CurrentHeat?.Id ?? 0,
-                Wind = (decimal)Assorted.Random.Next(-5d, 5d, 1),
+                HeatId = optiExchange.OptiHeatInFocus?.Id ?? 0,
+                Wind = (decimal)Math.Round(Assorted.Random.Rnd.NextDouble() * 10 - 5, 1),
                 WindUnit = WindUnits.MetersPerSecond
             });
         }
@@ -139,11 +138,11 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         {
             // The elapsed time is measured from the current heat's start, or from a default Time
             // when there is no heat. It is then sent with a 5 second hold at 1/100 precision.
-            Time intermediateTime = Clock.CurrentTime.Subtract(optiExchange.CurrentHeat?.Starttime ?? new Time());
+            Time intermediateTime = Clock.CurrentTime.Subtract(optiExchange.OptiHeatInFocus?.Starttime ?? new Time());
 
             optiExchange.ProcessHeatIntermediate(new HeatIntermediate()
             {
-                HeatId = optiExchange.CurrentHeat?.Id ?? 0,
+                HeatId = optiExchange.OptiHeatInFocus?.Id ?? 0,
                 HoldTime = TimeSpan.FromSeconds(5),
                 Runtime = intermediateTime,
                 RuntimePrecision = Precision.p1_100
@@ -152,7 +151,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
         private void debug3_Click(object sender, RoutedEventArgs e)
         {
-            optiExchange.TcpServer.ShowDebugWindow();
+            optiExchange.AdditionalTiming.ShowDebugWindow();
         }
     }
 }

@@ -40,7 +40,28 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 			var extension = ".csv";
 	
 			var filename = GetFilename(tag.ToResultsFilename());
+			var dialogFilename = filename;
 	
+			// The extension is appended after the dialog's name was taken, so the dialog keeps the
+			// name as formatted while the automatic path uses the name with ".csv".
+			if (!filename.EndsWith(extension, StringComparison.InvariantCultureIgnoreCase))
+				filename += extension;
+
+			// With an automatic directory that exists, the file is written without any prompt.
+			if (!settings.AutomaticExportDirectory.IsNullOrEmpty() && Directory.Exists(settings.AutomaticExportDirectory))
+			{
+				XmlFile(heat, tag, Path.Combine(settings.AutomaticExportDirectory, filename));
+				return;
+			}
+			QueryFilenameAndExportResults(heat, tag, dialogFilename, extension);
+		}
+
+		/// <summary>
+		/// Asks for the file. A method of its own, so that the export without a dialog also runs
+		/// where WPF's dialogs are missing (Mono).
+		/// </summary>
+		private void QueryFilenameAndExportResults(OptiHeat heat, FinishLynxTag tag, string filename, string extension)
+		{
 			var saveDialog = new SaveFileDialog
 			{
 				Title = Strings.zabdsksdaslasadshdgadsfajfah,
@@ -48,29 +69,17 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 				FileName = filename,
 				InitialDirectory = GetSaveDirectory(settings.MostRecentDirectory)
 			};
-	
-			// The extension is appended after the dialog was built, so the dialog keeps the name
-			// as formatted while the automatic and backup paths use the name with ".csv".
-			if (!filename.EndsWith(extension, StringComparison.InvariantCultureIgnoreCase))
-				filename += extension;
 
-			// With an automatic directory that exists, the file is written without any prompt; if
-			// it no longer exists, the user is asked instead.
+			// The automatic directory no longer exists, so the user is asked instead.
 			if(!optiExchange.Settings.FinishLynxExport.AutomaticExportDirectory.IsNullOrEmpty())
             {
-				if (Directory.Exists(optiExchange.Settings.FinishLynxExport.AutomaticExportDirectory))
+				if (saveDialog.ShowDialog() == true)
 				{
-					XmlFile(heat, tag, Path.Combine(optiExchange.Settings.FinishLynxExport.AutomaticExportDirectory, filename));
-				} else
-                {
-					if (saveDialog.ShowDialog() == true)
-					{
-						XmlFile(heat, tag, saveDialog.FileName);
-						// This branch stores the chosen folder in the OptiXmlExport settings, not
-						// in this exporter's own settings.
-						optiExchange.Settings.OptiXmlExport.MostRecentDirectory = Path.GetDirectoryName(saveDialog.FileName);
-						optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory = optiExchange.Settings.OptiXmlExport.MostRecentDirectory;
-					}
+					XmlFile(heat, tag, saveDialog.FileName);
+					// This branch stores the chosen folder in the OptiXmlExport settings, not
+					// in this exporter's own settings.
+					optiExchange.Settings.OptiXmlExport.MostRecentDirectory = Path.GetDirectoryName(saveDialog.FileName);
+					optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory = optiExchange.Settings.OptiXmlExport.MostRecentDirectory;
 				}
 			}
 			else

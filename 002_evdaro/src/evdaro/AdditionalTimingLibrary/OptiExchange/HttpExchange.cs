@@ -83,7 +83,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             // Build data
             {
-                ExchangeHeatResult exchange = OptiXmlExport.GetHeatResults(heat);
+                ExchangeHeatResult exchange = OptiXmlExport.ToXmlHeatResult(heat);
 
 
                 using (StringWriter stringWriter = new StringWriter())

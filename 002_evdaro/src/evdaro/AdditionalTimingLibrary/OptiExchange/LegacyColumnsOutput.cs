@@ -71,7 +71,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             string s = string.Join(Localization.Strings.ogibff, new string[]
             {
                 comp.Rank > 0 && comp.Rank != int.MaxValue ? comp.Rank.ToString() : "", time, comp.Bib.ToString(), comp.Lane.ToString(), comp.Lastname, comp.Firstname,
-                comp.Club, comp.YearOrBirthday, "", Localization.Strings.cucurt, Localization.Strings.zdizp, Localization.Strings.zdizp, comp.Distance.ToString(OptiExchange.ci), comp.KilometerTime, comp.AverageSpeed, comp.DifferenceToWinner, Localization.Strings.cucurt, comp.HorseUnits, comp.MissingLaps.ToString(), ""
+                comp.Club, comp.YearOrBirthday, "", Localization.Strings.cucurt, Localization.Strings.zdizp, Localization.Strings.zdizp, comp.Distance.ToString(OptiExchange.Culture), comp.KilometerTime, comp.AverageSpeed, comp.DifferenceToWinner, Localization.Strings.cucurt, comp.HorseUnits, comp.MissingLaps.ToString(), ""
             });
             SendEncapsulated(s);
         }

@@ -20,7 +20,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             // CreateSerial runs after the baud rate is set and passes 9600, so the 2400 set just
             // before it may be overwritten.
             SerialSettings.Baudrate = 2400;
-            CreateSerial("COMx", 9600, false);
+            SerialSettings = CreateSerial("COMx", 9600, false).SerialSettings;
             Encoding = "ISO-8859-15";
             // Every message ends with CR LF.
             LineEndDelimiter = new int[] { 0x0d, 0x0a };

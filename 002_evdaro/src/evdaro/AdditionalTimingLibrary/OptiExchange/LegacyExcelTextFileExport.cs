@@ -36,11 +36,20 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             // When the export is turned off, no dialog appears and nothing is written.
             if (!settings.Enabled)
                 return;
+            QueryFilenameAndExportResults(heat);
+        }
+
+        /// <summary>
+        /// Asks for the file. A method of its own, so that a disabled export also returns where
+        /// WPF's dialogs are missing (Mono).
+        /// </summary>
+        void QueryFilenameAndExportResults(OptiHeat heat)
+        {
             SaveFileDialog dlg = new SaveFileDialog { Title = Localization.Strings.epzdrh, Filter = Localization.Strings.euafwl };
             // The suggested file name comes from the heat name, so characters that are illegal in
             // paths could make the dialog reject it.
             dlg.FileName = heat.HeatName + Localization.Strings.hkpkuy;
-            dlg.InitialDirectory = FinishLynxExport.BackslashToSpace(settings.MostRecentDirectory);
+            dlg.InitialDirectory = FinishLynxExport.GetSaveDirectory(settings.MostRecentDirectory);
             if (dlg.ShowDialog() == true)
             {
                 ProcessResults(heat, dlg.FileName);
@@ -104,7 +113,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             string line = string.Join(Localization.Strings.ynvpyy, new string[]
             {
                 comp.Rank > 0 && comp.Rank != int.MaxValue ? comp.Rank.ToString() : "", time.Replace(Localization.Strings.dyycil, Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), comp.Bib.ToString(), comp.Lane.ToString(), comp.Lastname, comp.Firstname,
-                comp.Club, comp.YearOrBirthday, comp.Distance.ToString(OptiExchange.ci), comp.KilometerTime, comp.AverageSpeed, comp.DifferenceToWinner, comp.HorseUnits, comp.MissingLaps.ToString(), ""
+                comp.Club, comp.YearOrBirthday, comp.Distance.ToString(OptiExchange.Culture), comp.KilometerTime, comp.AverageSpeed, comp.DifferenceToWinner, comp.HorseUnits, comp.MissingLaps.ToString(), ""
             });
             stream.WriteLine(line);
         }

@@ -132,20 +132,20 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             {
                 if (lastUpdated.EndsWith(".txt"))
                 {
-                    raceFileName = lastUpdated;
+                    txtFileName = lastUpdated;
 
                     // Swaps the four-character extension, e.g. "C:\r\h1.txt" becomes
                     // "C:\r\h1.rac".
-                    txtFileName = lastUpdated.Substring(0, lastUpdated.Length - 4) + ".rac";
+                    raceFileName = lastUpdated.Substring(0, lastUpdated.Length - 4) + ".rac";
                     break;
                 }
 
 
                 if (lastUpdated.EndsWith(".rac"))
                 {
-                    raceFileName = lastUpdated.Substring(0, lastUpdated.Length - 4) + ".txt";
+                    txtFileName = lastUpdated.Substring(0, lastUpdated.Length - 4) + ".txt";
 
-                    txtFileName = lastUpdated;
+                    raceFileName = lastUpdated;
                     break;
                 }
 

@@ -23,7 +23,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             Enabled = false;
             Layer = enumLayer.Serial;
             SerialSettings.Baudrate = 2400;
-            CreateSerial("COMx", 19200);
+            SerialSettings = CreateSerial("COMx", 19200, false).SerialSettings;
 
             Encoding = "ISO-8859-15";
             LineEndDelimiter = new[] { 13, 10};

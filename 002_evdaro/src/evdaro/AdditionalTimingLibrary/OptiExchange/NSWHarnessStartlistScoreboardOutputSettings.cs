@@ -18,7 +18,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             Layer = enumLayer.Serial;
             // Set before CreateSerial, which is given 19200 instead.
             SerialSettings.Baudrate = 2400;
-            CreateSerial("COMx", 19200);
+            SerialSettings = CreateSerial("COMx", 19200, false).SerialSettings;
 
             Encoding = "ISO-8859-15";
             LineBeginDelimiter = new[] { 2 };

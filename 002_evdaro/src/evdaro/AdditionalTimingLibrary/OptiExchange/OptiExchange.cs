@@ -5,7 +5,6 @@ using Microsoft.Win32;
 using System.IO;
 using System.Windows;
 using System.Globalization;
-using evdaro.AdditionalTimingLibrary.OptiExchange.Panels;
 using evdaro.Competition;
 using System.Linq;
 
@@ -131,7 +130,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         public void ShowSettings()
         {
             ExchangeSettingsWindow window = new ExchangeSettingsWindow(this);
-            window.SetParentToMainWindow();
+            AdditionalTiming.InitWindow(window);
             window.ShowDialog();
         }
         #endregion
@@ -159,7 +158,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             // Shows the result list on the video wall unconditionally. Unlike the UserChanged
             // path, this does not consult ShowResultlistOnSendResults.
             ScreensClient.ShowResultlist(heat);
-            this.Infosystem.ForceReloadOfNextAndResentParticipants(heat);
+            this.Infosystem.send_heat(heat);
         }
         /// <summary>
         /// Remembered so that SetDisplayboardMode can pass the last live heat to ScreensClient when
@@ -175,7 +174,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                     // Passes the competitor ranked 1 as the leader. This is null when nobody has
                     // Rank 1 yet, for example before any finish. The heat itself must not be null,
                     // because its Competitors are read here.
-                    this.ScreensClient.ShowHeatIsOnTrack(heat, heat.Competitors.Where(e => e.Rank == 1).FirstOrDefault());
+                    this.ScreensClient.ShowLiveLayout(heat, heat.Competitors.Where(e => e.Rank == 1).FirstOrDefault());
                     break;
                 default:
                     this.ScreensClient.ShowClock();
@@ -210,27 +209,27 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 case ChangeReasons.UserChanged:
                     this.LegacyColumnsOutput.SendResults(heat);
                     this.AlgeVersatileExchangeOutput.SendResults(heat);
-                    if (ScreensClient.Settings.ShowResultlistOnSendResults)
+                    if (Settings.ScreensClient.ShowResultlistOnSendResults)
                         this.ScreensClient.ShowResultlist(heat);
-                    this.Infosystem.ForceReloadOfNextAndResentParticipants(heat);
-                    this.OptiXmlSockets.SendOptiResults(heat);
+                    this.Infosystem.send_heat(heat);
+                    this.OptiXmlSockets.OnHeatDataChanged(heat);
                     this.OptiXmlExport.ExportResults(heat);
                     this.LegacyExcelTextFileExport.ExportResults(heat);
                     this.FinishLynxExport.ExportResults(heat);
-                    this.HttpExchange.SendOptiHeat(heat);
+                    this.HttpExchange.OnHeatResults(heat);
                     break;
                 // An inserted time goes to the NSW harness scoreboard, which no other reason in
                 // this method reaches.
                 case ChangeReasons.RightClickInsertTime:
                     this.NSWHarnessScoreboardOutput.SendResults(heat);
-                    this.Infosystem.ForceReloadOfNextAndResentParticipants(heat);
+                    this.Infosystem.send_heat(heat);
                     if (this.Settings.OptiXmlSocket.SendResultlistOnHeatDataChanged)
-                        this.OptiXmlSockets.SendOptiResults(heat);
+                        this.OptiXmlSockets.OnHeatDataChanged(heat);
                     break;
                 case ChangeReasons.DataChanged:
-                    this.Infosystem.ForceReloadOfNextAndResentParticipants(heat);
+                    this.Infosystem.send_heat(heat);
                     if (this.Settings.OptiXmlSocket.SendResultlistOnHeatDataChanged)
-                        this.OptiXmlSockets.SendOptiResults(heat);
+                        this.OptiXmlSockets.OnHeatDataChanged(heat);
                     if (this.Settings.AlgeVersatileExchangeProtocolOutput.SendResultlistOnHeatDataChanged)
                         this.AlgeVersatileExchangeOutput.SendResults(heat);
                     break;
@@ -257,7 +256,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             if (reason == ChangeReasons.PushStartlistFromUser)
             {
                 this.NSWHarnessStartlistScoreboard.SendStartlist(heat);
-                if (this.ScreensClient.Settings.ShowStartlistOnHeatChange)
+                if (this.Settings.ScreensClient.ShowStartlistOnHeatChange)
                     this.ScreensClient.ShowStartlist(heat);
                 this.OptiXmlSockets.ExportStartlist(heat);
             }
@@ -309,7 +308,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             }
             else if (object.ReferenceEquals(portSettings, this.Settings.OptiXmlSocket))
             {
-                this.OptiXmlSockets.SendOptiResults(heat);
+                this.OptiXmlSockets.OnHeatDataChanged(heat);
                 s = "OPTI XML Sockets";
             }
             else if (object.ReferenceEquals(portSettings, this.Settings.OptiXmlExport))
@@ -344,7 +343,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             this.AlgeOutput.SendResults(competitor);
             this.AlgeDisplayOutput.ShowResult(competitor);
             this.AlgeVersatileExchangeOutput.SendResults(competitor);
-            this.ScreensClient.PrintCursorTime(competitor);
+            this.ScreensClient.UpdateLiveLayout(competitor);
         }
         #endregion
         #region HeatFinish / Start / Wind
@@ -362,7 +361,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 this.HeatRuntimeMode = HeatRuntimeModes.Clear;
                 this.HeatFinish = null;
             }
-            else if (finishFocusHeat.Runtime != null && finishFocusHeat.Runtime > 0)
+            else if (finishFocusHeat.Runtime != null && finishFocusHeat.Runtime.Value > 0)
             {
                 this.HeatFinish = new HeatFinish()
                 {
@@ -373,7 +372,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 };
                 this.HeatRuntimeMode = HeatRuntimeModes.Finished;
             }
-            else if (finishFocusHeat.Starttime != null && finishFocusHeat.Starttime > 0)
+            else if (finishFocusHeat.Starttime != null && finishFocusHeat.Starttime.Value > 0)
             {
                 this.HeatRuntimeMode = HeatRuntimeModes.InProgress;
             }
@@ -390,7 +389,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 this.HeatRuntimeMode = HeatRuntimeModes.WaitingForStart;
             }
             // Sent after the mode and HeatFinish are set, so the video wall reads the new state.
-            this.ScreensClient.SendOutFocusHeat();
+            this.ScreensClient.UpdateHeatName();
         }
         #endregion
         #region StartFocusHeats
@@ -448,7 +447,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             {
                 // A TimeOfDay of zero or more counts as a start. A null or negative value is
                 // handled as a false start recall.
-                if (start.TimeOfDay != null && start.TimeOfDay >= 0)
+                if (start.TimeOfDay != null && start.TimeOfDay.Value >= 0)
                 {
                     this.OptiHeatInFocus.Starttime = start.TimeOfDay;
                     this.HeatRuntimeMode = HeatRuntimeModes.InProgress;
@@ -456,7 +455,8 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                     // once the new race has started.
                     this.HeatFinish = null;
                     this.AlgeVersatileExchangeOutput.SendStart(start);
-                    this.ScreensClient.SendOutHeatRuntimeAndWind();
+                    this.ScreensClient.UpdateRuntime();
+                    this.ScreensClient.UpdateWind();
                     this.HttpExchange.OnHeatStart(start);
                 }
                 else
@@ -465,7 +465,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                     this.OptiHeatInFocus.Starttime = null;
                     this.HeatRuntimeMode = HeatRuntimeModes.WaitingForStart;
                     this.AlgeVersatileExchangeOutput.SendFalseStart(start);
-                    this.ScreensClient.SendOutFalseStart();
+                    this.ScreensClient.UpdateLiveLayout();
                 }
                 // Sent for both real starts and false starts. The old protocol receives the raw
                 // TimeOfDay, which may be null or negative.
@@ -485,11 +485,11 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             {
                 // Only a positive runtime reaches the rich channels. The old protocol below still
                 // receives the time of day for every intermediate of this heat.
-                if (intermediate.Runtime != null && intermediate.Runtime > 0)
+                if (intermediate.Runtime != null && intermediate.Runtime.Value > 0)
                 {
                     this.AlgeVersatileExchangeOutput.SendIntermediate(intermediate);
-                    this.ScreensClient.SendOutHeatIntermediate(intermediate);
-                    this.AlgeDisplayOutput.SetIntermediate(intermediate);
+                    this.ScreensClient.UpdateIntermediate(intermediate);
+                    this.AlgeDisplayOutput.ShowIntermediate(intermediate);
                 }
                 this.AlgeOutput.SendIntermediate(intermediate.TimeOfDay);
             }
@@ -508,14 +508,14 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 // A positive runtime finishes the heat. Otherwise the mode is reset to
                 // WaitingForStart only when the heat has no positive start, so a running heat
                 // keeps running.
-                if (finish.Runtime != null && finish.Runtime > 0)
+                if (finish.Runtime != null && finish.Runtime.Value > 0)
                 {
                     this.HeatFinish = finish;
                     this.HeatRuntimeMode = HeatRuntimeModes.Finished;
                     this.AlgeVersatileExchangeOutput.SendFinish(finish);
-                    this.ScreensClient.SendOutHeatFinish();
+                    this.ScreensClient.UpdateFinish();
                 }
-                else if (this.OptiHeatInFocus.Starttime == null || this.OptiHeatInFocus.Starttime <= 0)
+                else if (this.OptiHeatInFocus.Starttime == null || this.OptiHeatInFocus.Starttime.Value <= 0)
                 {
                     this.HeatRuntimeMode = HeatRuntimeModes.WaitingForStart;
                 }
@@ -537,12 +537,12 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             {
                 // Wind is accepted only after a positive start time. A reading that arrives before
                 // the start is dropped without any log entry.
-                if ((this.OptiHeatInFocus.Starttime ?? 0) > 0)
+                if ((this.OptiHeatInFocus.Starttime?.Value ?? 0) > 0)
                 {
                     this.OptiHeatInFocus.Wind = heat.Wind;
                     this.OptiHeatInFocus.WindUnit = heat.WindUnit;
                     this.HeatWind = heat;
-                    this.ScreensClient.SendOutHeatWind();
+                    this.ScreensClient.UpdateWind();
                     this.AlgeVersatileExchangeOutput.SendWind(heat);
                 }
             }
@@ -659,7 +659,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                         case ".lif":
                             // The meaning of the true argument is not shown here. A null result
                             // skips the file.
-                            OptiHeat optiHeat = LegacyRaceFilesImport.ProcessHeat(fileName, true);
+                            OptiHeat optiHeat = LegacyRaceFilesImport._Watcher(fileName, true);
                             if (optiHeat != null)
                                 eventHeats.Add(optiHeat);
                             break;
@@ -861,6 +861,14 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         /// and date formatting does not depend on the machine locale.
         /// </summary>
         internal static CultureInfo Culture = new CultureInfo("de-DE");
+        /// <summary>
+        /// The culture of file and protocol numbers: a point as decimal separator on every machine.
+        /// </summary>
+        internal static readonly CultureInfo InvariantFormat = CultureInfo.InvariantCulture;
+        /// <summary>
+        /// Separates a file dialog filter's description from its pattern.
+        /// </summary>
+        internal const string ExtensionSeparator = "|";
         public void SetDisplayboardShiftMode(DisplayDaytimeShiftModes shiftMode)
         {
             this.AlgeDisplayOutput.SetShiftMode(shiftMode);
@@ -885,7 +893,8 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             // Forces InProgress without checking for a start time, then pushes the runtime to the
             // video wall.
             this.HeatRuntimeMode = HeatRuntimeModes.InProgress;
-            this.ScreensClient.SendOutHeatRuntimeAndWind();
+            this.ScreensClient.UpdateRuntime();
+            this.ScreensClient.UpdateWind();
         }
         public void SetFinishMode(FinishModes mode)
         {

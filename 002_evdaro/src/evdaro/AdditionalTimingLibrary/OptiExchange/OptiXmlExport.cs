@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using evdaro.AdditionalTimingLibrary.Localization;
 using evdaro.AdditionalTimingLibrary.OptiExchange.Exchange;
 using evdaro.Assorted;
-using evdaro.Assorted.Windows;
 using evdaro.Competition;
 using Microsoft.Win32;
 using OptiCx.Exchange.Xml;
@@ -31,7 +30,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         public void ExportResults(OptiHeat heat)
         {
             // This message is logged even when the export is disabled and nothing is written.
-            optiExchange.RaiseLogEvent(LogLevels.Info, "Exporting Opti XML results", null);
+            optiExchange.RaiseLogEvent(LogLevels.Information, "Exporting Opti XML results", null);
 
             if (!optiExchange.Settings.OptiXmlExport.Enabled)
             {
@@ -40,23 +39,31 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             string fn = GetFilename(heat);
 
+            // When an automatic folder is set and exists, the file goes there with no dialog.
+            if (!string.IsNullOrEmpty(optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory) && Directory.Exists(optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory))
+            {
+                ExportResults(heat, Path.Combine(optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory, fn));
+                return;
+            }
+            QueryFilenameAndExportResults(heat, fn);
+        }
+
+        /// <summary>
+        /// Asks for the file. A method of its own, so that the export without a dialog also runs
+        /// where WPF's dialogs are missing (Mono).
+        /// </summary>
+        private void QueryFilenameAndExportResults(OptiHeat heat, string fn)
+        {
             var sw = new SaveFileDialog();
             sw.Title = Strings.SaveCurrentHeatAs;
             sw.Filter = Strings.FileTypeDescription + " *" + ExchangeHeatResult.FileExtension + OptiExchange.ExtensionSeparator + "*" + ExchangeHeatResult.FileExtension;
             sw.FileName = fn;
             // The dialog opens in the last folder the user picked.
-            sw.InitialDirectory = FinishLynxExport.GetInitialDirectory(optiExchange.Settings.OptiXmlExport.MostRecentDirectory);
+            sw.InitialDirectory = FinishLynxExport.GetSaveDirectory(optiExchange.Settings.OptiXmlExport.MostRecentDirectory);
 
 
-            // When an automatic folder is set and exists, the file goes there with no dialog.
             if (!string.IsNullOrEmpty(optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory))
             {
-               if(Directory.Exists(optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory))
-                {
-                    ExportResults(heat, Path.Combine(optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory, fn));
-                    return;
-                }
-
                 // The automatic folder is set but missing, so the user is asked; the chosen folder
                 // becomes the new automatic folder.
                 if (sw.ShowDialog() == true)
@@ -187,13 +194,13 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             {
                 // Three decimals with the point formatter keep the separator independent of the
                 // machine's culture.
-                heatResult.Wind = heat.Wind.Value.ToString("F3", OptiExchange.PointFormatter);
+                heatResult.Wind = heat.Wind.Value.ToString("F3", OptiExchange.InvariantFormat);
                 heatResult.WindUnit = heat.WindUnit.ToString();
             }
 
             if (heat.DistanceMeters != null && heat.DistanceMeters > 0)
             {
-                heatResult.DistanceMeters = heat.DistanceMeters.Value.ToString(OptiExchange.PointFormatter);
+                heatResult.DistanceMeters = heat.DistanceMeters.Value.ToString(OptiExchange.InvariantFormat);
             }
 
             foreach (OptiCompetitorResults result in heat.Competitors)
@@ -217,7 +224,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 celement.Rank = result.Rank.ToString();
             }
 
-            if (result.State != CompetitorState.DidFinish)
+            if (result.State != States.OK)
             {
                 celement.State = result.State.ToString();
             }
@@ -252,7 +259,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
             if (result.Distance > 0)
             {
-                celement.Distance = result.Distance.ToString(OptiExchange.PointFormatter);
+                celement.Distance = result.Distance.ToString(OptiExchange.InvariantFormat);
             }
 
             if (!string.IsNullOrEmpty(result.DifferenceToWinner))

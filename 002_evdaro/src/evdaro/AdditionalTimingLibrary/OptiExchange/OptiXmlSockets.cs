@@ -103,7 +103,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             {
                 string xml = null;
 
-                var exch = OptiXmlExport.GetHeatResults(heat);
+                var exch = OptiXmlExport.ToXmlHeatResult(heat);
 
                 using (StringWriter sww = new StringWriter())
                 {
@@ -195,7 +195,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 result.ScheduledStarttime=heat.ScheduledStarttime.ToString(Competition.Precision.p1_1, true, Competition.RoundingMode.Trim);
 
             if (heat.DistanceMeters != null && heat.DistanceMeters > 0)
-                result.DistanceMeters = heat.DistanceMeters.Value.ToString(OptiExchange.Invariant);
+                result.DistanceMeters = heat.DistanceMeters.Value.ToString(OptiExchange.InvariantFormat);
 
             foreach (var competitor in heat.Competitors)
             {
@@ -209,7 +209,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         {
             var result = new ExchangeCompetitorStartlistEntry();
 
-            OptiXmlExport.UpdateCompetitorStartlistEntry(competitorResults, result);
+            OptiXmlExport.ToXmlCompetitor(competitorResults, result);
 
             return result;
         }

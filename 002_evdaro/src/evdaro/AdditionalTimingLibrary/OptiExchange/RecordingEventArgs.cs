@@ -1,13 +1,6 @@
-using C1.WPF.Excel;
-
 using evdaro.AdditionalTimingLibrary.OptiExchange.Exchange;
 
-using Excel = C1.C1Excel;
-using Newtonsoft.Json;
-
 using OptiCx.Exchange;
-
-using ScreensExchange.Packets;
 
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -4,6 +4,7 @@ using System.Windows;
 
 using Screens.Exchange;
 using Screens.Exchange.Packets;
+using Screens.Exchange.UserControls;
 
 using evdaro.Assorted;
 using evdaro.Communication;
@@ -74,7 +75,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 				switch (displayMode)
 				{
 					case DisplayOutputModes.All:
-						ShowLiveLayout(optiExchange.acr);
+						ShowLiveLayout(optiExchange.OptiHeatInFocus);
 						break;
 
 					default:
@@ -87,13 +88,13 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
 			// A clock behind the start time would give a negative runtime, so it is clamped to
 			// zero.
-			evdaro.Competition.Time runtime = evdaro.Competition.Clock.CurrentTime.Subtract(optiExchange.acr.Starttime);
+			evdaro.Competition.Time runtime = evdaro.Competition.Clock.CurrentTime.Subtract(optiExchange.OptiHeatInFocus.Starttime);
 			if (runtime.Value < 0)
 				runtime.Value = 0;
 
 			// A missing or non-positive start time means the heat has not started, so the runtime
 			// is blanked instead of showing the clamped value.
-			if (optiExchange.acr.Starttime == null || optiExchange.acr.Starttime.Value <= 0)
+			if (optiExchange.OptiHeatInFocus.Starttime == null || optiExchange.OptiHeatInFocus.Starttime.Value <= 0)
 			{
 				liveLayout.CallMethod("Runtime", "SetValue", new object[] { "" });
 				liveLayout.CallMethod("hidRuntime", "SetValue", new object[] { "" });
@@ -118,14 +119,14 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
 			// The heat field receives a formatted zero time, and acr is dereferenced here before
 			// the null check below.
-			liveLayout.CallMethod("Heat", "SetValue", new object[] { new evdaro.Competition.Time().ToString(optiExchange.acr.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
+			liveLayout.CallMethod("Heat", "SetValue", new object[] { new evdaro.Competition.Time().ToString(optiExchange.OptiHeatInFocus.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
 			liveLayout.CallMethod("hidRuntime", "SetValue", new object[] { "" });
 
-			if (optiExchange.acr == null)
+			if (optiExchange.OptiHeatInFocus == null)
 				return;
 
-			optiExchange.acr.UpdateConcenatedName();
-			UpdateLayoutWindInfo(liveLayout, optiExchange.acr);
+			optiExchange.OptiHeatInFocus.UpdateConcenatedName();
+			UpdateLayoutWindInfo(liveLayout, optiExchange.OptiHeatInFocus);
 		}
 
 		internal void UpdateIntermediate(evdaro.AdditionalTimingLibrary.OptiExchange.Exchange.HeatIntermediate intermediate)
@@ -144,7 +145,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 				return;
 			if (optiExchange.HeatFinish == null)
 				return;
-			liveLayout.CallMethod("RuntimeResult", "SetValue", new object[] { optiExchange.HeatFinish.Runtime.ToString(optiExchange.acr.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
+			liveLayout.CallMethod("RuntimeResult", "SetValue", new object[] { optiExchange.HeatFinish.Runtime.ToString(optiExchange.OptiHeatInFocus.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
 			liveLayout.CallMethod("hidRuntimeResult", "SetPropertyValue", new object[] { "Runtime", optiExchange.HeatFinish.Runtime });
 		}
 
@@ -155,7 +156,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 			// Batching the wind property updates between Begin and End keeps the screen from
 			// showing a half-updated state.
 			liveLayout.BeginSetProperties(false);
-			UpdateLayoutWindInfo(liveLayout, optiExchange.acr);
+			UpdateLayoutWindInfo(liveLayout, optiExchange.OptiHeatInFocus);
 			liveLayout.EndSetProperties();
 		}
 
@@ -179,12 +180,12 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 			if (liveLayout == null)
 				return;
 			liveLayout.BeginSetProperties(false);
-			UpdateLayoutHeatInfo(liveLayout, optiExchange.acr);
-			if (optiExchange.acr != null)
+			UpdateLayoutHeatInfo(liveLayout, optiExchange.OptiHeatInFocus);
+			if (optiExchange.OptiHeatInFocus != null)
 			{
 				// A heat still marked in progress with a negative start time is treated as
 				// cleared, and the mode is written back to the exchange.
-				if (optiExchange.HeatRuntimeMode == OptiExchange.HeatRuntimeModes.InProgress && optiExchange.acr.Starttime.Value < 0)
+				if (optiExchange.HeatRuntimeMode == OptiExchange.HeatRuntimeModes.InProgress && optiExchange.OptiHeatInFocus.Starttime.Value < 0)
 					optiExchange.HeatRuntimeMode = OptiExchange.HeatRuntimeModes.Clear;
 
 				switch (optiExchange.HeatRuntimeMode)
@@ -197,13 +198,13 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 					}
 					case OptiExchange.HeatRuntimeModes.WaitingForStart:
 					{
-						liveLayout.CallMethod("Runtime", "SetValue", new object[] { new evdaro.Competition.Time().ToString(optiExchange.acr.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
+						liveLayout.CallMethod("Runtime", "SetValue", new object[] { new evdaro.Competition.Time().ToString(optiExchange.OptiHeatInFocus.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
 						liveLayout.CallMethod("RuntimeResult", "SetValue", new object[] { "" });
 						break;
 					}
 					case OptiExchange.HeatRuntimeModes.InProgress:
 					{
-						evdaro.Competition.Time runtime = evdaro.Competition.Clock.CurrentTime.Subtract(optiExchange.acr.Starttime);
+						evdaro.Competition.Time runtime = evdaro.Competition.Clock.CurrentTime.Subtract(optiExchange.OptiHeatInFocus.Starttime);
 						if (runtime.Value < 0)
 							runtime.Value = 0;
 						liveLayout.CallMethod("Runtime", "SetSeconds", new object[] { runtime });
@@ -214,7 +215,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 					{
 						// Finished mode assumes HeatFinish is set; this path has no null check for
 						// it.
-						liveLayout.CallMethod("Runtime", "SetValue", new object[] { optiExchange.HeatFinish.Runtime.ToString(optiExchange.acr.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
+						liveLayout.CallMethod("Runtime", "SetValue", new object[] { optiExchange.HeatFinish.Runtime.ToString(optiExchange.OptiHeatInFocus.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
 						liveLayout.CallMethod("RuntimeResult", "SetSeconds", new object[] { optiExchange.HeatFinish.Runtime });
 						break;
 					}
@@ -282,7 +283,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 
 					loadLiveLayout(file);
 					UpdateLiveLayout();
-					UpdateLayoutWindInfo(liveLayout, optiExchange.acr);
+					UpdateLayoutWindInfo(liveLayout, optiExchange.OptiHeatInFocus);
 					// Competitor fields are blanked first so a stale leader is not shown when
 					// result is null or not rank 1.
 					UpdateLayoutCompetitorInfo(liveLayout, null);
@@ -327,6 +328,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 				UpdateLayoutHeatInfo(layout, heat);
 
 				ListData startlistLb = new ListData();
+				startlistLb.Table.Columns.Add("UniqueID", typeof(int));
 				startlistLb.Table.Columns.Add("Lane", typeof(string));
 				startlistLb.Table.Columns.Add("Bib", typeof(string));
 				startlistLb.Table.Columns.Add("Lastname", typeof(string));
@@ -388,6 +390,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 					UpdateLayoutWindInfo(layout, heat);
 
 					ListData resultsLb = new ListData();
+					resultsLb.Table.Columns.Add("UniqueID", typeof(int));
 					resultsLb.Table.Columns.Add("Rank", typeof(string));
 					resultsLb.Table.Columns.Add("Lane", typeof(string));
 					resultsLb.Table.Columns.Add("Bib", typeof(string));
