@@ -339,10 +339,10 @@ namespace evdaro.CameraCapture
 		{
 			String restartUrl = GetCgiUrl("param.cgi?action=update&restart.Restart=yes");
 			HttpWebRequest request = CreateWebRequest(restartUrl);
-			var asd = request.GetResponse() as HttpWebResponse;
-			if (asd.StatusCode != HttpStatusCode.OK)
-				throw new WebException(asd.StatusDescription);
-			return;
+			// Each response is closed, or the connections to the camera run out after two calls.
+			using (var asd = request.GetResponse() as HttpWebResponse)
+				if (asd.StatusCode != HttpStatusCode.OK)
+					throw new WebException(asd.StatusDescription);
 		}
 
 		internal void UpdateCameraTime(DateTime dt)
@@ -352,10 +352,9 @@ namespace evdaro.CameraCapture
 			var date = "date.cgi?action=settime&hour=" + dt.Hour + "&minute=" + dt.Minute + "&second=" + dt.Second + "&year=" + dt.Year + "&month=" + dt.Month + "&day=" + dt.Day;
 			var setTimeUrl = GetCgiUrl(date);
 			var request = CreateWebRequest(setTimeUrl);
-			var asd = request.GetResponse() as HttpWebResponse;
-			if (asd.StatusCode != HttpStatusCode.OK)
-				throw new WebException(asd.StatusDescription);
-			return;
+			using (var asd = request.GetResponse() as HttpWebResponse)
+				if (asd.StatusCode != HttpStatusCode.OK)
+					throw new WebException(asd.StatusDescription);
 		}
 
 		/// <summary>
@@ -379,11 +378,14 @@ namespace evdaro.CameraCapture
 		{
 			var url = GetCgiMotionControlUrl("CgiWrapper?request=get&group=" + groupname);
 			var request = CreateWebRequest(url);
-			var response = request.GetResponse() as HttpWebResponse;
-			if (response.StatusCode != HttpStatusCode.OK)
-				throw new WebException(response.StatusDescription);
-			StreamReader sr = new StreamReader(response.GetResponseStream());
-			string responsestring = sr.ReadToEnd();
+			string responsestring;
+			using (var response = request.GetResponse() as HttpWebResponse)
+			{
+				if (response.StatusCode != HttpStatusCode.OK)
+					throw new WebException(response.StatusDescription);
+				StreamReader sr = new StreamReader(response.GetResponseStream());
+				responsestring = sr.ReadToEnd();
+			}
 
 			Dictionary<string, string> params_dict = new Dictionary<string, string>();
 			string[] rows = responsestring.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
@@ -465,11 +467,13 @@ namespace evdaro.CameraCapture
 		{
 			String updateUrl = GetCgiMotionControlUrl("CgiWrapper?request=set&" + key + "=" + value);
 			HttpWebRequest updateRequest = CreateWebRequest(updateUrl);
-			var response = updateRequest.GetResponse() as HttpWebResponse;
-			if (response.StatusCode != HttpStatusCode.OK)
-				throw new WebException(response.StatusDescription);
-			StreamReader sr = new StreamReader(response.GetResponseStream());
-			var result = sr.ReadToEnd();
+			using (var response = updateRequest.GetResponse() as HttpWebResponse)
+			{
+				if (response.StatusCode != HttpStatusCode.OK)
+					throw new WebException(response.StatusDescription);
+				StreamReader sr = new StreamReader(response.GetResponseStream());
+				var result = sr.ReadToEnd();
+			}
 		}
 	}
 }

@@ -65,14 +65,10 @@ namespace IDCam
         /// Order matters. Initialize must create FrameBuffer before InitializeDefaultCompetition,
         /// because LoadCompetition calls FrameBuffer.DequeueAll.
         /// </summary>
-        public CameraManager(System.ComponentModel.ISynchronizeInvoke dispatcher, Settings settings, Window window, Logging logging)
-            : this(dispatcher, settings, new WindowInteropHelper(window).Handle, logging)
-        {
-        }
-
-        /// <summary>
-        /// The window handle is passed only to DirectShow cameras; this form needs no WPF window.
-        /// </summary>
+        /// <remarks>
+        /// The window's handle is passed only to DirectShow cameras; it is taken by the window, so
+        /// the manager also loads where WPF is missing (Mono).
+        /// </remarks>
         public CameraManager(System.ComponentModel.ISynchronizeInvoke dispatcher, Settings settings, IntPtr windowHandle, Logging logging)
         {
             this.dispatcher = dispatcher;

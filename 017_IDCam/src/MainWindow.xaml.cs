@@ -41,8 +41,7 @@ namespace IDCam
             this.settings = settings;
 
             // DirectShow cameras get the window's handle for their property pages.
-            new WindowInteropHelper(this).EnsureHandle();
-            cameraManager = new CameraManager(new SynchronizeInvokeWrapper(Dispatcher), settings, this, logging);
+            cameraManager = new CameraManager(new SynchronizeInvokeWrapper(Dispatcher), settings, new WindowInteropHelper(this).EnsureHandle(), logging);
             AxisMjpegCameraSettingsControl.IpPresets = cameraManager.ApplicationVersion.DiscoveredIps;
 
             cameraManager.PropertyChanged += (s, e) => ShowCompetition();

@@ -326,7 +326,7 @@ namespace IDCam
             // A marker is raised only when the bib is positive or not the literal "0".
             if (e.BibInteger > 0 || e.Bib != "0")
             {
-                if (e.ChannelType == ChannelTypes.Intern || e.ChannelType == ChannelTypes.Finish)
+                if (e.ChannelType == ChannelTypes.Intern || e.ChannelType == ChannelTypes.Finish || e.ChannelType == ChannelTypes.Regular)
                 {
                     var mea = new EvaluationMarkerEventArgs(e);
                     Events.OnEvent(EvaluationMarkerImpulseReceived, this, mea);
@@ -354,7 +354,9 @@ namespace IDCam
                 cameraManager.Sync(e.Time);
 
             // Other channel types may sync the clock above but never trigger recording.
+            // Regular is evdaro.Timing's type of an ordinary channel impulse.
             if (e.ChannelType == ChannelTypes.RemoteTime ||
+                e.ChannelType == ChannelTypes.Regular ||
                 e.ChannelType == ChannelTypes.Start ||
                 e.ChannelType == ChannelTypes.MemoryHold ||
                 e.ChannelType == ChannelTypes.Finish)
