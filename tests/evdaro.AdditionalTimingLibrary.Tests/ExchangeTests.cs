@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using evdaro.AdditionalTimingLibrary.OptiExchange;
@@ -71,6 +72,52 @@ namespace AdditionalTimingTests
                 terminal.Write("0007  C1 10:00:12.0000\r");
                 Assert.Equal(TimeSpan.FromMilliseconds(800), Wait.Next(recordings).Timeout);
             }
+        }
+
+        [Fact]
+        public void StartFinishAndResultsGoOutInTheVersatileExchangeProtocol()
+        {
+            using (PseudoTerminal terminal = new PseudoTerminal())
+            using (TestHost host = new TestHost(s => s.OptiExchange.AlgeVersatileExchangeProtocolOutput.Ports = new[] { new AlgeVersatileExchangeOutputPortSettings { SerialSettings = { Port = terminal.SlaveName } } }))
+            {
+                Wait.Until(() => host.Exchange.AlgeVersatileExchangeOutput.ConnectionState == enumConnectionState.Connected);
+                OptiHeat heat = host.FocusHeat();
+                RunHeat(host, heat);
+                host.Exchange.ProcessHeatChanged(heat, null, ChangeReasons.UserChanged);
+                string[] lines = ReadLines(terminal, 3).Select(line => Regex.Replace(line, " Sent=\"[^\"]*\"", "")).ToArray();
+                Assert.Equal("<Heat_Start Application=\"OptiC2\" Protocol=\"Additional Timing Library\" Heat_ID=\"5\" Tag=\"100m-F\" Time_Of_Day=\"10:00:00.0000\" />", lines[0]);
+                Assert.StartsWith("<Heat_Finish ", lines[1]);
+                Assert.Contains(" Run_Time=\"", lines[1]);
+                Assert.StartsWith("<Heat_Data ", lines[2]);
+                Assert.Contains("<Competitor Bib=\"7\" Rank=\"1\" Lane=\"4\" Run_Time=\"10.53\" />", lines[2]);
+            }
+        }
+
+        [Fact]
+        public void TheDisplayBoardShowsTheRunningHeatAndItsFinishTime()
+        {
+            CommunicationSettings boardSettings = CommunicationSettings.CreateTcpServer(Wait.FreeTcpPort(), false);
+            Communication board = new Communication(boardSettings);
+            BlockingCollection<string> lines = new BlockingCollection<string>();
+            board.LineReceived += (sender, e) => lines.Add(e.Line);
+            board.Connect();
+            using (TestHost host = new TestHost(s => s.OptiExchange.AlgeDisplayOutput.Ports = new[]
+            {
+                new AlgeDisplayOutputPortSettings
+                {
+                    Enabled = true, SendClock = false, SendHeatAndEventId = false, Layer = CommunicationSettings.enumLayer.TcpClient,
+                    TcpClientSettings = { RemoteHost = "127.0.0.1", RemotePort = boardSettings.TcpServerSettings.LocalPort }
+                }
+            }))
+            {
+                Wait.Until(() => host.Exchange.AlgeDisplayOutput.ConnectionState == enumConnectionState.Connected);
+                OptiHeat heat = host.FocusHeat();
+                RunHeat(host, heat);
+                string line;
+                while (!(line = Wait.Next(lines)).Contains("FIN")) { }
+                Assert.Equal("   FIN   " + new Time("10.53", false).ToAlgeGazTime(Precision.p1_100), line);
+            }
+            board.Disconnect();
         }
 
         static string[] ReadLines(PseudoTerminal terminal, int count)

@@ -79,6 +79,8 @@ namespace AdditionalTimingTests
                 port.Disconnect();
             exchange.AlgeVersatileExchangeOutput.Disconnect();
             exchange.AlgeDisplayOutput.Disconnect();
+            // Its board threads keep running; disabled, they only look again every few seconds.
+            exchange.AlgeDisplayOutput.Ports.ForEach(port => port.Settings.Enabled = false);
             exchange.OptiXmlSockets.Ports.ForEach(port => port.Disconnect());
             exchange.ScreensClient.Disconnect();
             try
