@@ -3,6 +3,7 @@ using evdaro.Wpf;
 using evdaro.Wpf.Extensions;
 using System.Reflection;
 using System.Windows;
+using ConnectionState = evdaro.Communication.enumConnectionState;
 
 namespace evdaro.CameraCapture;
 

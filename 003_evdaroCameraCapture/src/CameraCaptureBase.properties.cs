@@ -1,4 +1,5 @@
 using evdaro.Communication;
+using ConnectionState = evdaro.Communication.enumConnectionState;
 
 namespace evdaro.CameraCapture;
 

@@ -13,6 +13,14 @@ namespace evdaro.CameraCapture;
 /// </summary>
 public interface ICameraCaptureSettings
 {
+}
+
+/// <summary>
+/// The settings types of the cameras (static members of ICameraCaptureSettings, which net48's
+/// runtime cannot hold in an interface).
+/// </summary>
+public static class CameraCaptureSettingsTypes
+{
     #region Static
     /// <summary>
     /// List of all existing camera settings types.

@@ -72,7 +72,7 @@ public class JsonCameraSettingsConverter : JsonConverter<ICameraCaptureSettings>
             throw new JsonException();
         }
 
-        foreach (var item in ICameraCaptureSettings.AllCameraSettingsTypes)
+        foreach (var item in CameraCaptureSettingsTypes.AllCameraSettingsTypes)
         {
             if (item.FullName == typeDiscriminator)
             {

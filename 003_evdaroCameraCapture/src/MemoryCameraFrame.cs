@@ -56,7 +56,7 @@ public unsafe class MemoryCameraFrame : CameraFrame
         // The frame copies the caller's buffer into its own unmanaged block. The source can be
         // reused once the constructor returns, and this copy must be released with Free.
         this.Data = Marshal.AllocHGlobal(bufferSize);
-        Buffer.MemoryCopy(data.ToPointer(), this.Data.ToPointer(), bufferSize, bufferSize);
+        Buffer.MemoryCopy(((IntPtr)data).ToPointer(), ((IntPtr)this.Data).ToPointer(), bufferSize, bufferSize);
     }
 
     /// <summary>
@@ -139,7 +139,7 @@ public unsafe class MemoryCameraFrame : CameraFrame
         Task<bool> t = new(() =>
         {
             // The span length also assumes 4 bytes per pixel, whatever BitCount says.
-            Span<byte> source = new(this.Data.ToPointer(), this.Height * this.Width * 4);
+            Span<byte> source = new(((IntPtr)this.Data).ToPointer(), this.Height * this.Width * 4);
 
             for (int i = startIndex; i < endIndex; i++)
             {

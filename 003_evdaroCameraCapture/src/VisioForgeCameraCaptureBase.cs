@@ -20,6 +20,7 @@ using VisioForge.Core.Types.X;
 using VisioForge.Core.Types.X.Sources;
 using VisioForge.Core.UI.WPF;
 using VisioForge.Core.VideoCaptureX;
+using ConnectionState = evdaro.Communication.enumConnectionState;
 
 namespace evdaro.CameraCapture
 {
@@ -199,7 +200,7 @@ namespace evdaro.CameraCapture
                 }
                 catch (Exception ex)
                 {
-                    Logging.Logging.Default?.Log(ex, "VisioForge Exception on stopping: " + ex.Message);
+                    Logging.Logging.DefaultLogging?.Log("VisioForge Exception on stopping: " + ex.Message, ex);
                 }
                 finally
                 {
@@ -219,7 +220,7 @@ namespace evdaro.CameraCapture
 
         private void _sg_OnVideoFrameBuffer(object sender, VisioForge.Core.Types.Events.VideoFrameXBufferEventArgs e)
         {
-            MemoryCameraFrame frame = MemoryCameraFrame.FromVisioXBuffer(e.Frame);
+            MemoryCameraFrame frame = MemoryCameraFrame.FromVideoFrameX(e.Frame);
 
             OnFrameReceived(frame);
         }
@@ -232,7 +233,7 @@ namespace evdaro.CameraCapture
                 return;
             }
 
-            Logging.Logging.Default?.Log($"VisioForge\t{sdkVersionText}\t{e.Message.Trim()}");
+            Logging.Logging.DefaultLogging?.Log($"VisioForge\t{sdkVersionText}\t{e.Message.Trim()}");
         }
 
         public static async Task InitSdkAsync()
@@ -243,7 +244,7 @@ namespace evdaro.CameraCapture
 
             try
             {
-                if (!Environment.IsProcessArm)
+                if (!IsProcessArm)
                 {
                     await VisioForgeX.InitSDKAsync(null, false);
 
@@ -255,16 +256,16 @@ namespace evdaro.CameraCapture
 
                     var version = FileVersionInfo.GetVersionInfo(typeof(MediaBlocksPipeline).Assembly.Location);
 
-                    Logging.Logging.Default?.LogRaw($"VisioForge SDK initialized {version}");
+                    Logging.Logging.DefaultLogging?.LogLine($"VisioForge SDK initialized {version}");
                 }
                 else
                 {
-                    Logging.Logging.Default?.Log(LogTypes.Info, "VisioForge SDK not available on ARM (no H.264 cameras or Webcam)");
+                    Logging.Logging.DefaultLogging?.Log(LogTypes.Info, "VisioForge SDK not available on ARM (no H.264 cameras or Webcam)");
                 }
             }
             catch (Exception ex)
             {
-                Logging.Logging.Default?.Log(ex, "Unable to init Visioforge SDK: " + ex.Message);
+                Logging.Logging.DefaultLogging?.Log("Unable to init Visioforge SDK: " + ex.Message, ex);
             }
         }
 
@@ -272,7 +273,7 @@ namespace evdaro.CameraCapture
         {
             try
             {
-                if (!Environment.IsProcessArm)
+                if (!IsProcessArm)
                 {
                     VisioForgeX.DestroySDK();
                 }
@@ -282,7 +283,7 @@ namespace evdaro.CameraCapture
             }
             catch (Exception ex)
             {
-                Logging.Logging.Default?.Log(ex, "Unable to destroy Visioforge SDK: " + ex.Message);
+                Logging.Logging.DefaultLogging?.Log("Unable to destroy Visioforge SDK: " + ex.Message, ex);
             }
         }
 
@@ -313,6 +314,11 @@ namespace evdaro.CameraCapture
         }
 
         #region Static
+
+        private static bool IsProcessArm
+        {
+            get { return System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture is System.Runtime.InteropServices.Architecture.Arm or System.Runtime.InteropServices.Architecture.Arm64; }
+        }
 
         public static bool IsInitialized { get; private set; } = false;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using evdaro.CameraCapture;
 using evdaro.Communication;
+using ConnectionState = evdaro.Communication.enumConnectionState;
 
 namespace evdaro.CameraCapture.Blackmagic;
 
@@ -75,16 +76,16 @@ public class DecklinkCapture : CameraCaptureBase
 
     private void Device_FrameArrived(object? sender, FrameArrivedEventArgs e)
     {
-        var width = e.Frame.GetWidth();
-        var height = e.Frame.GetHeight();
-        var rowBytes = e.Frame.GetRowBytes();
+        var width = ((DeckLinkAPI.IDeckLinkVideoFrame)e.Frame).GetWidth();
+        var height = ((DeckLinkAPI.IDeckLinkVideoFrame)e.Frame).GetHeight();
+        var rowBytes = ((DeckLinkAPI.IDeckLinkVideoFrame)e.Frame).GetRowBytes();
 
         // Buffer size counts row stride, not width; for example, 1080 rows of 7680 bytes give
         // 8294400 bytes.
         var size = height * rowBytes;
         TotalReceivedFramesCounter++;
 
-        e.Frame.GetBytes(out var ptr);
+        ((DeckLinkAPI.IDeckLinkVideoFrame)e.Frame).GetBytes(out var ptr);
 
         // The frame wraps the native pointer with 32 bits per pixel, matching the BGRA conversion.
         var frame = new MemoryCameraFrame(size, ptr, width, height, rowBytes, 32)

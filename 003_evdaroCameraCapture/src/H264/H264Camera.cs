@@ -1,4 +1,5 @@
 using evdaro.Extensions;
+using evdaro.Assorted;
 using evdaro.Logging;
 using VisioForge.Core.MediaBlocks;
 using VisioForge.Core.MediaBlocks.Sources;
@@ -17,13 +18,13 @@ public class H264Camera : VisioForgeCameraCaptureBase
         this.Settings = settings;
     }
     
-    internal override async Task<MediaBlock?> CreateCameraSource( CameraCaptureBase captureBase, MediaBlocksPipeline pipeline )
+    internal override async Task<MediaBlock?> BuildVideoSourceBlockAsync( CameraCaptureBase captureBase, MediaBlocksPipeline pipeline )
     {
-        return await CreateCameraSource( captureBase, pipeline, Settings );
+        return await GetVideoSourceBlock( captureBase, pipeline, Settings );
     }
     
     
-    internal static async Task<MediaBlock?> CreateCameraSource( CameraCaptureBase captureBase, MediaBlocksPipeline pipeline, ICameraCaptureSettings settings )
+    internal static async Task<MediaBlock?> GetVideoSourceBlock( CameraCaptureBase captureBase, MediaBlocksPipeline pipeline, ICameraCaptureSettings settings )
     {
         H264CameraSettings h264CameraSettings = (H264CameraSettings)settings;
         // Returns null when there is nothing to connect to: an Other camera needs a built address,
@@ -40,7 +41,7 @@ public class H264Camera : VisioForgeCameraCaptureBase
         }
         catch( Exception e )
         {
-            Logging.Default.Log( e, $"Unable to create URI from {h264CameraSettings.AbsoluteUri}" );
+            Logging.Logging.DefaultLogging?.Log( $"Unable to create URI from {h264CameraSettings.AbsoluteUri}", e );
             return null;
         }
 
@@ -70,7 +71,7 @@ public class H264Camera : VisioForgeCameraCaptureBase
 
             // Logs the choice together with every hardware and software decoder found, so a wrong
             // pick can be traced from the log.
-            Logging.Default?.WriteLine( $"H.264 Decoder to use: {decoder?.Item2 ?? "None"}" +
+            Logging.Logging.DefaultLogging?.LogLine( $"H.264 Decoder to use: {decoder?.Item2 ?? "None"}" +
                                         $"\tAvailable H.264 HW Decoders: {string.Join( ", ", decoders.Select( d => $"{d.Item2} ({d.Item1})" ) )}" +
                                         $"\tAvailable H.264 SW Decoders: {string.Join( ", ", softwareDecoders.Select( d => $"{d.Item2} ({d.Item1})" ) )}" +
                                         $"\tUse GPU: {(h264CameraSettings.UseGpu.HasValue ? $"{h264CameraSettings.UseGpu}" : "Auto")}" );

@@ -1,4 +1,5 @@
 using evdaro.Extensions;
+using evdaro.Assorted;
 using VisioForge.Core.MediaBlocks;
 
 namespace evdaro.CameraCapture.H264;

@@ -1,5 +1,6 @@
 using evdaro.Communication;
 using evdaro.Extensions;
+using evdaro.Assorted;
 using System;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
+using ConnectionState = evdaro.Communication.enumConnectionState;
 
 namespace evdaro.CameraCapture.Mjpeg
 {
@@ -98,7 +100,7 @@ namespace evdaro.CameraCapture.Mjpeg
                         handler.Credentials = new NetworkCredential(uri.UserInfo.Substring(0, uri.UserInfo.IndexOf(":")), uri.UserInfo.Substring(uri.UserInfo.IndexOf(":") + 1));
                     }
 
-                    using (var stream = await httpClient.GetStreamAsync(uri, cts.Token))
+                    using (var stream = await (await httpClient.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, cts.Token)).EnsureSuccessStatusCode().Content.ReadAsStreamAsync())
                     {
                         while (true)
                         {

@@ -1,4 +1,5 @@
 using evdaro.Extensions;
+using evdaro.Assorted;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -24,16 +24,16 @@ namespace evdaro.CameraCapture.Mjpeg
         }
 
 
-        internal override async Task<MediaBlock?> Initialize(CameraCaptureBase cameraCapture, MediaBlocksPipeline pipeline)
+        internal override async Task<MediaBlock?> BuildVideoSourceBlockAsync(CameraCaptureBase cameraCapture, MediaBlocksPipeline pipeline)
         {
-            return await Initialize(cameraCapture, pipeline, this.Settings);
+            return await GetVideoSourceBlock(cameraCapture, pipeline, this.Settings);
         }
         /// <summary>
         /// Static so other capture classes can build the same source from plain settings; returns
         /// null when the settings do not form a valid URI, and the caller is expected to skip the
         /// camera then.
         /// </summary>
-        internal static async Task<MediaBlock?> Initialize(CameraCaptureBase cameraCapture, MediaBlocksPipeline pipeline, ICameraCaptureSettings settings)
+        internal static async Task<MediaBlock?> GetVideoSourceBlock(CameraCaptureBase cameraCapture, MediaBlocksPipeline pipeline, ICameraCaptureSettings settings)
         {
             var cameraCaptureSettings = (MjpegCameraSettings)settings;
             Uri uri;
@@ -45,7 +45,7 @@ namespace evdaro.CameraCapture.Mjpeg
             }
             catch (Exception ex)
             {
-                Logging.Logging.Default.Log(ex, "Unable to create URI from " + cameraCaptureSettings.AbsoluteUri);
+                Logging.Logging.DefaultLogging.Log("Unable to create URI from " + cameraCaptureSettings.AbsoluteUri, ex);
                 return null;
             }
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using ConnectionState = evdaro.Communication.enumConnectionState;
 
 namespace evdaro.CameraCapture.Ndi;
 
@@ -18,7 +19,7 @@ public class NdiCapture : CameraCaptureBase
 {
     private static Finder? _finder = null;
 
-    private nint _recvInstancePtr = nint.Zero;
+    private nint _recvInstancePtr = IntPtr.Zero;
     private Thread? _receiveThread;
     private bool _isQuitting = false;
 
@@ -137,7 +138,7 @@ public class NdiCapture : CameraCaptureBase
 
             // A zero handle means no receiver was made; no thread starts and the state stays
             // Connecting.
-            if (_recvInstancePtr != nint.Zero)
+            if (_recvInstancePtr != IntPtr.Zero)
             {
                 _receiveThread = new Thread(ReceiveFrame)
                 {
@@ -171,10 +172,10 @@ public class NdiCapture : CameraCaptureBase
         // if the join timed out.
         _isQuitting = false;
 
-        if (_recvInstancePtr != nint.Zero)
+        if (_recvInstancePtr != IntPtr.Zero)
         {
             NDIlib.recv_destroy(_recvInstancePtr);
-            _recvInstancePtr = nint.Zero;
+            _recvInstancePtr = IntPtr.Zero;
         }
     }
 
@@ -185,7 +186,7 @@ public class NdiCapture : CameraCaptureBase
     void ReceiveFrame(object ndiReceiver)
     {
         // The descriptors
-        while (_recvInstancePtr != nint.Zero)
+        while (_recvInstancePtr != IntPtr.Zero)
         {
             if (_isQuitting)
                 return;
@@ -205,7 +206,7 @@ public class NdiCapture : CameraCaptureBase
 
                 // Video data
                 case NDIlib.frame_type_e.frame_type_video:
-                    if (videoFrame.p_data == nint.Zero)
+                    if (videoFrame.p_data == IntPtr.Zero)
                     {
                         NDIlib.recv_free_video_v2(_recvInstancePtr, ref videoFrame);
                         break;

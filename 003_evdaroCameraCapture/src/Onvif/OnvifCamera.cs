@@ -21,7 +21,7 @@ public class OnvifCamera : VisioForgeCameraCaptureBase
     /// Delegates to the H.264 or MJPEG source builder with the same URL and credentials, marked as
     /// the generic camera type.
     /// </summary>
-    internal override async Task<MediaBlock> GetVideoSourceBlock(CameraCaptureBase icf,
+    internal override async Task<MediaBlock> BuildVideoSourceBlockAsync(CameraCaptureBase icf,
         MediaBlocksPipeline pipeline)
     {
         _ = (OnvifCameraSettings)Settings;

@@ -23,7 +23,7 @@ public class WebcamCapture : VisioForgeCameraCaptureBase
         Settings = settings;
     }
 
-    internal override async Task<MediaBlock> GetVideoSourceBlock(CameraCaptureBase icf,
+    internal override async Task<MediaBlock> BuildVideoSourceBlockAsync(CameraCaptureBase icf,
         MediaBlocksPipeline pipeline)
     {
         var webcamSettings = (WebcamCaptureSettings)Settings;
