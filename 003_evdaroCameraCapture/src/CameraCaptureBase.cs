@@ -55,13 +55,27 @@ public abstract partial class CameraCaptureBase : NotifyPropertyChanged
     {
         // Every concrete subclass in this assembly is listed once at type load, ordered by
         // namespace and then name, so the list order is stable between runs.
-        AllCameraTypes = Assembly
-            .GetExecutingAssembly()
-            .GetTypes()
+        AllCameraTypes = LoadableTypes()
             .Where(x => !x.IsAbstract && typeof(CameraCaptureBase).IsAssignableFrom(x))
             .OrderBy(x => x.Namespace)
             .ThenBy(x => x.Name)
             .ToList();
+    }
+
+    /// <summary>
+    /// The types of this assembly that load: where a camera's library or WPF is missing (Mono),
+    /// the other cameras stay usable.
+    /// </summary>
+    internal static IEnumerable<Type> LoadableTypes()
+    {
+        try
+        {
+            return Assembly.GetExecutingAssembly().GetTypes();
+        }
+        catch (ReflectionTypeLoadException e)
+        {
+            return e.Types.Where(t => t != null);
+        }
     }
 
     /// <summary>

@@ -25,9 +25,7 @@ public static class CameraCaptureSettingsTypes
     /// <summary>
     /// List of all existing camera settings types.
     /// </summary>
-    public static List<Type> AllCameraSettingsTypes = Assembly
-            .GetExecutingAssembly()
-            .GetTypes()
+    public static List<Type> AllCameraSettingsTypes = CameraCaptureBase.LoadableTypes()
             .Where(x => !x.IsAbstract && typeof(ICameraCaptureSettings).IsAssignableFrom(x))
             .OrderBy(x => x.Namespace)
             .ThenBy(x => x.Name)
