@@ -96,7 +96,13 @@ namespace evdaro.Settings
         public Rect Rectangle { get; set; }
         // Held as int, so the settings also load where WPF's WindowState is missing (Mono).
         private int state;
+        [System.Xml.Serialization.XmlIgnore]
         public WindowState State { get { return (WindowState)state; } set { state = (int)value; } }
+
+        // The file keeps WindowState's names, written without its type, so it also saves there.
+        private static readonly string[] stateNames = { "Normal", "Minimized", "Maximized" };
+        [System.Xml.Serialization.XmlElement("State"), System.ComponentModel.Browsable(false)]
+        public string StateName { get { return stateNames[state]; } set { state = Math.Max(0, Array.IndexOf(stateNames, value)); } }
 
         public WindowPositionSettings()
         {
