@@ -289,7 +289,7 @@ namespace norviRen
 
         void ToolTip_Loaded(object sender, RoutedEventArgs e)
         {
-            app.TaskbarIcon = sender as Hardcodet.Wpf.TaskbarNotification.TaskbarIcon;
+            app.TaskbarIcon = sender as H.NotifyIcon.TaskbarIcon;
         }
 
         void TaskbarIcon_OnTrayBalloonTipClicked(object sender, RoutedEventArgs e)
