@@ -95,11 +95,16 @@ namespace evdaro.Excel {
 
         private DataGridColumn clickedOnColumn;
 
-        public bool OpenWorkbook(string filename) {
-            try {
+        /// <summary>
+        /// The workbook's file: setting it loads and shows the workbook, and throws when the file
+        /// cannot be read.
+        /// </summary>
+        public string Filename {
+            get { return FilenameTextBlock.Text; }
+            set {
                 DataGrid.Columns.Clear();
-                Workbook = new ExcelWorkbook(filename);
-                FilenameTextBlock.Text = filename;
+                Workbook = new ExcelWorkbook(value);
+                FilenameTextBlock.Text = value;
 
                 int i = 0;
                 foreach (var column in Workbook.Columns) {
@@ -112,6 +117,19 @@ namespace evdaro.Excel {
                 }
 
                 DataGrid.ItemsSource = Workbook.Rows;
+            }
+        }
+
+        /// <summary>
+        /// Added to the window's title, to say what the columns are mapped for.
+        /// </summary>
+        public string AppendText {
+            set { Title += " - " + value; }
+        }
+
+        public bool OpenWorkbook(string filename) {
+            try {
+                Filename = filename;
                 return true;
             } catch (Exception ex) {
                 MessageBox.Show(Strings.UnableToLoadExcelFile + "\n\n" + ex.Message,Strings.Error,MessageBoxButton.OK,MessageBoxImage.Warning);
