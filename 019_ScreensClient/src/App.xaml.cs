@@ -6,6 +6,7 @@ using evdaro.Application;
 using evdaro.Communication;
 using evdaro.Logging;
 using evdaro.Settings;
+using evdaro.Wpf;
 using Screens.Exchange;
 
 namespace ScreensClient
@@ -47,6 +48,20 @@ namespace ScreensClient
             set { _DisplayBoardPort = value; }
         }
 
+        private ServerConnection _ServerConnection = null;
+        public ServerConnection ServerConnection
+        {
+            get { return _ServerConnection; }
+            set { _ServerConnection = value; }
+        }
+
+        private DisplayBoard _DisplayBoard = null;
+        public DisplayBoard DisplayBoard
+        {
+            get { return _DisplayBoard; }
+            set { _DisplayBoard = value; }
+        }
+
         private bool _IsDaldemexVersion = false;
         public bool IsDaldemexVersion
         {
@@ -73,12 +88,17 @@ namespace ScreensClient
             // is built from these settings.
             if (Settings.ScreensClientSettings.Ports.Length == 0)
             {
-                Settings.ScreensClientSettings.Ports = new CommunicationSettings[] { new CommunicationSettings("COM1", 6610, true) };
+                Settings.ScreensClientSettings.Ports = new CommunicationSettings[] { CommunicationSettings.CreateTcpClient("localhost", 6610, true) };
             }
 
-            ScreenClient = new ScreenClient(GetType().Assembly, Settings.ScreensClientSettings);
+            ScreenClient = new ScreenClient(new SynchronizeInvokeWrapper(Dispatcher), Settings.ScreensClientSettings);
 
-            DisplayBoardPort = new Communication(GetType().Assembly, Settings.DisplayBoardPort);
+            DisplayBoardPort = new Communication(new SynchronizeInvokeWrapper(Dispatcher), Settings.DisplayBoardPort);
+
+            // The packets from the servers and the display board's lines are handled from here on,
+            // whichever windows show them.
+            ServerConnection = new ServerConnection(ScreenClient, Settings);
+            DisplayBoard = new DisplayBoard(ScreenClient, DisplayBoardPort, Settings);
         }
 
         /// <summary>

@@ -25,6 +25,27 @@ namespace ScreensClient
             set { _Firstname = value; }
         }
 
+        private string _LeftCaption;
+        public string LeftCaption
+        {
+            get { return _LeftCaption; }
+            set { _LeftCaption = value; }
+        }
+
+        private string _RightCaption;
+        public string RightCaption
+        {
+            get { return _RightCaption; }
+            set { _RightCaption = value; }
+        }
+
+        private string _YearOfBirth;
+        public string YearOfBirth
+        {
+            get { return _YearOfBirth; }
+            set { _YearOfBirth = value; }
+        }
+
         private string _Club;
         public string Club
         {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Screens.Exchange.Packets;
 using evdaro.Communication;
+using evdaro.Settings;
 using Screens.Exchange;
 
 namespace ScreensClient
@@ -28,75 +29,22 @@ namespace ScreensClient
                 TitleItem.Content = Title;
             }
             
-            App.Settings.WindowPosition.Attach(this);
+            new WindowPosition(App.Settings.WindowPosition, this);
 
-            App.ScreenClient.Attach(ServerPortItem);
-            App.ScreenClient.OpenAsync();
-            App.DisplayBoardPort.Attach(DisplayBoardPortItem);
-            App.DisplayBoardPort.OpenAsync();
+            new evdaro.Communication.Wpf.StatusBarItem(App.ScreenClient, ServerPortItem);
+            App.ScreenClient.Connect();
+            new evdaro.Communication.Wpf.StatusBarItem(App.DisplayBoardPort, DisplayBoardPortItem);
+            App.DisplayBoardPort.Connect();
 
             // Bindings in the window resolve against the settings object.
             DataContext = App.Settings;
 
-            App.ScreenClient.ObjectReceived += new EventHandler<ObjectReceivedEventArgs>(Port_ObjectReceived);
-            App.ScreenClient.ConnectionStateChanged += new EventHandler<PortConnectionStateChangedEventArgs>(Port_ConnectionStateChanged);
+            App.ServerConnection.PreviewReceived += PreviewImageReceived;
+            App.ServerConnection.WorkingDirectoryReceived += WorkingDirectoryReceived;
+            App.ServerConnection.ServerLogReceived += ServerLogReceived;
 
             // Startup ensures at least one port, so index 0 exists.
-            ServerHostTextBox.Text = App.Settings.ScreensClientSettings.Ports[0].Connection.Name;
-        }
-
-        /// <summary>
-        /// Layout information is requested only on a change to Connected, and only while the
-        /// setting is on.
-        /// </summary>
-        private void Port_ConnectionStateChanged(object sender, PortConnectionStateChangedEventArgs e)
-        {
-            if (e.ConnectionState != evdaro.Communication.enumConnectionState.Connected)
-                return;
-
-            if (App.Settings.RequestLayoutInformationFromServer == false)
-                return;
-
-            App.ScreenClient.Send(new RequestLayoutInformationPacket());
-        }
-
-        /// <summary>
-        /// Dispatches by packet type. The first match wins and other packets are ignored.
-        /// </summary>
-        private void Port_ObjectReceived(object sender, ObjectReceivedEventArgs e)
-        {
-            PreviewPacket pp = e.Obj as PreviewPacket;
-
-            if (pp != null)
-            {
-                PreviewImageReceived(e.Obj as PreviewPacket);
-                return;
-            }
-
-            RenderLayoutsOnDiskPacket rld = e.Obj as RenderLayoutsOnDiskPacket;
-
-            if (rld != null)
-            {
-                WorkingDirectoryReceived(e.Obj as RenderLayoutsOnDiskPacket);
-                return;
-            }
-
-            if (e.Obj is ServerLogPacket)
-            {
-                ServerLogReceived(e.Obj as ServerLogPacket);
-                return;
-            }
-
-            // This request is sent whatever RequestLayoutInformationFromServer says.
-            if (e.Obj is RenderLayoutsOnDiskChangedPacket)
-            {
-                RequestLayoutInformation();
-            }
-        }
-
-        private void RequestLayoutInformation()
-        {
-            App.ScreenClient.Send(new RequestLayoutInformationPacket());
+            ServerHostTextBox.Text = App.Settings.ScreensClientSettings.Ports[0].TcpClientSettings.RemoteHost;
         }
 
         /// <summary>
@@ -108,7 +56,7 @@ namespace ScreensClient
             if (ServerLogListBox.Items.Count > 500)
                 ServerLogListBox.Items.Clear();
 
-            ServerLogListBox.Items.Insert(0, e.Time.ToString("hh:mm:ss") + ": " + e.Message);
+            ServerLogListBox.Items.Insert(0, e.Timestamp.ToString("hh:mm:ss") + ": " + e.Message);
         }
 
         private void WorkingDirectoryReceived(RenderLayoutsOnDiskPacket e)
@@ -138,7 +86,7 @@ namespace ScreensClient
 
         private void Send_Click(object sender, RoutedEventArgs e)
         {
-            App.ScreenClient.SendCustomTokens(LayoutNameTextBox.Text, ElementNameTextBox.Text, PropertyNameTextBox.Text, ValueTextBox.Text);
+            App.ServerConnection.SendCustom(LayoutNameTextBox.Text, ElementNameTextBox.Text, PropertyNameTextBox.Text, ValueTextBox.Text);
         }
 
         /// <summary>
@@ -151,16 +99,9 @@ namespace ScreensClient
             App.Settings.Layouts.Add(lp);
         }
 
-        /// <summary>
-        /// Sends a packet on every change, including each step of a drag. The cast truncates, so
-        /// 57.8 becomes 57.
-        /// </summary>
         private void BrightnessSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            ChangeBrightnessPacket cbp = new ChangeBrightnessPacket();
-            cbp.Brightness = (int)e.NewValue;
-
-            App.ScreenClient.Send(cbp);
+            App.ServerConnection.ChangeBrightness(e.NewValue);
         }
 
         private void AddSequence_Click(object sender, RoutedEventArgs e)
@@ -170,28 +111,22 @@ namespace ScreensClient
             App.Settings.Sequences.Add(sp);
         }
 
-        /// <summary>
-        /// Closed before the host changes so that the reopen uses the new name.
-        /// </summary>
         private void TryReconnect_Click(object sender, RoutedEventArgs e)
         {
-            App.ScreenClient.Close();
-            App.ScreenClient.Settings.Ports[0].Connection.Name = ServerHostTextBox.Text;
-
-            App.ScreenClient.OpenAsync();
+            App.ServerConnection.Reconnect(ServerHostTextBox.Text);
         }
 
         private void DisconnectFromServer_Click(object sender, RoutedEventArgs e)
         {
-            App.ScreenClient.Close();
+            App.ServerConnection.Disconnect();
         }
 
         private void HelpMenu_Click(object sender, RoutedEventArgs e)
         {
             if (App.IsDaldemexVersion == false)
-                evdaro.WPF.ApplicationHelper.ShowHelp(new Uri("https://www.screens-help.example/Screens/Help/index.php"));
+                System.Diagnostics.Process.Start(new Uri("https://www.screens-help.example/Screens/Help/index.php").AbsoluteUri);
             else
-                evdaro.WPF.ApplicationHelper.ShowHelp(new Uri("http://www.daldemex-timing.example/ScreensManualStart.htm"));
+                System.Diagnostics.Process.Start(new Uri("http://www.daldemex-timing.example/ScreensManualStart.htm").AbsoluteUri);
 
         }
     }

@@ -57,7 +57,7 @@ namespace ScreensClient
             else if (x.BibInteger > y.BibInteger)
                 return 1;
 
-            return -1;
+            return 0;
         }
     }
 }

@@ -17,7 +17,6 @@ namespace ScreensClient
         public Settings()
         {
             ScreensClientSettings = new ScreensClientSettings();
-            WindowPosition = new WindowPositionSettings();
         }
 
         private ScreensClientSettings _ScreensClientSettings;
@@ -41,10 +40,14 @@ namespace ScreensClient
             set { _Sequences = value; }
         }
 
+        /// <summary>
+        /// Made when first read, not in the constructor: it holds a WPF type, and the settings
+        /// are also used where WPF is absent.
+        /// </summary>
         private WindowPositionSettings _WindowPosition;
         public WindowPositionSettings WindowPosition
         {
-            get { return _WindowPosition; }
+            get { return _WindowPosition ?? (_WindowPosition = new WindowPositionSettings()); }
             set { _WindowPosition = value; }
         }
 
@@ -61,7 +64,7 @@ namespace ScreensClient
         /// <summary>
         /// Default display board port settings, used until a loaded file replaces them.
         /// </summary>
-        private CommunicationSettings _DisplayBoardPort = new CommunicationSettings("COM1", 2400, false);
+        private CommunicationSettings _DisplayBoardPort = CommunicationSettings.CreateSerial("COM1", 2400, false);
         public CommunicationSettings DisplayBoardPort
         {
             get { return _DisplayBoardPort; }
@@ -96,6 +99,20 @@ namespace ScreensClient
             set { _UseTTInsteadOfRT = value; }
         }
 
+        /// <summary>
+        /// Chooses the keyword a result line must carry: SENDE_STARTZEITEN when set,
+        /// SENDE_STARTLISTE otherwise.
+        /// </summary>
+        private bool _LivetimingModeCompetition2019 = false;
+        public bool LivetimingModeCompetition2019
+        {
+            get { return _LivetimingModeCompetition2019; }
+            set { _LivetimingModeCompetition2019 = value; }
+        }
+
+        /// <summary>
+        /// The precision of the times a result line puts into the result list.
+        /// </summary>
         private Precision _Precision = Precision.Milliseconds;
         public Precision Precision
         {

@@ -32,45 +32,41 @@ namespace ScreensClient.Layouts
 		{
 			LayoutPacket lLayout = this.Layout;
 
-			this.ShowLayout( lLayout.Name, lLayout.Title );
+			this.ShowLayout( lLayout.Filename, lLayout.LayoutName );
 		}
 
 		private void Delete( object sender, RoutedEventArgs e )
 		{
 			LayoutPacket lLayout = this.Layout;
-			mApp.Server.Layouts.Remove( lLayout );
+			mApp.Settings.Layouts.Remove( lLayout );
 		}
 
 		private void ShowLayout( string name, string title = null )
 		{
 			LayoutPacket lLayout = this.Layout;
 
-			mApp.ConnectedClient.Connect();
+			mApp.ScreenClient.Connect();
 
 			// An empty layout name skips creating a client layout and sends each property with a
 			// null layout name instead.
 			if ( !String.IsNullOrEmpty( name ) )
 			{
-				ScreensClientLayout lScreensClientLayout = mApp.ConnectedClient.GetClientLayout( name, title ?? String.Empty );
+				ScreensClientLayout lScreensClientLayout = mApp.ScreenClient.LoadLayout( name, title ?? String.Empty );
 
 				foreach ( SetPropertyPacket lProperty in lLayout.Properties )
 				{
-					lScreensClientLayout.SetProperty( lProperty.Name, lProperty.Property, lProperty.Value );
+					lScreensClientLayout.SetProperty( lProperty.ElementName, lProperty.PropertyName, lProperty.Value );
 				}
 
-				lScreensClientLayout.Visible = true;
+				lScreensClientLayout.Show();
 			}
 			else
 			{
 				foreach ( SetPropertyPacket lProperty in lLayout.Properties )
 				{
-					mApp.ConnectedClient.SetClientLayoutProperty( null, lProperty.Name, lProperty.Property, lProperty.Value );
+					mApp.ScreenClient.SetProperty( null, lProperty.ElementName, lProperty.PropertyName, lProperty.Value );
 				}
 			}
-
-			// This runs after either branch, so expired client layouts are removed on every
-			// preview.
-			mApp.ConnectedClient.RemoveExpiredClientLayouts();
 		}
 
 		private void LayoutName_DropDownOpened( object sender, EventArgs e )
@@ -82,9 +78,9 @@ namespace ScreensClient.Layouts
 
 			lComboBox.Items.Clear();
 
-			foreach ( RenderLayoutOnDisk lRenderLayout in mApp.ConnectedClient.Status.RenderLayouts )
+			foreach ( RenderLayoutOnDisk lRenderLayout in mApp.ScreenClient.AvailableRenderLayous.Layouts )
 			{
-				lComboBox.Items.Add( lRenderLayout.WorldName );
+				lComboBox.Items.Add( lRenderLayout.Filename );
 			}
 
 			lComboBox.Text = lName;
@@ -115,14 +111,14 @@ namespace ScreensClient.Layouts
 
 			// Elements come from the on-disk render layout whose world name matches this layout's
 			// name, ignoring case. If none matches, the list is left as it was.
-			RenderLayoutOnDisk lRenderLayout = mApp.ConnectedClient.Status.RenderLayouts.FirstOrDefault( e2 => String.Equals( e2.WorldName, this.Layout.Name, StringComparison.InvariantCultureIgnoreCase ) );
+			RenderLayoutOnDisk lRenderLayout = mApp.ScreenClient.AvailableRenderLayous.Layouts.FirstOrDefault( e2 => String.Equals( e2.Filename, this.Layout.Filename, StringComparison.InvariantCultureIgnoreCase ) );
 			if ( lRenderLayout == null ) return;
 
 			lComboBox.Items.Clear();
 
 			foreach ( RenderLayoutOnDiskElement lElement in lRenderLayout.Elements )
 			{
-				lComboBox.Items.Add( lElement.Name );
+				lComboBox.Items.Add( lElement.ElementName );
 			}
 
 			lComboBox.Text = lName;
@@ -136,18 +132,18 @@ namespace ScreensClient.Layouts
 			SetPropertyPacket lSelected = lComboBox.DataContext as SetPropertyPacket;
 			string name = lComboBox.Text;
 
-			RenderLayoutOnDisk lRenderLayout = mApp.ConnectedClient.Status.RenderLayouts.FirstOrDefault( e2 => String.Equals( e2.WorldName, that.Layout.Name, StringComparison.InvariantCultureIgnoreCase ) );
+			RenderLayoutOnDisk lRenderLayout = mApp.ScreenClient.AvailableRenderLayous.Layouts.FirstOrDefault( e2 => String.Equals( e2.Filename, that.Layout.Filename, StringComparison.InvariantCultureIgnoreCase ) );
 			if ( lRenderLayout == null ) return;
 
 			// The element name is matched case-sensitively, unlike the layout name lookup above.
-			RenderLayoutOnDiskElement lElement = lRenderLayout.Elements.FirstOrDefault( e2 => String.Equals( e2.Name, lSelected.Name ) );
+			RenderLayoutOnDiskElement lElement = lRenderLayout.Elements.FirstOrDefault( e2 => String.Equals( e2.ElementName, lSelected.ElementName ) );
 			if ( lElement == null ) return;
 
 			lComboBox.Items.Clear();
 
 			foreach ( RenderLayoutOnDiskProperty lProperty in lElement.Properties )
 			{
-				string lName = lProperty.Name;
+				string lName = lProperty.PropertyName;
 
 				lComboBox.Items.Add( lName );
 

@@ -38,7 +38,7 @@ namespace ScreensClient.Layouts
 		private void Delete( object sender, RoutedEventArgs e )
 		{
 			SequencePacket lSequence = this.Sequence;
-			mApp.Server.Sequences.Remove( lSequence );
+			mApp.Settings.Sequences.Remove( lSequence );
 		}
 
 		private void PreviewSequence( SequencePacket pSequence )
@@ -47,31 +47,31 @@ namespace ScreensClient.Layouts
 			// the edited sequence.
 			SequencePacket lSequence = new SequencePacket();
 
-			lSequence.Name = pSequence.Name;
+			lSequence.SequenceName = pSequence.SequenceName;
 
 			foreach ( SequenceLayout lLayout in pSequence.Layouts )
 			{
 				SequenceLayout lNewLayout = new SequenceLayout();
 
-				lNewLayout.Duration = lLayout.Duration;
-				lNewLayout.Transition = lLayout.Transition;
-				lNewLayout.Title = lLayout.Title;
+				lNewLayout.SecondsElapsed = lLayout.SecondsElapsed;
+				lNewLayout.CountFinished = lLayout.CountFinished;
+				lNewLayout.LayoutName = lLayout.LayoutName;
 
-				// Each entry is resolved to a server layout by title, ignoring case. Entries with
+				// Each entry is resolved to a layout of the settings by its name, ignoring case. Entries with
 				// no match are left out of the preview rather than sent without a name.
-				LayoutPacket lPacket = this.mApp.Server.Layouts.FirstOrDefault( e => String.Equals( e.Title, lLayout.Title, StringComparison.InvariantCultureIgnoreCase ) );
+				LayoutPacket lPacket = this.mApp.Settings.Layouts.FirstOrDefault( e => String.Equals( e.LayoutName, lLayout.LayoutName, StringComparison.InvariantCultureIgnoreCase ) );
 				if ( lPacket != null )
 				{
-					lNewLayout.Name = lPacket.Name;
-					// The properties are copied into a new list, so the preview does not share the
-					// server layout's collection.
-					lNewLayout.Properties = lPacket.Properties.ToList();
+					lNewLayout.Filename = lPacket.Filename;
+					// The properties are copied into a new collection, so the preview does not share the
+					// layout's collection.
+					lNewLayout.Properties = new ObservableCollection<SetPropertyPacket>( lPacket.Properties );
 
 					lSequence.Layouts.Add( lNewLayout );
 				}
 			}
 
-			this.mApp.ConnectedClient.PreviewSequence( lSequence );
+			this.mApp.ScreenClient.Send( lSequence );
 		}
 
 		private void AddLayout( object sender, RoutedEventArgs e )

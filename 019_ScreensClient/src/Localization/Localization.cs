@@ -42,7 +42,7 @@ namespace ScreensClient.Localization
 		/// </summary>
 		public override object ProvideValue(IServiceProvider serviceProvider)
 		{
-			return evdaro.Localization.WpfLocalization.GetText(ScreensClient.Localization.Strings.ResourceManager, GetTextIdentifier(this));
+			return evdaro.Localization.WpfLocalization.GetText(ScreensClient.Localization.Strings.ResourceManager, LocalizationKey);
 		}
 	}
 }
