@@ -17,6 +17,7 @@ namespace ScreensClient
         public Settings()
         {
             ScreensClientSettings = new ScreensClientSettings();
+            WindowPosition = new WindowPositionSettings();
         }
 
         private ScreensClientSettings _ScreensClientSettings;
@@ -40,14 +41,10 @@ namespace ScreensClient
             set { _Sequences = value; }
         }
 
-        /// <summary>
-        /// Made when first read, not in the constructor: it holds a WPF type, and the settings
-        /// are also used where WPF is absent.
-        /// </summary>
         private WindowPositionSettings _WindowPosition;
         public WindowPositionSettings WindowPosition
         {
-            get { return _WindowPosition ?? (_WindowPosition = new WindowPositionSettings()); }
+            get { return _WindowPosition; }
             set { _WindowPosition = value; }
         }
 
