@@ -16,27 +16,79 @@ namespace evdaro.RemoteManagement.Services
 
 namespace evdaro.RemoteManagement.Services
 {
-    internal static class UpsPowerStatesExtensions
+    /// <summary>
+    /// A UPS asked every SleepDuration on a background thread; each poll shows its answer on the
+    /// service.
+    /// </summary>
+    public abstract class UpsService : Service
     {
+        private System.Threading.Thread pollThread;
+        private bool isShutdown = false;
+
+        protected UpsService(ServicesGroup parent, ServiceSettings settings)
+            : base(parent, settings)
+        {
+        }
+
+        public UpsPowerStates PowerState { get; protected set; }
+
+        internal override void Initialize()
+        {
+            base.Initialize();
+
+            this.pollThread = new System.Threading.Thread(OnPollThread);
+            this.pollThread.IsBackground = true;
+            this.pollThread.Priority = System.Threading.ThreadPriority.Lowest;
+            this.pollThread.Start();
+        }
+
+        internal override void Shutdown()
+        {
+            base.Shutdown();
+
+            this.isShutdown = true;
+        }
+
+        private void OnPollThread()
+        {
+            while (!this.isShutdown)
+            {
+                Poll();
+
+                System.Threading.Thread.Sleep(Program.Settings.SleepDuration);
+            }
+
+            OnPollStopped();
+        }
+
+        protected abstract void Poll();
+
+        /// <summary>
+        /// Runs on the poll thread once the service is shut down.
+        /// </summary>
+        protected virtual void OnPollStopped()
+        {
+        }
+
         /// <summary>
         /// Shows a UPS's answer on its service: alive, in good condition only on line.
         /// </summary>
-        internal static void Show(this Service ups, UpsPowerStates state, int batteryCharge)
+        protected void Show(UpsPowerStates state, int batteryCharge)
         {
-            ups.IsAlive = true;
-            ups.IsGoodCondition = state == UpsPowerStates.OnLine;
-            ups.StatusText = state == UpsPowerStates.OnLine ? "On line" : state == UpsPowerStates.OnBattery_BatteryGood ? "On battery" : "On battery, battery low";
-            ups.InfoText = "Battery " + batteryCharge + "%";
+            this.IsAlive = true;
+            this.IsGoodCondition = state == UpsPowerStates.OnLine;
+            this.StatusText = state == UpsPowerStates.OnLine ? "On line" : state == UpsPowerStates.OnBattery_BatteryGood ? "On battery" : "On battery, battery low";
+            this.InfoText = "Battery " + batteryCharge + "%";
         }
 
         /// <summary>
         /// A UPS that does not answer.
         /// </summary>
-        internal static void ShowError(this Service ups, string message)
+        protected void ShowError(string message)
         {
-            ups.IsAlive = false;
-            ups.IsGoodCondition = false;
-            ups.StatusText = message;
+            this.IsAlive = false;
+            this.IsGoodCondition = false;
+            this.StatusText = message;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.IO.Ports;
-using System.Threading;
 
 namespace evdaro.RemoteManagement.Services
 {
@@ -12,10 +11,8 @@ namespace evdaro.RemoteManagement.Services
     /// (0x08 on line, 0x10 on battery, 0x40 battery low), "f" its battery charge in percent. Each
     /// answer ends with CR LF.
     /// </summary>
-    public class UpsSerial : Service
+    public class UpsSerial : UpsService
     {
-        private Thread pollThread;
-        private bool isShutdown = false;
         private SerialPort port;
 
         public UpsSettings Settings
@@ -23,44 +20,18 @@ namespace evdaro.RemoteManagement.Services
             get { return (UpsSettings)base.Settings; }
         }
 
-        public UpsPowerStates PowerState { get; private set; }
-
         public UpsSerial(ServicesGroup parent, UpsSettings settings)
             : base(parent, settings)
         {
         }
 
-        internal override void Initialize()
+        protected override void OnPollStopped()
         {
-            base.Initialize();
-
-            this.pollThread = new Thread(OnPollThread);
-            this.pollThread.IsBackground = true;
-            this.pollThread.Priority = ThreadPriority.Lowest;
-            this.pollThread.Start();
-        }
-
-        internal override void Shutdown()
-        {
-            base.Shutdown();
-
-            this.isShutdown = true;
-        }
-
-        private void OnPollThread()
-        {
-            while (!this.isShutdown)
-            {
-                Poll();
-
-                Thread.Sleep(Program.Settings.SleepDuration);
-            }
-
             if (this.port != null)
                 this.port.Close();
         }
 
-        private void Poll()
+        protected override void Poll()
         {
             try
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using HidSharp;
 using HidSharp.Reports;
 
@@ -11,54 +10,23 @@ namespace evdaro.RemoteManagement.Services
     /// HidSharp: of its feature reports, the battery-system usages ACPresent, Discharging,
     /// BelowRemainingCapacityLimit and RemainingCapacity give the power state.
     /// </summary>
-    public class UpsUsb : Service
+    public class UpsUsb : UpsService
     {
         private const int ApcVendorId = 0x051D;
         private const uint RemainingCapacity = 0x850066, BelowRemainingCapacityLimit = 0x850042, Discharging = 0x850045, ACPresent = 0x8500D0;
 
-        private Thread pollThread;
-        private bool isShutdown = false;
 
         public UpsUsbSettings Settings
         {
             get { return (UpsUsbSettings)base.Settings; }
         }
 
-        public UpsPowerStates PowerState { get; private set; }
-
         public UpsUsb(ServicesGroup parent, UpsUsbSettings settings)
             : base(parent, settings)
         {
         }
 
-        internal override void Initialize()
-        {
-            base.Initialize();
-
-            this.pollThread = new Thread(OnPollThread);
-            this.pollThread.IsBackground = true;
-            this.pollThread.Priority = ThreadPriority.Lowest;
-            this.pollThread.Start();
-        }
-
-        internal override void Shutdown()
-        {
-            base.Shutdown();
-
-            this.isShutdown = true;
-        }
-
-        private void OnPollThread()
-        {
-            while (!this.isShutdown)
-            {
-                Poll();
-
-                Thread.Sleep(Program.Settings.SleepDuration);
-            }
-        }
-
-        private void Poll()
+        protected override void Poll()
         {
             try
             {
