@@ -2,7 +2,7 @@
 // does what the host does and no more: it writes the host's install directory to the registry
 // (Mono keeps a registry of its own), loads the library's settings, creates AdditionalTiming,
 // connects it, answers its questions and writes what it reports to the console. The settings are
-// not saved: under Mono the serializer cannot reflect WPF's WindowState in them. The heat calls
+// not saved (under Mono too a settings file is read, saved and read back). The heat calls
 // (AdditionalTiming.OptiExchange.SetFinishFocusHeat, ProcessHeatStart, ...) are made on it by the
 // host's heat windows, which are not rebuilt.
 using System;
