@@ -108,7 +108,7 @@ namespace IDCam
         private void Competition_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "SelectedCameraFrameMarkers")
-                ShowFrames();
+                Dispatcher.Invoke(ShowFrames);
         }
 
         /// <summary>
