@@ -50,7 +50,7 @@ namespace IDCam
                 RecordStateTextBlock.Text = e.IsRecording ? "Recording" : "Idle";
                 RecordStateTextBlock.Background = e.IsRecording ? Brushes.Red : Brushes.Transparent;
             };
-            cameraManager.ApplicationVersion.ApplicationVersionChanged += (s, e) => EditionTextBlock.Text = e.ApplicationVersion.ToString();
+            cameraManager.ApplicationVersion.ApplicationVersionChanged += (s, e) => Dispatcher.Invoke(() => { EditionTextBlock.Text = e.ApplicationVersion.ToString(); });
             EditionTextBlock.Text = cameraManager.ApplicationVersion.CurrentApplicationVersion.ToString();
             cameraManager.Synchronized += (s, e) => logging.Log(LogTypes.Info, "Clock synchronized: " + Clock.CurrentTime);
 
