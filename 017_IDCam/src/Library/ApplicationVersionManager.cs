@@ -113,7 +113,7 @@ namespace IDCam.Library
 
         void axisDeviceManager_DeviceDiscovered(object sender, DeviceDiscoveredEventArgs e)
         {
-            OnDeviceDiscovered(e.Device);
+            cameraManager.dispatcher.Invoke(new Action(() => OnDeviceDiscovered(e.Device)), null);
         }
 
         void axisDeviceManager_SearchFinished(object sender, SearchFinishedEventArgs e)
