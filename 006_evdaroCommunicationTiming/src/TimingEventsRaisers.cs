@@ -26,8 +26,6 @@ namespace evdaro.Communication.Timing
     public event BibTimeEventHandler ChangingPass;
     public event BibTimeEventHandler StartChanged;
     public event BibTimeEventHandler SpeakerTime;
-    /// <summary>Raised with bib 0 when a Timy PC timer reports the date it was switched on.</summary>
-    public event BibTimeEventHandler PCTimerStartDateReceived;
     /// <summary>A finish of one lap: the rank argument carries the lap.</summary>
     public event BibRankTimeEventHandler BibLapFinished;
     public event EventHandler<IrmStatusEventArgs> IrmStatusReceived;
@@ -59,7 +57,6 @@ namespace evdaro.Communication.Timing
     internal void OnChangingPass(int bib, Time time) => Raise(ChangingPass, bib, time);
     internal void OnStartChanged(int bib, Time time) => Raise(StartChanged, bib, time);
     internal void OnSpeakerTime(int bib, Time time) => Raise(SpeakerTime, bib, time);
-    internal void OnPCTimerStartDateReceived(Time date) => Raise(PCTimerStartDateReceived, 0, date);
 
     /// <summary>
     /// Raises eh with the stored sender, through SynchronizationObject when it needs invoking.

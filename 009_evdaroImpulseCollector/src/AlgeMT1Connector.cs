@@ -164,9 +164,8 @@ namespace evdaro.ImpulseCollector
             if (e.Line.StartsWith("DEVNR"))
             {
                 var sd = sender as Timing;
-                // Everything after the prefix is kept as the serial number, with no trimming, so
-                // it must match the configured serial exactly.
-                var num = e.Line.Substring("DEVNR".Length);
+                // The answer is "DEVNR 0001": the serial number follows the prefix and a blank.
+                var num = e.Line.Substring("DEVNR".Length).Trim();
 
                 _log.Log($"Received serial #{num} on {sd.Settings.SerialSettings.Port}");
                 // Assignments are recomputed every time a serial arrives, so a timer is linked as

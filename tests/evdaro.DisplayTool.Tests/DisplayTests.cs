@@ -41,21 +41,6 @@ namespace evdaro.DisplayTool.Tests
         }
 
         [Fact]
-        public void MultipleRtnmsShowTheirRowsAndColumnsOfTheLines()
-        {
-            RtnmSettings[] settings = { new RtnmSettings(), new RtnmSettings { Column = 2 }, new RtnmSettings { Row = 2 } };
-            foreach (RtnmSettings s in settings)
-                s.Enabled = false;
-            MultipleRtnms wall = new MultipleRtnms(settings, 2, 2, 2, 4);
-
-            wall.RtnmLines(new[] { "ABCDEFGH", "12345", "xy" });
-
-            Assert.Equal(new[] { "ABCD", "1234" }, wall.rtnms[0].LastSentLines);
-            Assert.Equal(new[] { "EFGH", "5   " }, wall.rtnms[1].LastSentLines);
-            Assert.Equal(new[] { "xy  ", "    " }, wall.rtnms[2].LastSentLines);
-        }
-
-        [Fact]
         public void BoardTakesBrightnessLinesApartFromTheLinesItShows()
         {
             GazDlineDisplay display = new GazDlineDisplay(new GazDlineDisplaySettings());

@@ -240,6 +240,22 @@ namespace evdaro.DisplayTool.Tests
         }
 
         [Fact]
+        public void TheIdleTextOfAWallReachesEachRtnmsPartByItsInputsRowAndColumn()
+        {
+            RtnmInOutDisplaySettings[] wall =
+            {
+                new RtnmInOutDisplaySettings { PortIn = new RtnmSettings { Column = 2, Enabled = false } },
+                new RtnmInOutDisplaySettings { PortIn = new RtnmSettings { Row = 2, Enabled = false } }
+            };
+            Rtnm[] rtnms = Load(new ProfileSettings { Rtnms = wall, RtnmIdleText = "ABCDEFGHIJKLMNOPQRSTUVWXYZ|1|2|3|xy" }).Rtnms;
+
+            string[] Lines(params string[] lines) => lines.Select(l => l.PadRight(16)).ToArray();
+            Wait.Until(() => rtnms[1].DisplayString != null);
+            Assert.Equal(string.Join(Environment.NewLine, Lines("QRSTUVWXYZ", "", "")), rtnms[0].DisplayString);
+            Assert.Equal(string.Join(Environment.NewLine, Lines("3", "xy", "")), rtnms[1].DisplayString);
+        }
+
+        [Fact]
         public void RtnmControlDialogSendsBrightnessAndText()
         {
             using (Peer input = new Peer())

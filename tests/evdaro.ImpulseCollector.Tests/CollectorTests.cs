@@ -152,6 +152,17 @@ namespace ImpulseCollectorTests
         }
 
         [Fact]
+        public void TimyTimeOfDayLineShowsAsTheSubgroupsTimeOfDay()
+        {
+            using (var s = new Setup())
+            {
+                s.Source.Send("10:00:05.2\r");
+                Wait.Until(() => s.Start.TimeOfDay != "-", "the time of day");
+                Assert.Equal("10:00:05", s.Start.TimeOfDay);
+            }
+        }
+
+        [Fact]
         public void StagesAreLoggedForwardedAndListed()
         {
             using (var s = new Setup(c => c.Groups[0].SubGroups[1].DestinationStageOutputEnabled = false))
@@ -227,7 +238,7 @@ namespace ImpulseCollectorTests
         public void Mt1IsAssignedBySerialNumberAfterTheHandshake()
         {
             using (var pty = new evdaroCommunication.Tests.PseudoTerminal())
-            using (var s = new Setup(c => c.Groups[0].SubGroups[0] = new ImpulseCollectorSubGroupSettings { Name = "MT1", SourceChannel = "e1", SourcePortAlgeDeviceSerialNumber = "4711" }))
+            using (var s = new Setup(c => c.Groups[0].SubGroups[0] = new ImpulseCollectorSubGroupSettings { Name = "MT1", SourceChannel = "e1", SourcePortAlgeDeviceSerialNumber = "0001" }))
             {
                 var log = new Logging();
                 var connector = new AlgeMT1Connector(() => s.Collector, log);
@@ -240,7 +251,7 @@ namespace ImpulseCollectorTests
                 try
                 {
                     Assert.EndsWith("DEVNR?\r", pty.ReadUntil("DEVNR?\r"));
-                    pty.Write("DEVNR4711\r");
+                    pty.Write("DEVNR 0001\r");
                     Wait.Until(() => s.Start.SourcePort == mt1, "the MT1 to be assigned");
                     // Its impulses now reach the subgroup, through the dispatcher.
                     pty.Write("U0012 e1  10:00:01.2345\r");

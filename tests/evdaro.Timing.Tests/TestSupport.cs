@@ -40,7 +40,7 @@ namespace TimingTests
             e.RunFinished += (s, b, t) => Add($"RunFinished {b} {T(t)}");
             e.BibTransited += (s, b, t) => Add($"Transited {b} {T(t)}");
             e.IrmStatusReceived += (s, a) => Add($"Irm {a.Bib} dsq={a.IsDisqualified} dns={a.IsDidNotStart} dnf={a.IsDidNotFinish}");
-            e.PCTimerStartDateReceived += (s, b, t) => Add($"StartDate {T(t)}");
+            e.Heartbeat += (s, a) => Add($"Heartbeat {T(a.Heartbeat)}");
         }
 
         static string T(Time t) => t == null ? "-" : t.ToString(Precision.p1_1000);

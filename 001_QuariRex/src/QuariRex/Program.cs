@@ -69,7 +69,7 @@ namespace QuariRex
 	{
 		public int Number { get; set; }
 		
-		public Time Interval { get; set; }
+		public Time Interval { get; set; } = new Time();
 		
 		public string Name
 		{	

@@ -31,7 +31,7 @@ namespace evdaro.Communication.Timing.Alge
 			{
 				Time startDate = new Time(str.Substring(0, 10), true);
 
-				timing.OnPCTimerStartDateReceived(startDate);
+				timing.OnHeartbeat(startDate);
 				return false;
 			}
 			else if (line.Length == 25) // Statusabfrage 1, 2 oder 3

@@ -65,7 +65,7 @@ namespace evdaro.DisplayTool.Profile
 			{
 				// The layout size is taken from the largest PortIn row and column across all
 				// Rtnms.
-				multipleRtnms = new MultipleRtnms( this.Settings.Rtnms.Select( r => r.PortOut ).ToArray(), this.Settings.Rtnms.Max( r => r.PortIn.Row ), this.Settings.Rtnms.Max( r => r.PortIn.Column ), 3, 16 );
+				multipleRtnms = new MultipleRtnms( this.Settings.Rtnms.Select( r => r.PortOut ).ToArray(), this.Settings.Rtnms.Max( r => r.PortIn.Row ), this.Settings.Rtnms.Max( r => r.PortIn.Column ), 3, 16, this.Settings.Rtnms.Select( r => r.PortIn ).ToArray() );
 			}
 			catch( Exception )
 			{
