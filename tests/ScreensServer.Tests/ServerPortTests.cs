@@ -31,10 +31,11 @@ namespace ScreensTests
         }
 
         public Logging Log { get; private set; }
-        public void Invoke(Action action) => action();
+        [ThreadStatic] private static bool invoking;
+        public void Invoke(Action action) { invoking = true; try { action(); } finally { invoking = false; } }
         public RenderLayoutsOnDiskPacket OnDisk = new RenderLayoutsOnDiskPacket { WorkingDirectory = "Layouts" };
 
-        private void Add(string call) => Calls.Add(call);
+        private void Add(string call) => Calls.Add(invoking ? call : "outside Invoke: " + call);
         public void LoadLayout(string xamlFilename, string uniqueName) => Add("Load " + xamlFilename + " " + uniqueName);
         public void ShowLayout(string uniqueName, bool shouldBeOnlyLayout) => Add("Show " + uniqueName + " " + shouldBeOnlyLayout);
         public bool UnloadLayout(string uniqueName) { Add("Unload " + uniqueName); return uniqueName == "Main"; }
@@ -161,6 +162,20 @@ namespace ScreensTests
                     Assert.Equal(expected, Wait.Next(manager.Calls));
                 Wait.Until(() => manager.Logs.Any(e => e.Text.Contains("Invalid SetProperty")));
                 Assert.Contains(manager.Logs, e => e.Text.Contains("unknown layout: Gone"));
+            }
+        }
+
+        [Fact]
+        public void TextCommandsAreDoneThroughTheRenderManagersInvoke()
+        {
+            TextClientsCommunication server = new TextClientsCommunication(manager, null, CommunicationSettings.CreateTcpServer(Wait.FreeTcpPort(), true));
+            server.Connect();
+            closing.Add(server.Disconnect);
+            using (TcpClient tcp = new TcpClient("127.0.0.1", server.Settings.TcpServerSettings.LocalPort))
+            {
+                byte[] bytes = Encoding.GetEncoding("ISO-8859-1").GetBytes("SAY\u00CEMain\r");
+                tcp.GetStream().Write(bytes, 0, bytes.Length);
+                Assert.Equal("Show Main True", Wait.Next(manager.Calls));
             }
         }
 

@@ -30,7 +30,7 @@ namespace ScreensServer.Communication
 
 		protected override void OnLineReceived(object sender, LineReceivedEventArgs e)
 		{
-			ProcessText(e.Line);
+			renderManager.Invoke(() => ProcessText(e.Line));
 			base.OnLineReceived(sender, e);
 		}
 
