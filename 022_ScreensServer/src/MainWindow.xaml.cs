@@ -218,6 +218,8 @@ namespace ScreensServer
         private void ReloadSettingsMenuItem_Click(object sender, RoutedEventArgs e)
         {
             this.evdaroApp.ReloadSettings();
+            this.SettingsTabItem.DataContext = null;
+            this.SettingsTabItem.DataContext = evdaroApp.RenderManager;
         }
 
         private void ShowCurrentRenderLayoutFilenameButton_Click(object sender, RoutedEventArgs e)
