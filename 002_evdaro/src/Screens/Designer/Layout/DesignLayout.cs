@@ -232,9 +232,8 @@ public class DesignLayout : INotifyPropertyChanged
 
     /// <summary>
     /// Only leaf elements are checked and renamed. A Panel or List passes its children or template
-    /// content on but keeps its own name. A repeated name gets "_DUP" appended once, so two
-    /// elements named "Clock" become "Clock" and "Clock_DUP". A third "Clock" also becomes
-    /// "Clock_DUP".
+    /// content on but keeps its own name. A repeated name gets "_DUP" appended until it is unique,
+    /// so three elements named "Clock" become "Clock", "Clock_DUP" and "Clock_DUP_DUP".
     /// </summary>
     private void RenameElementsAndChildren(FrameworkElement element)
     {
@@ -262,7 +261,7 @@ public class DesignLayout : INotifyPropertyChanged
             return;
         }
 
-        if (elementNamesInUse.Contains(element.Name))
+        while (elementNamesInUse.Contains(element.Name))
             element.Name += "_DUP";
         elementNamesInUse.Add(element.Name);
     }
