@@ -511,7 +511,7 @@ namespace Screens.Designer.Layout {
 
 		private void OnGridLineVisibilityChanged( object sender, RoutedPropertyChangedEventArgs<Nullable<Color>> e ) {
 
-			this.UpdateGridLineVisibilityBy( "GridLineVisibility", e.NewValue );
+			this.UpdateGridLineVisibilityBy( "Background", e.NewValue );
 
 		}
 
