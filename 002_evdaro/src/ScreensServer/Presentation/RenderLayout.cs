@@ -292,7 +292,7 @@ namespace ScreensServer.Presentation
                     {
                         try
                         {
-                            img.Source = new BitmapImage(new Uri(img.Tag.ToString()));
+                            img.Source = new BitmapImage(new Uri(new Uri(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar), img.Tag.ToString()));
                         }
                         catch (Exception) { }
                     }

@@ -179,7 +179,7 @@ public class DesignLayout : INotifyPropertyChanged
                     {
                         try
                         {
-                            image.Source = new BitmapImage(new Uri(image.Tag.ToString()));
+                            image.Source = new BitmapImage(new Uri(new Uri(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar), image.Tag.ToString()));
                         }
                         catch (Exception)
                         {
