@@ -45,6 +45,9 @@ namespace Screens.Exchange.UserControls
             SizeChanged += (sender, e) => Restart();
         }
 
+        // The constructor builds the content, so a saved layout does not carry it.
+        public override bool ShouldSerializeContent() => false;
+
         [Category(catScrollingText)]
         public string Text
         {
