@@ -22,12 +22,12 @@ namespace evdaro.RemoteManagement.Views
 
         /// <summary>
         /// Lets the host adjust the shared context menu whenever the tile is bound to a different
-        /// host; a data context that is not a Host makes this throw.
+        /// host; an unlinked tile, whose data context is no Host, does nothing.
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var host = (sender as FrameworkElement).DataContext as Host;
-            host.ChangeContextMenu(ContextMenu.Items);
+            host?.ChangeContextMenu(ContextMenu.Items);
 
             if (host is AirCam camera && camera.TooltipElement == null)
                 camera.CreateTooltipElement();

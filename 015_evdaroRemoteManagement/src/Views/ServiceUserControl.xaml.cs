@@ -27,7 +27,7 @@ namespace evdaro.RemoteManagement.Views
         /// <summary>The service object is set as the DataContext, update the context menu</summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ((sender as FrameworkElement).DataContext as Service).ChangeContextMenu(this.ContextMenu);
+            ((sender as FrameworkElement).DataContext as Service)?.ChangeContextMenu(this.ContextMenu);
         }
 
         /// <summary>Remove the service</summary>
