@@ -133,6 +133,7 @@ namespace evdaro.RemoteManagement.Views
                     group.Add(sourceGroup);
                 }
             }
+            e.Handled = true;
         }
 
         /// <summary>Since we are using MouseMove as a basis for drag</summary>
