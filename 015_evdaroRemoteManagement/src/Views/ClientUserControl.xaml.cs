@@ -69,6 +69,8 @@ namespace evdaro.RemoteManagement.Views
 		private void ReconnectMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			var client = Client;
+			client.Port.Settings.TcpClientSettings.RemoteHost = client.Settings.RemoteHost;
+			client.Port.Settings.TcpClientSettings.RemotePort = client.Settings.Port;
 			client.Port.Reconnect();
 		}
 
