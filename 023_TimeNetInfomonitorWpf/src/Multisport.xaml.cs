@@ -17,7 +17,7 @@ namespace TimeNet.InfomonitorWpf
         List<string> _measurementPoints;
         private Live _live;
 
-        public List<string> MeasurementPoints { get => _measurementPoints; internal set => _measurementPoints = value; }
+        public List<string> MeasurementPoints { get => _measurementPoints; internal set { _measurementPoints = value; if (IsLoaded) SetMeasurementPointCombobox(); } }
 
         public Multisport(List<string> measurementPoints)
         {
