@@ -10,8 +10,7 @@ using Xunit;
 namespace NetworkOverview.Tests
 {
     /// <summary>
-    /// The devices that a host polls besides its ping, each a stand-in on its own loopback address
-    /// at the device's port.
+    /// The devices that a host polls besides its ping, each a stand-in on a free port of 127.0.0.1.
     /// </summary>
     public class DeviceTests
     {
@@ -22,17 +21,18 @@ namespace NetworkOverview.Tests
             Program.Settings = new Settings { SleepDuration = 100 };
         }
 
-        private static Nanostation Nanostation(string password)
+        private static Nanostation Nanostation(int port, string password)
         {
-            return new Nanostation(null, new NanostationSettings { Name = "link", RemoteHost = "127.15.0.2", Password = password });
+            return new Nanostation(null, new NanostationSettings { Name = "link", RemoteHost = "127.0.0.1:" + port, Password = password });
         }
 
         [Fact]
         public void NanostationLogsInAndShowsItsRadioStatus()
         {
-            using (new LoopbackDevice("127.15.0.2", 443, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
+            int port = Wait.FreeTcpPort();
+            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
             {
-                Nanostation nanostation = Nanostation("secret");
+                Nanostation nanostation = Nanostation(port, "secret");
                 Wait.Until(() => nanostation.InfoText != "");
                 nanostation.Dispose();
 
@@ -44,9 +44,10 @@ namespace NetworkOverview.Tests
         [Fact]
         public void NanostationWithWrongPasswordHasNoStatus()
         {
-            using (new LoopbackDevice("127.15.0.2", 443, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
+            int port = Wait.FreeTcpPort();
+            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
             {
-                Nanostation nanostation = Nanostation("wrong");
+                Nanostation nanostation = Nanostation(port, "wrong");
                 Wait.Until(() => nanostation.InfoText != "");
                 nanostation.Dispose();
 
@@ -58,9 +59,10 @@ namespace NetworkOverview.Tests
         public void AirCamLogsInAndFetchesASnapshotWhileItsTooltipIsShown()
         {
             byte[] jpeg = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 };
-            using (new LoopbackDevice("127.15.0.3", 80, LoopbackDevice.LoginDevice("secret", "/snapshot.cgi", "image/jpeg", jpeg)))
+            int port = Wait.FreeTcpPort();
+            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/snapshot.cgi", "image/jpeg", jpeg)))
             {
-                AirCam camera = new AirCam(null, new AirCamSettings { Name = "cam", RemoteHost = "127.15.0.3", Password = "secret" });
+                AirCam camera = new AirCam(null, new AirCamSettings { Name = "cam", RemoteHost = "127.0.0.1:" + port, Password = "secret" });
                 camera.isTooltipVisible = true;
                 Wait.Until(() => camera.Snapshot != null);
                 camera.Dispose();
@@ -73,9 +75,10 @@ namespace NetworkOverview.Tests
         public void VoltmeterRaisesTheAlarmBelowTheVoltageAlarm()
         {
             string voltage = "12.2";
-            using (new LoopbackDevice("127.15.0.4", 80, request => new LoopbackDevice.Response { ContentType = "text/xml", Body = Encoding.ASCII.GetBytes("<status><voltage>" + voltage + "</voltage></status>") }))
+            int port = Wait.FreeTcpPort();
+            using (new LoopbackDevice("127.0.0.1", port, request => new LoopbackDevice.Response { ContentType = "text/xml", Body = Encoding.ASCII.GetBytes("<status><voltage>" + voltage + "</voltage></status>") }))
             {
-                EthernetVoltmeter voltmeter = new EthernetVoltmeter(null, new EthernetVoltmeterSettings { Name = "battery", RemoteHost = "127.15.0.4" });
+                EthernetVoltmeter voltmeter = new EthernetVoltmeter(null, new EthernetVoltmeterSettings { Name = "battery", RemoteHost = "127.0.0.1:" + port });
                 Wait.Until(() => voltmeter.InfoText == "12.2 V");
                 Assert.False(voltmeter.IsGoodCondition);
 

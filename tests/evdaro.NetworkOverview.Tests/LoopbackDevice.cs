@@ -39,8 +39,6 @@ namespace NetworkOverview.Tests
             if (https)
                 this.certificate = new X509Certificate2(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "loopback.pfx"), "loopback");
             this.listener = new TcpListener(IPAddress.Parse(address), port);
-            // The device's port is fixed; the previous test's connections may still wait on it.
-            this.listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             this.listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();
         }
