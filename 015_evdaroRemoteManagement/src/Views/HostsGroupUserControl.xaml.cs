@@ -123,6 +123,7 @@ namespace evdaro.RemoteManagement.Views
                 Host h = e.Data.GetData("Host") as Host;
                 // The group's Add is left to take the host out of its old group.
                 group.Add(h);
+                e.Handled = true;
             }
             else if (e.Data.GetDataPresent("Group"))
             {
@@ -131,9 +132,9 @@ namespace evdaro.RemoteManagement.Views
                 if (sourceGroup != group)
                 {
                     group.Add(sourceGroup);
+                    e.Handled = true;
                 }
             }
-            e.Handled = true;
         }
 
         /// <summary>Since we are using MouseMove as a basis for drag</summary>

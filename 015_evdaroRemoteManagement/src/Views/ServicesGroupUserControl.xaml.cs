@@ -73,6 +73,7 @@ namespace evdaro.RemoteManagement.Views
                 Service s = e.Data.GetData("Service") as Service;
                 // The group's Add takes care of moving the service here from wherever it was.
                 group.Add(s);
+                e.Handled = true;
             }
             else if (e.Data.GetDataPresent("Group"))
             {
@@ -81,9 +82,9 @@ namespace evdaro.RemoteManagement.Views
                 if (sourceGroup != group)
                 {
                     group.Add(sourceGroup);
+                    e.Handled = true;
                 }
             }
-            e.Handled = true;
         }
 
         /// <summary>Since we are using MouseMove as a basis for drag</summary>
