@@ -350,6 +350,24 @@ namespace AdditionalTimingTests
         }
 
         [Fact]
+        public void TheFinishLynxExportOfAHeatSavedAsALifFileIsReadBackAsThatHeat()
+        {
+            using (TestHost host = new TestHost(s => s.OptiExchange.FinishLynxExport.Enabled = true))
+            {
+                host.Settings.OptiExchange.FinishLynxExport.AutomaticExportDirectory = host.Directory;
+                OptiHeat heat = host.FocusHeat();
+                heat.Tag = "12:1:3:Final";
+                host.Exchange.ProcessHeatChanged(heat, null, ChangeReasons.UserChanged);
+                string lif = Path.Combine(host.Directory, "Final.lif");
+                File.WriteAllLines(lif, ReadWhenWritten(Path.Combine(host.Directory, "12-Results-1-Results-3.csv"), 3));
+                // What the heat import reads for a .lif file picked in its dialog.
+                OptiHeat read = host.Exchange.LegacyRaceFilesImport.ProcessHeat(lif, true);
+                Assert.Equal("12:1:3:Final", read.Tag);
+                Assert.Equal(new[] { "7 1 10.53", "9  DNF" }, read.Competitors.Select(c => c.Bib + " " + c.RankString + " " + c.ResultString));
+            }
+        }
+
+        [Fact]
         public void AFinishLynxEventFileGivesItsEventsRoundsAndHeats()
         {
             using (TestHost host = new TestHost(s => s.OptiExchange.FinishLynxImport.ImportStandardFinishLynxHeatNumberFormat = true))

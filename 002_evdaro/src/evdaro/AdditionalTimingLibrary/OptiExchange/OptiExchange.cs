@@ -659,7 +659,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                         case ".lif":
                             // The meaning of the true argument is not shown here. A null result
                             // skips the file.
-                            OptiHeat optiHeat = LegacyRaceFilesImport._Watcher(fileName, true);
+                            OptiHeat optiHeat = LegacyRaceFilesImport.ProcessHeat(fileName, true);
                             if (optiHeat != null)
                                 eventHeats.Add(optiHeat);
                             break;
