@@ -39,6 +39,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             new WindowPosition(_owner.Settings.SelectHeatFromMeetWindowSettings, this);
 
             MeetTreeView.DataContext = sics;
+            MeetTreeView.SelectedItemChanged += (s, args) => sics.SelectedItems = new List<object> { args.NewValue };
 
             // The tree uses the default view of Meet.Sessions, which is the same view
             // FilterSessions filters.
@@ -62,7 +63,8 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         /// </summary>
         private void TreeViewItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-
+            // The enclosing event and session items get the same double click after the heat's.
+            if (SelectedHeats != null && SelectedHeats.Count > 0) return;
             // Only a heat node yields a selection. Double-clicking a session or event node closes
             // the dialog with DialogResult false.
             SelectedHeats = new List<OptiHeat>();
