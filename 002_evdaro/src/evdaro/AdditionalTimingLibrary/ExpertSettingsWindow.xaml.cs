@@ -58,6 +58,9 @@ namespace evdaro.AdditionalTimingLibrary
 
         private void ApplyButton_Click(object sender, RoutedEventArgs e)
         {
+            SerialSettings serial = this.m_AdditionalTiming.Settings.Windspeed.PortSettings.SerialSettings;
+            serial.Port = (this.WindspeedPortsComboBox.SelectedItem as string) ?? serial.Port;
+            serial.Baudrate = (this.WindspeedBaudratesComboBox.SelectedItem as int?) ?? serial.Baudrate;
             this.DialogResult = true;
         }
 
