@@ -33,7 +33,7 @@ namespace evdaro.AdditionalTimingLibrary
             string bib = this.BibTextBox.Text;
             string channel = this.ChannelTextBox.Text;
             Time time = new Time(this.ClockTextBox.Text, true);
-            new Thread(() => m_AdditionalTiming.OnImpulseReceived(null, new ChannelEventArgs(bib) { Time = time, Channel = channel, ChannelType = ChannelTypes.Regular })).Start();
+            new Thread(() => m_AdditionalTiming.OnImpulseReceived(null, new ChannelEventArgs("", bib) { Time = time, Channel = channel, ChannelType = ChannelTypes.Regular })).Start();
         }
 
         private void ClearGroup(object sender, RoutedEventArgs e)
