@@ -672,7 +672,7 @@ namespace ExcelWriter
                         this.FindCellByBib(channel, currentRow, time, item);
                     }
                     break;
-                case ChannelTypes.Channel1:
+                case ChannelTypes.Regular:
                     // impulse
                     if (settings.Interaction == Settings.enumInteraction.FindRowByBib)
                     {
@@ -1295,12 +1295,12 @@ namespace ExcelWriter
             }
             if (cell.Formula == null)
             {
-                int destinationColumnIndex = (int)range.GetType().InvokeMember("ColumnOffset", System.Reflection.BindingFlags.GetProperty, null, range, null);
+                int destinationColumnIndex = (int)range.GetType().InvokeMember("Column", System.Reflection.BindingFlags.GetProperty, null, range, null);
                 if (settings.IncrementColumnCount > 0)
                 {
                     destinationColumnIndex += settings.IncrementColumnCount;
                 }
-                int destinationRowIndex = (int)range.GetType().InvokeMember("RowOffset", System.Reflection.BindingFlags.GetProperty, null, range, null);
+                int destinationRowIndex = (int)range.GetType().InvokeMember("Row", System.Reflection.BindingFlags.GetProperty, null, range, null);
                 if (settings.IncrementRowCount > 0)
                 {
                     destinationRowIndex += settings.IncrementRowCount;
