@@ -54,14 +54,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 if (line.StartsWith(FinishLynxColumnSeparator.Sep))
                 {
                     if (heat != null)
-                        heat.Competitors.Add(new OptiCompetitorResults
-                        {
-                            Bib = Field(fields, 1).ToBib(),
-                            Lane = Field(fields, 2).ToBib(),
-                            Lastname = Field(fields, 3),
-                            Firstname = Field(fields, 4),
-                            Club = Field(fields, 5)
-                        });
+                        heat.Competitors.Add(Entrant(fields));
                     continue;
                 }
                 if (fields.Length < 3)
@@ -73,10 +66,35 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 OptiEvent round = session.Events.FirstOrDefault(e => e.Tag == tag.ToRoundTag());
                 if (round == null)
                     session.Events.Add(round = new OptiEvent { Tag = tag.ToRoundTag(), Nr = fields[1].ToBib(), Name = tag.Name });
-                heat = new OptiHeat { Tag = tag.ToHeatTag(), Nr = fields[2].ToBib(), EventNr = fields[0].ToBib(), HeatName = tag.Name, EventName = tag.Name };
+                heat = Heat(tag, fields);
                 round.Heats.Add(heat);
             }
             return meet;
+        }
+
+        /// <summary>
+        /// The heat a header line "event,round,heat,name,..." opens; the .lif result import reads
+        /// its header the same way.
+        /// </summary>
+        internal static OptiHeat Heat(FinishLynxTag tag, string[] fields)
+        {
+            return new OptiHeat { Tag = tag.ToHeatTag(), Nr = fields[2].ToBib(), EventNr = fields[0].ToBib(), HeatName = tag.Name, EventName = tag.Name };
+        }
+
+        /// <summary>
+        /// The entrant of a line ",id,lane,last name,first name,affiliation"; a .lif result line
+        /// has the place in front.
+        /// </summary>
+        internal static OptiCompetitorResults Entrant(string[] fields)
+        {
+            return new OptiCompetitorResults
+            {
+                Bib = Field(fields, 1).ToBib(),
+                Lane = Field(fields, 2).ToBib(),
+                Lastname = Field(fields, 3),
+                Firstname = Field(fields, 4),
+                Club = Field(fields, 5)
+            };
         }
 
         private static string Field(string[] fields, int index)

@@ -200,13 +200,15 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             string[] lines = File.ReadAllLines(fileName, Encoding.GetEncoding("ISO-8859-1"));
             string[] header = lines[0].Split(new[] { FinishLynxColumnSeparator.Sep }, StringSplitOptions.None);
             FinishLynxTag tag = FinishLynxTag.HeatFromEventFile(_owner, header);
-            OptiHeat h = new OptiHeat { Tag = tag.ToHeatTag(), Nr = header[2].ToBib(), EventNr = header[0].ToBib(), HeatName = tag.Name, EventName = tag.Name };
+            OptiHeat h = FinishLynxImport.Heat(tag, header);
 
             for (int i = 1; i < lines.Length; i++)
             {
                 string[] splits = lines[i].Split(new[] { FinishLynxColumnSeparator.Sep }, StringSplitOptions.None);
                 if (splits.Length < 7) continue;
-                OptiCompetitorResults c = new OptiCompetitorResults { Bib = splits[1].ToBib(), Lane = splits[2].ToBib(), Lastname = splits[3], Firstname = splits[4], Club = splits[5], RuntimeDisplay = new Time(splits[6], false), RuntimeDisplayPrecision = h.RuntimePrecision };
+                OptiCompetitorResults c = FinishLynxImport.Entrant(splits);
+                c.RuntimeDisplay = new Time(splits[6], false);
+                c.RuntimeDisplayPrecision = h.RuntimePrecision;
                 int rank;
                 if (int.TryParse(splits[0], out rank)) c.Rank = rank; else c.Disqualification = splits[0];
                 if (c.Disqualification == "") c.DisqualificationIndex = null;
