@@ -28,6 +28,7 @@ class PacketSender : evdaro.Communication.Communication
     private AutoResetEvent eventResponseReceived = new AutoResetEvent(false);
 
     private Packet lastRequest;
+    private readonly object requestsLock = new object();
 
     public PacketSender(System.ComponentModel.ISynchronizeInvoke synchronizationObject, StateMachineCommunicationSettings settings)
         : base(synchronizationObject, settings)
@@ -83,13 +84,16 @@ class PacketSender : evdaro.Communication.Communication
     {
         // Newest first, so the log shows the latest packet at index zero.
         this.PacketLog.Insert(0, requestPacket);
-        this.PendingPackets.Enqueue(requestPacket);
-        if (this.PendingPackets.Count == 1)
+        lock (this.requestsLock)
         {
-            // Only wake the worker when no packet is awaiting a reply; otherwise that wait would
-            // end early and be taken for a reply.
-            if (this.lastRequest == null)
-                this.eventResponseReceived.Set();
+            this.PendingPackets.Enqueue(requestPacket);
+            if (this.PendingPackets.Count == 1)
+            {
+                // Only wake the worker when no packet is awaiting a reply; otherwise that wait would
+                // end early and be taken for a reply.
+                if (this.lastRequest == null)
+                    this.eventResponseReceived.Set();
+            }
         }
         return requestPacket;
     }
@@ -115,10 +119,15 @@ class PacketSender : evdaro.Communication.Communication
         {
             try
             {
-                int nRequests = this.PendingPackets.Count;
+                int nRequests;
+                lock (this.requestsLock)
+                {
+                    nRequests = this.PendingPackets.Count;
+                    if (nRequests > 0)
+                        this.lastRequest = this.PendingPackets.Dequeue();
+                }
                 if (nRequests > 0)
                 {
-                    this.lastRequest = this.PendingPackets.Dequeue();
                     this.lastRequest.TimestampSent = DateTime.Now;
                     this.lastRequest.State = PacketStates.Sent_WaitingForResponse;
                     this.Send(this.lastRequest.LineToSend);
