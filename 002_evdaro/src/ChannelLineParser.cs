@@ -12,7 +12,7 @@ internal class ChannelLineParser
     {
         // Shorter lines are rejected so every Substring below stays in range; the time reads up to
         // index 16.
-        if (line.Length < 14) { return false; }
+        if (line.Length < 17) { return false; }
         if (line.Substring(3, 1) != "<unreadable-1>") { return false; }
         int bib;
         // The bib is four digits starting at index 5; a non-numeric bib rejects the line.
