@@ -226,7 +226,7 @@ namespace Screens.Designer.Layout
             {
                 string fullPath = dialog.FileName;
                 string filename = fullPath;
-                if (fullPath.Length >= currentDirectory.Length)
+                if (fullPath.Length > currentDirectory.Length && (fullPath[currentDirectory.Length] == System.IO.Path.DirectorySeparatorChar || fullPath[currentDirectory.Length] == System.IO.Path.AltDirectorySeparatorChar))
                 {
                     if (currentDirectory.Equals(fullPath.Substring(0, currentDirectory.Length), StringComparison.CurrentCultureIgnoreCase))
                     {
@@ -265,7 +265,7 @@ namespace Screens.Designer.Layout
             {
                 string fullPath = dialog.FileName;
                 string filename = fullPath;
-                if (fullPath.Length >= currentDirectory.Length)
+                if (fullPath.Length > currentDirectory.Length && (fullPath[currentDirectory.Length] == System.IO.Path.DirectorySeparatorChar || fullPath[currentDirectory.Length] == System.IO.Path.AltDirectorySeparatorChar))
                 {
                     if (currentDirectory.Equals(fullPath.Substring(0, currentDirectory.Length), StringComparison.CurrentCultureIgnoreCase))
                     {
