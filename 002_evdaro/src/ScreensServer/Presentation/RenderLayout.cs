@@ -205,7 +205,7 @@ namespace ScreensServer.Presentation
                 if (i >= 0)
                 {
                     int start = i;
-                    int end = line.IndexOf("\"", start + 9);
+                    int end = line.IndexOf("\"", line.IndexOf("\"", start) + 1);
                     string replace = line.Substring(start, end - start + 1);
                     line2 = line.Replace(replace, "");
                 }
