@@ -570,7 +570,7 @@ namespace ScreensServer.Presentation
             {
                 // Relies on every file lying below WorkingDirectory; the "+ 1" drops the separator
                 // after it, so "C:\Work\A\b.xaml" gives "A\b.xaml".
-                string relativeFilename = filename.Substring(panels.WorkingDirectory.Length + 1);
+                string relativeFilename = filename.Substring(panels.WorkingDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1);
                 LoadOnePanelFromDisk(panels, relativeFilename, filename);
             }
             foreach (string filename in Directory.GetDirectories(directory))
