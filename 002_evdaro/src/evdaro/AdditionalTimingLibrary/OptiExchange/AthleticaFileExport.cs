@@ -111,7 +111,14 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             Task.Run(() =>
             {
                 // first update tag
-                this.updateTagContentWind(heat, tag);
+                try
+                {
+                    this.updateTagContentWind(heat, tag);
+                }
+                catch (Exception e)
+                {
+                    this.optiExchange.RaiseLogEvent(LogLevels.Exception, "Exception occured when updating tag: " + e.Message, e);
+                }
 
                 if (File.Exists(tag))
                 {
@@ -147,7 +154,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                         if (windNotFound)
                         {
                             if (line.ToLower().StartsWith("wind:"))
-                                outputWriter.WriteLine("wind: " + heat.Wind.Value.ToString("0.0"));
+                                outputWriter.WriteLine("wind: " + heat.Wind.Value.ToString("0.0", OptiExchange.InvariantFormat));
                             else
                                 outputWriter.WriteLine(line);
                         }
@@ -156,7 +163,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                             outputWriter.WriteLine(line);
 
                             if (line.ToLower().StartsWith("date:"))
-                                outputWriter.WriteLine("wind: " + heat.Wind.Value.ToString("0.0"));
+                                outputWriter.WriteLine("wind: " + heat.Wind.Value.ToString("0.0", OptiExchange.InvariantFormat));
                         }
                     }
                     
