@@ -86,7 +86,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                 ExchangeHeatResult exchange = OptiXmlExport.ToXmlHeatResult(heat);
 
 
-                using (StringWriter stringWriter = new StringWriter())
+                using (StringWriter stringWriter = new Utf8StringWriter())
                 {
                     using (XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter))
                     {
@@ -142,5 +142,10 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         public void OnHeatStart(HeatStart heat) => posterQueue.Enqueue(heat);
 
         internal void OnHeatResults(OptiHeat heat) => posterQueue.Enqueue(heat);
+
+        private sealed class Utf8StringWriter : StringWriter
+        {
+            public override Encoding Encoding => Encoding.UTF8;
+        }
     }
 }
