@@ -157,9 +157,9 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
         {
             if (attribute != null)
             {
-                // decimal.TryParse uses the current culture, so a decimal separator differing from
-                // the machine setting makes the value fall back to 0.
-                if (decimal.TryParse(attribute.Value, out decimal dec))
+                // decimal.TryParse uses the invariant culture, so the value reads the same on every
+                // machine; an unreadable value falls back to 0.
+                if (decimal.TryParse(attribute.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal dec))
                     return dec;
             }
             return 0;
