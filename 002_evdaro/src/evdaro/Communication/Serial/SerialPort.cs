@@ -332,9 +332,10 @@ namespace evdaro.Communication.Serial
 
                                     // BytesToRead is read a second time, so the buffer covers
                                     // bytes that arrived after the check; Read may still return
-                                    // fewer, which leaves zeros at the end of the array.
+                                    // fewer, so the array is cut to the count actually read.
                                     byte[] ReceiveBytes = new byte[serialPort.BytesToRead];
-                                    serialPort.Read(ReceiveBytes, 0, ReceiveBytes.Length);
+                                    int readCount = serialPort.Read(ReceiveBytes, 0, ReceiveBytes.Length);
+                                    Array.Resize(ref ReceiveBytes, readCount);
 
                                     this.OnBytesReceived(ReceiveBytes);
                                 }
@@ -473,6 +474,7 @@ namespace evdaro.Communication.Serial
         /// </summary>
         public void Connect()
         {
+            this.isDisconnectedByUser = false;
             try
             {
                 // Already open means nothing to do, and no state event is raised again.
@@ -524,7 +526,7 @@ namespace evdaro.Communication.Serial
             else
             {
                 // A failed open schedules another attempt in 5 seconds, which repeats until the
-                // port opens; isDisconnectedByUser does not stop this loop.
+                // port opens or the user disconnects.
                 Reconnect();
             }
         }
@@ -586,6 +588,7 @@ namespace evdaro.Communication.Serial
         {
             // The fixed 5 second pause limits open attempts to one per 5 seconds.
             Thread.Sleep(5000);
+            if (this.isDisconnectedByUser) return;
             this.Connect();
         }
         #endregion
