@@ -166,9 +166,9 @@ namespace evdaro.Communication.Timing.Alge
                     lastChar = line.Substring(5, 1);
                     if (lastChar != "M")
                     { channel = channel + lastChar; }
-                    // Substring(10, 13) needs at least 23 characters and throws on shorter lines
-                    // that pass the length check of 20.
-                    t = new Time(line.Substring(10, 13).Trim(), true);
+                    // Up to 13 characters are read from index 10, fewer on shorter lines that pass
+                    // the length check of 20.
+                    t = new Time(line.Substring(10, Math.Min(13, line.Length - 10)).Trim(), true);
                     break;
                 case "1":
                 case "2":
@@ -183,7 +183,7 @@ namespace evdaro.Communication.Timing.Alge
             }
             if (t is null)
             {
-                t = new Time(line.Substring(10, 13).Trim(), true);
+                t = new Time(line.Substring(10, Math.Min(13, line.Length - 10)).Trim(), true);
             }
             // A channel event is raised for every line that reaches this point, even when false is
             // returned below.
@@ -193,10 +193,7 @@ namespace evdaro.Communication.Timing.Alge
             // Only U and B lines can also signal a finish or start from the code at index 5.
             if (!((line.Substring(0, 1) == "U" | (line.Substring(0, 1) == "B"))))
                 return false;
-            // Four characters are compared, so codes such as "FK" or "2FK" only match when padded
-            // by trailing text that Substring does not remove; matching depends on the exact
-            // column content.
-            string search = line.Substring(5, 4);
+            string search = line.Substring(5, 4).Trim();
             switch (search)
             {
                 case "2FK":
@@ -229,15 +226,15 @@ namespace evdaro.Communication.Timing.Alge
             // Only lines starting with "0" or "1" are parsed; everything else returns false.
             if (line.Substring(0, 1) == "0" | line.Substring(0, 1) == "1")
             {
-                if (line.Length < 5) { return false;  }
+                if (line.Length < 23) { return false;  }
                 int bib = 0;
                 if (!int.TryParse(line.Substring(1, 4), out bib))
                 { bib = 0; }
                 string channel = "";
 
                 string lastChar = line.Substring(6, 1);
-                // Parsed before the channel switch, so a line shorter than 23 characters throws
-                // here.
+                // Parsed before the channel switch; the length check above guarantees 23
+                // characters.
                 Time t = new Time(line.Substring(10, 13).Trim(), true);
                 switch (lastChar)
                 {
@@ -292,8 +289,8 @@ namespace evdaro.Communication.Timing.Alge
         {
             line = line.Replace("\r", "");
             if (line.Length < 2) { return false; }
-            // Five characters are enough for the early branches, but later Substring calls reach
-            // index 23 and throw on shorter lines.
+            // Five characters are enough for the early branches; the finish and start codes below
+            // still read to index 21 and throw on shorter lines.
             if (line.Length < 5) { return false;  }
             int bib = 0;
             if (!int.TryParse(line.Substring(1,4), out bib))
@@ -331,11 +328,13 @@ namespace evdaro.Communication.Timing.Alge
             }
             else if (line.Substring(0, 1) == "3" | line.Substring(0,1) == "A" | line.Substring(0, 1) == "0")
             { bib = 0; }
+            if (line.Length < 7) { return false; }
 
             // Lines with "e" or "E" at index 6 raise a channel event and return false even though
             // they were handled.
             if (line.Substring(6, 1).ToLower() == "e")
             {
+                if (line.Length < 23) { return false; }
 
                 ChannelTypes type = ChannelTypes.Regular;
                 switch (line.Substring(0, 1))
@@ -369,14 +368,14 @@ namespace evdaro.Communication.Timing.Alge
             if (line.Substring(0,1) == "U")
             {
                 //Speed Output
-                if (line.Substring(6,3) == "333" | line.Substring(6,3) == "251" | line.Substring(6,3) == "233")
+                if (line.Length >= 13 && (line.Substring(6,3) == "333" | line.Substring(6,3) == "251" | line.Substring(6,3) == "233"))
                 {
                     SpeedEventArgs args = new SpeedEventArgs(bib, line.Substring(6, 3));
                     decimal speed = 0;
                     // The "+" in the speed field is replaced by the current culture's decimal
                     // separator so TryParse reads it; on failure speed stays 0 and is still
                     // reported.
-                    decimal.TryParse(line.Substring(13, 8).Replace("+",System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out speed);
+                    decimal.TryParse(line.Substring(13, Math.Min(8, line.Length - 13)).Replace("+",System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out speed);
                     args.Speed = speed;
                     timing.OnSpeedPoint(args);
                 }
@@ -389,7 +388,7 @@ namespace evdaro.Communication.Timing.Alge
                 //Abbruch
                 //Ziellauf Streichen
                 //Startmutation
-                string search = line.Substring(5, 4);
+                string search = line.Substring(5, 4).Trim();
                 switch (search)
                 {
                     case "2FK":
