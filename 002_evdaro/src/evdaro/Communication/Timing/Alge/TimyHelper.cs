@@ -198,6 +198,9 @@ namespace evdaro.Communication.Timing.Alge
         {
             line = line.Trim();
 
+            if (line.Length < 7)
+                return false;
+
             //3. Zeile
             bool c = line.Substring(6, 1) == "T";
             bool d = line.Substring(6, 1) == "D";
@@ -247,7 +250,7 @@ namespace evdaro.Communication.Timing.Alge
                 return true;
             }
 
-            if (line.Substring(5, 1) == "F")
+            if (line.Substring(5, 1) == "F" && line.Substring(5, 2) != "FA")
             {
                 var bib = 0;
                 int.TryParse(line.Substring(0, 4), out bib);
@@ -313,10 +316,9 @@ namespace evdaro.Communication.Timing.Alge
      */
         public static bool ParseLine(TimingEvents timing, string line)
         {
-            // Column 5 is compared as a two-character field, so "T" or "E" match only when column
-            // 6 is absent or blank in the raw text. Note that the line is not trimmed in this
-            // class.
-            if (line.Substring(5, 2) == "T")
+            // Column 5 holds the impulse letter, "T" or "E". Note that the line is not trimmed in
+            // this class.
+            if (line.Substring(5, 1) == "T")
             {
                 //3. Zeile
                 timing.OnChannel(new ChannelEventArgs(line, 0)
@@ -326,7 +328,7 @@ namespace evdaro.Communication.Timing.Alge
                     ChannelType = ChannelTypes.Regular
                 });
             }
-            if (line.Substring(5, 2) == "E")
+            if (line.Substring(5, 1) == "E")
             {
                 timing.OnChannel(new ChannelEventArgs(line, 0)
                 {
@@ -365,6 +367,7 @@ namespace evdaro.Communication.Timing.Alge
             line = line.Replace("TDC", "");
 
             int nBib = 0;
+            int prevBib = bib;
             var parsedBib = int.TryParse(line.Substring(0, 3), out nBib);
 
             // A bib of 0, or one that cannot be read, means "same competitor as before".
@@ -391,7 +394,7 @@ namespace evdaro.Communication.Timing.Alge
                     var time = new Time(s, false);
                     // A repeated line with the same time for the same bib is dropped, so a device
                     // resend does not count twice.
-                    if (lastTime.Value == time.Value && bib == nBib)
+                    if (lastTime.Value == time.Value && prevBib == nBib)
                         return false;
 
                     timing.OnBibFinished(nBib, time);
@@ -556,7 +559,7 @@ namespace evdaro.Communication.Timing.Alge
             // checkpoint.
             if (line.Substring(0, 1) == "L" || line.Substring(0, 1) == "R")
             {
-                string channel = line.Substring(5, 4);
+                string channel = line.Substring(5, 4).Trim();
                 switch (channel)
                 {
                     case "B001":
@@ -629,12 +632,11 @@ namespace evdaro.Communication.Timing.Alge
             {
                 case "4":       //Finish
 
-                    // Finish lines longer than 5 characters are ignored, so only the short
-                    // bib-only form counts.
+                    // Only the short bib-only form counts; longer finish lines are ignored.
                     if (line.Length > 5)
                         return false;
 
-                    if (!int.TryParse(line.Substring(1, 4).Trim(), out bib))
+                    if (!int.TryParse(line.Substring(1).Trim(), out bib))
                         bib = 0;
 
                     timing.OnBibFinished(bib, StageTypes.Finish);
@@ -740,7 +742,7 @@ namespace evdaro.Communication.Timing.Alge
             }
 
             //3. Zeile
-            if (line.Length < 7)
+            if (line.Length < 10)
                 return false;
 
             var cl = line.Substring(6, 2);
@@ -805,6 +807,9 @@ namespace evdaro.Communication.Timing.Alge
                         return false;
                 }
             }
+
+            if (line.Length < 23)
+                return false;
 
             if (line.Substring(6, 2) == "CS" || line.Substring(6, 2) == "CF")
             {
