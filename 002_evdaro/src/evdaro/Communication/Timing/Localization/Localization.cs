@@ -78,7 +78,7 @@ namespace evdaro.Communication.Timing.Localization
                     // The base name must match the embedded resource's manifest name exactly. If
                     // no neutral resources exist under this name, GetString throws
                     // MissingManifestResourceException.
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Position", typeof(Strings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("evdaro.Communication.Timing.Localization.Strings", typeof(Strings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
