@@ -85,10 +85,10 @@ namespace evdaro.Communication.Timing.MyLaps
 				switch (datatype)
 				{
 					case Codes.RunId:
-						ucReader = BitConverter.ToString(data, index);
+						ucReader = BitConverter.ToString(data, index, datalength);
 						break;
 					case Codes.LapCount:
-						tag = BitConverter.ToString(data, index, 4);
+						tag = BitConverter.ToString(data, index, datalength);
 						break;
 					case Codes.RtcTime:
 						{
