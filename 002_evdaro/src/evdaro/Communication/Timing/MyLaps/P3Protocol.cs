@@ -23,7 +23,7 @@ namespace evdaro.Communication.Timing.MyLaps
 			{
 				var recordBytes = receivedByteArray.Skip(recordBeginIndex + 1).Take(recordEndIndex - recordBeginIndex - 1).ToArray();
 
-				Action(recordBytes, recordBeginIndex, timing);
+				Action(recordBytes, 0, timing);
 
 				receivedByteArray.RemoveRange(recordBeginIndex, recordEndIndex - recordBeginIndex + 1);
 				recordBeginIndex = receivedByteArray.IndexOf(eSTX);
