@@ -8,7 +8,7 @@ namespace evdaro.Communication.Timing.MyLaps
 		{
 			line = line.Trim();
 			var records = line.Split(new string[] { ";" }, StringSplitOptions.None);
-			if (records.Length < 1)
+			if (records.Length < 2)
 				return true;
 
 			switch (records[1])
