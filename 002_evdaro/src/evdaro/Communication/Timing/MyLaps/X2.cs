@@ -101,6 +101,7 @@ namespace evdaro.Communication.Timing.MyLaps
 		}
 		private void Sdk()
 		{
+			var cancellationToken = this.sdkCancelationToken.Token;
 			using (var sdk = SDK.CreateSDK(SDKLibraryType.AMB))
 			using (var mta = sdk.CreateMTA())
 			{
@@ -134,7 +135,7 @@ namespace evdaro.Communication.Timing.MyLaps
 
 				while (true)
 				{
-					if (this.sdkCancelationToken.IsCancellationRequested)
+					if (cancellationToken.IsCancellationRequested)
 					{
 						this.OnConnectionStateChanged(enumConnectionState.Disconnected);
 						try
