@@ -1,16 +1,25 @@
 using System;
+using System.Runtime.CompilerServices;
 
 namespace evdaro.Communication.Timing.RaceResult
 {
     public class RaceResultSystem
     {
         /// <summary>
-        /// These counters are static and shared by every Timing instance, so two decoders overwrite
-        /// each other's progress.
+        /// These static counters mirror the latest values seen by any Timing instance; catch-up
+        /// requests use the counters kept for each Timing instance.
         /// </summary>
         public static int PassingsCountInDecoder = 0;
         public static int RecentPassingNumberReceivedFromDecoder = 0;
         public static DateTime lastTimeReceived = DateTime.MinValue;
+
+        private class DecoderState
+        {
+            public int PassingsCountInDecoder;
+            public int RecentPassingNumberReceivedFromDecoder;
+        }
+
+        private static readonly ConditionalWeakTable<Timing, DecoderState> decoderStates = new ConditionalWeakTable<Timing, DecoderState>();
 
         internal static bool ParseLine(Timing t, string line)
         {
@@ -26,19 +35,22 @@ namespace evdaro.Communication.Timing.RaceResult
 
             if (parts[0] == "")
             {
-                PassingsCountInDecoder = int.Parse(parts[1]);
+                DecoderState state = decoderStates.GetOrCreateValue(t);
+                state.PassingsCountInDecoder = int.Parse(parts[1]);
+                PassingsCountInDecoder = state.PassingsCountInDecoder;
                 // A negative gap means the decoder's count fell below the last number received,
                 // and the request restarts from 1. Decoder at 120 with last 100 requests 101 to
                 // 120. Decoder at 50 with last 100 requests 1 to 50.
-                int missingPassings = PassingsCountInDecoder - RecentPassingNumberReceivedFromDecoder;
+                int missingPassings = state.PassingsCountInDecoder - state.RecentPassingNumberReceivedFromDecoder;
                 if (missingPassings < 0)
                 {
+                    state.RecentPassingNumberReceivedFromDecoder = 0;
                     RecentPassingNumberReceivedFromDecoder = 0;
-                    missingPassings = PassingsCountInDecoder;
+                    missingPassings = state.PassingsCountInDecoder;
                 }
                 if (missingPassings > 0)
                 {
-                    t.SendEncapsulated((RecentPassingNumberReceivedFromDecoder + 1).ToString() + "" + PassingsCountInDecoder.ToString());
+                    t.SendEncapsulated((state.RecentPassingNumberReceivedFromDecoder + 1).ToString() + "" + state.PassingsCountInDecoder.ToString());
                 }
                 return true;
             }
@@ -57,6 +69,7 @@ namespace evdaro.Communication.Timing.RaceResult
                 return false;
             }
             // This is recorded before the remaining fields are read.
+            decoderStates.GetOrCreateValue(t).RecentPassingNumberReceivedFromDecoder = passingNumber;
             RecentPassingNumberReceivedFromDecoder = passingNumber;
 
             string transponder = parts[index++];
