@@ -39,7 +39,10 @@ namespace evdaro.Communication.Timing
 			
 			var oldDevice = timingSettings.Device;
 			
-			var device = (this.DevicesComboBox.SelectedItem as TimingDevice).Device;
+			var selectedDevice = this.DevicesComboBox.SelectedItem as TimingDevice;
+			if (selectedDevice == null)
+				return;
+			var device = selectedDevice.Device;
 			
 			// Defaults are applied only on a real change, so rebinding to the same device keeps
 			// user edits.
