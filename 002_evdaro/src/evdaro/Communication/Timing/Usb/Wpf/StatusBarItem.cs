@@ -101,6 +101,10 @@ namespace evdaro.Communication.Timing.Usb.Wpf
         {
             // Opens a new, modeless test window on each click. Each window subscribes to the
             // device on load and unsubscribes on close.
+            if (timy == null)
+            {
+                return;
+            }
             TimyUsbTestWindow window = new TimyUsbTestWindow(timy);
             window.Show();
         }
@@ -129,7 +133,7 @@ namespace evdaro.Communication.Timing.Usb.Wpf
                 {
                     return;
                 }
-                SetBackgroundColor(timy.UsbEnabled ? connectedBrush : disconnectedBrush);
+                SetBackgroundColor(timy.CountConnectedDevices > 0 ? connectedBrush : disconnectedBrush);
                 // Example: base "Timy" with 2 devices gives "Timy - 2 connected". A count of 0
                 // leaves the base text alone.
                 SetText(initialText + (timy.CountConnectedDevices > 0 ? " - " + timy.CountConnectedDevices.ToString() + " connected" : ""));
