@@ -456,21 +456,24 @@ namespace evdaro.Communication.Wpf
             }
             else if (communications != null)
             {
-                // Aggregate rule for a plain list: all Connected gives green and all Disconnected
-                // gives red. Otherwise yellow only if at least one link is Connecting. A mix of
-                // only Connected and Disconnected links keeps the initial Connected, so two links
-                // with one up and one down show green. An empty list also shows Connected, because
-                // All is true on no elements.
+                // Aggregate rule for a plain list, over its enabled links (a disabled link stays
+                // Disconnected): all Connected gives green and all Disconnected gives red.
+                // Otherwise yellow only if at least one link is Connecting. A mix of only Connected
+                // and Disconnected links shows Disconnected, so two links with one up and one down
+                // show red. No enabled link shows Connected, because All is true on no elements.
+                List<Communication> enabledLinks = communications.Where(y => y.Settings.Enabled).ToList();
                 enumConnectionState state = enumConnectionState.Connected;
 
-                // This check repeats the initial value. It is kept so the three outcomes read in
+                // This check repeats the initial value. It is kept so the outcomes read in
                 // order.
-                if (communications.All(y => y.ConnectionState == enumConnectionState.Connected))
+                if (enabledLinks.All(y => y.ConnectionState == enumConnectionState.Connected))
                     state = enumConnectionState.Connected;
-                else if (communications.All(y => y.ConnectionState == enumConnectionState.Disconnected))
+                else if (enabledLinks.All(y => y.ConnectionState == enumConnectionState.Disconnected))
                     state = enumConnectionState.Disconnected;
-                else if (communications.Any(y => y.ConnectionState == enumConnectionState.Connecting))
+                else if (enabledLinks.Any(y => y.ConnectionState == enumConnectionState.Connecting))
                     state = enumConnectionState.Connecting;
+                else
+                    state = enumConnectionState.Disconnected;
 
                 switch (state)
                 {
