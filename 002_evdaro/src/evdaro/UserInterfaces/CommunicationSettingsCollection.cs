@@ -114,13 +114,16 @@ namespace evdaro.UserInterfaces
 
             settingsCollection.Items.AddRange(settings.ToArray());
 
-            // The handler is reattached only inside this branch, so if the old index is out of
-            // range after a refresh with stayOnOld, the list stays without a selection handler.
+            // The handler is reattached after the old selection is restored, whether or not the
+            // old index is still in range.
             if (stayOnOld && oldSelected >= 0 && oldSelected < settingsCollection.Items.Count)
             {
                 //Select old one
                 settingsCollection.SelectedIndex = oldSelected;
+            }
 
+            if (stayOnOld)
+            {
                 settingsCollection.SelectedIndexChanged += CommunicationSettingsCollection_SelectedIndexChanged;
             }
         }
