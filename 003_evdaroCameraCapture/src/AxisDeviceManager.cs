@@ -157,15 +157,17 @@ namespace evdaro.CameraCapture
 
         /// <summary>
         /// Returns the MAC address as 12 uppercase hex digits, for example "00408C123456". If the
-        /// first resolved address fails, the numeric result code is returned as text instead.
-        /// Returns null when the name resolves to no addresses.
+        /// first resolved IPv4 address fails, the numeric result code is returned as text instead.
+        /// Returns null when the name resolves to no IPv4 addresses.
         /// </summary>
         public string GetMACAddressFromARP(string hostNameOrAddress)
         {
             IPAddress[] ips = Dns.GetHostAddresses(hostNameOrAddress);
-            // Only the first address is ever tried, because both branches return.
+            // Only the first IPv4 address is ever tried, because both branches return.
             foreach(IPAddress ip in ips)
             {
+                if (ip.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork)
+                    continue;
                 byte[] AbMacAddr = new byte[6]; // 48 bits is 6 bytes
                 uint PhyAddrLen = (uint)AbMacAddr.Length; // Default to length of buffer
 
