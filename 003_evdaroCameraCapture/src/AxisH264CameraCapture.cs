@@ -143,9 +143,12 @@ namespace evdaro.CameraCapture
             // The sample array carries a header followed by bottom-up 24-bit pixel rows, as the
             // offsets below read it.
             byte[] b = (byte[])sampleArray;
-            // UnsafeAddrOfPinnedArrayElement does not pin the array, so the address holds only
-            // while the array is not moved.
-            IntPtr samplePointer = Marshal.UnsafeAddrOfPinnedArrayElement(b, 0);
+            // The array is pinned so the address stays valid until the handle is freed at the end
+            // of this method.
+            GCHandle handle = GCHandle.Alloc(b, GCHandleType.Pinned);
+            try
+            {
+            IntPtr samplePointer = handle.AddrOfPinnedObject();
 
             if (Settings.GenerateBitmap)
             {
@@ -161,9 +164,12 @@ namespace evdaro.CameraCapture
                 // 9700.
                 data.Scan0 = (IntPtr)(samplePointer + b.Length + data.Stride); // Scan0 can be retrieved by calculating the position of the last scanline and adding the negated stride value
                 data.PixelFormat = System.Drawing.Imaging.PixelFormat.Format24bppRgb; // can be hardcoded as Axis Media Parser only supports 3-channel RGB colorspace
-                // The Bitmap wraps the sample memory without copying it, so it is valid only while
-                // that array lives.
-                bitmap = new Bitmap(data.Width, data.Height, data.Stride, data.PixelFormat, data.Scan0);
+                // The wrapping Bitmap reads the pinned sample memory; a clone copies the pixels so
+                // the result outlives the array.
+                using (Bitmap wrapped = new Bitmap(data.Width, data.Height, data.Stride, data.PixelFormat, data.Scan0))
+                {
+                    bitmap = wrapped.Clone(new Rectangle(0, 0, data.Width, data.Height), data.PixelFormat);
+                }
             }
 
             if (Settings.GenerateBitmapSource)
@@ -192,6 +198,11 @@ namespace evdaro.CameraCapture
                 Bitmap = bitmap,
                 Framerate = this.Framerate
             });
+            }
+            finally
+            {
+                handle.Free();
+            }
         }
 
         /// <summary>
