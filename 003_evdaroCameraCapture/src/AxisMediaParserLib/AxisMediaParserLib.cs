@@ -89,7 +89,7 @@ namespace AxisMediaParserLib
     /// </summary>
     [ComImport()]
     [CoClass(typeof(AxisMediaParserClass))]
-    [Guid("951BE58F-1EF5-4ECF-9556-4A350EADE8A8")]
+    [Guid("083F47E3-8835-4423-890C-44DE11E4F1E9")]
     public interface AxisMediaParser : _IAxisMediaParserEvents, IAxisMediaParser
     {}
 
