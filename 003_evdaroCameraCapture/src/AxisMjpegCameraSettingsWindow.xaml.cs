@@ -39,8 +39,8 @@ namespace evdaro.CameraCapture
         }
 
         /// <summary>
-        /// Read errors are shown to the user and the window stays open. Set has no such handling,
-        /// so its exceptions propagate.
+        /// Read errors are shown to the user and the window stays open. Set errors are shown
+        /// the same way.
         /// </summary>
         private void ReadValues()
         {
@@ -62,7 +62,15 @@ namespace evdaro.CameraCapture
 
         private void SetValuesButton_Click(object sender, RoutedEventArgs e)
         {
-            camera.Set();
+            try
+            {
+                camera.Set();
+            }
+            catch (Exception x)
+            {
+                MessageBox.Show("The following error occured when trying to write to the camera:" +
+                    Environment.NewLine + x.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 }
