@@ -78,11 +78,12 @@ public class DecklinkDeviceDiscovery : IDeckLinkDeviceNotificationCallback
 
     public void Start()
     {
-        // IsStarted is never set in this class, so this guard depends on callers setting it.
+        // IsStarted is set once notifications are installed, so a repeated call does nothing.
         if (IsStarted)
             return;
 
         _discovery.InstallDeviceNotifications(this);
+        IsStarted = true;
     }
 
     public void Stop()
@@ -91,6 +92,7 @@ public class DecklinkDeviceDiscovery : IDeckLinkDeviceNotificationCallback
             return;
 
         _discovery.UninstallDeviceNotifications();
+        IsStarted = false;
     }
 
     public event EventHandler<DeviceChangedEventArgs>? DeviceAdded;
