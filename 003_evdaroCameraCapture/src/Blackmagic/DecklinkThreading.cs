@@ -135,6 +135,7 @@ namespace evdaro.CameraCapture.Blackmagic
         {
             get
             {
+                mre.Reset();
                 ThreadPool.QueueUserWorkItem(new WaitCallback(MTAFuncThreadPoolCallback), 0);
                 // On timeout this returns the previous value, which is default(T) on the first
                 // read.
