@@ -179,7 +179,8 @@ namespace evdaro.CameraCapture
                     memoryStream.Seek(0, SeekOrigin.Begin);
                     // The copy into a new Bitmap detaches it from the stream, which
                     // Image.FromStream would otherwise need to keep open.
-                    tmp = new Bitmap(System.Drawing.Image.FromStream(memoryStream));
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(memoryStream))
+                        tmp = new Bitmap(img);
                 }
                 catch (Exception ex)
                 {
@@ -248,7 +249,8 @@ namespace evdaro.CameraCapture
         {
             if (this.BaseSettings.EnableMotionDetection == true)
                 if(e.Bitmap != null)
-                    return this.motionDetector.ProcessFrame(new Bitmap(e.Bitmap));
+                    using (Bitmap copy = new Bitmap(e.Bitmap))
+                        return this.motionDetector.ProcessFrame(copy);
 
             return 0;
         }
