@@ -215,13 +215,13 @@ public class DeviceDiscovery
 	public string GetMACAddressFromARP(string hostNameOrAddress)
 	{
 		var hostAddresses = Dns.GetHostAddresses(hostNameOrAddress);
-		if (hostAddresses.Length == 0)
+		// Only the first resolved IPv4 address is queried.
+		var dest = hostAddresses.FirstOrDefault(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
+		if (dest == null)
 		{
 			return null;
 		}
 
-		// Only the first resolved address is queried.
-		var dest = hostAddresses[0];
 		var macAddr = new byte[6];
 		uint macAddrLen = (uint)macAddr.Length;
 		// A source address of 0 lets the system choose the interface to send from.
@@ -244,9 +244,22 @@ public class DeviceDiscovery
     /// </summary>
     private void SearchCameras()
     {
-        foreach (var item in scanners)
-            item.scan();
-        // Clearing the task lets the next BeginSearch start a new one.
-        searchTask = null;
+        try
+        {
+            foreach (var item in scanners)
+                item.scan();
+        }
+        catch (Exception ex)
+        {
+            Log(LogTypes.None, ex.Message);
+        }
+        finally
+        {
+            // The scanners stay open: the next BeginSearch reuses them.
+            Running = false;
+            // Clearing the task lets the next BeginSearch start a new one.
+            searchTask = null;
+            _searchFinished?.Invoke(this, new SearchFinishedEventArgs() { DiscoveredDevices = DiscoveredDevices });
+        }
 	}
 }
