@@ -23,7 +23,7 @@ namespace evdaro.CameraCapture.Discovery.UniversalScanner
     }
 
     /// <summary>
-    /// All fields share offset 0, so only the field that matches mDNSAnswer.Type may be read.
+    /// All fields except typeSRV share offset 0, so only the field that matches mDNSAnswer.Type may be read.
     /// </summary>
     [StructLayout(LayoutKind.Explicit)]
     public struct mDNSAnswerData
@@ -32,7 +32,7 @@ namespace evdaro.CameraCapture.Discovery.UniversalScanner
         [FieldOffset(0)] public string typePTR;         // TYPE_PTR resource 
         [FieldOffset(0)] public string[] typeTXT;       // TYPE_TXT resource
         [FieldOffset(0)] public IPAddress typeAAAA;     // TYPE_AAAA (IPv6) 
-        [FieldOffset(0)] public mDNSAnswerDataSRV typeSRV; // TYPE_SRV 
+        [FieldOffset(8)] public mDNSAnswerDataSRV typeSRV; // TYPE_SRV 
     }
 
     public struct mDNSAnswerDataSRV
