@@ -29,7 +29,7 @@ public class H264CameraSettings : ICameraCaptureSettings
             switch( Type )
             {
                 case H264CameraTypes.Axis:
-                    var uri    = "rtsp://" + Host + ( Host.Contains( ":" ) ? "" : ":554" ) + "/axis-media/media.amp";
+                    var uri    = "rtsp://" + Host + ( Host?.Contains( ":" ) == true ? "" : ":554" ) + "/axis-media/media.amp";
                     var @params = new List<string>();
                     if( AxisStreamProfileName.IsNotNullOrEmpty() ) @params.Add( "streamprofile=" + System.Web.HttpUtility.UrlEncode( AxisStreamProfileName ) );
                     // Camera number 0, a negative number or null adds no camera parameter.
@@ -38,7 +38,7 @@ public class H264CameraSettings : ICameraCaptureSettings
                     if( @params.Any() ) uri += "?" + string.Join( "&", @params );
                     return uri;
                 case H264CameraTypes.Hikvision:
-                    return "rtsp://" + Host + ( Host.Contains( ":" ) ? "" : ":554" ) + "/Streaming/Channels/101";
+                    return "rtsp://" + Host + ( Host?.Contains( ":" ) == true ? "" : ":554" ) + "/Streaming/Channels/101";
                 case H264CameraTypes.Reolink:
                     // Credentials go into the URL text unencoded, and no default port is added.
                     return $"rtsp://{Username}:{Password}@{Host}/Preview_01_main";
