@@ -71,6 +71,7 @@ namespace evdaro.CameraCapture.Mjpeg
         /// </summary>
         private async void Capturing(object obj)
         {
+            var cts = this.cts;
             while (true)
             {
                 if (cts.Token.IsCancellationRequested) break;
