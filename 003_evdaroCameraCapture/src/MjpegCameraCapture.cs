@@ -98,7 +98,7 @@ namespace evdaro.CameraCapture
                         httpWebRequest.Credentials = new NetworkCredential(Settings.Username, Settings.Password);
                     }
 
-                    var httpWebResponse = httpWebRequest.GetResponse();
+                    using var httpWebResponse = httpWebRequest.GetResponse();
                     var mContentType = httpWebResponse.ContentType;
                     var contentTypeParts = mContentType.Split(new char[] { '/' });
                     // Only the major type and the word "mixed" are checked, so the subtype
@@ -131,9 +131,12 @@ namespace evdaro.CameraCapture
                     int searchState = 1; // 1 = looking for the start of a frame, 2 = looking for the end of a frame
                     var readBufferIndex = 0;
                     var boundaryComplete = false;
-                    var stream = httpWebResponse.GetResponseStream();
-                    stream.ReadTimeout = Settings.TimeoutMilliseconds;
-                    stream.WriteTimeout = Settings.TimeoutMilliseconds;
+                    using var stream = httpWebResponse.GetResponseStream();
+                    if (Settings.TimeoutMilliseconds > 0)
+                    {
+                        stream.ReadTimeout = Settings.TimeoutMilliseconds;
+                        stream.WriteTimeout = Settings.TimeoutMilliseconds;
+                    }
                     OnConnectionStateChanged(new ConnectionStateChangedEventArgs() { ConnectionState = ConnectionStateChangedEventArgs.ConnectionStates.Connected });
 
                     while (true)
