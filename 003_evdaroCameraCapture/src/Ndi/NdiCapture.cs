@@ -154,8 +154,8 @@ public class NdiCapture : CameraCaptureBase
     }
 
     /// <summary>
-    /// Waits at most one second for the thread, which itself polls with a one second timeout,
-    /// before the native receiver is destroyed.
+    /// Waits for the thread, which itself polls with a one second timeout, to finish before the
+    /// native receiver is destroyed.
     /// </summary>
     public override async Task StopAsync()
     {
@@ -164,12 +164,12 @@ public class NdiCapture : CameraCaptureBase
         if (_receiveThread != null)
         {
             _isQuitting = true;
-            _receiveThread.Join(1000);
+            var thread = _receiveThread;
+            await Task.Run(() => thread.Join());
         }
 
         _receiveThread = null;
-        // The flag is reset so a later start runs its new thread; the old one may still be alive
-        // if the join timed out.
+        // The flag is reset so a later start runs its new thread; the old one has already finished.
         _isQuitting = false;
 
         if (_recvInstancePtr != IntPtr.Zero)
