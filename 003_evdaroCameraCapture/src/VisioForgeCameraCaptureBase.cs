@@ -125,7 +125,7 @@ namespace evdaro.CameraCapture
             // renderer so that output is consumed.
             if (_videoSourceBlock is RTSPSourceBlock rtspSource && rtspSource.Settings.AudioEnabled)
             {
-                _mediaBlocksPipeline.Connect(_videoSourceBlock.Output, new NullRendererBlock(MediaBlockPadMediaType.Audio).Input);
+                _mediaBlocksPipeline.Connect(rtspSource.AudioOutput, new NullRendererBlock(MediaBlockPadMediaType.Audio).Input);
             }
 
             try

@@ -280,10 +280,12 @@ namespace VisioForge.Core.MediaBlocks.Sources
     public class RTSPSourceBlock : MediaBlock
     {
         public RTSPSourceSettings Settings { get; }
+        public MediaBlockPad AudioOutput { get; }
 
         public RTSPSourceBlock(RTSPSourceSettings settings)
         {
             Settings = settings;
+            AudioOutput = new MediaBlockPad(this, MediaBlockPadMediaType.Audio);
         }
     }
 
