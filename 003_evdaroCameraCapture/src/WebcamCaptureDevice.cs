@@ -49,8 +49,10 @@ public class WebcamCaptureFormat
     public WebcamCaptureFormat(VideoCaptureDeviceFormatInfo d)
     {
         Name = d.Name;
-        // Shows the last entry of the frame rate list; throws if the list is empty.
-        DisplayName = $"{d.Name} ({(int)d.FrameRateList.Last().Value} FPS)";
+        // Shows the highest entry of the frame rate list, or just the name if the list is empty.
+        DisplayName = d.FrameRateList.Any()
+            ? $"{d.Name} ({(int)d.FrameRateList.Max(r => r.Value)} FPS)"
+            : d.Name;
         Format = d.Format;
         Pixels = d.Width * d.Height;
     }
