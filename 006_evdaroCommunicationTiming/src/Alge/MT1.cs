@@ -96,11 +96,17 @@ namespace evdaro.Communication.Timing.Alge
                 nr = 0;
             }
 
+            if (line.Length < 7)
+            {
+                return false;
+            }
+
             // An 'r' or 'R' in column 6 marks a channel line. The type comes from the first
             // character; unlisted characters stay Regular. Channel is columns 6 to 7 and time
             // columns 10 to 22, so such lines need 23 characters.
             if (line.Substring(6, 1).ToLower() == "r")
             {
+                if (line.Length < 23) return false;
                 ChannelTypes et = ChannelTypes.Regular;
                 switch (line.Substring(0, 1))
                 {
@@ -137,12 +143,12 @@ namespace evdaro.Communication.Timing.Alge
 
                 // Speed unit in columns 6 to 8; the value in columns 13 to 20 has '.' swapped for
                 // the current culture's separator, and a parse failure gives 0.
-                if (line.Substring(6, 3) == "m/s" || line.Substring(6, 3) == "km/" || line.Substring(6, 3) == "mph")
+                if (line.Length >= 13 && (line.Substring(6, 3) == "m/s" || line.Substring(6, 3) == "km/" || line.Substring(6, 3) == "mph"))
                 {
                     SpeedEventArgs e = new SpeedEventArgs(nr, line.Substring(6, 3));
                     decimal tmp;
                     tmp = 0;
-                    decimal.TryParse(line.Substring(13, 8).Replace(".", System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out tmp);
+                    decimal.TryParse(line.Substring(13, Math.Min(8, line.Length - 13)).Replace(".", System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out tmp);
                     e.Speed = tmp;
                     timing.OnSpeed(e);
                 }
