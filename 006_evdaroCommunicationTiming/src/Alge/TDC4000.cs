@@ -15,6 +15,7 @@ namespace evdaro.Communication.Timing.Alge
             line = line.Replace("\n", "");
             
             int lap = 0;
+            int prevLap = m_lastLap;
             // A line with no number in columns 0-2 reuses the last nonzero lap.
             int.TryParse(line.Substring(0, 3), out lap);
             if (lap != 0)
@@ -31,7 +32,7 @@ namespace evdaro.Communication.Timing.Alge
                     return false;
                 Time time = new Time(t, false);
                 // Drops a repeat of the previous lap and time.
-                if (m_lastTime.Value == time.Value && m_lastLap == lap)
+                if (m_lastTime.Value == time.Value && prevLap == lap)
                     return false;
                 timing.OnBibFinished(lap, time);
                 m_lastTime = time;
