@@ -4,8 +4,8 @@ using evdaro.Competition;
 namespace evdaro.Communication.Timing.Alge
 {
     /// <summary>
-    /// The minimum length is 20, yet the default path reads up to index 22, so lines of 20 to 22
-    /// characters throw.
+    /// The minimum length is 20; the default path reads up to index 22, or to the end of a shorter
+    /// line.
     /// </summary>
     public class Tdc8000_Parallel
     {
@@ -99,7 +99,7 @@ namespace evdaro.Communication.Timing.Alge
                     timeString = line.Substring(5, 1);
                     if (timeString != "I")
                         channelName += timeString;
-                    channelTime = new Time(line.Substring(10, 13).Trim(), true);
+                    channelTime = new Time(line.Substring(10, Math.Min(13, line.Length - 10)).Trim(), true);
                     break;
                 case "r":
                 case "l":
@@ -112,7 +112,7 @@ namespace evdaro.Communication.Timing.Alge
             }
 
             if (channelTime == null)
-                channelTime = new Time(line.Substring(10, 13).Trim(), true);
+                channelTime = new Time(line.Substring(10, Math.Min(13, line.Length - 10)).Trim(), true);
 
 
             // Every line that is neither a start nor a finish is reported as a channel event
