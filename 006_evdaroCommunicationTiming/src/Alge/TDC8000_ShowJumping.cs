@@ -56,10 +56,12 @@ namespace evdaro.Communication.Timing.Alge
                 channelType = ChannelTypes.Blocked;
 
 
+            if (line.Length < 21) return false;
+
             // Impulse channels are reported as events, except "IN", which is a countdown value.
             if (line.Substring(6, 1) == "I" && line.Substring(6, 2) != "IN")
             {
-                timing.OnChannel(new ChannelEventArgs(line, bib) { Channel = line.Substring(6, 2), Time = new Time(line.Substring(10, 13), true), ChannelType = channelType });
+                timing.OnChannel(new ChannelEventArgs(line, bib) { Channel = line.Substring(6, 2), Time = new Time(line.Substring(10, Math.Min(13, line.Length - 10)), true), ChannelType = channelType });
                 return false;
             }
 
