@@ -26,7 +26,7 @@ namespace evdaro.Communication.Timing.Alge
                 {
                     SpeedEventArgs ea = new SpeedEventArgs(bib, line.Substring(6, 3));
                     decimal speed;
-                    decimal.TryParse(line.Substring(13, 8).Replace(".", System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out speed);
+                    decimal.TryParse(line.Substring(13, Math.Min(8, line.Length - 13)).Replace(".", System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out speed);
                     ea.Speed = speed;
                     timing.OnSpeed(ea);
                     return true;
