@@ -130,12 +130,12 @@ namespace evdaro.Communication.Timing.Alge
 			{
 				foreach (string s in key.GetValueNames())
 				{
-					if (s.Contains("Serial"))
+					if (s.ToUpperInvariant().Contains("USBSER"))
 					{
-						string registryValue = (string)key.GetValue(s);
+						string registryValue = key.GetValue(s) as string;
 
-						// Throws if a matching value is not a string, because the cast gives null.
-						if (registryValue.Contains("USBSER"))
+						// Skips a matching value that is empty or not a string.
+						if (!string.IsNullOrEmpty(registryValue))
 						{
 							allConnectedComPorts.Add(registryValue);
 						}
@@ -161,7 +161,7 @@ namespace evdaro.Communication.Timing.Alge
 
 			foreach (string SubDeviceKeyName in SubDeviceKeyNames)
 			{
-				if (SubDeviceKeyName.Equals("VID_0CA4&PID_0001"))
+				if (SubDeviceKeyName.Equals(TED, StringComparison.OrdinalIgnoreCase))
 				{
 					string[] DevicKeyNames = rk.OpenSubKey(SubDeviceKeyName).GetSubKeyNames();
 
