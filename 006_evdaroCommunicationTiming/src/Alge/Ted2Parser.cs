@@ -33,7 +33,7 @@ namespace evdaro.Communication.Timing.Alge
 				return false;
 			}
 
-			if (line.Length < 5)
+			if (line.Length < 7)
 			{
 				return false;
 			}
@@ -54,8 +54,7 @@ namespace evdaro.Communication.Timing.Alge
 				channelNumber = 0;
 			}
 
-			// Column 6 must exist here, but the length check above only guarantees 5 characters,
-			// so a 5 or 6 character line throws.
+			// Column 6 must exist here; the length check above guarantees 7 characters.
 			if (line.Substring(6, 1).ToLower() == "l")
 			{
 				ChannelTypes channelType = ChannelTypes.Regular;
@@ -81,6 +80,11 @@ namespace evdaro.Communication.Timing.Alge
 					case "X":
 						channelType = ChannelTypes.Blocked;
 						break;
+				}
+
+				if (line.Length < 23)
+				{
+					return false;
 				}
 
 				ChannelEventArgs args = new ChannelEventArgs(line, channelNumber);
