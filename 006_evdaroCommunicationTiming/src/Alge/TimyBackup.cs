@@ -28,13 +28,13 @@ namespace evdaro.Communication.Timing.Alge
 				case "n":
 					{
 						// Stage lines are expected to be exactly the letter plus the number;
-						// longer lines are rejected, and lines shorter than 5 throw in Substring.
+						// longer lines are rejected.
 						if (line.Length > 5)
 						{
 							return false;
 						}
 							
-						if (!int.TryParse(line.Substring(1, 4).Trim(), out channelNr))
+						if (!int.TryParse(line.Substring(1).Trim(), out channelNr))
 						{
 							channelNr = 0;
 						}
@@ -49,7 +49,7 @@ namespace evdaro.Communication.Timing.Alge
 							return false;
 						}
 							
-						if (!int.TryParse(line.Substring(1, 4).Trim(), out channelNr))
+						if (!int.TryParse(line.Substring(1).Trim(), out channelNr))
 						{
 							channelNr = 0;
 						}
