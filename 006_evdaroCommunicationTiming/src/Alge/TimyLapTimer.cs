@@ -23,8 +23,8 @@ namespace evdaro.Communication.Timing.Alge
 				return false;
 			}
 
-			// Column 6 is read below, so a 5 or 6 character line throws.
-			if (line.Length < 5)
+			// Column 6 is read below, so the line needs at least 7 characters.
+			if (line.Length < 7)
 			{
 				return false;
 			}
@@ -63,14 +63,20 @@ namespace evdaro.Communication.Timing.Alge
 						break;
 				}
 
+				if (line.Length < 23)
+				{
+					return false;
+				}
+
 				// The event is raised, but false is still returned to the caller.
 				timing.OnChannel(new ChannelEventArgs(line, channelNumber) { Channel = line.Substring(6, 2), Time = Timy.ParseTimeOfDay(line.Substring(10, 13), true), ChannelType = channelType});
 
 				return false;
 			}
 
-			if (line.Substring(0, 1) == "*" ||
-				line.Substring(0, 1) == "S")
+			if (line.Length >= 22 &&
+				(line.Substring(0, 1) == "*" ||
+				line.Substring(0, 1) == "S"))
 			{
 				// Columns 5 to 8 hold the keyword; next or over finishes the bib, prev or back
 				// records it leaving before the finish.
