@@ -27,7 +27,7 @@ namespace evdaro.Communication.Timing.Alge
 			// Only t and ? lines are read; every other lead is ignored.
 			if (lc == "t" || lc == "?")
 			{
-				if (line.Length < 5)
+				if (line.Length < 23)
 				{
 					return false;
 				}
@@ -40,8 +40,8 @@ namespace evdaro.Communication.Timing.Alge
 
 				string channelName = "";
 				string c = line.Substring(6, 1);
-				// Reads the time before checking the channel, so a line shorter than 23 characters
-				// throws.
+				// Reads the time before checking the channel; the line has at least 23 characters
+				// here.
 				Time t = new Time(line.Substring(10, 13).Trim(), true);
 				if (c == "l")
 				{
