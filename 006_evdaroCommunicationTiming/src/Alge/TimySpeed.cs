@@ -43,9 +43,9 @@ namespace evdaro.Communication.Timing.Alge
 			{
 				SpeedEventArgs s = new SpeedEventArgs(channelNumber, line.Substring(6, 3));
 				decimal spd;
-				// A failed parse leaves the speed at 0; reading columns 13 to 20 throws if the
-				// line is shorter than 21 characters.
-				decimal.TryParse(line.Substring(13, 8).Replace(",", Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out spd);
+				// A failed parse leaves the speed at 0; reading columns 13 to 20 stops at the end
+				// of the line if it is shorter than 21 characters.
+				decimal.TryParse(line.Substring(13, Math.Min(8, line.Length - 13)).Replace(",", Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out spd);
 				s.Speed = spd;
 				timing.OnSpeed(s);
 				return true;
