@@ -38,8 +38,9 @@ namespace evdaro.Communication.Timing.Alge
 				return true;
 			}	
 			
-			// Column 8 is read below, so a 7 or 8 character line still throws.
-			if (line.Length < 7)
+			// Columns 6 to 8 and the time from column 10 are read below, so a line needs at least
+			// 10 characters.
+			if (line.Length < 10)
 			{
 				return false;
 			}
@@ -115,6 +116,11 @@ namespace evdaro.Communication.Timing.Alge
 
 			// These lines read a full 13-character time field, so they need at least 23
 			// characters.
+			if (line.Length < 23)
+			{
+				return false;
+			}
+
 			if (line.Substring(6, 2) == "t " ||
 				line.Substring(6, 2) == "ov")
 			{
