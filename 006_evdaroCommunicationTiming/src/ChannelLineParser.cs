@@ -14,7 +14,7 @@ internal class ChannelLineParser
 
     public static bool ParseLine(TimingEvents timing, string line)
     {
-        if (line.Length < 14)
+        if (line.Length < timeStart + 8)
         {
             return false;
         }
