@@ -58,7 +58,7 @@ namespace evdaro.Communication.Timing.MyLaps
         /// <summary>
         /// Restarts the session when one is already running, then starts a new loop. The token
         /// passed to the Task only prevents a start that has not happened yet; Main itself polls
-        /// _cts.
+        /// the token source that was current when it started.
         /// </summary>
         public virtual void Connect()
         {
@@ -100,6 +100,7 @@ namespace evdaro.Communication.Timing.MyLaps
 
         void mylaps()
         {
+            CancellationTokenSource cts = _cts;
             using (MylapsSDK.Objects.SDK sdk = MylapsSDK.Objects.SDK.CreateSDK("G06A1034"))
             {
                 MTA mta = sdk.CreateMTA();
@@ -131,7 +132,7 @@ namespace evdaro.Communication.Timing.MyLaps
                 // that time plus the length of the handler.
                 while (true)
                 {
-                    if (_cts.IsCancellationRequested)
+                    if (cts.IsCancellationRequested)
                     {
                         SetState(enumConnectionState.Disconnected);
                         try
@@ -175,9 +176,8 @@ namespace evdaro.Communication.Timing.MyLaps
             switch (state)
             {
                 case CONNECTIONSTATE.EXPORTERCONNECTED:
-                    // Connect calls Disconnect while running on the SDK task itself, so the Wait
-                    // inside it is on the task that is making the call.
-                    Connect();
+                    // The session is already running on the SDK task; only the state is reported.
+                    SetState(enumConnectionState.Connected);
                     break;
 
                 default:
