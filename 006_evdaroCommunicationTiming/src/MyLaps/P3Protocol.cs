@@ -159,7 +159,7 @@ namespace evdaro.Communication.Timing.MyLaps
                         break;
                     case FieldKind.Read_Gen2_EPC:
                         if (pos < bytes.Length)
-                            LoopID = BitConverter.ToString(bytes, pos);
+                            LoopID = BitConverter.ToString(bytes, pos, Tag_size);
                         break;
                     case FieldKind.Read_EPC32:
                         if (bytes.Length - pos >= 4)
