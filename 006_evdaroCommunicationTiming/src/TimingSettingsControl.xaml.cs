@@ -39,8 +39,10 @@ namespace evdaro.Communication.Timing
 
             // The old device is read before it is replaced so the event can report both.
             var oldDevice = this.timingSettings.Device;
-            // Throws when nothing is selected or the item is not a TimingDevice.
-            var newDevice = (DevicesComboBox.SelectedItem as TimingDevice).Device;
+            // Nothing is done when nothing is selected or the item is not a TimingDevice.
+            var selectedDevice = DevicesComboBox.SelectedItem as TimingDevice;
+            if (selectedDevice == null) return;
+            var newDevice = selectedDevice.Device;
 
             // Defaults are applied only on a real change, so choosing the same device keeps any
             // custom values.
