@@ -86,9 +86,9 @@ namespace evdaro.DisplayTool.Profile
 					if( this.Settings.RtnmForward )
 					{
 						DateTime now = DateTime.Now;
-						// Rtnms.Min over an empty array throws; the catch below swallows that and
+						// Rtnms.Max over an empty array throws; the catch below swallows that and
 						// the loop keeps running without ever showing the idle text.
-						if( now.Subtract( Rtnms.Min( r => r.lastTimeBytesReceived ) ).TotalSeconds < this.Settings.RtnmIdleTimeout )
+						if( now.Subtract( Rtnms.Max( r => r.lastTimeBytesReceived ) ).TotalSeconds < this.Settings.RtnmIdleTimeout )
 						{
 							idle = false;
 						}
