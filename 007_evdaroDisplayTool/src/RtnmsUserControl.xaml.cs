@@ -18,7 +18,14 @@ namespace evdaro.DisplayTool
         {
             // Each entry is placed at the cell given by its input port's one-based Row and Column;
             // rows and columns are added until the grid is big enough.
+            RtnmsGrid.Children.Clear();
+            RtnmsGrid.RowDefinitions.Clear();
+            RtnmsGrid.ColumnDefinitions.Clear();
             Profile.Rtnm[] rtnms = e.NewValue as Profile.Rtnm[];
+            if (rtnms == null)
+            {
+                return;
+            }
             foreach (Rtnm rtnm in rtnms)
             {
                 RtnmInOutDisplaySettings settings = rtnm.Settings;
