@@ -56,7 +56,7 @@ namespace evdaro.ImpulseCollector {
                 {
                     // If construction fails, the exception is swallowed and `_updateService` stays
                     // null. The same is true until this task has run.
-                    // CheckForUpdatesMenuItem_Click dereferences it.
+                    // CheckForUpdatesMenuItem_Click then does nothing.
                     _updateService = new SoftwareUpdateService(SoftwareUpdateServiceSettings.ForEvdaroAppService("evdaro.Tools"));
                     _updateService.AutomaticallyCheckForUpdates();
                 }
@@ -228,13 +228,16 @@ namespace evdaro.ImpulseCollector {
 
         private void CopyTimestampsToClipboard(ListBox listBox)
         {
-            // Each ProcessedTimestamp is copied in its own call, in time order. Other timestamp
-            // kinds are skipped.
+            // All ProcessedTimestamps are copied together, one per line, in time order. Other
+            // timestamp kinds are skipped.
+            var lines = new System.Collections.Generic.List<string>();
             foreach (Timestamp ts in listBox.SelectedItems.Cast<Timestamp>().OrderBy(t => t.Time))
             {
                 if (ts is ProcessedTimestamp)
-                    Assorted.Environment.CopyToClipboard(ts.Time.ToString());
+                    lines.Add(ts.Time.ToString());
             }
+            if (lines.Count > 0)
+                Assorted.Environment.CopyToClipboard(string.Join(System.Environment.NewLine, lines));
         }
 
 
@@ -285,6 +288,7 @@ namespace evdaro.ImpulseCollector {
             if (string.IsNullOrEmpty(time)) return;
 
             Time t = new Time(time, true);
+            if (t.Value <= 0) return;
             // The same time string is sent to every port in sequence, after two confirmations.
             app.ImpulseDispatcher.SendToAllPorts(port => port.GetWaitForSyncTimeString(t));
         }
@@ -340,6 +344,7 @@ namespace evdaro.ImpulseCollector {
             if (string.IsNullOrEmpty(time)) return;
 
             Time t = new Time(time, true);
+            if (t.Value <= 0) return;
             app.ImpulseDispatcher.SendToAllPorts(port => port.GetSyncNowTimeString(t));
         }
 
@@ -519,7 +524,7 @@ namespace evdaro.ImpulseCollector {
 
         private void CheckForUpdatesMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            _updateService.CheckForUpdatesAndShowDialog();
+            _updateService?.CheckForUpdatesAndShowDialog();
         }
 
         private void AboutMenuItem_Click(object sender, RoutedEventArgs e)
