@@ -64,7 +64,7 @@ namespace evdaro.PortRedirector
         /// </summary>
         private void CheckForUpdatesMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            _updateService.CheckForUpdatesAndShowDialog();
+            _updateService?.CheckForUpdatesAndShowDialog();
         }
 
         private void AboutMenuItem_Click(object sender, RoutedEventArgs e)
