@@ -93,7 +93,7 @@ public class MultiImageRenderer : BaseRenderer
         {
             // Example with MinimumValue 0, MaximumValue 100 and 10 images: 35 gives 1 + 350/100 =
             // 4, and 99 gives 1 + 9 = 10. Any value just above the minimum shows one image.
-            numImages = 1 + (int)((this.MaxNumberImages * (val - this.MinimumValue)) / this.MaximumValue);
+            numImages = 1 + (int)((this.MaxNumberImages * (val - this.MinimumValue)) / (this.MaximumValue - this.MinimumValue));
         }
         else
         {
