@@ -49,6 +49,9 @@ namespace evdaro.Competition
         public bool IsLoading = false;
         private TimeSpan saveInterval = TimeSpan.FromMinutes(1);
         Thread saveThread;
+        // Context of the constructing thread; periodic saves run on it so they do not overlap edits there.
+        private readonly SynchronizationContext saveContext = SynchronizationContext.Current;
+        private readonly object saveLock = new object();
 
         public CompetitionManager(bool savePeriodically)
         {
@@ -90,8 +93,11 @@ namespace evdaro.Competition
         {
             // File.Create overwrites an existing file. Filename is set only after serialization
             // finishes without an exception.
-            using (Stream stream = File.Create(filename))
-                GraphSerializer.Serialize(competition, stream);
+            lock (saveLock)
+            {
+                using (Stream stream = File.Create(filename))
+                    GraphSerializer.Serialize(competition, stream);
+            }
             Filename = filename;
         }
 
@@ -165,8 +171,9 @@ namespace evdaro.Competition
                 {
                     // The backup comes first, so the copy holds the file as last saved, before
                     // this save overwrites it.
-                    CreateAutomaticBackup();
-                    Save();
+                    SendOrPostCallback save = _ => { CreateAutomaticBackup(); Save(); };
+                    if (saveContext != null) saveContext.Send(save, null);
+                    else save(null);
                 }
                 catch (Exception) { }
                 Thread.Sleep(saveInterval);
