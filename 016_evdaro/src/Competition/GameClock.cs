@@ -188,7 +188,7 @@ namespace evdaro.Competition
             IsCountdown = true;
             // If countdown is omitted, the clock restarts from the value shown when it was
             // stopped.
-            if (countdown == null) countdown = stoppedTime; // if no countdown is given, continue from the stopped time
+            if (countdown == null) countdown = stoppedTime ?? Time.FromSeconds(0); // if no countdown is given, continue from the stopped time
             initialCountdown = countdown;
 
             startDaytime = Clock.CurrentTime;
