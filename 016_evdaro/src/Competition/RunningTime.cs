@@ -69,7 +69,7 @@ namespace evdaro.Competition
             // Moving the start earlier adds the penalty to the running time; a negative value
             // gives time back. The backup moves too, so StartContinue keeps the penalty.
             lstStarted[bib] = lstStarted[bib].Subtract(new TimeSpan(0, 0, seconds));
-            lstBackup[bib] = lstBackup[bib].Subtract(new TimeSpan(0, 0, seconds));
+            if (lstBackup.ContainsKey(bib)) { lstBackup[bib] = lstBackup[bib].Subtract(new TimeSpan(0, 0, seconds)); }
         }
 	    /// <summary>
 	    /// Start timer
