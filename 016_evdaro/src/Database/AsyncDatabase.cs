@@ -24,6 +24,7 @@ namespace evdaro.Database
         private Queue<ImageUpload> imageQueue = new Queue<ImageUpload>();
         internal DataAbstraction db;
         public DbCommand dbCommand;
+        private readonly object commandLock = new object();
         public delegate void StatementsSentSuccessfullyEventHandler(AsyncDatabase db, string info);
         public event StatementsSentSuccessfullyEventHandler StatementsSentSuccessfully;
         public delegate void StatementsSendFailedEventHandler(AsyncDatabase db, Exception ex, string info);
@@ -100,13 +101,15 @@ namespace evdaro.Database
         {
             if (settings.Active == false)
                 return;
-            imageQueue.Enqueue(imageUpload);
+            lock (imageQueue)
+                imageQueue.Enqueue(imageUpload);
         }
         public void ExecuteSql(DbCommand command)
         {
             if (settings.Active == false)
                 return;
-            sendQueue.Enqueue(command);
+            lock (sendQueue)
+                sendQueue.Enqueue(command);
         }
         public void ExecuteSql(string sql)
         {
@@ -123,13 +126,16 @@ namespace evdaro.Database
             switch (queueNr)
             {
                 case 1:
-                    sendQueue1.Enqueue(sql);
+                    lock (sendQueue1)
+                        sendQueue1.Enqueue(sql);
                     break;
                 case 2:
-                    sendQueue2.Enqueue(sql);
+                    lock (sendQueue2)
+                        sendQueue2.Enqueue(sql);
                     break;
                 case 3:
-                    sendQueue3.Enqueue(sql);
+                    lock (sendQueue3)
+                        sendQueue3.Enqueue(sql);
                     break;
             }
 
@@ -198,6 +204,7 @@ namespace evdaro.Database
             {
                 try
                 {
+                    lock (commandLock)
                     if (settings.Active && (sendQueue.Count > 0 || sendQueue1.Count > 0 || sendQueue2.Count > 0 || sendQueue3.Count > 0))
                     {
                         // The stopwatch is public; GetDatabaseStatus reads IsRunning and Elapsed
@@ -248,7 +255,7 @@ namespace evdaro.Database
                             dbCommand.ExecuteNonQuery();
                         }
                         transaction.Commit();
-                        dbCommand.Dispose();
+                        transaction.Dispose();
 
                         dbCommand.Connection.Close();
                         Stopwatch.Stop();
@@ -263,7 +270,7 @@ namespace evdaro.Database
                         // The rate is based on the text of the last statement run. Example: 5000
                         // characters in 250 ms gives 5 / 0.25 = "20.00" kb/s.
                         float kbSec = (dbCommand.CommandText.Length / 1000.0f) / (elapsed / 1000.0f);
-                        StatementsSentSuccessfully(this, s + " (" + kbSec.ToString("#0.00") + "kb/s)");
+                        StatementsSentSuccessfully?.Invoke(this, s + " (" + kbSec.ToString("#0.00") + "kb/s)");
                     }
                     // The 1 ms pause keeps the idle loop from spinning at full CPU.
                     Thread.Sleep(1);
@@ -279,7 +286,7 @@ namespace evdaro.Database
                     float elapsed = Stopwatch.ElapsedMilliseconds;
                     float kbSec = (dbCommand.CommandText.Length / 1000.0f) / (elapsed / 1000.0f);
 
-                    StatementsSendFailed(this, eX, (elapsed.ToString("#0.000")) + "ms (" + kbSec.ToString("#0.00") + "kb/s)");
+                    StatementsSendFailed?.Invoke(this, eX, (elapsed.ToString("#0.000")) + "ms (" + kbSec.ToString("#0.00") + "kb/s)");
                     lock (sendQueue1)
                         sendQueue1.Clear();
                     lock (sendQueue2)
@@ -289,7 +296,8 @@ namespace evdaro.Database
 
                     try
                     {
-                        dbCommand.Connection.Close();
+                        lock (commandLock)
+                            dbCommand.Connection.Close();
                     }
                     catch (Exception exC)
                     {
@@ -310,12 +318,15 @@ namespace evdaro.Database
             {
                 try
                 {
+                    lock (commandLock)
                     if (settings.Active && imageQueue.Count > 0)
                     {
 
                         Stopwatch.Reset();
                         Stopwatch.Start();
-                        ImageUpload a = imageQueue.Dequeue();
+                        ImageUpload a;
+                        lock (imageQueue)
+                            a = imageQueue.Dequeue();
                         if (dbCommand.Connection.State == System.Data.ConnectionState.Closed)
                             dbCommand.Connection.Open();
                         dbCommand.CommandText = a.Sql;
@@ -332,7 +343,7 @@ namespace evdaro.Database
                         float elapsed = Stopwatch.ElapsedMilliseconds;
                         float kbSec = (dbCommand.CommandText.Length / 1000.0f) / (elapsed / 1000.0f);
 
-                        StatementsSentSuccessfully(this, "Image " + (elapsed.ToString("#0.000")) + "ms (" + kbSec.ToString("#0.00") + "kb/s)");
+                        StatementsSentSuccessfully?.Invoke(this, "Image " + (elapsed.ToString("#0.000")) + "ms (" + kbSec.ToString("#0.00") + "kb/s)");
 
                     }
                 }
@@ -342,7 +353,7 @@ namespace evdaro.Database
                 }
                 catch (Exception eX)
                 {
-                    StatementsSendFailed(this, eX, "");
+                    StatementsSendFailed?.Invoke(this, eX, "");
                 }
                 Thread.Sleep(1);
             }
