@@ -198,8 +198,6 @@ namespace evdaro.Database
         protected void ExecuteNonQuery(string command, AsyncMultipleDatabase db, DateTime now)
         {
 
-            db.dbCommand.CommandText = command;
-
             if (db.Settings.ExecuteAsync)
             {
                 // Starts a new thread for every call. The lock in ExecuteSQLAsync makes threads
@@ -211,6 +209,7 @@ namespace evdaro.Database
             }
             else
             {
+                db.dbCommand.CommandText = command;
                 if (db.dbConnection.State == System.Data.ConnectionState.Closed)
                     db.dbConnection.Open();
                 db.dbCommand.ExecuteNonQuery();
@@ -238,6 +237,8 @@ namespace evdaro.Database
                         string[] cmd = command.Split(new string[] { ";" }, StringSplitOptions.None);
                         for (int i = 0; i < cmd.Length; i++)
                         {
+                            if (cmd[i].Trim().Length == 0)
+                                continue;
                             db.dbCommand.CommandText = cmd[i];
                             db.dbCommand.ExecuteNonQuery();
                             // Events are raised only while the form has a handle; otherwise they
