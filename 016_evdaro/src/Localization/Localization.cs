@@ -70,10 +70,10 @@ namespace evdaro.Localization
         public override string GetString(string name, object[] arr)
         {
             string result = GetStringColumn(name, languageUIColumn);
+            if (arr.Length > 0) result = string.Format(result, arr);
             for (int i = 0; i < arr.Length; i++)
             {
                 result = result.Replace("%" + (i + 1).ToString(), arr[i].ToString());
-                result = string.Format(result, arr);
             }
 
             return result;
@@ -82,10 +82,10 @@ namespace evdaro.Localization
         public override string GetStringPrintOuts(string name, object[] arr)
         {
             string result = GetStringColumn(name, languagePrintColumn);
+            if (arr.Length > 0) result = string.Format(result, arr);
             for (int i = 0; i < arr.Length; i++)
             {
                 result = result.Replace("%" + (i + 1).ToString(), arr[i].ToString());
-                result = string.Format(result, arr);
             }
 
             return result;
@@ -102,6 +102,8 @@ namespace evdaro.Localization
             nameParameter.Value = (object)name ?? DBNull.Value;
             dbCommand.Parameters.Add(nameParameter);
             dbConn.Open();
+            try
+            {
             object obj = dbCommand.ExecuteScalar();
 
             // no row with this name exists
@@ -124,6 +126,11 @@ namespace evdaro.Localization
 
             dbConn.Close();
             return (string)obj;
+            }
+            finally
+            {
+                dbConn.Close();
+            }
 
             #endregion Get
         }
@@ -212,12 +219,18 @@ namespace evdaro.Localization
             localizedString = localizedString?.Replace("\\n", "\n") ?? "";
             if (arr != null)
             {
+                try
+                {
+                    if (arr.Length > 0) localizedString = string.Format(localizedString, arr);
+                }
+                catch (Exception)
+                {
+                }
                 for (int i = 0; i < arr.Length; i++)
                 {
                     try
                     {
                         localizedString = localizedString.Replace("%" + (i + 1).ToString(), arr[i].ToString());
-                        localizedString = string.Format(localizedString, arr);
                     }
                     catch (Exception)
                     {
@@ -264,10 +277,10 @@ namespace evdaro.Localization
                 result = result.Replace("\\n", "\n");
                 if (arr != null)
                 {
+                    if (arr.Length > 0) result = string.Format(result, arr);
                     for (int i = 0; i < arr.Length; i++)
                     {
                         result = result.Replace("%" + (i + 1).ToString(), arr[i].ToString());
-                        result = string.Format(result, arr);
                     }
                 }
                 return result;
