@@ -183,7 +183,16 @@ namespace evdaro.NetworkCommunication
             }
             // Receiving is re-armed after every datagram, including empty ones. If EndReceive
             // throws, the method returns without re-arming, which stops the loop.
-            udpclient.BeginReceive(new AsyncCallback(ReceiveCallback), null);
+            UdpClient client = udpclient;
+            if (client == null) { return; }
+            try
+            {
+                client.BeginReceive(new AsyncCallback(ReceiveCallback), null);
+            }
+            catch (Exception) //thrown when udpclient is closed meanwhile
+            {
+                return;
+            }
         }
         private void OnLineReceived(String line, IPEndPoint sender)
         {
