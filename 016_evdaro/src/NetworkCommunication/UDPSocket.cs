@@ -83,7 +83,7 @@ namespace evdaro.NetworkCommunication
 
                     // Starts the receive loop; ReceiveCallback arms the next receive itself each
                     // time.
-                    udpsocket.BeginReceiveFrom(byteBuffer, 0, byteBuffer.Length, SocketFlags.None, ref epListener, new AsyncCallback(ReceiveCallback), null);
+                    udpsocket.BeginReceiveFrom(byteBuffer, 0, byteBuffer.Length, SocketFlags.None, ref epListener, new AsyncCallback(ReceiveCallback), udpsocket);
                     isListening = true;
                 }
             }
@@ -141,8 +141,12 @@ namespace evdaro.NetworkCommunication
             IPAddress host;
             try
             {
-                // Only the first address that DNS returns is used.
-                host = Dns.GetHostEntry(destinationHost).AddressList[0];
+                // Only the first IPv4 address that DNS returns is used.
+                host = Array.Find(Dns.GetHostEntry(destinationHost).AddressList, a => a.AddressFamily == AddressFamily.InterNetwork);
+                if (host == null)
+                {
+                    throw new Exception("No IPv4 address found.");
+                }
             }
             catch (Exception ex)
             {
@@ -197,9 +201,23 @@ namespace evdaro.NetworkCommunication
             {
                 bytes = udpsocket.EndReceiveFrom(ar, ref source);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // IS NOT LISTENING
+                // IS NOT LISTENING when closed by StopListening; a socket closed by a restart is
+                // no longer udpsocket
+                if (isListening && ar.AsyncState == udpsocket)
+                {
+                    SocketException se = ex as SocketException;
+                    OnExceptionThrown(ex);
+                    if (se != null && (se.SocketErrorCode == SocketError.MessageSize || se.SocketErrorCode == SocketError.ConnectionReset))
+                    {
+                        ArmReceive();
+                    }
+                    else
+                    {
+                        isListening = false;
+                    }
+                }
                 return;
             }
 
@@ -235,7 +253,23 @@ namespace evdaro.NetworkCommunication
                 }
             }
 
-            udpsocket.BeginReceiveFrom(byteBuffer, 0, byteBuffer.Length, SocketFlags.None, ref epListener, new AsyncCallback(ReceiveCallback), null);
+            ArmReceive();
+        }
+
+        private void ArmReceive()
+        {
+            try
+            {
+                udpsocket.BeginReceiveFrom(byteBuffer, 0, byteBuffer.Length, SocketFlags.None, ref epListener, new AsyncCallback(ReceiveCallback), udpsocket);
+            }
+            catch (Exception ex)
+            {
+                if (isListening)
+                {
+                    isListening = false;
+                    OnExceptionThrown(ex);
+                }
+            }
         }
 
 
@@ -245,13 +279,20 @@ namespace evdaro.NetworkCommunication
             {
                 // Invoke is synchronous, so the receive thread waits for the UI handler to finish
                 // before it arms the next receive.
-                if (form.InvokeRequired)
+                try
                 {
-                    form.Invoke(LineReceived, new object[1] { line });
+                    if (form.InvokeRequired)
+                    {
+                        form.Invoke(LineReceived, new object[1] { line });
+                    }
+                    else
+                    {
+                        LineReceived(line);
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    LineReceived(line);
+                    OnExceptionThrown(ex);
                 }
             }
         }
