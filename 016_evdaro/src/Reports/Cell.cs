@@ -94,8 +94,8 @@ namespace evdaro.Reports {
             if (c != Color.Empty)
                 report.FillRectangle(c, x, offY, column.WidthToUse, report.Settings.RowLineHeight);
 
-            // The text is always drawn black; the resolved foreground colour fc is not passed on.
-            report.DrawString(t, font, Color.Black, a, x, offY, column.WidthToUse, report.Settings.RowLineHeight, fst);
+            // The text is drawn in the resolved foreground colour fc, or black when none is set.
+            report.DrawString(t, font, fc != Color.Empty ? fc : Color.Black, a, x, offY, column.WidthToUse, report.Settings.RowLineHeight, fst);
         }
 
         /// <summary>
