@@ -82,6 +82,7 @@ namespace evdaro.Reports
         public Report(ListSettingsBase settings, bool isFirst)
         {
             Settings = settings;
+            Options.AutosizeColumns = settings.AutoSizeColumns;
             if (isFirst)
             {
                 pdf = new C1PdfDocument(Settings.PaperKind, Settings.Landscape);
