@@ -104,10 +104,15 @@ namespace evdaro.Reports
             offY += report.Settings.RowLineHeight;
 
             foreach (Row singleLine in SubRows) {
+                if (singleLine.RequiresPageBreakBefore && offY > report.PrintableAreaRows.Top)
+                {
+                    report.PrintableAreaRows = report.PrintPagePdf();
+                    offY = report.PrintableAreaRows.Top;
+                }
                 offY = singleLine.Draw(report, offY);
-                // The check comes after each subrow is drawn, so the page break applies to the
+                // The space check comes after each subrow is drawn, so the page break applies to the
                 // next subrow, not the one just printed.
-                if (report.PrintableAreaRows == RectangleF.Empty || singleLine.RequiresPageBreak(report, offY) || singleLine.RequiresPageBreakBefore)
+                if (report.PrintableAreaRows == RectangleF.Empty || singleLine.RequiresPageBreak(report, offY))
                 {
                     report.PrintableAreaRows = report.PrintPagePdf();
                     offY = report.PrintableAreaRows.Top;
