@@ -77,6 +77,7 @@ namespace evdaro.ReportsWpf
 				fixedPage.UpdateLayout();
 
 				double currentHeight = 0;
+				bool rowPlaced = false;
 
 				// Test if next element is a columnHeaderElement. If not, repeat columnHeaderElement from previous page, if it exists
 				if (columnHeaderElement != null && (queue.Count == 0 || !(queue.Peek() is ColumnHeaderElement)))
@@ -151,12 +152,13 @@ namespace evdaro.ReportsWpf
 					// 12.3 counts as 13.
 					double elementHeight = Math.Ceiling(desiredSize.Height);
 					// Test for page overflow
-					if (currentHeight + elementHeight <= elementsPart.ActualHeight)
+					if (!rowPlaced || currentHeight + elementHeight <= elementsPart.ActualHeight)
 					{
 						// Add row
 						elementsPart.Items.Add(contentPresenter);
 						currentHeight += elementHeight;
 						queue.Dequeue();
+						rowPlaced = true;
 					}
 					else
 					{
@@ -167,8 +169,8 @@ namespace evdaro.ReportsWpf
 
 				pageNumber++;
 
-				// An element taller than an empty page stays in the queue and yields blank pages
-				// with no end.
+				// An element taller than an empty page is still placed as the first row of its page,
+				// where it is clipped.
 				if (queue.Count == 0)
 				{
 					pagePresented = true;
