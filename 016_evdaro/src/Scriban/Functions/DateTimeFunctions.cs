@@ -57,11 +57,11 @@ namespace evdaro.Scriban.Functions
             bool secondsFormatUsed = RaceResultFormatContains(raceResultFormat, _secondsRegex);
             bool fractionsFormatUsed = RaceResultFormatContains(raceResultFormat, _fractionsRegex);
 
-            int days = time.Days;
-            int hours = time.Hours;
-            int minutes = time.Minutes;
-            int seconds = time.Seconds;
-            int fractions = time.Milliseconds;
+            int days = Math.Abs(time.Days);
+            int hours = Math.Abs(time.Hours);
+            int minutes = Math.Abs(time.Minutes);
+            int seconds = Math.Abs(time.Seconds);
+            int fractions = Math.Abs(time.Milliseconds);
 
 
             bool timespanLowerThanZero = (time.Ticks < 0);
@@ -87,7 +87,7 @@ namespace evdaro.Scriban.Functions
             }
 
             // Hour on a 12-hour clock, where noon stays 12 instead of 0.
-            int ghuer = (hours % 24 == 12) ? 12 : time.Hours % 12;
+            int ghuer = (hours % 24 == 12) ? 12 : hours % 12;
             
 
             int i = 0;
