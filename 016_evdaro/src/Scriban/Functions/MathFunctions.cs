@@ -24,7 +24,7 @@ namespace evdaro.Scriban.Functions
                 if (value is long ll) return ll;
                 // Products beyond the int range overflow, so large values or precisions give wrong
                 // results.
-                if (value is double dd) return (Int32)(dd * m) / (double)m;
+                if (value is double dd) return (Int32)((decimal)dd * m) / (double)m;
                 if (value is decimal mm) return (Int32)(mm * m) / (double)m;
             }
 
