@@ -16,9 +16,8 @@ namespace evdaro.Serialization
         {
             try
             {
-                // OpenWrite does not truncate, so when the new data is shorter than the existing
-                // file, the old bytes after it remain.
-                using (var file = File.OpenWrite(filename))
+                // Create truncates an existing file, so no old bytes remain after the new data.
+                using (var file = File.Create(filename))
                 {
                     GraphSerializer.Serialize(obj, file);
                 }
