@@ -95,10 +95,11 @@ namespace evdaro.Settings
             try
             {
 
-                FileStream fs = new FileStream(filename, FileMode.Create);
+                MemoryStream fs = new MemoryStream();
 
                 BinaryFormatter formatter = new BinaryFormatter();
                 formatter.Serialize(fs, this);
+                File.WriteAllBytes(filename, fs.ToArray());
                 fs.Close();
             }
             catch (Exception ex)
