@@ -210,31 +210,22 @@ namespace evdaro.Settings
             }
 
             var isCtrlDown = (ParsedModifierKeys & ModifierKeys.Control) == ModifierKeys.Control;
-            if (isCtrlDown)
+            if (isCtrlDown != (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)))
             {
-                if (!(Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)))
-                {
-                    return false;
-                }
+                return false;
             }
 
             var isShiftDown = (ParsedModifierKeys & ModifierKeys.Shift) == ModifierKeys.Shift;
-            if (isShiftDown)
+            if (isShiftDown != (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift)))
             {
-                if (!(Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift)))
-                {
-                    return false;
-                }
+                return false;
             }
 
 
             var isAltDown = (ParsedModifierKeys & ModifierKeys.Alt) == ModifierKeys.Alt;
-            if (isAltDown)
+            if (isAltDown != (Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt)))
             {
-                if (!(Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt)))
-                {
-                    return false;
-                }
+                return false;
             }
 
             var isWinDown = (ParsedModifierKeys & ModifierKeys.Windows) == ModifierKeys.Windows;
