@@ -1,6 +1,7 @@
 using evdaro.Assorted;
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -100,10 +101,12 @@ namespace evdaro.Settings
                 // debugger; otherwise the user sees a message box.
                 if (System.Diagnostics.Debugger.IsAttached) throw err;
                 System.Windows.Forms.MessageBox.Show("Error on serializing settings: \n" + err.ToCombinedString());
+                // Keep the backup when the save did not complete.
+                backup = "";
 
                 try
                 {
-                    using (var errorWriter = new StreamWriter(filename, append: true))
+                    using (var errorWriter = new StreamWriter(filename + ".error", append: true))
                         errorWriter.WriteLine("Error serializing settings: " + err.ToCombinedString());
                 }
                 catch (Exception e)
@@ -213,11 +216,11 @@ namespace evdaro.Settings
                         else if (propToLoad.PropertyType == typeof(int))
                             val = int.Parse(e.Element.InnerText);
                         else if (propToLoad.PropertyType == typeof(decimal))
-                            val = decimal.Parse(e.Element.InnerText);
+                            val = decimal.Parse(e.Element.InnerText, CultureInfo.InvariantCulture);
                         else if (propToLoad.PropertyType == typeof(double))
-                            val = double.Parse(e.Element.InnerText);
+                            val = double.Parse(e.Element.InnerText, CultureInfo.InvariantCulture);
                         else if (propToLoad.PropertyType == typeof(float))
-                            val = float.Parse(e.Element.InnerText);
+                            val = float.Parse(e.Element.InnerText, CultureInfo.InvariantCulture);
                         else if (propToLoad.PropertyType == typeof(bool))
                             val = bool.Parse(e.Element.InnerText);
                         else if (propToLoad.PropertyType == typeof(string[]))
