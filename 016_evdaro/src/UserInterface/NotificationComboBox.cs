@@ -68,7 +68,10 @@ namespace evdaro.UserInterface
         {
 
             if (file != null)
+            {
                 file.Close();
+                file = null;
+            }
             // Opens in append mode, so earlier logs are kept and the banner separates sessions.
             file = new StreamWriter(filename, true);
             file.WriteLine("*****************************************");
