@@ -22,7 +22,7 @@ namespace evdaro.Wpf
 		public AboutDialog(AboutScreenInformation info)
 		{
 			// An owner is needed for CenterOwner to centre the dialog over it.
-			this.Owner = System.Windows.Application.Current.MainWindow;
+			this.Owner = System.Windows.Application.Current?.MainWindow;
 			this.info = info;
 
 			if (info.Assembly == null)
