@@ -113,6 +113,7 @@ public class DockingManager : AvalonDock.DockingManager
         if (pane == null)
         {
             pane = Activator.CreateInstance(type) as WindowBase;
+            pane.Name = persistenceName;
             Panes.Add(pane);
             pane.Show(this);
         }
@@ -127,6 +128,7 @@ public class DockingManager : AvalonDock.DockingManager
         if (pane == null)
         {
             pane = createAction();
+            pane.Name = persistenceName;
             Panes.Add(pane);
             pane.Show(this);
         }
