@@ -52,14 +52,22 @@ namespace IDCam
                         }
                         // Already-encoded bytes are written as they are. Otherwise the bitmap is
                         // encoded to JPEG.
-                        if (recordableFrame.Bytes != null)
+                        try
                         {
-                            File.WriteAllBytes(recordableFrame.DestinationFilename, recordableFrame.Bytes);
+                            if (recordableFrame.Bytes != null)
+                            {
+                                File.WriteAllBytes(recordableFrame.DestinationFilename, recordableFrame.Bytes);
+                            }
+                            else if (recordableFrame.Bitmap != null)
+                            {
+                                recordableFrame.Bitmap.Save(recordableFrame.DestinationFilename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            }
                         }
-                        else if (recordableFrame.Bitmap != null)
+                        finally
                         {
-                            
-                            recordableFrame.Bitmap.Save(recordableFrame.DestinationFilename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            // A frame with bytes may carry a decoded bitmap too.
+                            if (recordableFrame.HasBitmapCreated)
+                                recordableFrame.Bitmap.Dispose();
                         }
 
                             
