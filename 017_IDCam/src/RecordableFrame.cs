@@ -30,10 +30,9 @@ namespace IDCam
 				{
 					// Decoded lazily on first access from the stored bytes; Bytes must hold image
 					// data here or the Bitmap constructor throws.
-					using (MemoryStream stream = new MemoryStream(Bytes))
-					{
-						bitmap = new Bitmap(stream);
-					}
+					// The stream stays open for the lifetime of the image, as GDI+ requires.
+					MemoryStream stream = new MemoryStream(Bytes);
+					bitmap = new Bitmap(stream);
 				}
 				return bitmap;
 			}
