@@ -106,7 +106,7 @@ namespace Screens.Designer.Layout
                     if (hover != null)
                     {
                         var layer = AdornerLayer.GetAdornerLayer(hover);
-                        var adorner = layer.GetAdorners(hover);
+                        var adorner = layer != null ? layer.GetAdorners(hover) : null;
                         if (adorner != null)
                             foreach (var item in adorner)
                             {
