@@ -132,6 +132,13 @@ namespace Screens.Designer.Layout {
 			// 選択中のElementのPropertyGridが閉じなかったので
 			this.ContentControl.Content = null;
 
+			if( this.ContentPanel is Canvas ) {
+				this.ContentPanel.IsMouseDirectlyOverChanged -= this.OnContentPanelMouseDirectlyOverChanged;
+				foreach( FrameworkElement element in this.ContentPanel.Children.OfType<FrameworkElement>() ) {
+					this.RemovePanelContainer( element );
+				}
+			}
+
 		}
 
 		private void MenuItemSaveAsClick( object sender, RoutedEventArgs e ) {
@@ -192,6 +199,18 @@ namespace Screens.Designer.Layout {
 			element.MouseUp += this.OnMouseUp;
 			element.PreviewMouseMove += this.OnMouseLeftButtonDraging;
 			element.IsMouseDirectlyOverChanged += this.OnDependencyPropertyChanged;
+
+		}
+
+		private void RemovePanelContainer( FrameworkElement element ) {
+
+			element.PreviewMouseLeftButtonDown -= this.OnPreviewMouseLeftButtonDown;
+			element.MouseRightButtonDown -= this.OnMouseRightButtonDown;
+			element.MouseRightButtonUp -= this.OnMouseRightButtonUp;
+			element.MouseDown -= this.OnMouseDown;
+			element.MouseUp -= this.OnMouseUp;
+			element.PreviewMouseMove -= this.OnMouseLeftButtonDraging;
+			element.IsMouseDirectlyOverChanged -= this.OnDependencyPropertyChanged;
 
 		}
 
