@@ -33,7 +33,6 @@ namespace Screens.Exchange.UserControls
             get { return this.data; }
             set
             {
-                this.data = value;
                 SetData(value);
             }
         }
@@ -416,12 +415,12 @@ namespace Screens.Exchange.UserControls
 
                 // Do the scroll and alert if done
                 currentIndex += this.RowIncrementPerChange;
+                if (currentIndex > maxIndex)
+                    currentIndex = 0;
                 // Marks a pass as done when the next step would pass the last row. The move back
                 // to 0 happens on a later tick.
                 if (currentIndex + RowIncrementPerChange > maxIndex)
                     finished = true;
-                if (currentIndex > maxIndex)
-                    currentIndex = 0;
                 data.Table.DefaultView.RowFilter = RowFilter;
             }
             catch (Exception ex)
