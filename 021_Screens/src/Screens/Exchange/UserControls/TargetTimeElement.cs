@@ -53,11 +53,22 @@ namespace Screens.Exchange.UserControls
             // The default target is taken once, when the type is first used, so every instance
             // shares that moment rather than one hour after its own creation.
             TargetTimeProperty = DependencyProperty.Register("TargetTime", typeof(DateTime), typeof(TargetTimeElement),
-                new FrameworkPropertyMetadata(DateTime.Now.AddHours(1)));
+                new FrameworkPropertyMetadata(DateTime.Now.AddHours(1), null, CoerceTargetTime));
             ShowCountdownProperty = DependencyProperty.Register("ShowCountdown", typeof(bool), typeof(TargetTimeElement),
                 new FrameworkPropertyMetadata(true));
             ShowCountupProperty = DependencyProperty.Register("ShowCountup", typeof(bool), typeof(TargetTimeElement),
                 new FrameworkPropertyMetadata(true));
+        }
+
+        private static object CoerceTargetTime(DependencyObject d, object baseValue)
+        {
+            DateTime value = (DateTime)baseValue;
+            if (value.Year == 1900)
+            {
+                DateTime now = DateTime.Now;
+                value = new DateTime(now.Year, now.Month, now.Day, value.Hour, value.Minute, value.Second);
+            }
+            return value;
         }
 
         [Category(catCountdown)]
@@ -131,11 +142,12 @@ namespace Screens.Exchange.UserControls
             // time. Only Hours, Minutes and Seconds are printed, so whole days are dropped: 1 day
             // 2 h shows 02:00:00.
             TimeSpan ts = now.Subtract(TargetTime);
+            bool show = ts.TotalSeconds >= 0 ? ShowCountup : ShowCountdown;
             if (ts.TotalSeconds >= 0)
                 ts = ts.Add(TimeSpan.FromSeconds(1));
             else
                 ts = ts.Negate();
-            this.Text = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
+            this.Text = show ? ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00") : string.Empty;
         }
 
         private delegate void RefreshDelegate(DateTime now);
