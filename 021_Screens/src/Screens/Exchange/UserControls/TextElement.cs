@@ -64,11 +64,11 @@ namespace Screens.Exchange.UserControls
         [System.ComponentModel.Category(catTextBlock)]
         public string Text
         {
-            get { return (string) GetValue(TextProperty); }
+            get { return (string) GetValue(TextProperty) ?? ""; }
             set
             {
-                // Only sets made through this wrapper turn null into empty. XAML and bindings call
-                // SetValue directly.
+                // Sets through this wrapper turn null into empty; XAML and bindings call SetValue
+                // directly, so the getter also reads null as empty.
                 if (value == null)
                     value = "";
                 SetValue(TextProperty, value);
@@ -299,6 +299,10 @@ namespace Screens.Exchange.UserControls
                 }
                 lastCharWasSeperator = currentCharIsSeperator;
             }
+            if (lastFormattedText == null)
+            {
+                lastFormattedText = GetFormattedText(string.Empty);
+            }
             switch (TextTrimming)
             {
                 case Trimmings.TrimLastWord:
@@ -345,10 +349,11 @@ namespace Screens.Exchange.UserControls
 
         /// <summary>
         /// No MaxTextWidth is set, so the text never wraps and only explicit line breaks add
-        /// height. The working size is whatever the last render left, or 1 before the first render.
+        /// height. The working size is reset to FontSize before measuring.
         /// </summary>
         protected override Size MeasureOverride(Size availableSize)
         {
+            fontSize = FontSize;
             var formattedText = GetFormattedText(Text);
             return new Size(
                 formattedText.Width < availableSize.Width ? formattedText.Width : availableSize.Width,
