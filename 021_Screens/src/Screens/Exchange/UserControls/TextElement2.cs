@@ -241,6 +241,7 @@ namespace Screens.Exchange.UserControls
         /// </summary>
         protected override Size MeasureOverride(Size availableSize)
         {
+            fontSize = FontSize;
             var formattedText = GetFormattedText(Text);
             return new Size(
                 formattedText.Width < availableSize.Width ? formattedText.Width : availableSize.Width,
