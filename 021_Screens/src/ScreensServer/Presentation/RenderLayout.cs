@@ -202,7 +202,9 @@ namespace ScreensServer.Presentation
                 return;
             }
 
-            MethodInfo methodInfo = contentElement.GetType().GetMethod(packet.MethodName);
+            MethodInfo[] candidateMethods = contentElement.GetType().GetMethods();
+            MethodInfo methodInfo = Array.Find(candidateMethods, m => m.Name == packet.MethodName && m.GetParameters().Length == (packet.Arguments?.Length ?? 0))
+                ?? Array.Find(candidateMethods, m => m.Name == packet.MethodName);
 
             if (methodInfo == null)
             {
