@@ -472,7 +472,7 @@ namespace ScreensServer.Presentation
         {
             foreach (var file in Directory.GetFiles(dir, "*.xaml"))
             {
-                string relativePath = file.Substring(packet.WorkingDirectory.Length + 1);
+                string relativePath = file.Substring(packet.WorkingDirectory.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 this.addFileOnDist(packet, relativePath, file);
             }
             foreach (var directory in Directory.GetDirectories(dir))
@@ -487,8 +487,11 @@ namespace ScreensServer.Presentation
             try
             {
                 // Load UserControl from xaml
-                var element = XamlReader.Load(File.OpenRead(file)) as FrameworkElement;
-                this.recursivelyAddFile(layoutXaml, element);
+                using (var stream = File.OpenRead(file))
+                {
+                    var element = XamlReader.Load(stream) as FrameworkElement;
+                    this.recursivelyAddFile(layoutXaml, element);
+                }
             }
             catch (Exception) { }
             packet.Layouts.Add(layoutXaml);
