@@ -19,6 +19,8 @@ namespace ScreensServer.Presentation
 
     private SequenceLayout mCurrentSequenceLayout;
     private string mSequenceName;
+    private readonly object mLock = new object();
+    private volatile SequenceLayout mLoadedSequenceLayout;
 
     #endregion
 
@@ -55,10 +57,13 @@ namespace ScreensServer.Presentation
 
     public void RunSequence(string sequenceName, List<SequenceLayout> layouts)
     {
+      lock (mLock)
+      {
       mSequenceName = sequenceName;
 
       CurrentLayouts = layouts;
       CurrentSequenceLayout = null;
+      }
       mRenderManager.Logger.Log(LogTypes.Information, string.Format("Sequence '{0}' started.", sequenceName), null);
     }
 
@@ -70,6 +75,8 @@ namespace ScreensServer.Presentation
     {
       while (true)
       {
+        lock (mLock)
+        {
         var nrCurrentLayouts = CurrentLayouts.Count;
         if (nrCurrentLayouts > 0)
         {
@@ -80,20 +87,22 @@ namespace ScreensServer.Presentation
           else
           {
             var isFinished = false;
+            var fullScreenLayout = mRenderManager.mFullScreenLayout;
+            var isLoaded = fullScreenLayout != null && mLoadedSequenceLayout == CurrentSequenceLayout;
 
             var duration = CurrentSequenceLayout.Duration;
-            if (duration.HasValue)
+            if (isLoaded && duration.HasValue)
             {
-              var elapsed = (DateTime.Now - mRenderManager.mFullScreenLayout.shownAt).TotalSeconds;
+              var elapsed = (DateTime.Now - fullScreenLayout.shownAt).TotalSeconds;
               isFinished = elapsed > duration.Value;
             }
 
-            if (!isFinished)
+            if (isLoaded && !isFinished)
             {
               var animationCount = CurrentSequenceLayout.AnimationCount;
               if (animationCount.HasValue)
               {
-                isFinished = mRenderManager.mFullScreenLayout.visibilityAttempts >= animationCount.Value;
+                isFinished = fullScreenLayout.visibilityAttempts >= animationCount.Value;
               }
             }
 
@@ -104,6 +113,7 @@ namespace ScreensServer.Presentation
           }
         }
 
+        }
         Thread.Sleep(100);
       }
     }
@@ -111,6 +121,7 @@ namespace ScreensServer.Presentation
     private void ActualShowSequenceLayout(SequenceLayout sequenceLayout)
     {
       CurrentSequenceLayout = sequenceLayout;
+      mLoadedSequenceLayout = null;
       mRenderManager.dispatcher.BeginInvoke(new Action(() =>
         {
           var fullScreenLayout = mRenderManager.LoadFullScreenLayout(sequenceLayout.UniqueName, sequenceLayout.FileName, false);
@@ -120,16 +131,20 @@ namespace ScreensServer.Presentation
           }
           fullScreenLayout.BeginAnimation();
           mRenderManager.RenderScreenCanvas(fullScreenLayout);
+          mLoadedSequenceLayout = sequenceLayout;
         }), null);
     }
 
     internal void StopSequence()
     {
+      lock (mLock)
+      {
       CurrentLayouts.Clear();
       if (CurrentSequenceLayout != null)
       {
         CurrentSequenceLayout = null;
         mRenderManager.Logger.Log(LogTypes.Information, string.Format("Sequence '{0}' stopped.", mSequenceName), null);
+      }
       }
     }
 
