@@ -114,6 +114,7 @@ namespace evdaro.Communication.Timing.Usb.Wpf
         private void TestTimyMenuItem_Click(object sender, RoutedEventArgs e)
         {
             // Each click opens a new, separate test window on the same device.
+            if (this._timy is null) return;
             TimyUsbTestWindow testWindow = new TimyUsbTestWindow(this._timy);
             testWindow.Show();
         }
