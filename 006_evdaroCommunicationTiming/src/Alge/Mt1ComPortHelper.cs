@@ -120,10 +120,9 @@ namespace evdaro.Communication.Timing.Alge
                     // kept.
                     if (strValueName.Contains("USBSER"))
                     {
-                        string strValue = (string)rkSerialComm.GetValue(strValueName);
-                        // Throws if a matching value is not a string, because the cast leaves it
-                        // null.
-                        if (strValue.Contains("COM"))
+                        string strValue = rkSerialComm.GetValue(strValueName) as string;
+                        // Skips a matching value that is not a string.
+                        if (strValue != null && strValue.Contains("COM"))
                         {
                             connectedPorts.Add(strValue);
                         }
@@ -148,8 +147,8 @@ namespace evdaro.Communication.Timing.Alge
             string[] subKeys = rkEnum.GetSubKeyNames();
             foreach (string subKey in subKeys)
             {
-                // Exact, case-sensitive match on the hardware id subkey name.
-                if (subKey.Equals("VID_0CA4&PID_0001"))
+                // Case-insensitive match on the hardware id subkey name.
+                if (subKey.Equals(c_strVendorID_MT1, StringComparison.OrdinalIgnoreCase))
                 {
                     string[] subKeys2 = rkEnum.OpenSubKey(subKey).GetSubKeyNames();
                     foreach (string subKey2 in subKeys2)
