@@ -98,7 +98,7 @@ namespace evdaro.Communication.Timing.Alge
                     decimal speed;
                     // Swaps the dot for the current culture's decimal separator so that TryParse
                     // reads "123.45" under a comma culture too; on failure the speed becomes 0.
-                    decimal.TryParse(line.Substring(13, 8).Replace(".", System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out speed);
+                    decimal.TryParse(line.Substring(13, Math.Min(8, line.Length - 13)).Replace(".", System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator), out speed);
                     ea.Speed = speed;
                     timing.OnSpeed(ea);
                 }
