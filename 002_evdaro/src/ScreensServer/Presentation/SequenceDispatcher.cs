@@ -47,19 +47,23 @@ namespace ScreensServer.Presentation
         {
             while (true)
             {
-                if (CurrentLayouts.Count > 0)
+                // Stop and RunSequence change the list and the layout on the UI thread, so both
+                // are read once.
+                var layouts = CurrentLayouts;
+                var current = CurrentSequenceLayout;
+                if (layouts.Count > 0)
                 {
-                    if (CurrentSequenceLayout == null)
+                    if (current == null)
                     {
-                        LoadSequenceLayout(CurrentLayouts[0]);
+                        LoadSequenceLayout(layouts[0]);
                     }
-                    else if (CurrentSequenceLayout.SecondsElapsed != null && DateTime.Now.Subtract(_renderManager.CurrentLayout._scheduleTime).TotalSeconds > CurrentSequenceLayout.SecondsElapsed)
+                    else if (current.SecondsElapsed != null && DateTime.Now.Subtract(_renderManager.CurrentLayout._scheduleTime).TotalSeconds > current.SecondsElapsed)
                     {
-                        LoadSequenceLayout(CurrentLayouts.Next(CurrentSequenceLayout, true, true));
+                        LoadSequenceLayout(layouts.Next(current, true, true));
                     }
-                    else if (CurrentSequenceLayout.CountFinished != null && _renderManager.CurrentLayout.CountFinished >= CurrentSequenceLayout.CountFinished)
+                    else if (current.CountFinished != null && _renderManager.CurrentLayout.CountFinished >= current.CountFinished)
                     {
-                        LoadSequenceLayout(CurrentLayouts.Next(CurrentSequenceLayout, true, true));
+                        LoadSequenceLayout(layouts.Next(current, true, true));
                     }
                 }
 
@@ -84,7 +88,7 @@ namespace ScreensServer.Presentation
         {
             if (CurrentSequenceLayout != null)
             {
-                CurrentLayouts.Clear();
+                CurrentLayouts = new List<SequenceLayout>();
                 CurrentSequenceLayout = null;
 
                 _renderManager.Log.Log(evdaro.Logging.LogTypes.Information,
