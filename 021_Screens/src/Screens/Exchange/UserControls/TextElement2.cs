@@ -68,7 +68,7 @@ namespace Screens.Exchange.UserControls
         [Localizability(LocalizationCategory.Text)]
         public string Text
         {
-            get { return (string) GetValue(TextProperty); }
+            get { return (string) GetValue(TextProperty) ?? ""; }
             set
             {
                 if (value == null)
