@@ -98,8 +98,8 @@ namespace evdaro.NetworkCommunication
         public void SendLine(String line, String destinationHost, Int32 port)
         {
             IPAddress destination;
-            // Only the first resolved address is used, whichever address family it has.
-            try { destination = Dns.GetHostEntry(destinationHost).AddressList[0]; }
+            // Only the first resolved IPv4 address is used, as the client is IPv4.
+            try { destination = Array.Find(Dns.GetHostEntry(destinationHost).AddressList, a => a.AddressFamily == AddressFamily.InterNetwork) ?? throw new Exception("No IPv4 address found."); }
             catch (Exception e)
             {
                 OnExceptionThrown(new Exception("Unable to resolve destination.", e));
@@ -144,6 +144,11 @@ namespace evdaro.NetworkCommunication
             try
             {
                 data = udpclient.EndReceive(ar, ref sender);
+            }
+            catch (SocketException e) when (isListening && e.SocketErrorCode == SocketError.ConnectionReset)
+            {
+                // a reset after sending to a closed port: receiving goes on
+                data = new Byte[0];
             }
             catch (Exception) //thrown on purpose when udpclient is closed
             {
@@ -199,13 +204,20 @@ namespace evdaro.NetworkCommunication
             if (LineReceived == null) { return; }
             // Handlers are marshalled onto the form's thread while its handle exists. Otherwise,
             // they run on the calling thread, which may be a socket thread.
-            if (form.InvokeRequired && form.IsHandleCreated && !form.IsDisposed)
+            try
             {
-                form.Invoke(LineReceived, line, sender);
+                if (form.InvokeRequired && form.IsHandleCreated && !form.IsDisposed)
+                {
+                    form.Invoke(LineReceived, line, sender);
+                }
+                else
+                {
+                    LineReceived(line, sender);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                LineReceived(line, sender);
+                OnExceptionThrown(ex);
             }
         }
         private void OnLineReceivedDirect(String line, IPEndPoint sender)
@@ -213,7 +225,8 @@ namespace evdaro.NetworkCommunication
             // Unlike LineReceived, this runs on the receiving thread without marshalling, before
             // the marshalled event for the same line.
             if (LineReceivedDirect == null) { return; }
-            LineReceivedDirect(line, sender);
+            try { LineReceivedDirect(line, sender); }
+            catch (Exception ex) { OnExceptionThrown(ex); }
         }
         private void OnLineSent(String line)
         {
