@@ -88,10 +88,14 @@ namespace evdaro.Database
             threadExecute = null;
             threadImageExecute.Abort();
             threadImageExecute = null;
-            imageQueue.Clear();
-            sendQueue1.Clear();
-            sendQueue2.Clear();
-            sendQueue3.Clear();
+            lock (imageQueue)
+                imageQueue.Clear();
+            lock (sendQueue1)
+                sendQueue1.Clear();
+            lock (sendQueue2)
+                sendQueue2.Clear();
+            lock (sendQueue3)
+                sendQueue3.Clear();
         }
 
         /// <summary>
@@ -149,23 +153,28 @@ namespace evdaro.Database
             switch (queueNr)
             {
                 case 0:
-                    sendQueue.Clear();
+                    lock (sendQueue)
+                        sendQueue.Clear();
                     break;
                 case 1:
-                    sendQueue1.Clear();
+                    lock (sendQueue1)
+                        sendQueue1.Clear();
                     break;
                 case 2:
-                    sendQueue2.Clear();
+                    lock (sendQueue2)
+                        sendQueue2.Clear();
                     break;
                 case 3:
-                    sendQueue3.Clear();
+                    lock (sendQueue3)
+                        sendQueue3.Clear();
                     break;
             }
         }
 
         public void ClearImageQueue()
         {
-            imageQueue.Clear();
+            lock (imageQueue)
+                imageQueue.Clear();
         }
 
         /// <summary>
