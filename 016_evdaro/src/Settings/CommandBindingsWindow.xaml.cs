@@ -17,7 +17,7 @@ namespace evdaro.Settings
         public CommandBindingsWindow(CommandBindingsContainer container)
         {
             _container = container;
-            Owner = Application.Current.MainWindow;
+            Owner = Application.Current?.MainWindow;
             InitializeComponent();
             Refresh();
         }
