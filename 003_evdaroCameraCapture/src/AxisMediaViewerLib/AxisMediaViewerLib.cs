@@ -38,7 +38,7 @@ namespace AxisMediaViewerLib
     /// </summary>
     [ComImport()]
     [CoClass(typeof(AxisMediaViewerClass))]
-    [Guid("01A2A597-F0B3-4519-A79D-E82C7302F74D")]
+    [Guid("4CD25BE5-E670-4046-BD4C-9F65FEDA3522")]
     public interface AxisMediaViewer : _IAxisMediaViewerEvents, IAxisMediaViewerVideo
     {}
 
