@@ -113,7 +113,7 @@ namespace evdaro.CameraCapture
 					int im = 0;
 
 					WebRequest streamRequest = CreateWebRequest(Settings.Url);
-					WebResponse streamResponse = streamRequest.GetResponse();
+					using WebResponse streamResponse = streamRequest.GetResponse();
 
 					string boundary = streamResponse.ContentType;
 
@@ -139,10 +139,13 @@ namespace evdaro.CameraCapture
 
 					bool boundaryFound = false;
 
-					Stream stream = streamResponse.GetResponseStream();
+					using Stream stream = streamResponse.GetResponseStream();
 
-					stream.ReadTimeout = Settings.TimeoutMilliseconds;
-					stream.WriteTimeout = Settings.TimeoutMilliseconds;
+					if (Settings.TimeoutMilliseconds > 0)
+					{
+						stream.ReadTimeout = Settings.TimeoutMilliseconds;
+						stream.WriteTimeout = Settings.TimeoutMilliseconds;
+					}
 
 					OnConnectionStateChanged(new ConnectionStateChangedEventArgs()
 					{
