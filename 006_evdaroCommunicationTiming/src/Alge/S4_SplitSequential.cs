@@ -12,6 +12,9 @@ namespace evdaro.Communication.Timing.Alge
         {
             line = line.Trim();
 
+            if (line.Length < 7)
+                return false;
+
             if (line.Substring(6, 1) == "T" || line.Substring(6, 1) == "#" || line.Substring(6, 1) == "B")
             {
                 int lap = 0;
