@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using evdaro.Competition;
 
 namespace evdaro.Communication.Timing.RaceResult
@@ -6,11 +7,20 @@ namespace evdaro.Communication.Timing.RaceResult
     public class RaceResultSystem
     {
         /// <summary>
-        /// Static counters are shared by every RaceResult connection in the process.
+        /// These static counters mirror the latest values seen by any RaceResult connection;
+        /// catch-up requests use the counters kept for each Timing instance.
         /// </summary>
         public static int PassingsCountInDecoder = 0;
         public static int RecentPassingNumberReceivedFromDecoder = 0;
         public static DateTime lastTimeReceived = DateTime.MinValue;
+
+        private class DecoderState
+        {
+            public int PassingsCountInDecoder;
+            public int RecentPassingNumberReceivedFromDecoder;
+        }
+
+        private static readonly ConditionalWeakTable<Timing, DecoderState> decoderStates = new ConditionalWeakTable<Timing, DecoderState>();
         #region Event handlers
         internal static bool ParseLine(Timing timing, String line)
         {
@@ -21,17 +31,20 @@ namespace evdaro.Communication.Timing.RaceResult
             lastTimeReceived = DateTime.Now;
             if (parts[0] == "SR") /*serial downloading*/
             {
-                PassingsCountInDecoder = Int32.Parse(parts[1]);
-                int decoder_passing_count = PassingsCountInDecoder - RecentPassingNumberReceivedFromDecoder;
+                DecoderState state = decoderStates.GetOrCreateValue(timing);
+                state.PassingsCountInDecoder = Int32.Parse(parts[1]);
+                PassingsCountInDecoder = state.PassingsCountInDecoder;
+                int decoder_passing_count = state.PassingsCountInDecoder - state.RecentPassingNumberReceivedFromDecoder;
                 // A count lower than what was already read means the decoder was reset or
                 // replaced, so reading starts again from passing 1.
                 if (decoder_passing_count < 0)//new decoder
                 {
+                    state.RecentPassingNumberReceivedFromDecoder = 0;
                     RecentPassingNumberReceivedFromDecoder = 0;
-                    decoder_passing_count = PassingsCountInDecoder;
+                    decoder_passing_count = state.PassingsCountInDecoder;
                 }
                 if (decoder_passing_count > 0) //we haven't read in all passings from decoder
-                    timing.SendEncapsulated((RecentPassingNumberReceivedFromDecoder + 1).ToString() + ";" + PassingsCountInDecoder.ToString()); //request new last numbers
+                    timing.SendEncapsulated((state.RecentPassingNumberReceivedFromDecoder + 1).ToString() + ";" + state.PassingsCountInDecoder.ToString()); //request new last numbers
                 return true;
             }
             if (parts.Length < 6) return false;
@@ -41,6 +54,7 @@ namespace evdaro.Communication.Timing.RaceResult
             int file_number = 0;
             if (Int32.TryParse(parts[offset++], out file_number))
             {
+                decoderStates.GetOrCreateValue(timing).RecentPassingNumberReceivedFromDecoder = file_number;
                 RecentPassingNumberReceivedFromDecoder = file_number;
                 string bib = parts[offset++];
                 offset++;
