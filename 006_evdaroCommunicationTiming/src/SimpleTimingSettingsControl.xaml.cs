@@ -64,7 +64,9 @@ namespace evdaro.Communication.Timing
             // DataContext is read again because the selection can change before Loaded has set the
             // field.
             this.settings = this.DataContext as TimingSettings;
-            Devices newDevice = (this.DevicesComboBox.SelectedItem as TimingDevice).Device;
+            TimingDevice selectedDevice = this.DevicesComboBox.SelectedItem as TimingDevice;
+            if (selectedDevice == null) return;
+            Devices newDevice = selectedDevice.Device;
             // Defaults are applied only on a real device change, so re-selecting the same device
             // keeps the user's port and baud rate.
             if (this.settings.Device != newDevice)

@@ -30,9 +30,10 @@ namespace evdaro.Communication.Timing.Usb
 
         private void ProgramComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Writes the chosen entry back by numeric value into the program enum. This needs a
-            // TimingDevice item to be selected.
-            settings.Program = (TimyDevices)(ProgramComboBox.SelectedItem as TimingDevice).Device;
+            // Writes the chosen entry back by numeric value into the program enum; nothing is
+            // written while no TimingDevice item is selected.
+            if (ProgramComboBox.SelectedItem is TimingDevice device)
+                settings.Program = (TimyDevices)device.Device;
         }
     }
 }
