@@ -94,6 +94,16 @@ namespace TimingTests
                 device.ExpectReceived("1;3\r\n");
                 device.Send("1;123;x;10:00:01.500;y;ABC123;a;b;c;d;e;STORED\r\n3;;x;10:00:00.000;y;Start\r\n");
                 log.Expect("Passing  123 T0 10:00:01.500 stored", "Channel  T0 10:00:00.000 Regular");
+                // A second decoder is asked for its own passings from the first on.
+                using (LoopbackDevice second = new LoopbackDevice())
+                {
+                    Timing secondPort = Ports.TcpClient(Devices.RaceResult_RaceResultSystem, second.Port);
+                    secondPort.Connect();
+                    second.Accept();
+                    second.Send("SR;8\r\n");
+                    second.ExpectReceived("1;8\r\n");
+                    secondPort.Disconnect();
+                }
                 port.Disconnect();
             }
         }

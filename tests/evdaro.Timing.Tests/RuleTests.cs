@@ -77,6 +77,8 @@ namespace TimingTests
         {
             Assert.Equal(new[] { "Speed 7 kmh 123.45" }, Parse(TimySpeed.ParseLine, "c0007 kmh    0123.45 ").Lines);
             Assert.Equal(new[] { "Speed 8 VM  98.7" }, Parse(TdC8000_Speed.ParseLine, "I0008 VM     98.7    ").Lines);
+            // A line without its trailing blanks is read to its end.
+            Assert.Equal(new[] { "Speed 8 VM  98.7" }, Parse(TdC8000_Speed.ParseLine, "I0008 VM     98.7").Lines);
         }
 
         [Fact]
@@ -95,8 +97,8 @@ namespace TimingTests
         [Fact]
         public void Mt1FinishAndStartLines()
         {
-            Assert.Equal(new[] { "Course 21 Blue Finish", "Staged 22 Start", "Speed 23 333 45.6" },
-                Parse(Mt1.ParseLine, "1002122", "20022", "U0023 333    45+6    ").Lines);
+            Assert.Equal(new[] { "Course 21 Blue Finish", "Staged 22 Start", "Speed 23 333 45.6", "Finished 24 10:00:01.500" },
+                Parse(Mt1.ParseLine, "1002122", "20022", "U0023 333    45+6    ", "U0024 MFK 10:00:01.500").Lines);
         }
 
         [Fact]
@@ -147,6 +149,13 @@ namespace TimingTests
             EventLog log = new EventLog(events);
             Assert.False(parse(events, line));
             Assert.Empty(log.Lines);
+        }
+
+        [Fact]
+        public void Tdc4000SkipsOnlyARepeatOfTheSameLapAndTime()
+        {
+            Assert.Equal(new[] { "Finished 1 10:00:00.000", "Finished 2 10:00:00.000" },
+                Parse(Tdc4000.ParseLine, "001P    10:00:00.00   ", "002P    10:00:00.00   ", "002P    10:00:00.00   ").Lines);
         }
 
         [Fact]
