@@ -200,6 +200,17 @@ namespace evdaroCommunication.Tests
         }
 
         [Fact]
+        public void AMissingSerialPortIsNotReopenedAfterTheUserDisconnects()
+        {
+            Communication port = this.Open(CommunicationSettings.CreateSerial("/dev/evdaro-missing", 9600, true));
+            Wait.Until(() => port.ConnectionState == enumConnectionState.Connecting);
+            port.Disconnect();
+            // The retry is scheduled 5 seconds after the failed open.
+            Thread.Sleep(6000);
+            Assert.Equal(enumConnectionState.Disconnected, port.ConnectionState);
+        }
+
+        [Fact]
         public void EventsArriveThroughTheSynchronizeInvoke()
         {
             using (ThreadInvoker invoker = new ThreadInvoker())
