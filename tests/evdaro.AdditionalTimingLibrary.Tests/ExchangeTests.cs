@@ -301,12 +301,22 @@ namespace AdditionalTimingTests
                 OptiHeat heat = host.FocusHeat();
                 heat.Wind = 1.3m;
                 string output = Path.Combine(host.Directory, "007.txt");
-                host.Exchange.AthleticaFileExport.exportAsync(heat, output, tag);
-                string[] lines = ReadWhenWritten(output, 2);
+                // The wind has a point on a machine whose culture writes a comma.
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                string[] lines;
+                try
+                {
+                    host.Exchange.AthleticaFileExport.exportAsync(heat, output, tag);
+                    lines = ReadWhenWritten(output, 2);
+                }
+                finally
+                {
+                    System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
+                }
                 Assert.Equal("1;7;4;Muster;Hans;;;10.53;;0;;3;0;;;;;;0;;", lines[0]);
                 Assert.StartsWith(";9;5;Beispiel;Eva;;;DNF;;0;;1;", lines[1]);
                 Assert.Equal(lines, ReadWhenWritten(Path.Combine(host.Directory, "7.Tags.txt"), 2));
-                Assert.Equal(new[] { "event: 100m", "date: 01.06.2024", "wind: " + 1.3m.ToString("0.0"), "x" }, File.ReadAllLines(tag));
+                Assert.Equal(new[] { "event: 100m", "date: 01.06.2024", "wind: 1.3", "x" }, File.ReadAllLines(tag));
             }
         }
 
