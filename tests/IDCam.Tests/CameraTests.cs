@@ -232,5 +232,29 @@ namespace IDCam.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// An answer that is no MJPEG stream is closed before the capture asks again, so it keeps
+        /// asking.
+        /// </summary>
+        [Fact]
+        public void AnAnswerThatIsNoStreamIsAskedForAgain()
+        {
+            using (var camera = new LoopbackCamera())
+            using (var invoker = new ThreadInvoker())
+            {
+                var capture = new MjpegCameraCapture(invoker, new MjpegCameraCaptureSettings { Host = camera.Host, CustomPath = "/local/page", GenerateBitmapSource = false });
+                capture.Start();
+                try
+                {
+                    for (int i = 0; i < 3; i++)
+                        Assert.Equal("/local/page", Wait.Next(camera.Requests).Split(' ')[1]);
+                }
+                finally
+                {
+                    capture.Stop();
+                }
+            }
+        }
     }
 }
