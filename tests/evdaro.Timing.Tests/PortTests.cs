@@ -52,10 +52,11 @@ namespace TimingTests
             }
         }
 
-        static byte[] P3Passing(string transponderHex, DateTime utc)
+        static byte[] P3Passing(string transponderHex, DateTime utc, string loopHex = "")
         {
             ulong us = (ulong)(utc - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).Ticks / 10;
             byte[] body = new byte[] { 0x01, 0, 0, 0, 0, 0, 0, 1, 0 }            // header: endian 0 (byte sizes), message 1 (passing)
+                .Concat(loopHex == "" ? new byte[0] : new byte[] { 2, (byte)(loopHex.Length / 2) }.Concat(Hex(loopHex))) // tag 2: loop id
                 .Concat(new byte[] { 3, 4 }).Concat(Hex(transponderHex))        // tag 3: transponder
                 .Concat(new byte[] { 4, 8 }).Concat(BitConverter.GetBytes(us)) // tag 4: microseconds since 1970
                 .ToArray();
@@ -77,6 +78,9 @@ namespace TimingTests
                 System.Threading.Thread.Sleep(100);
                 device.Send(frame.Skip(7).ToArray());
                 log.Expect("Passing  01-02-03-04 UNKNOWN 10:00:01.500");
+                // The loop id is its own tag's bytes, not the tags after it.
+                device.Send(P3Passing("01020305", new DateTime(2020, 1, 1, 10, 0, 2, 0, DateTimeKind.Utc), "0005"));
+                log.Expect("Passing  01-02-03-05 00-05 10:00:02.000");
                 port.Disconnect();
             }
         }
