@@ -221,9 +221,14 @@ namespace evdaro.DisplayTool.Tests
         {
             using (Peer input = new Peer())
             using (Peer output = new Peer())
+            using (Peer silentInput = new Peer())
+            using (Peer silentOutput = new Peer())
             {
                 ProfileSettings settings = OneRtnm(input, output);
                 settings.RtnmIdleTimeout = 3;
+                // A second input that stays silent does not make the wall idle while the first
+                // one receives.
+                settings.Rtnms = settings.Rtnms.Concat(OneRtnm(silentInput, silentOutput).Rtnms).ToArray();
                 Rtnm rtnm = Load(settings).Rtnms[0];
 
                 // Nothing came in yet: idle at once.
