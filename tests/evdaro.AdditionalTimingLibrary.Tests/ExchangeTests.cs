@@ -248,7 +248,8 @@ namespace AdditionalTimingTests
                     Assert.Equal("GET /heatstarted/100m-F/10%3A00%3A00.0000", Request(listener));
                     host.Exchange.ProcessHeatChanged(heat, null, ChangeReasons.UserChanged);
                     string post = Request(listener);
-                    Assert.StartsWith("POST /results/100m-F <?xml", post);
+                    // The declared encoding is the one the body is sent in.
+                    Assert.StartsWith("POST /results/100m-F <?xml version=\"1.0\" encoding=\"utf-8\"", post);
                     Assert.Contains("<Lastname>Muster</Lastname>", post);
                 }
             }
