@@ -1,5 +1,3 @@
-using std = System.Timers;
-using smarts = evdaro.Communication;
 using System.Windows.Threading;
 using evdaro.Communication;
 using evdaro.Competition;

@@ -1,6 +1,4 @@
 using System.Linq;
-using std = System.Timers;
-using smarts = evdaro.Communication;
 using System.Collections.Generic;
 using System;
 using System.Threading.Tasks;
