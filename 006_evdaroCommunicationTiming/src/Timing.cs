@@ -245,42 +245,38 @@ namespace evdaro.Communication.Timing
         {
             // With an empty or whitespace prefix and no ignore string, every Devices name is
             // returned.
-            string[] array = Timing.GetAllTimingDevices();
+            string[] devices = Timing.GetAllTimingDevices();
             if (!string.IsNullOrWhiteSpace(startsWithArgument))
             {
                 // StartsWith is culture-sensitive and case-sensitive here. For example, a prefix
                 // of "Alge" returns every Alge_* name and no "alge"-prefixed ones.
-                array = (from _ in array
-                         where _.StartsWith(startsWithArgument)
-                         select _).ToArray<string>();
+                devices = devices.Where(name => name.StartsWith(startsWithArgument)).ToArray();
             }
             if (!string.IsNullOrWhiteSpace(ignoreDevice))
             {
                 // This test is a substring test on ignoreDevice, not an equality test. A device
                 // name is also dropped when it is only part of ignoreDevice, so several names can
                 // be excluded with one joined string.
-                array = (from _ in array
-                         where !ignoreDevice.Contains(_)
-                         select _).ToArray<string>();
+                devices = devices.Where(name => !ignoreDevice.Contains(name)).ToArray();
             }
-            return array;
+            return devices;
         }
         public static string[] GetTimingDevicesUsb()
         {
             string[] allTimingDevices = Timing.GetAllTimingDevices();
-            List<string> list = new List<string>(allTimingDevices);
+            List<string> allDevices = new List<string>(allTimingDevices);
             // Entries are removed from a copy so that the source list can be enumerated without
             // being modified during the loop.
-            List<string> list2 = new List<string>(list);
-            foreach (string text in list)
+            List<string> timyDevices = new List<string>(allDevices);
+            foreach (string text in allDevices)
             {
                 // Only the Timy programs, which a Timy also runs over USB, are kept.
                 if (!text.StartsWith("Alge_Timy"))
                 {
-                    list2.Remove(text);
+                    timyDevices.Remove(text);
                 }
             }
-            return list2.ToArray();
+            return timyDevices.ToArray();
         }
         public TimingSettings TimingSettings
         {
@@ -549,26 +545,26 @@ namespace evdaro.Communication.Timing
             // nothing.
             if (this.TimingSettings.Device == Devices.Microgate_Rei2)
             {
-                int num = 0;
-                int num2 = 0;
+                int stateCode = 0;
+                int stateValue = 0;
                 // Only the first set flag is used, checked in the order did-not-start,
                 // did-not-finish, disqualified. With no flag set, nothing is sent.
                 if (isDidNotStart)
                 {
-                    num2 = 0;
+                    stateValue = 0;
                     // The code is cast to char, so 80, 65 and 81 are sent as single characters.
-                    // num2 is sent as decimal digits, for example "255", not as a byte.
-                    num = 80;
+                    // stateValue is sent as decimal digits, for example "255", not as a byte.
+                    stateCode = 80;
                 }
                 else if (isDidNotFinish)
                 {
-                    num2 = 255;
-                    num = 65;
+                    stateValue = 255;
+                    stateCode = 65;
                 }
                 else if (isDisqualified)
                 {
-                    num2 = 255;
-                    num = 81;
+                    stateValue = 255;
+                    stateCode = 81;
                 }
                 else
                 {
@@ -581,8 +577,8 @@ namespace evdaro.Communication.Timing
                     {
             '\u0011'
                 , sendRequestNr
-                , (char)num
-                , num2
+                , (char)stateCode
+                , stateValue
                 , runNr
                     }));
             }
