@@ -97,7 +97,7 @@ class CountdownController
     /// </summary>
     private void DoWork()
     {
-        string TMessagex = "";
+        string lastSentMessage = "";
         while (true)
         {
             try
@@ -107,10 +107,10 @@ class CountdownController
                 string TMessage = Communicator.BuildTimeText(Now, StartState.Countdown, StartState.Signal, StartState.Horn, StartState.Bib, StartState.Relais);
                 // The time text changes at most once per second, so sending only on change keeps
                 // the device link from being flooded every 10 ms.
-                if (!TMessage.Equals(TMessagex))
+                if (!TMessage.Equals(lastSentMessage))
                 {
                     Communicator.Send(TMessage);
-                    TMessagex = TMessage;
+                    lastSentMessage = TMessage;
                     TMessage = Communicator.BuildTimeTextWithCode(Now, StartState.Countdown, StartState.Signal, StartState.Horn, StartState.Bib, StartState.Relais);
                     // Invoke blocks this thread until the UI has shown the text, so a busy UI
                     // thread delays the next tick.

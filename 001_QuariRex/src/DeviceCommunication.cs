@@ -72,11 +72,11 @@ class DeviceCommunication: evdaro.Communication.Communication
 		clock.BuildStarttimeCommands(seconds.Select(s => new QuariRex.Starttime { Time = evdaro.Competition.Time.FromSeconds(s) }).ToList());
 	}
 
-    private void OnLineReceived(object e, LineReceivedEventArgs a)
+    private void OnLineReceived(object sender, LineReceivedEventArgs e)
     {
 		// Fields are split on every comma with empty entries kept, so field positions stay fixed
 		// even when a value is blank.
-		string[] donnees = a.Line.Split(new string[] { "," }, StringSplitOptions.None);
+		string[] donnees = e.Line.Split(new string[] { "," }, StringSplitOptions.None);
 		string cde = donnees[0];
 
 		if (cde == ResourceStrings.GetCachedString(16773))

@@ -19,13 +19,13 @@ namespace QuariRex
             InitializeComponent();
         }
 
-        private void UserControlLoaded(object e, EventArgs a)
+        private void UserControlLoaded(object sender, EventArgs e)
         {
             _app = Application.Current as App;
             StartingOrderDataGrid.ItemsSource = _items;
         }
 
-        private void LoadExcelButton_OnClick(Object e, RoutedEventArgs a)
+        private void LoadExcelButton_OnClick(Object sender, RoutedEventArgs e)
         {
             var opd = new OpenFileDialog();
             opd.Filter = "Excel files (*.xlsx)|*.xlsx";
@@ -67,10 +67,10 @@ namespace QuariRex
         /// <summary>
         /// Sends every loaded bib in grid order; this control has no group filter.
         /// </summary>
-        private void SaveStartingOrderButton_Click(object e, RoutedEventArgs a)
+        private void SaveStartingOrderButton_Click(object sender, RoutedEventArgs e)
         {
             var bibs = _items.Select(i => i.Bib).ToList<int>();
-            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(bibs), SaveStatusControl, e as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(bibs), SaveStatusControl, sender as Control);
         }
     }
 }

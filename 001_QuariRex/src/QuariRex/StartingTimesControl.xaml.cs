@@ -29,14 +29,14 @@ namespace QuariRex
         /// Wired to Initialized, not Loaded, so IsLoaded is still false here and the first
         /// RefreshView after a load is what applies the filter.
         /// </summary>
-        private void UserControlLoaded(object e, EventArgs a)
+        private void UserControlLoaded(object sender, EventArgs e)
         {
             _app = Application.Current as App;
             _view = System.Windows.Data.CollectionViewSource.GetDefaultView(_items) as System.Windows.Data.CollectionView;
             StartingOrderDataGrid.ItemsSource = _view;
         }
 
-        private void LoadExcelButton_OnClick(object e, RoutedEventArgs a)
+        private void LoadExcelButton_OnClick(object sender, RoutedEventArgs e)
         {
             var opd = new OpenFileDialog();
             opd.Filter = "Excel files (*.xlsx)|*.xlsx";
@@ -123,17 +123,17 @@ namespace QuariRex
             RefreshView();
         }
 
-        private void SaveTimingRecordsButton_Click(object e, RoutedEventArgs a)
+        private void SaveTimingRecordsButton_Click(object sender, RoutedEventArgs e)
         {
             var filter = GetFilter();
             var starttimes = _items.Where(i => filter(i)).ToList<Starttime>();
-            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(starttimes.Select(i => i.Bib).ToList()), SaveStatusControl, e as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(starttimes.Select(i => i.Bib).ToList()), SaveStatusControl, sender as Control);
         }
         /// <summary>
         /// Items already relative start at zero, so the shift runs only when the first time is
         /// still absolute; a second click changes nothing.
         /// </summary>
-        private void SaveStarttimesButton_Click(object e, RoutedEventArgs a)
+        private void SaveStarttimesButton_Click(object sender, RoutedEventArgs e)
         {
             var first = _items.FirstOrDefault();
             Time startof = null;
@@ -155,23 +155,23 @@ namespace QuariRex
             var starttimes = _items.Where(i => filter(i)).ToList<Starttime>();
             // Both messages report to the same status icon; the start list follows the start times
             // with the same filtered bibs.
-            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildStarttimeCommands(starttimes), SaveStarttimesStatusControl, e as Control);
-            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(starttimes.Select(i => i.Bib).ToList()), SaveStarttimesStatusControl, e as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildStarttimeCommands(starttimes), SaveStarttimesStatusControl, sender as Control);
+            _app.Logging.RunCommandsWithIndicator(_app.Logging.BuildIntPacketCommands(starttimes.Select(i => i.Bib).ToList()), SaveStarttimesStatusControl, sender as Control);
         }
 
-        private void SaveRaceStartButton_OnClick(object e, RoutedEventArgs a)
+        private void SaveRaceStartButton_OnClick(object sender, RoutedEventArgs e)
         {
             // Sends whatever the box holds, so an edited race start is sent as typed.
             var t = new Time(FirstStarttimeTextBox.Text, true);
-            _app.Logging.RunWithIndicator(_app.Logging.CreateTimeCommand(t), SaveStarttimeStatusControl, e as Control);
+            _app.Logging.RunWithIndicator(_app.Logging.CreateTimeCommand(t), SaveStarttimeStatusControl, sender as Control);
         }
 
-        private void CountStartingRowsTextBox_TextChanged(object e, TextChangedEventArgs a)
+        private void CountStartingRowsTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             RefreshView();
         }
 
-        private void CurrentStartingRowTextBox_TextChanged(object e, TextChangedEventArgs a)
+        private void CurrentStartingRowTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             RefreshView();
         }
