@@ -343,9 +343,9 @@ namespace evdaro.CameraCapture
 			String restartUrl = GetCgiUrl("param.cgi?action=update&restart.Restart=yes");
 			HttpWebRequest request = CreateWebRequest(restartUrl);
 			// Each response is closed, or the connections to the camera run out after two calls.
-			using (var asd = request.GetResponse() as HttpWebResponse)
-				if (asd.StatusCode != HttpStatusCode.OK)
-					throw new WebException(asd.StatusDescription);
+			using (var response = request.GetResponse() as HttpWebResponse)
+				if (response.StatusCode != HttpStatusCode.OK)
+					throw new WebException(response.StatusDescription);
 		}
 
 		internal void UpdateCameraTime(DateTime dt)
@@ -355,9 +355,9 @@ namespace evdaro.CameraCapture
 			var date = "date.cgi?action=settime&hour=" + dt.Hour + "&minute=" + dt.Minute + "&second=" + dt.Second + "&year=" + dt.Year + "&month=" + dt.Month + "&day=" + dt.Day;
 			var setTimeUrl = GetCgiUrl(date);
 			var request = CreateWebRequest(setTimeUrl);
-			using (var asd = request.GetResponse() as HttpWebResponse)
-				if (asd.StatusCode != HttpStatusCode.OK)
-					throw new WebException(asd.StatusDescription);
+			using (var response = request.GetResponse() as HttpWebResponse)
+				if (response.StatusCode != HttpStatusCode.OK)
+					throw new WebException(response.StatusDescription);
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ public class OnvifCamera : VisioForgeCameraCaptureBase
     /// Delegates to the H.264 or MJPEG source builder with the same URL and credentials, marked as
     /// the generic camera type.
     /// </summary>
-    internal override async Task<MediaBlock> BuildVideoSourceBlockAsync(CameraCaptureBase icf,
+    internal override async Task<MediaBlock> BuildVideoSourceBlockAsync(CameraCaptureBase cameraCapture,
         MediaBlocksPipeline pipeline)
     {
         _ = (OnvifCameraSettings)Settings;
@@ -29,7 +29,7 @@ public class OnvifCamera : VisioForgeCameraCaptureBase
         switch (OnvifCameraSettings.EncodingType)
         {
             case OnvifEncodingTypes.H264:
-                return await H264.H264Camera.GetVideoSourceBlock(icf, pipeline, new H264.H264CameraSettings()
+                return await H264.H264Camera.GetVideoSourceBlock(cameraCapture, pipeline, new H264.H264CameraSettings()
                 {
                     Username = OnvifCameraSettings.Username,
                     Password = OnvifCameraSettings.Password,
@@ -37,7 +37,7 @@ public class OnvifCamera : VisioForgeCameraCaptureBase
                     RequestUri = OnvifCameraSettings.StreamUrl
                 });
             case OnvifEncodingTypes.Mjpeg:
-                return await MjpegCamera_Visioforge.GetVideoSourceBlock(icf, pipeline, new MjpegCameraSettings()
+                return await MjpegCamera_Visioforge.GetVideoSourceBlock(cameraCapture, pipeline, new MjpegCameraSettings()
                 {
                     Username = OnvifCameraSettings.Username,
                     Password = OnvifCameraSettings.Password,

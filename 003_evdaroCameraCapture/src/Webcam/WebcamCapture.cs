@@ -23,7 +23,7 @@ public class WebcamCapture : VisioForgeCameraCaptureBase
         Settings = settings;
     }
 
-    internal override async Task<MediaBlock> BuildVideoSourceBlockAsync(CameraCaptureBase icf,
+    internal override async Task<MediaBlock> BuildVideoSourceBlockAsync(CameraCaptureBase cameraCapture,
         MediaBlocksPipeline pipeline)
     {
         var webcamSettings = (WebcamCaptureSettings)Settings;
@@ -55,7 +55,7 @@ public class WebcamCapture : VisioForgeCameraCaptureBase
         deviceSettings.Format.FrameRate = format.FrameRateList.OrderBy(a => a.Value).LastOrDefault();
         // The chosen rate is passed back to the caller so the stream is tagged with the rate
         // actually requested.
-        icf.StreamFramerate = deviceSettings.Format.FrameRate;
+        cameraCapture.StreamFramerate = deviceSettings.Format.FrameRate;
 
         return new SystemVideoSourceBlock(deviceSettings);
     }

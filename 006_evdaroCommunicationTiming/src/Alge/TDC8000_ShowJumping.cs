@@ -74,12 +74,12 @@ namespace evdaro.Communication.Timing.Alge
             string s = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             sTime = sTime.Replace(".", s);
 
-            decimal foo;
-            if (!decimal.TryParse(sTime, out foo))
+            decimal value;
+            if (!decimal.TryParse(sTime, out value))
                 return false;
 
             SecondsOrPointsEventArgs e = new SecondsOrPointsEventArgs(bib);
-            e.Value = foo;
+            e.Value = value;
             e.ChannelType = channelType;
             e.Channel = line.Substring(6, 3).Trim();
 

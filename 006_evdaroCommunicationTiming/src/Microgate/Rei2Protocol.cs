@@ -35,13 +35,13 @@ namespace evdaro.Communication.Timing.Microgate
                 return false;
 
             /* DATAGRAM HOST --> CLIENT  pag 97 */
-            int zz = 0;
-            byte cc = bytes[zz++];
+            int offset = 0;
+            byte cc = bytes[offset++];
             switch (cc)
             {
                 case 0x10:
                     //A10 | Remote App Control
-                    return ParseRemoteAppControl(line, bytes, zz, timing);
+                    return ParseRemoteAppControl(line, bytes, offset, timing);
 
                 case 0x12:
                     // A12 | REI
@@ -73,7 +73,7 @@ namespace evdaro.Communication.Timing.Microgate
                                  B77..80//Transition
                                  B81..85//Speed in Km/h
         */
-                    return ParseRei(line, bytes, zz, timing);
+                    return ParseRei(line, bytes, offset, timing);
                 default:
                     return false;
             }
@@ -85,17 +85,17 @@ namespace evdaro.Communication.Timing.Microgate
         /// Only option 'F' is parsed. Returns true only for types that raise an event; the IRM
         /// status types fall through to false.
         /// </summary>
-        private static bool ParseRei(string line, byte[] bytes, int zz, TimingEvents d)
+        private static bool ParseRei(string line, byte[] bytes, int offset, TimingEvents d)
         {
             // Skips the three empty filler bytes.
-            zz++;
-            zz++;
-            zz++;
-            byte options = bytes[zz++];
+            offset++;
+            offset++;
+            offset++;
+            byte options = bytes[offset++];
             if (options == 0x46)
             {
                 //E F:Fixed read mode
-                byte E = bytes[zz++];
+                byte E = bytes[offset++];
                 if (E == 0x45) // E
                 {
                     //none
@@ -112,25 +112,25 @@ namespace evdaro.Communication.Timing.Microgate
                         return false;
                     }
                 }
-                zz++;
+                offset++;
                 // Skips the rest of the date field. One byte plus five is six, matching B6..B11.
-                zz = zz + 5;
+                offset = offset + 5;
                 int Cartellino;
-                if (!int.TryParse(line.Substring(zz, 5).Trim(), out Cartellino))
+                if (!int.TryParse(line.Substring(offset, 5).Trim(), out Cartellino))
                     return false;
-                zz = zz + 5;
+                offset = offset + 5;
                 // Skips the track and MicrowinCPU fields. The three characters read next are
                 // labelled CPU.
-                zz = zz + 3;
-                zz = zz + 3;
+                offset = offset + 3;
+                offset = offset + 3;
                 string Channel = "";
-                string CPU = line.Substring(zz, 3).Trim();
-                zz = zz + 3;
+                string CPU = line.Substring(offset, 3).Trim();
+                offset = offset + 3;
                 // The CPU value is replaced right away by the gate value; only the gate decides
                 // Channel.
                 Channel = CPU;
-                string GateNumber = line.Substring(zz, 3).Trim();
-                zz = zz + 3;
+                string GateNumber = line.Substring(offset, 3).Trim();
+                offset = offset + 3;
                 Channel = GateNumber;
                 int GateNr;
                 if (int.TryParse(GateNumber, out GateNr))
@@ -145,17 +145,17 @@ namespace evdaro.Communication.Timing.Microgate
                         Channel = ProtocolStrings.Decoder;
                 }
 
-                byte type = bytes[zz++];
+                byte type = bytes[offset++];
 
-                string t = line.Substring(zz, 10);
+                string t = line.Substring(offset, 10);
                 // The ten digits HHMMSSffff become HH:MM:SS.ffff. For example, "1234560123"
                 // becomes "12:34:56.0123".
                 t = t.Substring(0, 2) + ":" + t.Substring(2, 2) + ":" + t.Substring(4, 2) + "." + t.Substring(6, 4);
                 // Any '-' in the source digits also becomes ':'.
                 t = t.Replace("-", ":");
                 Time time = new Time(t, true);
-                zz = zz + 10;
-                zz = zz + 8;
+                offset = offset + 10;
+                offset = offset + 8;
                 switch (type)
                 {
                     case 0x30: //0: Post only GATE_OK
@@ -216,29 +216,29 @@ namespace evdaro.Communication.Timing.Microgate
         /// Same layout as ParseRei, but with four leading filler bytes, options 'O' or 'F', and no
         /// read-mode byte.
         /// </summary>
-        private static bool ParseRemoteAppControl(string line, byte[] bytes, int zz, TimingEvents d)
+        private static bool ParseRemoteAppControl(string line, byte[] bytes, int offset, TimingEvents d)
         {
-            zz++;
-            zz++;
-            zz++;
-            zz++;
-            byte options = bytes[zz++];
+            offset++;
+            offset++;
+            offset++;
+            offset++;
+            byte options = bytes[offset++];
             if (options == 0x4F || options == 0x46)
             {
                 // Skips the six date characters.
-                zz = zz + 6;
+                offset = offset + 6;
                 int Cartellino;
-                if (!int.TryParse(line.Substring(zz, 5).Trim(), out Cartellino))
+                if (!int.TryParse(line.Substring(offset, 5).Trim(), out Cartellino))
                     return false;
-                zz = zz + 5;
-                zz = zz + 3;
-                zz = zz + 3;
+                offset = offset + 5;
+                offset = offset + 3;
+                offset = offset + 3;
                 string Channel = "";
-                string CPU = line.Substring(zz, 3).Trim();
-                zz = zz + 3;
+                string CPU = line.Substring(offset, 3).Trim();
+                offset = offset + 3;
                 Channel = CPU;
-                string GateNumber = line.Substring(zz, 3).Trim();
-                zz = zz + 3;
+                string GateNumber = line.Substring(offset, 3).Trim();
+                offset = offset + 3;
                 Channel = GateNumber;
                 int GateNr;
                 if (int.TryParse(GateNumber, out GateNr))
@@ -251,14 +251,14 @@ namespace evdaro.Communication.Timing.Microgate
                         Channel = ProtocolStrings.Decoder;
                 }
 
-                byte type = bytes[zz++];
+                byte type = bytes[offset++];
 
-                string t = line.Substring(zz, 10);
+                string t = line.Substring(offset, 10);
                 t = t.Substring(0, 2) + ":" + t.Substring(2, 2) + ":" + t.Substring(4, 2) + "." + t.Substring(6, 4);
                 t = t.Replace("-", ":");
                 Time time = new Time(t, true);
-                zz = zz + 10;
-                zz = zz + 8;
+                offset = offset + 10;
+                offset = offset + 8;
                 switch (type)
                 {
                     case 0x30:

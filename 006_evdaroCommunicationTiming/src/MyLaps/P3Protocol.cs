@@ -45,9 +45,9 @@ namespace evdaro.Communication.Timing.MyLaps
             }
             return false;
         }
-        static void read_packet(byte[] bytes, int zz, TimingEvents timing)
+        static void read_packet(byte[] bytes, int offset, TimingEvents timing)
         {
-            int pos = zz;
+            int pos = offset;
             // The nine header bytes are needed below: one byte, then four 16-bit values read in
             // host byte order.
             if (pos < 0 || bytes.Length - pos < 9)
@@ -88,8 +88,8 @@ namespace evdaro.Communication.Timing.MyLaps
                 s.Layer = CommunicationSettings.enumLayer.TcpClient;
                 s.TcpClientSettings.RemotePort = 5403;
                 // The same delimiters that ParseBytes looks for.
-                s.LineBeginDelimiter = new int[] { 0x8E };
-                s.LineEndDelimiter = new int[] { 0x8F };
+                s.LineBeginDelimiter = new int[] { STX };
+                s.LineEndDelimiter = new int[] { ETX };
                 return s;
             }
         }

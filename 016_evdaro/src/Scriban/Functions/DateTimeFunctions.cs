@@ -87,7 +87,7 @@ namespace evdaro.Scriban.Functions
             }
 
             // Hour on a 12-hour clock, where noon stays 12 instead of 0.
-            int ghuer = (hours % 24 == 12) ? 12 : hours % 12;
+            int hour12 = (hours % 24 == 12) ? 12 : hours % 12;
             
 
             int i = 0;
@@ -322,21 +322,21 @@ namespace evdaro.Scriban.Functions
                         repeatBuffer = ParseRepeatPattern(raceResultFormat, i, c, 'g', 'G');
                         if (repeatBuffer == "gg")
                         {
-                            builder.Append($"{ghuer: 00}");
+                            builder.Append($"{hour12: 00}");
                             valueIsZero = false;
                         }
                         else if (repeatBuffer == "GG")
                         {
-                            if (ghuer > 0)
+                            if (hour12 > 0)
                             {
-                                builder.Append($"{ghuer:##}");
+                                builder.Append($"{hour12:##}");
                                 valueIsZero = false;
                             }
                             else valueIsZero = true;
                         }
                         else if (repeatBuffer == "Gg")
                         {
-                            builder.Append($"{ghuer:#0}");
+                            builder.Append($"{hour12:#0}");
                             valueIsZero = false;
                         }
                         i += repeatBuffer.Length;

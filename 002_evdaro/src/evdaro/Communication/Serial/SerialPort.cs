@@ -100,26 +100,26 @@ namespace evdaro.Communication.Serial
             add
             {
                 EventHandler<PortConnectionStateChangedEventArgs> handler = this.connectionStateChanged;
-                EventHandler<PortConnectionStateChangedEventArgs> handler1;
+                EventHandler<PortConnectionStateChangedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
+                    snapshot = handler;
                     // CompareExchange returns the value it found; if that differs from the
                     // snapshot, another thread won the race and the loop retries with the new
                     // list.
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<PortConnectionStateChangedEventArgs>>(ref this.connectionStateChanged, handler1 + value, handler);
-                } while (handler != handler1);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<PortConnectionStateChangedEventArgs>>(ref this.connectionStateChanged, snapshot + value, handler);
+                } while (handler != snapshot);
             }
             remove
             {
                 EventHandler<PortConnectionStateChangedEventArgs> handler = this.connectionStateChanged;
-                EventHandler<PortConnectionStateChangedEventArgs> handler1;
+                EventHandler<PortConnectionStateChangedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    if (handler1 != null)
+                    snapshot = handler;
+                    if (snapshot != null)
                     {
-                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<PortConnectionStateChangedEventArgs>>(ref this.connectionStateChanged, handler1 - value, handler);
+                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<PortConnectionStateChangedEventArgs>>(ref this.connectionStateChanged, snapshot - value, handler);
                     }
                     else
                     {
@@ -127,7 +127,7 @@ namespace evdaro.Communication.Serial
                         // of writing null back.
                         break;
                     }
-                } while (handler != handler1);
+                } while (handler != snapshot);
             }
         }
 
@@ -136,29 +136,29 @@ namespace evdaro.Communication.Serial
             add
             {
                 EventHandler<BytesReceivedEventArgs> handler = this.bytesReceived;
-                EventHandler<BytesReceivedEventArgs> handler1;
+                EventHandler<BytesReceivedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<BytesReceivedEventArgs>>(ref this.bytesReceived, handler1 + value, handler);
-                } while (handler != handler1);
+                    snapshot = handler;
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<BytesReceivedEventArgs>>(ref this.bytesReceived, snapshot + value, handler);
+                } while (handler != snapshot);
             }
             remove
             {
                 EventHandler<BytesReceivedEventArgs> handler = this.bytesReceived;
-                EventHandler<BytesReceivedEventArgs> handler1;
+                EventHandler<BytesReceivedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    if (handler1 != null)
+                    snapshot = handler;
+                    if (snapshot != null)
                     {
-                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<BytesReceivedEventArgs>>(ref this.bytesReceived, handler1 - value, handler);
+                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<BytesReceivedEventArgs>>(ref this.bytesReceived, snapshot - value, handler);
                     }
                     else
                     {
                         break;
                     }
-                } while (handler != handler1);
+                } while (handler != snapshot);
             }
         }
 
@@ -167,29 +167,29 @@ namespace evdaro.Communication.Serial
             add
             {
                 EventHandler<LineSentEventArgs> handler = this.lineSent;
-                EventHandler<LineSentEventArgs> handler1;
+                EventHandler<LineSentEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<LineSentEventArgs>>(ref this.lineSent, handler1 + value, handler);
-                } while (handler != handler1);
+                    snapshot = handler;
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<LineSentEventArgs>>(ref this.lineSent, snapshot + value, handler);
+                } while (handler != snapshot);
             }
             remove
             {
                 EventHandler<LineSentEventArgs> handler = this.lineSent;
-                EventHandler<LineSentEventArgs> handler1;
+                EventHandler<LineSentEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    if (handler1 != null)
+                    snapshot = handler;
+                    if (snapshot != null)
                     {
-                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<LineSentEventArgs>>(ref this.lineSent, handler1 - value, handler);
+                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<LineSentEventArgs>>(ref this.lineSent, snapshot - value, handler);
                     }
                     else
                     {
                         break;
                     }
-                } while (handler != handler1);
+                } while (handler != snapshot);
             }
         }
 
@@ -198,29 +198,29 @@ namespace evdaro.Communication.Serial
             add
             {
                 EventHandler<DebugOccuredEventArgs> handler = this.debugOccured;
-                EventHandler<DebugOccuredEventArgs> handler1;
+                EventHandler<DebugOccuredEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<DebugOccuredEventArgs>>(ref this.debugOccured, handler1 + value, handler);
-                } while (handler != handler1);
+                    snapshot = handler;
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<DebugOccuredEventArgs>>(ref this.debugOccured, snapshot + value, handler);
+                } while (handler != snapshot);
             }
             remove
             {
                 EventHandler<DebugOccuredEventArgs> handler = this.debugOccured;
-                EventHandler<DebugOccuredEventArgs> handler1;
+                EventHandler<DebugOccuredEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    if (handler1 != null)
+                    snapshot = handler;
+                    if (snapshot != null)
                     {
-                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<DebugOccuredEventArgs>>(ref this.debugOccured, handler1 - value, handler);
+                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<DebugOccuredEventArgs>>(ref this.debugOccured, snapshot - value, handler);
                     }
                     else
                     {
                         break;
                     }
-                } while (handler != handler1);
+                } while (handler != snapshot);
             }
         }
 
@@ -229,29 +229,29 @@ namespace evdaro.Communication.Serial
             add
             {
                 EventHandler<ObjectReceivedEventArgs> handler = this.objectReceived;
-                EventHandler<ObjectReceivedEventArgs> handler1;
+                EventHandler<ObjectReceivedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ObjectReceivedEventArgs>>(ref this.objectReceived, handler1 + value, handler);
-                } while (handler != handler1);
+                    snapshot = handler;
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ObjectReceivedEventArgs>>(ref this.objectReceived, snapshot + value, handler);
+                } while (handler != snapshot);
             }
             remove
             {
                 EventHandler<ObjectReceivedEventArgs> handler = this.objectReceived;
-                EventHandler<ObjectReceivedEventArgs> handler1;
+                EventHandler<ObjectReceivedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    if (handler1 != null)
+                    snapshot = handler;
+                    if (snapshot != null)
                     {
-                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<ObjectReceivedEventArgs>>(ref this.objectReceived, handler1 - value, handler);
+                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<ObjectReceivedEventArgs>>(ref this.objectReceived, snapshot - value, handler);
                     }
                     else
                     {
                         break;
                     }
-                } while (handler != handler1);
+                } while (handler != snapshot);
             }
         }
 
@@ -627,29 +627,29 @@ namespace evdaro.Communication.Serial
             add
             {
                 EventHandler<SerialPinChangedEventArgs> handler = this.pinChanged;
-                EventHandler<SerialPinChangedEventArgs> handler1;
+                EventHandler<SerialPinChangedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<SerialPinChangedEventArgs>>(ref this.pinChanged, handler1 + value, handler);
-                } while (handler != handler1);
+                    snapshot = handler;
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<SerialPinChangedEventArgs>>(ref this.pinChanged, snapshot + value, handler);
+                } while (handler != snapshot);
             }
             remove
             {
                 EventHandler<SerialPinChangedEventArgs> handler = this.pinChanged;
-                EventHandler<SerialPinChangedEventArgs> handler1;
+                EventHandler<SerialPinChangedEventArgs> snapshot;
                 do
                 {
-                    handler1 = handler;
-                    if (handler1 != null)
+                    snapshot = handler;
+                    if (snapshot != null)
                     {
-                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<SerialPinChangedEventArgs>>(ref this.pinChanged, handler1 - value, handler);
+                        handler = System.Threading.Interlocked.CompareExchange<EventHandler<SerialPinChangedEventArgs>>(ref this.pinChanged, snapshot - value, handler);
                     }
                     else
                     {
                         break;
                     }
-                } while (handler != handler1);
+                } while (handler != snapshot);
             }
         }
 
@@ -688,7 +688,7 @@ namespace evdaro.Communication.Serial
         {
             // Unlike the other events no synchronization object is passed, so subscribers run on
             // the thread that raised the pin change.
-            evdaro.Assorted.Events.OnEvent<SerialPinChangedEventArgs>(this.pinChanged, (object)this, new SerialPinChangedEventArgs(pin, isSet));
+            evdaro.Assorted.Events.OnEvent<SerialPinChangedEventArgs>(this.pinChanged, this, new SerialPinChangedEventArgs(pin, isSet));
         }
 
         /// <summary>

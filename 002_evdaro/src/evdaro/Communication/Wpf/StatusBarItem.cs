@@ -162,18 +162,18 @@ namespace evdaro.Communication.Wpf
                 // They are copied to a list first because removing from Items while enumerating it
                 // would fail. An item can only belong to one ItemsControl, so it has to be removed
                 // from the old menu before it is added here.
-                var cevc = this.element.ContextMenu;
-                if (cevc != null)
+                var existingMenu = this.element.ContextMenu;
+                if (existingMenu != null)
                 {
                     var list = new List<object>();
-                    foreach (var item in cevc.Items)
+                    foreach (var item in existingMenu.Items)
                     {
                         list.Add(item);
                     }
 
                     foreach (var item in list)
                     {
-                        cevc.Items.Remove(item);
+                        existingMenu.Items.Remove(item);
                         contextMenu.Items.Add(item);
                     }
                     contextMenu.Items.Add(new System.Windows.Controls.Separator());
