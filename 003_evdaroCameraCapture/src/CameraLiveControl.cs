@@ -93,10 +93,9 @@ namespace evdaro.CameraCapture
 			// Unknown carries no information for the overlays, so it leaves the current grids
 			// untouched.
 			if (e.ConnectionState == ConnectionStateChangedEventArgs.ConnectionStates.Unknown) return;
-			var ExceptionText = "";
-			ExceptionText = e.Exception?.Message.ToString() ?? "";
+			var ExceptionText = e.Exception?.Message ?? "";
 			// A byte-parsing failure shows a localized message in place of the raw exception text.
-			var text = e.ExceptionOnParsingBytes ? (string)Localization.Strings.CouldNotParseBytesError : ExceptionText;
+			var text = e.ExceptionOnParsingBytes ? Localization.Strings.CouldNotParseBytesError : ExceptionText;
 			this.DisconnectedGrid.Visibility = e.ConnectionState == ConnectionStateChangedEventArgs.ConnectionStates.Disconnected ? Visibility.Visible : Visibility.Collapsed;
 			this.DisconnectedTextBlock.Text = text;
 			this.ConnectingGrid.Visibility = e.ConnectionState == ConnectionStateChangedEventArgs.ConnectionStates.Connecting ? Visibility.Visible : Visibility.Collapsed;

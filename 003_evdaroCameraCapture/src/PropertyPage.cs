@@ -17,7 +17,7 @@ namespace evdaro.CameraCapture
             DsError.ThrowExceptionForHR(filter.QueryFilterInfo(out filterInfo));
             DsCAUUID caGUID;
             DsError.ThrowExceptionForHR(pPropPages.GetPages(out caGUID));
-            object filterObject = (object)filter;
+            object filterObject = filter;
             // The empty window handle passed from the capture thread gives the frame no owner
             // window.
             DsError.ThrowExceptionForHR(OleCreatePropertyFrame(handle, 0, 0, filterInfo.achName, 1, ref filterObject, caGUID.cElems, caGUID.pElems, 0, 0, IntPtr.Zero));
@@ -31,7 +31,7 @@ namespace evdaro.CameraCapture
         {
             DsCAUUID caGUID;
             DsError.ThrowExceptionForHR(((ISpecifyPropertyPages)pin).GetPages(out caGUID));
-            object pinObject = (object)pin;
+            object pinObject = pin;
             DsError.ThrowExceptionForHR(OleCreatePropertyFrame(handle, 0, 0, "", 1, ref pinObject, caGUID.cElems, caGUID.pElems, 0, 0, IntPtr.Zero));
         }
 

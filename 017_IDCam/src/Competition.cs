@@ -689,8 +689,7 @@ namespace IDCam
             }
             // The name is "<time>;<sequence>.jpg", which AddFrame parses back. The sequence number
             // keeps frames with the same timestamp apart.
-            string destinationFilename = Path.Combine(cameraPath, recordableFrame.Timestamp.ToFileString() + ";" + recordableFrame.SequenceNr + ".jpg");
-            return destinationFilename;
+            return Path.Combine(cameraPath, recordableFrame.Timestamp.ToFileString() + ";" + recordableFrame.SequenceNr + ".jpg");
         }
 
         /// <summary>

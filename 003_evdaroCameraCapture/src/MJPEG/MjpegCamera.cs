@@ -121,11 +121,11 @@ namespace evdaro.CameraCapture.Mjpeg
                                 {
                                     // Bytes before the first start marker, such as multipart
                                     // headers, are discarded.
-                                    if (byteLast == 0xFF && byteCurrent == 0xD8)
+                                    if (byteLast == JpegMarker && byteCurrent == StartOfImage)
                                     {
                                         indexFrame++;
-                                        _bufferFrame[0] = 0xff;
-                                        _bufferFrame[1] = 0xd8;
+                                        _bufferFrame[0] = JpegMarker;
+                                        _bufferFrame[1] = StartOfImage;
 
                                         _indexFrame = 2;
                                         _isFrameStarted = true;
@@ -137,7 +137,7 @@ namespace evdaro.CameraCapture.Mjpeg
 
                                     // The end marker is copied before this check, so the emitted
                                     // frame ends with it.
-                                    if (byteLast == 0xFF && byteCurrent == 0xD9)
+                                    if (byteLast == JpegMarker && byteCurrent == EndOfImage)
                                     {
                                         // Each frame gets its own array because the frame buffer
                                         // is reused for the next image.

@@ -15,8 +15,7 @@ public class NdiCaptureSettingsViewModel
     public NdiSource SelectedSource {
         get
         {
-            var source = NdiCapture.Sources.FirstOrDefault(s => s.ComputerName.Equals(Settings.ComputerName, StringComparison.CurrentCultureIgnoreCase) && s.SourceName.Equals(Settings.SourceName, StringComparison.CurrentCultureIgnoreCase));
-            return source;
+            return NdiCapture.Sources.FirstOrDefault(s => s.ComputerName.Equals(Settings.ComputerName, StringComparison.CurrentCultureIgnoreCase) && s.SourceName.Equals(Settings.SourceName, StringComparison.CurrentCultureIgnoreCase));
         }
         set
         {

@@ -35,7 +35,7 @@ namespace evdaro.Communication.Timing.Alge
                 {
                     nr = 0;
                 }
-                Time time = Timy.ParseTimeOfDay(line.Substring(10, 13).TrimEnd(Array.Empty<char>()));                
+                Time time = Timy.ParseTimeOfDay(line.Substring(10, 13).TrimEnd());                
                 timing.OnChannel(new ChannelEventArgs(line, nr) { Channel = AlgeChannels.Ziel, Time = time, ChannelType = ChannelTypes.Regular, Flanke = false });
 
                 //Time Channel 2
@@ -43,7 +43,7 @@ namespace evdaro.Communication.Timing.Alge
                 {
                     // Second time in columns 27 to 33, present only when the line contains "WD";
                     // with "TD" it is negated.
-                    Time time2 = Timy.ParseTimeOfDay(line.Substring(27, 7).TrimEnd(Array.Empty<char>()));
+                    Time time2 = Timy.ParseTimeOfDay(line.Substring(27, 7).TrimEnd());
                     if(line.Contains("TD"))
                     {
                         time2 = new Time(time2.Value * -1, evdaro.Competition.Precision.Hundreds);
@@ -64,7 +64,7 @@ namespace evdaro.Communication.Timing.Alge
                 {
                     nr = 0;
                 }
-                Time time = Timy.ParseTimeOfDay(line.Substring(8).TrimEnd(Array.Empty<char>()));
+                Time time = Timy.ParseTimeOfDay(line.Substring(8).TrimEnd());
                 timing.OnChannel(new ChannelEventArgs(line, nr) { Channel = AlgeChannels.Ziel, Time = time, ChannelType = ChannelTypes.Regular, Flanke = false });
 
                 // Only CD lines update the start number used for the following split lines.
@@ -77,7 +77,7 @@ namespace evdaro.Communication.Timing.Alge
                 bool isPlus = line.Contains("TD");
                 // Other lines: split time from column 8 with TD/WD removed. It is negative unless
                 // the line contains "TD", the reverse of the DS rule.
-                Time time2 = Timy.ParseTimeOfDay(line.Substring(8).Replace("TD", "").Replace("WD", "").TrimEnd(Array.Empty<char>()));
+                Time time2 = Timy.ParseTimeOfDay(line.Substring(8).Replace("TD", "").Replace("WD", "").TrimEnd());
                 if(!isPlus)
                 {
                     time2 = new Time(time2.Value * -1, evdaro.Competition.Precision.Hundreds);

@@ -114,11 +114,11 @@ namespace evdaro.Assorted
 			var bmp = GetScreenshot();
 
 			int w = size.Width;
-			int h = (int)((float)size.Width / (float)bmp.Width * bmp.Height);
+			int h = (int)((float)size.Width / bmp.Width * bmp.Height);
 			if (h > size.Height)
 			{
 				h = size.Height;
-				w = (int)((float)size.Height / (float)bmp.Height * bmp.Width);
+				w = (int)((float)size.Height / bmp.Height * bmp.Width);
 			}
 			var bmp2 = new Bitmap(w, h);
 			var g = Graphics.FromImage(bmp2);
@@ -137,8 +137,8 @@ namespace evdaro.Assorted
 			Environment.GetDpi(System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point(rect.X, rect.Y)), Environment.DpiType.Effective, out uint dpiX, out uint dpiY);
 			if (dpiX != 96 || dpiY != 96)
 			{
-				float scaleX = (float)dpiX / (float)96;
-				float scaleY = (float)dpiY / (float)96;
+				float scaleX = (float)dpiX / 96;
+				float scaleY = (float)dpiY / 96;
 				rect.Width = (int)(rect.Width * scaleX);
 				rect.Height = (int)(rect.Height * scaleY);
 			}

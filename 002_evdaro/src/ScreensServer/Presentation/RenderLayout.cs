@@ -421,7 +421,7 @@ namespace ScreensServer.Presentation
         {
             var dict = new ExpandoObject();
             ICollection<KeyValuePair<string, object>> collection = dict;
-            foreach (var item in (Dictionary<string, object>)packet.Dictionary)
+            foreach (var item in packet.Dictionary)
             {
                 collection.Add(item);
             }
@@ -548,29 +548,29 @@ namespace ScreensServer.Presentation
 
             if (element == null)
             {
-                this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodElementDoesNotExist.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", (object[])packet.Values ?? new object[] { })));
+                this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodElementDoesNotExist.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", packet.Values ?? new object[] { })));
                 return;
             }
 
             if (string.IsNullOrEmpty(packet.MethodName))
             {
-                this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodMethodNull.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", (object[])packet.Values ?? new object[] { })));
+                this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodMethodNull.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", packet.Values ?? new object[] { })));
                 return;
             }
 
             // Several public methods may share the name (SetValue of every element): the one that
             // takes as many values as the packet carries is called.
-            int valueCount = ((object[])packet.Values)?.Length ?? 0;
+            int valueCount = packet.Values?.Length ?? 0;
             MethodInfo method = element.GetType().GetMethods().Where(m => m.Name == packet.MethodName).OrderBy(m => m.GetParameters().Length == valueCount ? 0 : 1).FirstOrDefault();
             if (method == null)
             {
-                this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodMethodDoesNotExist.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", (object[])packet.Values ?? new object[] { })));
+                this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodMethodDoesNotExist.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", packet.Values ?? new object[] { })));
                 return;
             }
 
             // Check if the number of parameters is the same for the method and the packet.
             ParameterInfo[] pars = method.GetParameters();
-            if (pars.Length == (((object[])packet.Values)?.Length ?? 0))
+            if (pars.Length == (packet.Values?.Length ?? 0))
             {
                 try
                 {
@@ -578,7 +578,7 @@ namespace ScreensServer.Presentation
                     for (int i = 0; i < convertedObjects.Length; i++)
                     {
                         var par = pars[i];
-                        var obj = ((object[])packet.Values)[i];
+                        var obj = packet.Values[i];
                         object converted = _uvc.Convert(obj, par.ParameterType, null, CultureInfo.InvariantCulture);
                         convertedObjects[i] = converted;
                     }
@@ -586,12 +586,12 @@ namespace ScreensServer.Presentation
                 }
                 catch (Exception ex)
                 {
-                    this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodTypesIncompatible.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", (object[])packet.Values ?? new object[] { }), ex.Message));
+                    this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodTypesIncompatible.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", packet.Values ?? new object[] { }), ex.Message));
                 }
                 return;
             }
 
-            this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodParameterCountInvalid.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", (object[])packet.Values ?? new object[] { }), pars.Length, ((object[])packet.Values)?.Length ?? 0));
+            this._manager.Log.Log(LogTypes.Warning, Strings.UnableToCallMethodParameterCountInvalid.Format(packet.LayoutName, packet.ElementName, packet.MethodName, string.Join(", ", packet.Values ?? new object[] { }), pars.Length, packet.Values?.Length ?? 0));
         }
 
         static string REGEX_COMPONENTS = @"[\w\.]+;\s*clr-namespace:(?<ID>[\w\.]+)";

@@ -13,8 +13,7 @@ namespace evdaro.Scriban.Functions
         public static ExpandoObject GetAtIndex(ExpandoObject[] arr, int index)
         {
             if (arr == null) return null;
-            var obj = arr.Skip(index).FirstOrDefault();
-            return obj;
+            return arr.Skip(index).FirstOrDefault();
         }
 
         /// <summary>
@@ -22,8 +21,7 @@ namespace evdaro.Scriban.Functions
         /// </summary>
         public static ExpandoObject GetAtPosition(ExpandoObject[] arr, int position)
         {
-            var obj = arr.Skip(position - 1).FirstOrDefault();
-            return obj;
+            return arr.Skip(position - 1).FirstOrDefault();
         }
         public static int Count(ExpandoObject[] arr)
         {

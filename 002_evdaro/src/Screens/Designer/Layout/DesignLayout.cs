@@ -336,8 +336,7 @@ public class DesignLayout : INotifyPropertyChanged
         // XAML namespaces, so XamlReader can parse it. A result that is not a DataTemplate comes
         // back as null.
         var saveString = "<DataTemplate " + @"xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""" + " " + @"xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml""" + ">" + XamlWriter.Save(content) + "</DataTemplate>";
-        var dataTemplate = XamlReader.Parse(saveString) as DataTemplate;
-        return dataTemplate;
+        return XamlReader.Parse(saveString) as DataTemplate;
     }
 
     public static DataTemplate ConstructDataTemplateFromContent(FrameworkElement content, string stringToReplace, string stringForReplace)
@@ -346,8 +345,7 @@ public class DesignLayout : INotifyPropertyChanged
         // This is a plain text replace over the whole serialized markup, namespace declarations
         // included, and it runs before parsing.
         saveString = saveString.Replace(stringToReplace, stringForReplace);
-        var dataTemplate = XamlReader.Parse(saveString) as DataTemplate;
-        return dataTemplate;
+        return XamlReader.Parse(saveString) as DataTemplate;
     }
 }
 

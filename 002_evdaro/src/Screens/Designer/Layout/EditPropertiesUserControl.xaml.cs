@@ -169,7 +169,7 @@ namespace Screens.Designer.Layout
             // the list.
             var content = list.ItemTemplate.LoadContent();
             if (content is Canvas) {
-                var design = new DesignWindow((Panel)(Canvas)content);
+                var design = new DesignWindow((Canvas)content);
                 design.ShowDialog();
 
                 using (var xaml = new MemoryStream())
@@ -200,7 +200,7 @@ namespace Screens.Designer.Layout
             // the children, not at its old index.
             var parent = c.Parent as Panel;            
             parent.Children.Remove(c);
-            var design = new DesignWindow((Panel)c);
+            var design = new DesignWindow(c);
             design.ShowDialog();            
             parent.Children.Add(c);           
         }

@@ -292,8 +292,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 			}
 
 
-			string line = string.Join(FinishLynxColumnSeparator.Sep,items);
-			return line;
+			return string.Join(FinishLynxColumnSeparator.Sep,items);
 		}
 	}
 }
