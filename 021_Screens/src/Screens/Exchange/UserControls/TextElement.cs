@@ -325,11 +325,9 @@ namespace Screens.Exchange.UserControls
             if (Text.Contains("."))
             {
                 var decimalPointIndex = Text.LastIndexOf(".");
-                var text1 = decimalPointIndex + 1 < Text.Length ? Text.Substring(decimalPointIndex + 1) : "";
-                var text2 = decimalPointIndex > 0 ? Text.Substring(0, decimalPointIndex + 1) : "";
-                var formattedText2 = GetFormattedText(text2);
-                var formattedText1 = GetFormattedText(text1);
-                Point.X = width - formattedText2.Width - DecimalPointPadding;
+                var integerPartWithPoint = decimalPointIndex > 0 ? Text.Substring(0, decimalPointIndex + 1) : "";
+                var formattedIntegerPart = GetFormattedText(integerPartWithPoint);
+                Point.X = width - formattedIntegerPart.Width - DecimalPointPadding;
             }
             else
             {

@@ -185,10 +185,9 @@ namespace Screens.Exchange.UserControls
         {
             MyFormattedTexts result = new MyFormattedTexts();
 
-            var text2 = text;
-            for (int i = 0; i < text2.Length; i++)
+            for (int i = 0; i < text.Length; i++)
             {
-                var currentText = text2[i];
+                var currentText = text[i];
                 FormattedText fo = GetFormattedText(currentText.ToString());
                 // Without ForceCharacterSpacing, a character gets a cell only if Text contains "."
                 // and the character is neither separator nor punctuation. For example, in "12.50"
