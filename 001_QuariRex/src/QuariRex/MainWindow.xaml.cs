@@ -28,8 +28,8 @@ namespace QuariRex {
             } catch (System.Exception) {
             }
         }
-        private void OnClockError(string e) {
-            System.Windows.MessageBox.Show(e.Substring(2), AppLocalization.Localize(ResourceStrings.GetCachedString(19285)), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+        private void ShowClockReply(string reply) {
+            System.Windows.MessageBox.Show(reply.Substring(2), AppLocalization.Localize(ResourceStrings.GetCachedString(19285)), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
         }
         private void OnConnectionStateChanged(object sender, evdaro.Communication.PortConnectionStateChangedEventArgs e) {
             if((e.ConnectionState == evdaro.Communication.enumConnectionState.Connected)) {
@@ -54,7 +54,7 @@ namespace QuariRex {
                         case QuariRex.Communication.PacketStates.ResponseReceived_NotAcknowledged:
                         return;
                         case QuariRex.Communication.PacketStates.ResponseReceived_Acknowledged:
-                        this.OnClockError(packet.LineReceived);
+                        this.ShowClockReply(packet.LineReceived);
                         return;
                         case QuariRex.Communication.PacketStates.Queued_Unknown_If_Acknowledged:
                         case QuariRex.Communication.PacketStates.Sent_WaitingForResponse:
