@@ -88,14 +88,10 @@ namespace evdaro.Database
             threadExecute = null;
             threadImageExecute.Abort();
             threadImageExecute = null;
-            lock (imageQueue)
-                imageQueue.Clear();
-            lock (sendQueue1)
-                sendQueue1.Clear();
-            lock (sendQueue2)
-                sendQueue2.Clear();
-            lock (sendQueue3)
-                sendQueue3.Clear();
+            ClearImageQueue();
+            ClearQueue(1);
+            ClearQueue(2);
+            ClearQueue(3);
         }
 
         /// <summary>
@@ -296,12 +292,9 @@ namespace evdaro.Database
                     float kbSec = (dbCommand.CommandText.Length / 1000.0f) / (elapsed / 1000.0f);
 
                     StatementsSendFailed?.Invoke(this, eX, (elapsed.ToString("#0.000")) + "ms (" + kbSec.ToString("#0.00") + "kb/s)");
-                    lock (sendQueue1)
-                        sendQueue1.Clear();
-                    lock (sendQueue2)
-                        sendQueue2.Clear();
-                    lock (sendQueue3)
-                        sendQueue3.Clear();
+                    ClearQueue(1);
+                    ClearQueue(2);
+                    ClearQueue(3);
 
                     try
                     {
