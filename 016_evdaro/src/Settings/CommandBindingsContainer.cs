@@ -236,14 +236,6 @@ namespace evdaro.Settings
                     return false;
                 }
             }
-
-            if (ParsedModifierKeys == ModifierKeys.None)
-            {
-                if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl) || Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) || Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt))
-                {
-                    return false;
-                }
-            }
             return true;
         }
 
