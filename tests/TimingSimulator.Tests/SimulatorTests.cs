@@ -59,6 +59,8 @@ namespace TimingSimulator.Tests
             var accept = listener.AcceptTcpClientAsync();
             Pump(() => accept.IsCompleted);
             peer = accept.Result;
+            // The listener accepts before the simulator's side of the connection is ready to send.
+            Pump(() => Output.ConnectionState == enumConnectionState.Connected);
         }
 
         private static void Pump(Func<bool> done, int milliseconds = 5000)
@@ -334,7 +336,7 @@ namespace TimingSimulator.Tests
                 Output.Disconnect();
                 SetProgram("Output", new Communication(form, CommunicationSettings.CreateTcpClient("127.0.0.1", timingSettings.TcpServerSettings.LocalPort, false)));
                 Output.Connect();
-                Pump(() => timing.ConnectedClientsCount == 1);
+                Pump(() => Output.ConnectionState == enumConnectionState.Connected);
                 Enter("42", "10:11:12.1234");
                 ChannelButton("C3").PerformClick();
                 Pump(() => impulse != null);
