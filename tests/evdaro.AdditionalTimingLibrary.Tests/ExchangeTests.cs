@@ -65,6 +65,9 @@ namespace AdditionalTimingTests
                 Assert.Equal(OptiExchange.HeatRuntimeModes.WaitingForStart, host.Exchange.HeatRuntimeMode);
                 Assert.Null(heat.Starttime);
                 Assert.StartsWith("#SR1S9999HLC|", ReadLines(terminal, 1)[0]);
+                // An intermediate ends as the start and the finish do.
+                host.Exchange.ProcessHeatIntermediate(new HeatIntermediate { HeatId = heat.Id, TimeOfDay = StartTime });
+                Assert.EndsWith("|WNOL1####", ReadLines(terminal, 1)[0]);
 
                 // The device's recording channel starts a recording of the configured length.
                 BlockingCollection<RecordingEventArgs> recordings = new BlockingCollection<RecordingEventArgs>();

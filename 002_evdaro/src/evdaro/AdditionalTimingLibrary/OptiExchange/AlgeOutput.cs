@@ -101,7 +101,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
                     "HLC|HLN2|HLS2|HNUM I 01|HTYP S |WNUM" +
                     (time ?? new Time()).ToAlgeTime(Precision.p1_10000) +
                     "|WLU0|WAL|WNOL1" +
-                    "".Trim(4, Assorted.StringExtensions.enumAlignment.Right, "9"));
+                    "".Trim(4, Assorted.StringExtensions.enumAlignment.Right, "#"));
 
                 SendEncapsulated(line);
             }
