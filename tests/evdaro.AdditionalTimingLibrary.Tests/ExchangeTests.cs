@@ -78,6 +78,27 @@ namespace AdditionalTimingTests
         }
 
         [Fact]
+        public void TheHarnessScoreboardGetsTwentyOneNumberedRows()
+        {
+            using (PseudoTerminal terminal = new PseudoTerminal())
+            using (TestHost host = new TestHost(s =>
+            {
+                s.OptiExchange.NSWHarnessScoreboardOutput.Enabled = true;
+                s.OptiExchange.NSWHarnessScoreboardOutput.SerialSettings.Port = terminal.SlaveName;
+            }))
+            {
+                Wait.Until(() => host.Exchange.NSWHarnessScoreboardOutput.ConnectionState == enumConnectionState.Connected);
+                host.Exchange.ProcessHeatChanged(host.FocusHeat(), null, ChangeReasons.RightClickInsertTime);
+                string text = "";
+                while (text.Split('\n').Length <= 21)
+                    text += terminal.ReadUntil("\r\n");
+                string[] rows = text.Split(new[] { "\r\n" }, StringSplitOptions.None).Take(21).ToArray();
+                Assert.Equal(Enumerable.Range(1, 21).Select(row => "01" + row.ToString().PadRight(2)), rows.Select(line => line.Substring(0, 4)));
+                Assert.Equal("011  1 7   10.5CRLF", rows[0]);
+            }
+        }
+
+        [Fact]
         public void StartFinishAndResultsGoOutInTheVersatileExchangeProtocol()
         {
             using (PseudoTerminal terminal = new PseudoTerminal())

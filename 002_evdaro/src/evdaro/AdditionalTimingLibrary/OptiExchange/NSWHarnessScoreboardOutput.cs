@@ -63,9 +63,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
             foreach (OptiCompetitorResults competitor in competitors)
             {
                 string line = "01";
-                // Width 1 is less than the width of rows 10 to 21, whose row number has two
-                // digits.
-                line += rank.ToString().Trim(1, StringExtensions.enumAlignment.Left," ",false); 
+                line += rank.ToString().Trim(2, StringExtensions.enumAlignment.Left," ",false); 
                 line += (competitor != null  && competitor.Rank > 0 && competitor.Rank < int.MaxValue ? competitor.Rank.ToString() : "").Trim(2, StringExtensions.enumAlignment.Right, " ", false); 
                 line += (competitor != null ? competitor.Bib.ToString() : "").Trim(2, StringExtensions.enumAlignment.Right, " ", false);
                 Precision precision = settings.DisplayPrecision;
