@@ -248,6 +248,20 @@ namespace AdditionalTimingTests
                 Assert.Equal("Final", batch.Packets.Cast<SetPropertyPacket>().Single(p => p.ElementName == "Heat").Value);
                 Assert.Equal(load.LayoutName, Assert.IsType<ShowLayoutPacket>(Wait.Next(received)).LayoutName);
                 Assert.True(host.Exchange.ScreensClient.IsResultlistOnAir);
+
+                // On the live layout a new heat in focus shows its name, and a cleared focus none.
+                object NextHeatName()
+                {
+                    SetPropertyPacket packet;
+                    while ((packet = Wait.Next(received) as SetPropertyPacket)?.ElementName != "Heat") { }
+                    return packet.Value;
+                }
+                host.Exchange.SetDisplayboardMode(DisplayOutputModes.HeatIsOnTrack);
+                host.Exchange.ProcessVideowallLive(heat);
+                host.Exchange.SetFinishFocusHeat(new OptiHeat { Id = 6, HeatName = "Heat 2" });
+                Assert.Equal("Heat 2", NextHeatName());
+                host.Exchange.SetFinishFocusHeat(null);
+                Assert.Equal("", NextHeatName());
             }
             server.Disconnect();
         }

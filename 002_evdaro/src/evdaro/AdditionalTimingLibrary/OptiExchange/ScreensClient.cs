@@ -117,9 +117,8 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 			if (liveLayout == null)
 				return;
 
-			// The heat field receives a formatted zero time, and acr is dereferenced here before
-			// the null check below.
-			liveLayout.CallMethod("Heat", "SetValue", new object[] { new evdaro.Competition.Time().ToString(optiExchange.OptiHeatInFocus.RuntimePrecision, false, evdaro.Competition.RoundingMode.Trim) });
+			// With no heat in focus the heat field is emptied.
+			liveLayout.SetProperty("Heat", "Text", optiExchange.OptiHeatInFocus?.HeatName ?? "");
 			liveLayout.CallMethod("hidRuntime", "SetValue", new object[] { "" });
 
 			if (optiExchange.OptiHeatInFocus == null)
