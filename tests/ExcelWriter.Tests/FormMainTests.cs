@@ -150,13 +150,13 @@ namespace ExcelWriter.Tests
                 Pump(() => Field<Label>("labelTimerState").BackColor == System.Drawing.Color.LightGreen);
                 // A workbook is open; Excel is not here, so the queued cells stay in the queue.
                 typeof(FormMain).GetField("excelApplication", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new object());
-                var queue = Field<Queue<object>>("commandQueue");
+                var queue = Field<System.Collections.Concurrent.ConcurrentQueue<object>>("commandQueue");
 
                 pty.Write(" 0007 C3  10:00:00.1234\r");
                 DataRow c3 = Program.CurrentSettings.Mappings.Rows[3];
                 Pump(() => (int)c3[4] == 2);
                 Assert.Equal(new[] { "K1 C3", "J1 7", "L1 10:00:00.123" }, queue.Cast<ExcelCell>().Select(c => c.Formula + c.Row + " " + c.Value));
-                queue.Clear();
+                while (queue.TryDequeue(out _)) { }
             }
         }
 

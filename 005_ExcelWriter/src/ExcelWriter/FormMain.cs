@@ -1,6 +1,7 @@
 namespace ExcelWriter
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
@@ -49,7 +50,8 @@ namespace ExcelWriter
         private SupportedTimingDeviceFacade idCamModel;
         private Thread excelThread;
         private string decimalSeparator;
-        private Queue<object> commandQueue = new Queue<object>();
+        // Filled on the UI thread, emptied by the Excel thread.
+        private ConcurrentQueue<object> commandQueue = new ConcurrentQueue<object>();
 
         #endregion
 
@@ -1257,9 +1259,8 @@ namespace ExcelWriter
             }
             while (true)
             {
-                if(commandQueue.Count > 0)
+                if(commandQueue.TryPeek(out object gettedObject))
                 {
-                    object gettedObject = commandQueue.Peek();
                     try
                     {
                         if (gettedObject is ExcelCell)
@@ -1272,7 +1273,7 @@ namespace ExcelWriter
                             ListEntry listEntry = gettedObject as ListEntry;
                             SetFindCellByBibDirectly(listEntry);
                         }
-                        commandQueue.Dequeue();
+                        commandQueue.TryDequeue(out gettedObject);
                     }
                     catch(Exception)
                     {
