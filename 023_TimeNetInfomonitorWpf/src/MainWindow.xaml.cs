@@ -65,7 +65,7 @@ namespace TimeNet.InfomonitorWpf
 
 			try
 				{ // check for update
-				var updater = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdateServiceSettings("http://www.timenet.com/Servicios/VersionUpdates/timenet_versions_xml.php"));
+				var updater = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdateServiceSettings("https://www.timenet.com/Servicios/VersionUpdates/timenet_versions_xml.php"));
 				updater.AutomaticallyCheckForUpdates(true);
 				}
 			catch (Exception) { } // if fails we continue anyway
@@ -234,7 +234,7 @@ namespace TimeNet.InfomonitorWpf
 
 		private void menuCheckForUpdatesItem_Click(object sender, RoutedEventArgs e)
 			{
-			var updater = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdateServiceSettings("http://www.timenet.com/Servicios/VersionUpdates/timenet_versions_xml.php"));
+			var updater = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdateServiceSettings("https://www.timenet.com/Servicios/VersionUpdates/timenet_versions_xml.php"));
 			var updatesInstalled = updater.CheckForUpdatesAndShowDialog();
 
 			if (updatesInstalled ?? false) // if updates are installed exit.

@@ -184,7 +184,7 @@ namespace ExcelWriter
 #if (!DEBUG)
             try
             {
-                var updateService = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdate.SoftwareUpdateServiceSettings("http://softwareupdate.example/excelwriter/update.xml"));
+                var updateService = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdate.SoftwareUpdateServiceSettings("https://softwareupdate.example/excelwriter/update.xml"));
                 updateService.AutomaticallyCheckForUpdates(true);
             }
             catch (Exception)
@@ -1501,7 +1501,7 @@ namespace ExcelWriter
 
         private void ButtonInstall_Click(object sender, EventArgs e)
         {
-            var updateService = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdate.SoftwareUpdateServiceSettings("http://softwareupdate.example/excelwriter/update.xml"));
+            var updateService = new SoftwareUpdate.SoftwareUpdateService(new SoftwareUpdate.SoftwareUpdateServiceSettings("https://softwareupdate.example/excelwriter/update.xml"));
             bool? result = updateService.CheckForUpdatesAndShowDialog();
             if(result == true)
             {
