@@ -76,10 +76,9 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 				if (saveDialog.ShowDialog() == true)
 				{
 					XmlFile(heat, tag, saveDialog.FileName);
-					// This branch stores the chosen folder in the OptiXmlExport settings, not
-					// in this exporter's own settings.
-					optiExchange.Settings.OptiXmlExport.MostRecentDirectory = Path.GetDirectoryName(saveDialog.FileName);
-					optiExchange.Settings.OptiXmlExport.AutomaticExportDirectory = optiExchange.Settings.OptiXmlExport.MostRecentDirectory;
+					// The chosen folder becomes the new automatic directory.
+					settings.MostRecentDirectory = Path.GetDirectoryName(saveDialog.FileName);
+					settings.AutomaticExportDirectory = settings.MostRecentDirectory;
 				}
 			}
 			else
