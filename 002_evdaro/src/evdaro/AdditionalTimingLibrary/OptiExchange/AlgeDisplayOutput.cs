@@ -109,6 +109,10 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 		private DateTime? pinTime;
 		private DateTime releaseTime = DateTime.MinValue;
 		private HeatIntermediate heatIntermediate;
+		/// <summary>
+		/// Guards heatIntermediate and pinTime, which ShowIntermediate sets from another thread.
+		/// </summary>
+		private readonly object intermediateLock = new object();
 
 		/// <summary>
 		/// Inicializuje novou instanci třídy <see cref="AlgeDisplayOutputPort"/>.
@@ -150,6 +154,7 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 					string gazString = "";
 
 
+					lock (intermediateLock)
 					switch (_portSettings.Mode)
 					{
 						case DisplayOutputModes.Runtime:
@@ -335,10 +340,13 @@ namespace evdaro.AdditionalTimingLibrary.OptiExchange
 		/// <param name="intermediate">Intermediate to be displayed</param>
 		internal void ShowIntermediate(HeatIntermediate intermediate)
 		{
-			heatIntermediate = intermediate;
-			// The pin is set to now plus the hold time of the intermediate. The loop releases the
-			// intermediate once this moment has passed.
-			pinTime = DateTime.Now.Add(intermediate.HoldTime);
+			lock (intermediateLock)
+			{
+				heatIntermediate = intermediate;
+				// The pin is set to now plus the hold time of the intermediate. The loop releases
+				// the intermediate once this moment has passed.
+				pinTime = DateTime.Now.Add(intermediate.HoldTime);
+			}
 		}
 	}
 
