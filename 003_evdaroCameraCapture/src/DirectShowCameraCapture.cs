@@ -174,6 +174,20 @@ namespace evdaro.CameraCapture
 
                             ShowPinPropertyPage(windowHandle);
 
+                            // A new frame size on the page sizes the bitmaps and, made anew on the
+                            // next frame, the shared section.
+                            AMMediaType media = new AMMediaType();
+                            if (sampleGrabber.GetConnectedMediaType(media) == 0)
+                            {
+                                VideoInfoHeader vih = (VideoInfoHeader)Marshal.PtrToStructure(media.formatPtr, typeof(VideoInfoHeader));
+                                if (vih.BmiHeader.Width != Width || vih.BmiHeader.Height != Height)
+                                {
+                                    Width = vih.BmiHeader.Width;
+                                    Height = vih.BmiHeader.Height;
+                                    fileMappingIntPtr = IntPtr.Zero;
+                                }
+                            }
+
                             mediaControl.Run(); // Restarts the camera
                         }
                     }
@@ -261,6 +275,8 @@ namespace evdaro.CameraCapture
                 if (hr == 0)
                 {
                     VideoInfoHeader vih = (VideoInfoHeader)Marshal.PtrToStructure(media.formatPtr, typeof(VideoInfoHeader));
+                    // A graph of another frame size gets a new shared section on its first frame.
+                    if (vih.BmiHeader.Width != Width || vih.BmiHeader.Height != Height) fileMappingIntPtr = IntPtr.Zero;
                     this.Width = vih.BmiHeader.Width;
                     this.Height = vih.BmiHeader.Height;
                     this.BitCount = vih.BmiHeader.BitCount;
@@ -422,8 +438,8 @@ namespace evdaro.CameraCapture
                 dispatcher.Invoke((Action)createSharedMemory, null);
             }
 
-            // Writes into the section backing the InteropBitmap; the section is never resized, so
-            // a later size change is not reflected.
+            // Writes into the section backing the InteropBitmap, which is sized for the current
+            // Width and Height.
             CopyMemory(fileMappingIntPtr, buffer, bufferLength); // Update memory section image
 
             // Invoke blocks the streaming thread until the UI thread has refreshed the bitmap.
