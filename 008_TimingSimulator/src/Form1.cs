@@ -200,17 +200,12 @@ namespace TimingSimulator
             SendChannelImpulse("C0", bib, tod, info);
         }
 
-        /// <summary>
-        /// When a start time exists the C1 impulse is sent twice, before and after the check.
-        /// </summary>
         private void FinishBib(int bib, Time tod, Alge.EnumInformation info)
         {
             SendChannelImpulse("C1", bib, tod, info);
 
             if (starttimes.ContainsKey(bib))
             {
-                SendChannelImpulse("C1", bib, tod, info);
-
                 if (rbRTOnly.Checked)
                 {
                     Time RT = tod.Subtract(starttimes[bib], Precision.Centisecond);

@@ -127,7 +127,6 @@ namespace TimingSimulator.Tests
             Enter("12", "10:01:02.3456");
             ChannelButton("C1").PerformClick();
             Assert.Equal(" 0012 C1  10:01:02.3456", ReadLine());
-            Assert.Equal(" 0012 C1  10:01:02.3456", ReadLine());
             Assert.Equal(" 0012 RT  00:01:02.3400", ReadLine());
 
             // TT & RT adds the run time kept from the first run.
@@ -137,7 +136,6 @@ namespace TimingSimulator.Tests
             ReadLine();
             Enter("12", "11:01:00.0000");
             ChannelButton("C1").PerformClick();
-            ReadLine();
             ReadLine();
             Assert.Equal(" 0012 TT  00:02:02.3400", ReadLine());
             Assert.Equal(" 0012 RT  00:01:00.0000", ReadLine());
