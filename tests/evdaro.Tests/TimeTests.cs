@@ -15,6 +15,8 @@ namespace evdaro.Tests
             Time run = finish - start;
             Assert.Equal("1:02.22", run.ToRuntime(Precision.p1_100));
             Assert.Equal("10:01:02.345", finish.ToString(Precision.Milliseconds, true));
+            // Equal times are one key.
+            Assert.Single(new System.Collections.Generic.HashSet<Time> { start, new Time("10:00:00.1234", true) });
         }
 
         [Fact]
