@@ -164,11 +164,12 @@ namespace evdaro.Database
                 case enumDataAccess.OleDB:
                     return "?";
 
+                // These providers take named parameters, as the "@table" queries below.
                 case enumDataAccess.MSSQL:
                 case enumDataAccess.MySQL:
                 case enumDataAccess.SqlCE:
                 case enumDataAccess.VistaDb:
-                    return "?";
+                    return "@p" + number;
             }
             throw new NotSupportedException();
         }
