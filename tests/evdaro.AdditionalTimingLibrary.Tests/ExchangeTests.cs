@@ -89,10 +89,7 @@ namespace AdditionalTimingTests
             {
                 Wait.Until(() => host.Exchange.NSWHarnessScoreboardOutput.ConnectionState == enumConnectionState.Connected);
                 host.Exchange.ProcessHeatChanged(host.FocusHeat(), null, ChangeReasons.RightClickInsertTime);
-                string text = "";
-                while (text.Split('\n').Length <= 21)
-                    text += terminal.ReadUntil("\r\n");
-                string[] rows = text.Split(new[] { "\r\n" }, StringSplitOptions.None).Take(21).ToArray();
+                string[] rows = ReadLines(terminal, 21, "\r\n").Take(21).ToArray();
                 Assert.Equal(Enumerable.Range(1, 21).Select(row => "01" + row.ToString().PadRight(2)), rows.Select(line => line.Substring(0, 4)));
                 Assert.Equal("011  1 7   10.5CRLF", rows[0]);
             }
@@ -144,12 +141,12 @@ namespace AdditionalTimingTests
             board.Disconnect();
         }
 
-        static string[] ReadLines(PseudoTerminal terminal, int count)
+        static string[] ReadLines(PseudoTerminal terminal, int count, string lineEnd = "\r")
         {
             string text = "";
-            while (text.Split('\r').Length <= count)
-                text += terminal.ReadUntil("\r");
-            return text.Split('\r');
+            while (text.Split(new[] { lineEnd }, StringSplitOptions.None).Length <= count)
+                text += terminal.ReadUntil(lineEnd);
+            return text.Split(new[] { lineEnd }, StringSplitOptions.None);
         }
 
         [Fact]
