@@ -157,6 +157,15 @@ namespace ExcelWriter.Tests
                 Pump(() => (int)c3[4] == 2);
                 Assert.Equal(new[] { "K1 C3", "J1 7", "L1 10:00:00.123" }, queue.Cast<ExcelCell>().Select(c => c.Formula + c.Row + " " + c.Value));
                 while (queue.TryDequeue(out _)) { }
+
+                // A row whose next row is cleared in the grid writes nothing, and advancing all rows passes it by.
+                c3[4] = DBNull.Value;
+                Field<CheckBox>("checkBoxIncrementAllRows").Checked = true;
+                Call("ProcessCurrentCell", "C3", 7, 1.5m);
+                Assert.Empty(queue);
+                Call("ProcessCurrentCell", "C1", 7, 1.5m);
+                Assert.Equal(new object[] { 2, DBNull.Value }, new[] { Program.CurrentSettings.Mappings.Rows[1][4], c3[4] });
+                while (queue.TryDequeue(out _)) { }
             }
         }
 

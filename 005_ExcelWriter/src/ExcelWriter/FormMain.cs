@@ -1118,7 +1118,7 @@ namespace ExcelWriter
                 {
                     continue;
                 }
-                if (currentRow[4] == null)
+                if (currentRow[4] == null || currentRow[4] == DBNull.Value)
                 {
                     return;
                 }
@@ -1144,7 +1144,7 @@ namespace ExcelWriter
             {
                 foreach (DataRow row in settings.Mappings.Rows)
                 {
-                    if (row.RowState != DataRowState.Deleted)
+                    if (row.RowState != DataRowState.Deleted && row[4] != DBNull.Value)
                     {
                         row[4] = (int)row[4] + 1;
                     }
