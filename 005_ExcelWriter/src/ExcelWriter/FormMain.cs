@@ -1337,7 +1337,7 @@ namespace ExcelWriter
                 possibleRowOffset = RowOffset;
 
                 //set time in RowOffset row, equal to bibnumber
-                if (currentRow[1] != null && currentRow[1] != DBNull.Value && ((string)currentRow[3]).Trim() != "")
+                if (currentRow[1] != null && currentRow[1] != DBNull.Value && ((string)currentRow[1]).Trim() != "")
                 {
                     string column = (string)currentRow[1];
                     object buffer = null;
