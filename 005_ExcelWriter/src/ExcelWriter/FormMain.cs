@@ -1360,9 +1360,13 @@ namespace ExcelWriter
                             {
                                 if (listEntry.Item != null)
                                 {
-                                    listEntry.Item.BackColor = Color.Salmon;
-                                    listEntry.Item.ToolTipText = localization["4074", new string[] { listEntry.Index.ToString(), possibleRowOffset.ToString(), RowOffset.ToString() }];
-                                    this.notifyIcon1.ShowBalloonTip(1000, localization["4075"], localization["4074", new string[] { listEntry.Index.ToString(), possibleRowOffset.ToString(), RowOffset.ToString() }], ToolTipIcon.Warning);
+                                    // The queue runs on its own thread; the list and the tray icon are the window's.
+                                    this.BeginInvoke((MethodInvoker)delegate
+                                    {
+                                        listEntry.Item.BackColor = Color.Salmon;
+                                        listEntry.Item.ToolTipText = localization["4074", new string[] { listEntry.Index.ToString(), possibleRowOffset.ToString(), RowOffset.ToString() }];
+                                        this.notifyIcon1.ShowBalloonTip(1000, localization["4075"], localization["4074", new string[] { listEntry.Index.ToString(), possibleRowOffset.ToString(), RowOffset.ToString() }], ToolTipIcon.Warning);
+                                    });
                                 }
                                 return;
                             }
@@ -1412,9 +1416,12 @@ namespace ExcelWriter
                                 valueString = ((decimal)listEntry.Value).ToString();
                             if (listEntry.Item != null)
                             {
-                                listEntry.Item.BackColor = Color.Salmon;
-                                listEntry.Item.ToolTipText = localization["4077", new string[] { listEntry.Index.ToString(), Time.FromExcel(value2).ToString(), valueString, listEntry.Text }];
-                                this.notifyIcon1.ShowBalloonTip(1000, localization["4078"], listEntry.Item.ToolTipText, ToolTipIcon.Warning);
+                                this.BeginInvoke((MethodInvoker)delegate
+                                {
+                                    listEntry.Item.BackColor = Color.Salmon;
+                                    listEntry.Item.ToolTipText = localization["4077", new string[] { listEntry.Index.ToString(), Time.FromExcel(value2).ToString(), valueString, listEntry.Text }];
+                                    this.notifyIcon1.ShowBalloonTip(1000, localization["4078"], listEntry.Item.ToolTipText, ToolTipIcon.Warning);
+                                });
                             }
                             return;
                         }
