@@ -106,7 +106,7 @@ namespace AdditionalTimingTests
                 RunHeat(host, heat);
                 host.Exchange.ProcessHeatChanged(heat, null, ChangeReasons.UserChanged);
                 string[] lines = ReadLines(terminal, 3).Select(line => Regex.Replace(line, " Sent=\"[^\"]*\"", "")).ToArray();
-                Assert.Equal("<Heat_Start Application=\"OptiC2\" Protocol=\"Additional Timing Library\" Heat_ID=\"5\" Tag=\"100m-F\" Time_Of_Day=\"10:00:00.0000\" />", lines[0]);
+                Assert.Equal("<Heat_Start Application=\"OptiC2\" Protocol=\"2.8\" Heat_ID=\"5\" Tag=\"100m-F\" Time_Of_Day=\"10:00:00.0000\" />", lines[0]);
                 Assert.StartsWith("<Heat_Finish ", lines[1]);
                 Assert.Contains(" Run_Time=\"", lines[1]);
                 Assert.StartsWith("<Heat_Data ", lines[2]);

@@ -32,9 +32,6 @@ namespace evdaro.Communication.Timing.Alge
             this.application = "";
             protocolVersion = "2.8";
 			this.application = application;
-			// The version given overrides the protocol version, so it is what goes out as
-			// Protocol.
-			protocolVersion = version;
 		}
 
 		/// <summary>
