@@ -32,6 +32,8 @@ namespace TimingTests
         {
             Assert.Equal(new[] { "Staged 12 Finish", "Staged 7 Start" }, Parse(TimyBackup.ParseLine, "n0012", "s0007").Lines);
             Assert.Equal(new[] { "Staged 3 Finish", "Staged 4 Start" }, Parse(TimyStopwatch.ParseLine, "n0003", "s0004").Lines);
+            // A deleted (l) or duplicated (+) check line finishes no run.
+            Assert.Empty(Parse(TimyStopwatch.ParseLine, "l0003 ck      1:23.4500", "+0003 ck      1:23.4500").Lines);
             // TDC 8000: "S" is the finish, with the course in column 5; "s" is the start.
             Assert.Equal(new[] { "Course 12 Red Finish", "Course 13 Blue Finish", "Staged 14 Finish", "Staged 15 Start" },
                 Parse(Tdc8000.ParseLine, "S0012I", "S0013b", "S0014", "s0015").Lines);

@@ -147,8 +147,9 @@ namespace evdaro.Communication.Timing.Alge
 			}
 
 
-			// Unlike the check above, a "ck" line raises a run finish even for l or + leads.
-			if (line.Substring(6, 2) == "ck")
+			if (line.Substring(6, 2) == "ck" &&
+				line.Substring(0, 1) != "l" &&
+				line.Substring(0, 1) != "+")
 			{
 				timing.OnRunFinish(channelNumber, Timy.ParseTimeOfDay(line.Substring(10, 13), false));
 			}
