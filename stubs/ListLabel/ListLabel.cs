@@ -9,7 +9,7 @@ namespace combit.ListLabel23
     public enum LlProject { List }
     public enum LlDebug { None }
     public enum LlLanguage { German, English }
-    public enum LlPrintMode { Export }
+    public enum LlPrintMode { Export, Normal, Preview }
     public enum LlExportOption { ExportTarget, ExportFile, ExportPath, ExportQuiet, ExportShowResult, ExportAllInOneFile, PdfTitle, PdfAuthor }
     public enum LlOptionString { ExportsAllowed, ExportsAllowedInPreview, SaveAsPath }
     public enum LlPrintOptionString { JobName }

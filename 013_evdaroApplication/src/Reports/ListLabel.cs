@@ -781,9 +781,7 @@ namespace evdaro.Application.Reports
 		private void ShowPreview()
 		{
 			this.showReportPreview = true;
-            // Preview, print and PDF all run through the export destination. The allowed export
-            // formats decide what the user can pick.
-            LL.AutoDestination = LlPrintMode.Export;
+            LL.AutoDestination = LlPrintMode.Preview;
             LL.AutoShowPrintOptions = this.ShowPrintOptions;
 			if (!string.IsNullOrWhiteSpace(this.ExportFilename))
 			{
@@ -838,7 +836,7 @@ namespace evdaro.Application.Reports
 		private void Print()
 		{
 			LL.AutoShowPrintOptions = this.ShowPrintOptions;
-			LL.AutoDestination = LlPrintMode.Export;
+			LL.AutoDestination = LlPrintMode.Normal;
 			try
 			{
 				LL.Print();
@@ -900,6 +898,10 @@ namespace evdaro.Application.Reports
 			}
 			catch (LL_User_Aborted_Exception)
 			{
+			}
+			catch (Exception x)
+			{
+				ApplicationBase.ShowError(string.Concat(Strings.ReportRuntimeError, x.Message));
 			}
 		}
 
