@@ -39,6 +39,17 @@ namespace NetworkOverview.Tests
                 Assert.Equal("AP, 2 stations, 36/5180 MHz, WDS, AirMax @ 80%", nanostation.InfoText);
                 Assert.True(nanostation.IsGoodCondition);
             }
+            // A station's signal is shown on the scale from -90 dB (0 %) to -27 dB (100 %).
+            string station = Status.Replace("\"ap\"", "\"sta\"").Replace("\"count\":2", "\"count\":1").Replace("-60", "-64");
+            port = Wait.FreeTcpPort();
+            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(station)), https: true))
+            {
+                Nanostation nanostation = Nanostation(port, "secret");
+                Wait.Until(() => nanostation.InfoText != "");
+                nanostation.Dispose();
+
+                Assert.StartsWith("Station @ 41% (-64db)", nanostation.InfoText);
+            }
         }
 
         [Fact]

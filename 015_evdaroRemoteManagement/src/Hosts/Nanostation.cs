@@ -97,7 +97,7 @@ namespace evdaro.RemoteManagement.Hosts
                             int signalStrentgh = (int)o["wireless"]["signal"];
                             // Strength on a scale from 0 (none) to 100 (exelent)
                             // -27db signal = excellet, -90db very limited.
-                            int signalStrenghtPercentage = Math.Min(Math.Max((int)((signalStrentgh - -90) / 26F * 100f), 0), 100);
+                            int signalStrenghtPercentage = Math.Min(Math.Max((int)((signalStrentgh - -90) / 63F * 100f), 0), 100);
 
                             List<string> statusParts = new List<string>();
 
