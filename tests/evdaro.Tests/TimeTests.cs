@@ -20,6 +20,14 @@ namespace evdaro.Tests
         }
 
         [Fact]
+        public void RaceResultFormatsShowTheSign()
+        {
+            Assert.Equal("-5", evdaro.Scriban.Functions.DateTimeFunctions.FormatRaceResult(TimeSpan.FromSeconds(-5), "+s"));
+            Assert.Equal("+5", evdaro.Scriban.Functions.DateTimeFunctions.FormatRaceResult(TimeSpan.FromSeconds(5), "+s"));
+            Assert.Equal("", evdaro.Scriban.Functions.DateTimeFunctions.FormatRaceResult(TimeSpan.FromSeconds(-5), "s"));
+        }
+
+        [Fact]
         public void RoundingModesAndAliases()
         {
             var time = new Time(123456);

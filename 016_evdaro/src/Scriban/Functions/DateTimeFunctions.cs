@@ -26,7 +26,7 @@ namespace evdaro.Scriban.Functions
         /// Each pattern ignores a token preceded by a backslash, so escaped letters do not count as
         /// used.
         /// </summary>
-        private static Regex _minusRegex = new Regex(@"(?<!\\)-", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        private static Regex _minusRegex = new Regex(@"(?<!\\)[-+]", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private static Regex _removeUnitRegex = new Regex(@"\%", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         /// <summary>
         /// With "*" these patterns also match empty strings; RaceResultFormatContains skips empty
@@ -66,7 +66,7 @@ namespace evdaro.Scriban.Functions
 
             bool timespanLowerThanZero = (time.Ticks < 0);
 
-            // A negative time yields an empty string unless the format asks for a minus sign.
+            // A negative time yields an empty string unless the format asks for a sign ("-" or "+").
             if (timespanLowerThanZero == true && minusFormatUsed == false) return "";
 
 
