@@ -17,6 +17,8 @@ namespace evdaro.Tests
             Assert.Equal("10:01:02.345", finish.ToString(Precision.Milliseconds, true));
             // Equal times are one key.
             Assert.Single(new System.Collections.Generic.HashSet<Time> { start, new Time("10:00:00.1234", true) });
+            // Unix time keeps the time of day, as FromUnixTime does.
+            Assert.Equal(3723u, Time.FromUnixTime(3723).ToUnixTime());
         }
 
         [Fact]
