@@ -25,7 +25,7 @@ namespace evdaro.Excel {
 
             // Limit Import
             if (R > 1000) R = 1000;
-            if (C > 100) C = 30;
+            if (C > 100) C = 100;
 
             Rows = new List<ExcelWorkbookRow>();
             Columns = new List<ExcelWorkbookColumn>();
@@ -206,8 +206,7 @@ namespace evdaro.Excel {
             }
             if (cell is string) {
                 DateTime val = DateTime.MinValue;
-                DateTime.TryParse(cell as string,out val);
-                return val;
+                return DateTime.TryParse(cell as string,out val) ? val : defaultDate;
             }
             return defaultDate;
         }

@@ -38,7 +38,7 @@ namespace evdaro.Wpf
                 rows = 1000;
 
             if (cols > 100)
-                cols = 30;
+                cols = 100;
 
             Rows = new List<ExcelWorkbookRow>();
             Columns = new List<ExcelWorkbookColumn>();
@@ -223,8 +223,7 @@ namespace evdaro.Wpf
             else if (o is string)
             {
                 DateTime dateTime = DateTime.MinValue;
-                DateTime.TryParse(o as string, out dateTime);
-                return dateTime;
+                return DateTime.TryParse(o as string, out dateTime) ? dateTime : defaultDate;
             }
             return defaultDate;
         }
