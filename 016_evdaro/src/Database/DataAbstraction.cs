@@ -309,8 +309,9 @@ namespace evdaro.Database
         }
 
         /// <summary>
-        /// number is SQL expression text pasted in verbatim, not a value. MySQL TRUNCATE(x, 0)
-        /// drops the fraction toward zero, so 2.7 gives 2 and -2.7 gives -2.
+        /// number is SQL expression text pasted in verbatim, not a value. ROUND(x, 0, 1), MySQL
+        /// TRUNCATE(x, 0) and Access FIX(x) drop the fraction toward zero, so 2.7 gives 2 and -2.7
+        /// gives -2.
         /// </summary>
         public string SQLFix(string number)
         {
@@ -319,7 +320,7 @@ namespace evdaro.Database
                 case enumDataAccess.MSSQL:
                 case enumDataAccess.SqlCE:
                 case enumDataAccess.VistaDb:
-                    return "FIX(" + number + ")";
+                    return "ROUND(" + number + ", 0, 1)";
 
                 case enumDataAccess.MySQL:
                     return "TRUNCATE(" + number + ", 0)";
