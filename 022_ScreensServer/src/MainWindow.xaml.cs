@@ -251,12 +251,12 @@ namespace ScreensServer
             if (!evdaroApp.ElneLiaManager.HasDongle(2))
             {
                 // When the dongle is locked, the machine shuts down immediately with no delay.
-                // Otherwise shutdown is started without arguments.
+                // Otherwise it shuts down after shutdown's own delay.
                 Process.Start(new ProcessStartInfo("shutdown.exe", "/s /t 0"));
                 return;
             }
 
-            Process.Start("shutdown.exe".Replace(".exe", ""));
+            Process.Start("shutdown.exe".Replace(".exe", ""), "/s");
         }
 
         private void CloseMenuItem_Click(object sender, RoutedEventArgs e)
