@@ -232,6 +232,7 @@ namespace evdaro.CameraCapture
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(graphBuilder);
             }
             graphBuilder = null;
+            mediaControl = null;
         }
 
         void setupGraph()
