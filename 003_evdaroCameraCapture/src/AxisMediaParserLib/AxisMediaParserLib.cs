@@ -65,7 +65,7 @@ namespace AxisMediaParserLib
     
     [TypeLibType((short) (TypeLibTypeFlags.FDispatchable))]
     [Guid("951BE58F-1EF5-4ECF-9556-4A350EADE8A8")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IAxisMediaParserEvents
     {
         /// <summary>
@@ -95,7 +95,7 @@ namespace AxisMediaParserLib
 
     [TypeLibType((short) (TypeLibTypeFlags.FDispatchable))]
     [Guid("3E752E3F-5ED4-4F4A-B032-6187A8583923")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IAxisMediaParserEvents
     {
         [DispId(0x7D0)]
@@ -125,12 +125,11 @@ namespace AxisMediaParserLib
     
     [TypeLibType((short) (TypeLibTypeFlags.FDispatchable))]
     [Guid("083F47E3-8835-4423-890C-44DE11E4F1E9")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IAxisMediaParser
     {
         /// <summary>
-        /// Method order and DispIds must match the component's interface layout, because IUnknown
-        /// calls go through the vtable.
+        /// DispIds must match the component's, because the calls go through IDispatch.
         /// </summary>
         [SuppressUnmanagedCodeSecurity, DispId(1)]
         bool Connect([In] object Url);

@@ -20,7 +20,7 @@ namespace AxisMediaViewerLib
     
     [TypeLibType((short) (TypeLibTypeFlags.FDispatchable))]
     [Guid("01A2A597-F0B3-4519-A79D-E82C7302F74D")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IAxisMediaViewerEvents
     {
         /// <summary>
@@ -44,7 +44,7 @@ namespace AxisMediaViewerLib
 
     [TypeLibType((short) (TypeLibTypeFlags.FDispatchable))]
     [Guid("F6A698FA-9E65-4757-B01C-F17674D37707")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IAxisMediaViewerEvents
     {
         [DispId(1)]
@@ -56,7 +56,7 @@ namespace AxisMediaViewerLib
     [ComVisible(false)]
     [TypeLibType((short) (TypeLibTypeFlags.FDispatchable))]
     [Guid("4CD25BE5-E670-4046-BD4C-9F65FEDA3522")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IAxisMediaViewerVideo
     {
         /// <summary>
