@@ -21,49 +21,34 @@ namespace NetworkOverview.Tests
             Program.Settings = new Settings { SleepDuration = 100 };
         }
 
-        private static Nanostation Nanostation(int port, string password)
+        /// <summary>A Nanostation polled once from a device that serves the status, then stopped.</summary>
+        private static Nanostation Polled(string status, string password)
         {
-            return new Nanostation(null, new NanostationSettings { Name = "link", RemoteHost = "127.0.0.1:" + port, Password = password });
+            int port = Wait.FreeTcpPort();
+            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(status)), https: true))
+            {
+                Nanostation nanostation = new Nanostation(null, new NanostationSettings { Name = "link", RemoteHost = "127.0.0.1:" + port, Password = password });
+                Wait.Until(() => nanostation.InfoText != "");
+                nanostation.Dispose();
+                return nanostation;
+            }
         }
 
         [Fact]
         public void NanostationLogsInAndShowsItsRadioStatus()
         {
-            int port = Wait.FreeTcpPort();
-            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
-            {
-                Nanostation nanostation = Nanostation(port, "secret");
-                Wait.Until(() => nanostation.InfoText != "");
-                nanostation.Dispose();
-
-                Assert.Equal("AP, 2 stations, 36/5180 MHz, WDS, AirMax @ 80%", nanostation.InfoText);
-                Assert.True(nanostation.IsGoodCondition);
-            }
+            Nanostation nanostation = Polled(Status, "secret");
+            Assert.Equal("AP, 2 stations, 36/5180 MHz, WDS, AirMax @ 80%", nanostation.InfoText);
+            Assert.True(nanostation.IsGoodCondition);
             // A station's signal is shown on the scale from -90 dB (0 %) to -27 dB (100 %).
             string station = Status.Replace("\"ap\"", "\"sta\"").Replace("\"count\":2", "\"count\":1").Replace("-60", "-64");
-            port = Wait.FreeTcpPort();
-            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(station)), https: true))
-            {
-                Nanostation nanostation = Nanostation(port, "secret");
-                Wait.Until(() => nanostation.InfoText != "");
-                nanostation.Dispose();
-
-                Assert.StartsWith("Station @ 41% (-64db)", nanostation.InfoText);
-            }
+            Assert.StartsWith("Station @ 41% (-64db)", Polled(station, "secret").InfoText);
         }
 
         [Fact]
         public void NanostationWithWrongPasswordHasNoStatus()
         {
-            int port = Wait.FreeTcpPort();
-            using (new LoopbackDevice("127.0.0.1", port, LoopbackDevice.LoginDevice("secret", "/status.cgi", "application/json", Encoding.ASCII.GetBytes(Status)), https: true))
-            {
-                Nanostation nanostation = Nanostation(port, "wrong");
-                Wait.Until(() => nanostation.InfoText != "");
-                nanostation.Dispose();
-
-                Assert.Equal("No status available (maybe wrong credentials)", nanostation.InfoText);
-            }
+            Assert.Equal("No status available (maybe wrong credentials)", Polled(Status, "wrong").InfoText);
         }
 
         [Fact]
